@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base TabController behaviour unchanged.
+/// </summary>
+public class StoreTabController : TabController
+{
+}
