@@ -1,0 +1,12 @@
+using RSG;
+
+/// <summary>
+/// The tutorial levels' data.
+/// </summary>
+public class TutorialLevelStorage
+{
+	public IPromise Initialize()
+	{
+		return Promise.Resolved();
+	}
+}

@@ -1,0 +1,151 @@
+// Stand-in for the engine's Transform and RectTransform: a parent/child tree with local position,
+// rotation and scale, and world values worked out through the parents.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentValue;
+        internal readonly List<Transform> children = new List<Transform>();
+        Vector3 localPositionValue;
+        Quaternion localRotationValue = Quaternion.identity;
+        Vector3 localScaleValue = Vector3.one;
+
+        internal void CopyFrom(Transform other)
+        {
+            localPositionValue = other.localPositionValue;
+            localRotationValue = other.localRotationValue;
+            localScaleValue = other.localScaleValue;
+            if (this is RectTransform r && other is RectTransform o) r.CopyRect(o);
+        }
+
+        public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
+        public Transform root { get { var t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
+        public int childCount { get { return children.Count; } }
+        public Transform GetChild(int index) { return children[index]; }
+        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
+        public void SetSiblingIndex(int index)
+        {
+            if (parentValue == null) return;
+            parentValue.children.Remove(this);
+            parentValue.children.Insert(System.Math.Max(0, System.Math.Min(index, parentValue.children.Count)), this);
+        }
+        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+        public void SetAsFirstSibling() { SetSiblingIndex(0); }
+        public bool IsChildOf(Transform other) { for (var t = this; t != null; t = t.parentValue) if (t == other) return true; return false; }
+        public void DetachChildren() { foreach (var c in children.ToList()) c.SetParent(null, true); }
+
+        public void SetParent(Transform newParent) { SetParent(newParent, true); }
+        public void SetParent(Transform newParent, bool worldPositionStays)
+        {
+            if (newParent == parentValue) return;
+            var before = gameObject.activeInHierarchy ? Engine.ActiveBehaviours(gameObject) : new List<MonoBehaviour>();
+            var worldPos = position; var worldScale = lossyScale; var worldRot = rotation;
+            parentValue?.children.Remove(this);
+            parentValue = newParent;
+            newParent?.children.Add(this);
+            if (worldPositionStays)
+            {
+                position = worldPos;
+                rotation = worldRot;
+                var ps = parentValue == null ? Vector3.one : parentValue.lossyScale;
+                localScaleValue = new Vector3(Div(worldScale.x, ps.x), Div(worldScale.y, ps.y), Div(worldScale.z, ps.z));
+            }
+            if (before.Count > 0 || gameObject.activeInHierarchy) Engine.ActivationChanged(gameObject, before);
+        }
+        static float Div(float a, float b) { return b == 0 ? a : a / b; }
+
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (var part in path.Split('/'))
+            {
+                t = t.children.FirstOrDefault(c => c.name == part || c.gameObject.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+        public Transform FindChild(string path) { return Find(path); }
+
+        public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
+        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
+        public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
+        public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotationValue = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 lossyScale
+        {
+            get
+            {
+                var s = parentValue == null ? Vector3.one : parentValue.lossyScale;
+                return new Vector3(s.x * localScaleValue.x, s.y * localScaleValue.y, s.z * localScaleValue.z);
+            }
+        }
+        public Quaternion rotation
+        {
+            get { return parentValue == null ? localRotationValue : parentValue.rotation * localRotationValue; }
+            set { localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
+        }
+        public Vector3 position
+        {
+            get { return parentValue == null ? localPositionValue : parentValue.TransformPoint(localPositionValue); }
+            set { localPositionValue = parentValue == null ? value : parentValue.InverseTransformPoint(value); }
+        }
+        public Vector3 right { get { return rotation * Vector3.right; } }
+        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
+
+        public Vector3 TransformPoint(Vector3 p)
+        {
+            var s = Vector3.Scale(p, localScaleValue);
+            var local = localRotationValue * s + localPositionValue;
+            return parentValue == null ? local : parentValue.TransformPoint(local);
+        }
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            var local = parentValue == null ? p : parentValue.InverseTransformPoint(p);
+            var r = Quaternion.Inverse(localRotationValue) * (local - localPositionValue);
+            return new Vector3(Div(r.x, localScaleValue.x), Div(r.y, localScaleValue.y), Div(r.z, localScaleValue.z));
+        }
+        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
+        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
+        public void Translate(Vector3 translation) { localPositionValue += translation; }
+        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
+        public void Rotate(Vector3 euler) { localRotationValue = localRotationValue * Quaternion.Euler(euler); }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+        public void LookAt(Vector3 target) { }
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
+        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 offsetMin { get; set; }
+        public Vector2 offsetMax { get; set; }
+        public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
+        public enum Axis { Horizontal, Vertical }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+        }
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            var r = rect;
+            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
+            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
+            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
+            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
+        }
+        internal void CopyRect(RectTransform o)
+        {
+            sizeDelta = o.sizeDelta; anchorMin = o.anchorMin; anchorMax = o.anchorMax; pivot = o.pivot; offsetMin = o.offsetMin; offsetMax = o.offsetMax;
+        }
+    }
+}
