@@ -73,6 +73,7 @@ public static class Host
     {
         var text = new System.Text.StringBuilder();
         foreach (var root in Engine.Roots().Where(r => r.activeInHierarchy)) Show(root.transform, 0, text);
+        foreach (var drawn in GUI.Drawn) text.AppendLine("GUI " + drawn);
         return text.ToString();
     }
 

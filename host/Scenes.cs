@@ -5,7 +5,7 @@ using UnityEngine;
 /// the game's components and the inspector values their code reads) and the Resources prefabs,
 /// with blank placeholder art.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -16,7 +16,32 @@ public static class Scenes
             root.guiConfig = ScriptableObject.CreateInstance<GUIConfig>();
             new GameObject("KickOff").AddComponent<KickOff>();
         });
+        Prefab("Configs/ItemManagerConfig", () =>
+        {
+            var config = ScriptableObject.CreateInstance<ItemManagerConfig>();
+            config.LoadItemConfigs();
+            config.Upgrades.AddRange(new[] { "Invisibility", "Odie", "Pookie", "Timefreeze", "Lasagna" });
+            config.Coins.AddRange(new[] { "PocketChange", "StackOfCoins", "BagOfCoins" });
+            config.Specials.AddRange(new[] { "SummonTom", "SummonTomPack", "StarterPack", "RemoveAds", "FreeGift" });
+            return config;
+        });
+        Loading();
+        Corridor();
+        Map();
+        Level();
+        Shop();
+        Popups();
     }
+
+    // Each part of the game lays out its scenes and prefabs in its own file.
+    static partial void Loading();
+    static partial void Corridor();
+    static partial void Map();
+    static partial void Level();
+    static partial void Shop();
+    static partial void Popups();
+
+    static void Prefab(string path, System.Func<Object> make) { Engine.Prefabs[path] = make; }
 
     static void Scene(string name, System.Action layout)
     {
@@ -26,6 +51,13 @@ public static class Scenes
     /// <summary>What `show` prints of a component: texts, sprites and button states.</summary>
     public static string Describe(Component c)
     {
-        return null;
+        switch (c)
+        {
+            case UnityEngine.UI.Text t: return "\"" + t.text + "\"";
+            case UnityEngine.UI.Image i: return i.sprite != null ? "[" + i.sprite.name + "]" : null;
+            case SpriteRenderer r: return r.sprite != null ? "<" + r.sprite.name + ">" : null;
+            case UnityEngine.UI.Button b: return b.interactable ? "(button)" : "(button, off)";
+            default: return null;
+        }
     }
 }

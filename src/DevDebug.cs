@@ -27,6 +27,19 @@ public class DevDebug : MonoBehaviour {
         #endif
     }
 
+    /// <summary>
+    /// Logs a message simillar to Debug.Log.
+    /// Only writes the logString if the build is a DEBUG build.
+    /// </summary>
+    public static void LogDralara(string logString) {
+
+        #if DEBUG
+
+            print(logString);
+
+        #endif
+    }
+
     public static void Log(string logString)
     {
 #if DEBUG

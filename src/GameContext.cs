@@ -1,6 +1,12 @@
+using System;
+using System.Linq;
 using strange.extensions.command.impl;
 using strange.extensions.injector.impl;
+using strange.extensions.signal.impl;
 using TabTale;
+using TabTale.Analytics;
+using TabTale.Publishing;
+using TabTale.Services;
 using UnityEngine;
 
 /// <summary>
@@ -30,6 +36,8 @@ public class GameContext : MonoBehaviour
 		commandBinder = new SignalCommandBinder(injectionBinder);
 		MapBindings();
 		GameView.Binder = injectionBinder;
+		var start = GameApplication.Instance;
+		injectionBinder.GetInstance<IRewardedAds>();
 	}
 
 	void MapBindings()
@@ -44,7 +52,39 @@ public class GameContext : MonoBehaviour
 		injectionBinder.Bind<IShopManager>().To<ShopManager>().ToSingleton();
 		injectionBinder.Bind<IItemManager>().To<ItemManager>().ToSingleton();
 		injectionBinder.Bind<TutorialLevelStorage>().ToSingleton();
-		injectionBinder.Bind<MapStateModel>().ToSingleton();
+
+		// Signals, config models and state models: one of each for the whole game.
+		foreach (var type in typeof(GameContext).Assembly.GetTypes().Concat(typeof(GameView).Assembly.GetTypes()))
+			if (!type.IsAbstract && !type.IsGenericTypeDefinition && (typeof(BaseSignal).IsAssignableFrom(type) || Derives(type, typeof(ConfigModel<>)) || Derives(type, typeof(StateModel<>))))
+				injectionBinder.Bind(type).ToSingleton();
+
+		injectionBinder.Bind<IGameDB>().To<GameDB>().ToSingleton();
+		injectionBinder.Bind<IModalityManager>().To<ModalityManager>().ToSingleton();
+		injectionBinder.Bind<IRewardedAds>().To<AdsService>().ToSingleton();
+		injectionBinder.Bind<IBillingService>().To<BillingService>().ToSingleton();
+		injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
+		injectionBinder.Bind<ISocialNetworkService>().To<FacebookService>().ToSingleton();
+		injectionBinder.Bind<ICrashTools>().To<CrashTools>().ToSingleton();
+		injectionBinder.Bind<IAudience>().To<Audience>().ToSingleton();
+		injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();
+		injectionBinder.Bind<IAnalyticsService>().To<AnalyticsService>().ToSingleton();
+		injectionBinder.Bind<IInterventionManager>().To<InterventionManager>().ToSingleton();
+		foreach (var type in new[] { typeof(ItemServices), typeof(GeneralServices), typeof(DeltaDNAEventsService), typeof(AchievementManager),
+			typeof(StoreManager), typeof(ProgressStateModel), typeof(SoundManager), typeof(NetworkCheck), typeof(ServerTime), typeof(EnergySystemService),
+			typeof(EventSystemService), typeof(InterstitialChecker), typeof(ModelSyncService), typeof(SocialSync), typeof(ObjectPool) })
+			injectionBinder.Bind(type).ToSingleton();
+
+		commandBinder.Bind<MatchStartSignal>().To<MatchStartedCommand>();
+		commandBinder.Bind<MatchEndSignal>().To<MatchEndedCommand>();
+		commandBinder.Bind<PurchaseIAPResultSignal>().To<PurchaseItemGroupCommand>();
+		commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
+	}
+
+	static bool Derives(Type type, Type generic)
+	{
+		for (var t = type.BaseType; t != null; t = t.BaseType)
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == generic) return true;
+		return false;
 	}
 
 	/// <summary>Forgets the running context, as a restart of the player does.</summary>

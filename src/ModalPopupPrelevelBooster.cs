@@ -194,7 +194,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
         	updater -= TickingReviveTimer;
             storeManager.BuyItem("StackOfCoins").Done((BuyItemResult result) => 
             {
-            	if (result.resultCode == BuyResultCodes.OK)
+            	if (result.resultCode == BuyItemResultCode.Success)
             	{
             		Debug.Log("+++ Distraction token added after bought StackOfCoins in pre level booster, cost: " + coinCost + " current soft currency amount: " + currencyStateModel.GetCurrency(Currency.SOFT).value);
 					currencyStateChanged.Dispatch();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using Game;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;

@@ -49,7 +49,7 @@ public class PowerupPurchaseHandler : IPurchaseHandler
             // completes.
             StoreManager.BuyItemGroup (itemGroupConfigData.id)
             .Done (result => {
-                if (result.resultCode == BuyItemResultCode.Ok) {
+                if (result.resultCode == BuyItemResultCode.Success) {
                     // The shop window may not be open, so the tab is refreshed only when the
                     // controller exists.
                     var shopWindow = (ShopWindow)GuiManager.GetWindowController (GuiWindowId.Shop);

@@ -18,7 +18,6 @@ namespace Mono.Data.Sqlite { }
 namespace Prime31 { }
 namespace SIS { }
 namespace Stores { }
-namespace UITweener.Utilities { }
 namespace TabTale.Publishing { }
 namespace TabTale.UI.Styles.tab_buttons { }
 namespace TabTale.Services { }

@@ -20,16 +20,16 @@ public class BootTests : Play
         Assert.Equal(1, Count("Managers Initialized"));
     }
 
-    class FailingGuiManager : IGUIManager
+    public class FailingStep : System.Reflection.DispatchProxy
     {
-        public IPromise Initialize() { return Promise.Rejected(new Exception("no windows")); }
+        protected override object Invoke(System.Reflection.MethodInfo method, object[] args) { return Promise.Rejected(new Exception("no windows")); }
     }
 
     [Fact]
     public void AFailingStepEndsInCatch()
     {
         Boot();
-        UnityEngine.Object.FindObjectOfType<KickOff>().GuiManager = new FailingGuiManager();
+        UnityEngine.Object.FindObjectOfType<KickOff>().GuiManager = System.Reflection.DispatchProxy.Create<IGUIManager, FailingStep>();
         Run("wait 1");
         Assert.True(Logged("[KickOff] Not properly Initialized! no windows"));
     }

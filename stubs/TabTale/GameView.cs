@@ -13,10 +13,12 @@ namespace TabTale
         bool injected;
 
         protected virtual void Awake() { Inject(); }
-        protected virtual void Start() { Inject(); }
+        protected virtual void Start() { Inject(); AddListeners(); }
         protected virtual void OnEnable() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
+        protected virtual void OnDestroy() { RemoveListeners(); }
+        protected virtual void AddListeners() { }
+        protected virtual void RemoveListeners() { }
 
         void Inject()
         {

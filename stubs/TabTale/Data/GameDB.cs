@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using LitJson;
 using UnityEngine;
 
@@ -29,6 +30,9 @@ namespace TabTale
     {
         public static string Folder = Path.Combine(AppContext.BaseDirectory, "Data");
 
+        /// <summary>The tables are plain files in Folder: there is no database to open.</summary>
+        public void InitLocalDB() { }
+
         public IEnumerable<T> LoadConfig<T>() where T : class, IConfigData, new()
         {
             string path = Path.Combine(Folder, new T().GetTableName() + ".json");
@@ -36,9 +40,12 @@ namespace TabTale
         }
     }
 
-    /// <summary>LitJson with the number and vector conversions the rows and saves need.</summary>
+    /// <summary>LitJson with the conversions the rows and saves need: numbers to float/long/double,
+    /// enums from their names, DateTime as ISO text. Vectors map from {"x":..,"y":..,"z":..}.</summary>
     public static class Json
     {
+        static readonly HashSet<Type> prepared = new HashSet<Type>();
+
         static Json()
         {
             JsonMapper.RegisterImporter<double, float>(d => (float)d);
@@ -50,8 +57,48 @@ namespace TabTale
             JsonMapper.RegisterExporter<DateTime>((d, w) => w.Write(d.ToString("o")));
         }
 
-        public static T Read<T>(string json) { return JsonMapper.ToObject<T>(json); }
+        public static T Read<T>(string json)
+        {
+            Prepare(typeof(T));
+            return JsonMapper.ToObject<T>(json);
+        }
+
         public static string Write(object value) { return JsonMapper.ToJson(value); }
+
+        // Registers a name importer for every enum reachable from the type's members.
+        static void Prepare(Type t)
+        {
+            if (!prepared.Add(t) || t.IsPrimitive || t == typeof(string))
+            {
+                return;
+            }
+            if (t.IsEnum)
+            {
+                typeof(Json).GetMethod("EnumByName", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(t).Invoke(null, null);
+                return;
+            }
+            if (t.IsArray)
+            {
+                Prepare(t.GetElementType());
+            }
+            foreach (var a in t.GetGenericArguments())
+            {
+                Prepare(a);
+            }
+            foreach (var f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                Prepare(f.FieldType);
+            }
+            foreach (var p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.CanWrite))
+            {
+                Prepare(p.PropertyType);
+            }
+        }
+
+        static void EnumByName<E>() where E : struct
+        {
+            JsonMapper.RegisterImporter<string, E>(s => (E)Enum.Parse(typeof(E), s));
+        }
     }
 
     public class ConfigModel<T> where T : class, IConfigData, new()
@@ -110,8 +157,35 @@ namespace TabTale
 
 namespace TabTale.Data
 {
-    /// <summary>A configuration section: named values.</summary>
-    public class DataElement : Dictionary<string, object>
+    /// <summary>A node of a JSON document (configuration sections, server answers): keys, nested
+    /// nodes and string values.</summary>
+    public class DataElement
     {
+        readonly JsonData _data;
+
+        public DataElement(JsonData data) { _data = data; }
+
+        /// <summary>The document's root; null when the text is not JSON.</summary>
+        public static DataElement Parse(string json)
+        {
+            try
+            {
+                return new DataElement(JsonMapper.ToObject(json));
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        public bool ContainsKey(string key) { return _data.IsObject && _data.ContainsKey(key); }
+
+        /// <summary>The nested node; null when the key is missing.</summary>
+        public DataElement this[string key] { get { return ContainsKey(key) ? new DataElement(_data[key]) : null; } }
+
+        public static explicit operator string(DataElement e)
+        {
+            return e == null || e._data == null ? null : e._data.IsString ? (string)e._data : e._data.ToJson();
+        }
     }
 }

@@ -1,0 +1,39 @@
+using TabTale;
+
+/// <summary>
+/// An outfit of the heroes from outfit_config; ids of the heroes' own clothes contain "Classic".
+/// </summary>
+public class OutfitConfigData : IConfigData
+{
+    public string id;
+    public string character = string.Empty;
+
+    public string GetTableName()
+    {
+        return "outfit_config";
+    }
+
+    public string GetId()
+    {
+        return id;
+    }
+
+    public IConfigData Clone()
+    {
+        return (IConfigData)MemberwiseClone();
+    }
+
+    public bool IsBlob()
+    {
+        return false;
+    }
+
+    public string ToLogString()
+    {
+        return "OutfitConfigData: id:" + id;
+    }
+}
+
+public class OutfitConfigModel : ConfigModel<OutfitConfigData>
+{
+}

@@ -1,0 +1,10 @@
+// What the level core asks of the difficulty balancer (TabTale.InterventionManager).
+public interface IInterventionManager
+{
+    void Init();
+    bool ShouldBeIntervene();
+    void MakeInterventionOnBeam();
+    void MakeInterventionOnPowerupsSpawning();
+    string GetLogString();
+    void Update();
+}

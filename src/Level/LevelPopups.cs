@@ -1,0 +1,178 @@
+// The level's popups the level core opens: the revive offer after being caught or running out of
+// time, and the pause panel.
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>Offers a revive for coins or a rewarded video until its countdown runs out.</summary>
+public class ModalPopupRevive : BaseModalView
+{
+    public enum ReasonForRevive { CAUGHT, TIME_OUT }
+
+    [Inject] public ReviveStart reviveStart { get; set; }
+    [Inject] public ReviveSuccess reviveSuccess { get; set; }
+    [Inject] public ReviveFailed reviveFailed { get; set; }
+    [Inject] public CurrencyStateModel currencyStateModel { get; set; }
+    [Inject] public RequestRewardedAdsSignal requestRewardedAdsSignal { get; set; }
+    [Inject] public RewardedAdResultSignal rewardedAdResultSignal { get; set; }
+    [Inject] public GeneralParameterConfigModel generalParameterConfigModel { get; set; }
+
+    public Text counter;
+    public Text price;
+    public Button coinButton;
+
+    ReasonForRevive reason;
+    float timeLeft;
+    bool running;
+
+    int Cost { get { return generalParameterConfigModel.GetInt("ReviveCoinCost", 100); } }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        reviveStart.AddListener(OnReviveStart);
+        rewardedAdResultSignal.AddListener(OnRewardedAdResult);
+    }
+
+    protected override void OnDestroy()
+    {
+        reviveStart.RemoveListener(OnReviveStart);
+        rewardedAdResultSignal.RemoveListener(OnRewardedAdResult);
+    }
+
+    void OnReviveStart(ReasonForRevive reason, float reviveTime, bool showCoinButton)
+    {
+        this.reason = reason;
+        timeLeft = reviveTime;
+        running = true;
+        coinButton.gameObject.SetActive(showCoinButton);
+        price.text = Cost.ToString();
+    }
+
+    void Update()
+    {
+        if (running)
+        {
+            timeLeft -= Time.deltaTime;
+            counter.text = Mathf.CeilToInt(Mathf.Max(0f, timeLeft)).ToString();
+            if (timeLeft <= 0f)
+            {
+                OnClickDecline();
+            }
+        }
+    }
+
+    public void OnClickReviveForCoins()
+    {
+        if (running && currencyStateModel.DecreaseCurrency(Currency.SOFT, Cost))
+        {
+            Succeed();
+        }
+    }
+
+    public void OnClickReviveForVideo()
+    {
+        if (running)
+        {
+            running = false;
+            requestRewardedAdsSignal.Dispatch(new GameElementData(GameElementType.Item, "Revive", 1));
+        }
+    }
+
+    void OnRewardedAdResult(bool watched, GameElementData reward)
+    {
+        if (reward.key != "Revive")
+        {
+            return;
+        }
+        if (watched)
+        {
+            Game.game.RVWatchedForRevive = true;
+            Succeed();
+        }
+        else
+        {
+            running = true;
+        }
+    }
+
+    public void OnClickDecline()
+    {
+        Close();
+        reviveFailed.Dispatch(reason);
+    }
+
+    void Succeed()
+    {
+        Close();
+        reviveSuccess.Dispatch(reason == ReasonForRevive.TIME_OUT ? generalParameterConfigModel.GetInt("ReviveAdditionalTime", 10) : 0);
+    }
+
+    void Close()
+    {
+        running = false;
+        GetComponent<AppModalView>().Close();
+    }
+}
+
+/// <summary>The pause panel: resume, or quit the level (abandoned, lost).</summary>
+public class ModalPopupPausePanel : BaseModalView
+{
+    [Inject] public LevelTogglePause levelTogglePause { get; set; }
+    [Inject] public DeltaDNAEventsService analytics { get; set; }
+
+    public void OnClickResume()
+    {
+        GetComponent<AppModalView>().Close();
+        levelTogglePause.Dispatch(false);
+    }
+
+    public void OnClickQuit()
+    {
+        Game game = Game.game;
+        LevelConfigData level = game.level;
+        OnClickResume();
+        analytics.MissionAbandonedEvent(game.tutorial.IsTutorial(), level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, "QUIT", game.levelData.currentStarIndex);
+        FindObjectOfType<GameController>().Lose();
+    }
+}
+
+/// <summary>The level's end screen: the result, score and stars; continue ends the match and opens the map.</summary>
+public class ModalPopupEndScreen : BaseModalView
+{
+    [Inject] public ShowEndScreen showEndScreen { get; set; }
+
+    public Text title;
+    public Text score;
+    public Image[] stars = new Image[0];
+    public Sprite starOn;
+    public Sprite starOff;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        showEndScreen.AddListener(OnShowEndScreen);
+    }
+
+    protected override void OnDestroy()
+    {
+        showEndScreen.RemoveListener(OnShowEndScreen);
+    }
+
+    void OnShowEndScreen(Game.LevelEndCause cause)
+    {
+        Game game = Game.game;
+        title.text = cause == Game.LevelEndCause.WIN ? "Level complete!" : "Level failed";
+        score.text = game.mealsEaten.ToString();
+        for (int i = 0; i < stars.Length; i++)
+        {
+            stars[i].sprite = cause == Game.LevelEndCause.WIN && i < game.stars ? starOn : starOff;
+        }
+    }
+
+    public void OnClickContinue()
+    {
+        GetComponent<AppModalView>().Close();
+        Game.game.OnClickEndScreenContinue();
+    }
+}

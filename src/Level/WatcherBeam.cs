@@ -1,0 +1,133 @@
+// The watcher's beam: on the level's clock it warns, then watches for the beam's time, and any
+// hero caught cutting outside safety is reported through Hero.ReactToBeamHit.
+using System.Linq;
+using TabTale;
+using UnityEngine;
+
+public class WatcherBeam : GameView
+{
+    public enum Phase { IDLE, WARNING, WATCHING }
+
+    [Inject] public AlertWatcher alertWatcher { get; set; }
+    [Inject] public WatcherBeamConfigModel watcherBeamConfigModel { get; set; }
+
+    public Watcher watcher;
+    public GameObject beam;
+
+    [HideInInspector] public Patron lastTargetedPatron;
+    [HideInInspector] public float Timer;
+    [HideInInspector] public float BeamAppearTime;
+    [HideInInspector] public bool isPrincipal;
+    [HideInInspector] public bool distracted;
+    [HideInInspector] public Phase phase;
+    [HideInInspector] public WatcherBeamConfigData config;
+
+    LevelConfigData level;
+    float phaseTime;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        alertWatcher.AddListener(OnAlertWatcher);
+    }
+
+    protected override void OnDestroy()
+    {
+        alertWatcher.RemoveListener(OnAlertWatcher);
+    }
+
+    public void Init(LevelConfigData level)
+    {
+        this.level = level;
+        Next();
+    }
+
+    /// <summary>Picks the next beam by the level's weights and starts waiting for it.</summary>
+    void Next()
+    {
+        phase = Phase.IDLE;
+        Timer = 0f;
+        beam.SetActive(false);
+        if (level.beams.Count == 0)
+        {
+            config = null;
+            return;
+        }
+        float pick = Random.Range(0f, level.beams.Sum(b => b.weight));
+        WatcherBeamDescription chosen = level.beams.First(b => (pick -= b.weight) <= 0f || b == level.beams.Last());
+        config = watcherBeamConfigModel.GetConfig(chosen.config.id) ?? chosen.config;
+        isPrincipal = config.isPrincipal;
+        BeamAppearTime = config.appearTime;
+    }
+
+    void Update()
+    {
+        if (config == null || distracted || Game.game.state != Game.State.PLAYING || Game.game.tutorial.isWaiting)
+        {
+            return;
+        }
+        switch (phase)
+        {
+            case Phase.IDLE:
+                if ((Timer += Time.deltaTime) >= BeamAppearTime)
+                {
+                    phase = Phase.WARNING;
+                    phaseTime = config.warningDuration;
+                    watcher.StartWarning();
+                    Game.game.tutorial.On(TutorialLevel.Trigger.WARNING);
+                }
+                break;
+            case Phase.WARNING:
+                if ((phaseTime -= Time.deltaTime) <= 0f)
+                {
+                    phase = Phase.WATCHING;
+                    phaseTime = config.watchDuration;
+                    watcher.EndWarning();
+                    watcher.StartWatching();
+                    beam.SetActive(true);
+                    Game.game.tutorial.On(TutorialLevel.Trigger.WATCHING);
+                }
+                break;
+            case Phase.WATCHING:
+                Game.game.hero.ReactToBeamHit(isPrincipal);
+                if (phase == Phase.WATCHING && (phaseTime -= Time.deltaTime) <= 0f)
+                {
+                    Stop();
+                }
+                break;
+        }
+    }
+
+    /// <summary>An angry patron draws the watcher: the waiting beam comes at its alerted time.</summary>
+    void OnAlertWatcher(Patron patron)
+    {
+        lastTargetedPatron = patron;
+        if (config != null && phase == Phase.IDLE)
+        {
+            Timer = Mathf.Max(Timer, BeamAppearTime - config.alertedAppearTime);
+        }
+    }
+
+    /// <summary>Ends any warning or watching and waits for the next beam.</summary>
+    public void Stop()
+    {
+        if (phase != Phase.IDLE)
+        {
+            watcher.StopWatching();
+        }
+        if (level != null)
+        {
+            Next();
+        }
+    }
+
+    /// <summary>A distraction (Odie, the friend's dance) stops the beam and holds its timer.</summary>
+    public void Distract(bool on)
+    {
+        if (on)
+        {
+            Stop();
+        }
+        distracted = on;
+    }
+}

@@ -1,0 +1,74 @@
+// Parts of the map popups that the popups' own code fills: a yearbook tile, the map tutorial's
+// speech balloon, and the pre-level popup's friends leaderboard and its not-connected part.
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>A yearbook tile ("Prefabs/Popup/Map/YearbookItem"); ModalAllCharactersPopUp sets its texts and images.</summary>
+public class AllCharactersProperty : MonoBehaviour
+{
+    public string unlockDesription;
+    public string lockDesription;
+    public string unlockAfterLevel;
+    public string yearbooknamelocked;
+    public string yearbooknameunlocked;
+    public bool visible;
+    public Image selectHighlight;
+    public Image IconImgHolder;
+    public Image UnlockImgHolder;
+}
+
+/// <summary>The map tutorial's balloon: its height follows the number of lines of its text.</summary>
+public class TutorialBaloon : MonoBehaviour
+{
+    public Text text;
+    public RectTransform background;
+    public int charactersPerLine = 28;
+    public float lineHeight = 32f;
+    public float padding = 40f;
+
+    public void CalculateAndSetHeight()
+    {
+        int lines = text.text.Split('\n').Sum(l => Mathf.Max(1, Mathf.CeilToInt(l.Length / (float)charactersPerLine)));
+        background.sizeDelta = new Vector2(background.sizeDelta.x, padding + lines * lineHeight);
+    }
+}
+
+/// <summary>What connecting to Facebook gives (GeneralServices.SetFbRewardsOnNotconnectedPart fills it).</summary>
+public class NotConnectedPart : MonoBehaviour
+{
+    public Text rewardSoftCurrencyNumberText;
+    public Text rewardHardCurrencyNumberText;
+    public GameObject rewardTokenImgHolder;
+    public Text rewardTokenNumberText;
+    public GameObject rewardUnlockItemImageHolder;
+    public Text rewardUnlockItemText;
+}
+
+/// <summary>The level's leaderboard when logged in to the social network (the local player's score),
+/// else the not-connected part.</summary>
+public class LevelFriendsLeaderboardView : GameView
+{
+    [Inject] public ISocialNetworkService socialNetworkService { get; set; }
+    [Inject] public LevelStateModel levelStateModel { get; set; }
+    [Inject] public MapConfigModel mapConfigModel { get; set; }
+
+    public GameObject leaderboard;
+    public GameObject notConnected;
+    public Text playerName;
+    public Text playerScore;
+
+    public void CheckLoginAndShowleaderboard(int levelIndex)
+    {
+        bool loggedIn = socialNetworkService.IsLoggedIn;
+        leaderboard.SetActive(loggedIn);
+        notConnected.SetActive(!loggedIn);
+        if (loggedIn)
+        {
+            LevelStateData level = levelStateModel.GetLevel(mapConfigModel.GetMapConfigById("Default").levelNames[levelIndex]);
+            playerName.text = socialNetworkService.UserName;
+            playerScore.text = (level != null ? level.score : 0).ToString();
+        }
+    }
+}

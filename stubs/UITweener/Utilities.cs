@@ -1,0 +1,14 @@
+// Stand-in for UITweener's utility extensions: ForEach over any sequence.
+using System;
+using System.Collections.Generic;
+
+namespace UITweener.Utilities
+{
+    public static class EnumerableExtensions
+    {
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var item in source) action(item);
+        }
+    }
+}
