@@ -15,7 +15,17 @@ public static partial class Scenes
             root.gameConfig = ScriptableObject.CreateInstance<GameConfig>();
             root.guiConfig = ScriptableObject.CreateInstance<GUIConfig>();
             new GameObject("KickOff").AddComponent<KickOff>();
+            StartScene();
         });
+        Scene("Load", () => LoadScene());
+        Scene("Restart", () => RestartScene());
+        Scene("Corridor", () => CorridorScene());
+        Scene("CorridorUI", () => CorridorUIScene());
+        Scene("Map", () => MapScene());
+        Scene("MapUI", () => MapUIScene());
+        Scene("Game", () => GameScene());
+        Scene("GameUI", () => GameUIScene());
+        Scene("UploadConfig", () => UploadConfigScene());
         Prefab("Configs/ItemManagerConfig", () =>
         {
             var config = ScriptableObject.CreateInstance<ItemManagerConfig>();
@@ -25,21 +35,29 @@ public static partial class Scenes
             config.Specials.AddRange(new[] { "SummonTom", "SummonTomPack", "StarterPack", "RemoveAds", "FreeGift" });
             return config;
         });
-        Loading();
-        Corridor();
-        Map();
-        Level();
-        Shop();
-        Popups();
+        CorridorPrefabs();
+        MapPrefabs();
+        LevelPrefabs();
+        ShopPrefabs();
+        PopupPrefabs();
     }
 
     // Each part of the game lays out its scenes and prefabs in its own file.
-    static partial void Loading();
-    static partial void Corridor();
-    static partial void Map();
-    static partial void Level();
-    static partial void Shop();
-    static partial void Popups();
+    static partial void StartScene();
+    static partial void LoadScene();
+    static partial void RestartScene();
+    static partial void CorridorScene();
+    static partial void CorridorUIScene();
+    static partial void MapScene();
+    static partial void MapUIScene();
+    static partial void GameScene();
+    static partial void GameUIScene();
+    static partial void UploadConfigScene();
+    static partial void CorridorPrefabs();
+    static partial void MapPrefabs();
+    static partial void LevelPrefabs();
+    static partial void ShopPrefabs();
+    static partial void PopupPrefabs();
 
     static void Prefab(string path, System.Func<Object> make) { Engine.Prefabs[path] = make; }
 
