@@ -38,6 +38,8 @@ public class GameContext : MonoBehaviour
 		GameView.Binder = injectionBinder;
 		var start = GameApplication.Instance;
 		injectionBinder.GetInstance<IRewardedAds>();
+		injectionBinder.GetInstance<TextConfigModel>().FillObjectives();
+		HeroChoiceView.LoadChoice();
 	}
 
 	void MapBindings()

@@ -28,20 +28,6 @@ namespace TabTale
 
     public class Audience : IAudience { }
 
-    /// <summary>Decides when an interstitial is due: after SessionsPerInterstitial play sessions.</summary>
-    public class InterstitialChecker
-    {
-        int sessions;
-
-        public int SessionsPerInterstitial { get; set; } = 3;
-
-        public bool ShouldDisplayInterstitial() { return sessions >= SessionsPerInterstitial; }
-
-        public void IncreasePlaySessionCount() { sessions++; }
-
-        public void ResetPlaySessionCount() { sessions = 0; }
-    }
-
     /// <summary>Plays the ads asked for by RequestRewardedAdsSignal and RequestInterstitialSignal; bind it
     /// as IRewardedAds and create it at start so it listens.</summary>
     public class AdsService : IRewardedAds
