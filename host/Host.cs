@@ -35,6 +35,7 @@ public static class Host
             case "press": Input.Press(new Vector2(Number(words[1]), Number(words[2]))); Engine.Step(1f / FramesPerSecond); break;
             case "release": Input.Release(); Engine.Step(1f / FramesPerSecond); break;
             case "show": Console.Write(Show()); break;
+            case "load": Engine.LoadScene(words[1], false); break;
             case "quit": return false;
             default: Console.WriteLine("Unknown command: " + words[0]); break;
         }

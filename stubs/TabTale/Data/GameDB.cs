@@ -55,6 +55,25 @@ namespace TabTale
             JsonMapper.RegisterImporter<string, DateTime>(s => DateTime.Parse(s, null, System.Globalization.DateTimeStyles.RoundtripKind));
             JsonMapper.RegisterExporter<float>((f, w) => w.Write((double)f));
             JsonMapper.RegisterExporter<DateTime>((d, w) => w.Write(d.ToString("o")));
+            Fields<Vector2>();
+            Fields<Vector3>();
+            Fields<Quaternion>();
+            Fields<Color>();
+        }
+
+        // Writes an engine value type as its float fields only (its properties would recurse).
+        static void Fields<T>()
+        {
+            JsonMapper.RegisterExporter<T>((v, w) =>
+            {
+                w.WriteObjectStart();
+                foreach (var f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+                {
+                    w.WritePropertyName(f.Name);
+                    w.Write((double)(float)f.GetValue(v));
+                }
+                w.WriteObjectEnd();
+            });
         }
 
         public static T Read<T>(string json)
