@@ -38,6 +38,7 @@ public class GameContext : MonoBehaviour
 		GameView.Binder = injectionBinder;
 		var start = GameApplication.Instance;
 		injectionBinder.GetInstance<IRewardedAds>();
+		injectionBinder.GetInstance<ISocialNetworkService>().Init();
 		injectionBinder.GetInstance<TextConfigModel>().FillObjectives();
 		HeroChoiceView.LoadChoice();
 	}
@@ -66,6 +67,9 @@ public class GameContext : MonoBehaviour
 		injectionBinder.Bind<IBillingService>().To<BillingService>().ToSingleton();
 		injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
 		injectionBinder.Bind<ISocialNetworkService>().To<FacebookService>().ToSingleton();
+		injectionBinder.Bind<ISocialSync>().To<SocialSync>().ToSingleton();
+		injectionBinder.Bind<AchievementTracker>();
+		injectionBinder.Bind<RequestsManager>().ToSingleton();
 		injectionBinder.Bind<ICrashTools>().To<CrashTools>().ToSingleton();
 		injectionBinder.Bind<IAudience>().To<Audience>().ToSingleton();
 		injectionBinder.Bind<ILocationManager>().To<LocationManager>().ToSingleton();

@@ -32,6 +32,8 @@ public class Game : GameView
     [Inject] public PatronAngered patronAngered { get; set; }
     [Inject] public PatronLeft patronLeft { get; set; }
     [Inject] public PatronStartedBlinking patronStartedBlinking { get; set; }
+    [Inject] public PatronBlockingStarted patronBlockingStarted { get; set; }
+    [Inject] public PatronBlockingEnded patronBlockingEnded { get; set; }
     [Inject] public FeedingUpdate feedingUpdate { get; set; }
     [Inject] public FeedingEnded feedingEnded { get; set; }
     [Inject] public Caught caught { get; set; }
@@ -78,6 +80,7 @@ public class Game : GameView
     [HideInInspector] public LevelData levelData;
     [HideInInspector] public State state = State.LOADING;
     [HideInInspector] public List<Patron> patrons = new List<Patron>();
+    List<Patron> blockedPatrons = new List<Patron>();
     [HideInInspector] public List<AnimationGroupOptimizer> animationGroupOptimizers = new List<AnimationGroupOptimizer>();
     [HideInInspector] public OutfitConfigData activeOutfit;
     public Action updater = delegate { };
@@ -89,13 +92,14 @@ public class Game : GameView
     [HideInInspector] public int numberBoughtBoosters, numberUsedBoosters;
     [HideInInspector] public int invisibilitySpawn, invisibilityUsed, lasagnaSpawn, lasagnaUsed, odieSpawn, odieUsed, pookieSpawn, pookieUsed, timefreezeSpawn, timefreezeUsed;
     [HideInInspector] public bool blockAnimOutObjectiveMsgTimer, preLevelBoosterRVClicked, RVWatchedForRevive;
-    [HideInInspector] public string chosenOutfit, interventionOne, interventionTwo, interventionThree;
+    [HideInInspector] public string chosenOutfit, interventionOne = "NONE", interventionTwo = "NONE", interventionThree = "NONE";
     [HideInInspector] public CaughtBy coughtBy;
     [HideInInspector] public PatronConfigData patronForStopLeavingTutorialChosen;
     [HideInInspector] public int stars;
     [HideInInspector] public LevelEndCause endCause;
 
     int blinkingPatrons, randomFrame = -1, randomCount, randomValue;
+    float hungerTime;
     bool boosterOffered;
 
     protected override void Awake()
@@ -123,6 +127,9 @@ public class Game : GameView
             patron.transform.position = seat.sittingSpot.position;
             patron.config = config;
             patron.seat = seat;
+            patron.checkMark = seat.checkMark;
+            patron.xMark = seat.xMark;
+            patron.redGlowWhenLeaving = seat.redGlowWhenLeaving;
             seat.patron = patron;
             patrons.Add(patron);
         }
@@ -133,6 +140,7 @@ public class Game : GameView
         patronAngered.AddListener(OnPatronAngered);
         patronLeft.AddListener(OnPatronLeft);
         patronStartedBlinking.AddListener(OnPatronStartedBlinking);
+        patronBlockingStarted.AddListener(OnPatronBlockingStarted);
         feedingUpdate.AddListener(OnFeedingUpdate);
         feedingEnded.AddListener(OnFeedingEnded);
         caught.AddListener(OnCaught);
@@ -153,6 +161,7 @@ public class Game : GameView
         patronAngered.RemoveListener(OnPatronAngered);
         patronLeft.RemoveListener(OnPatronLeft);
         patronStartedBlinking.RemoveListener(OnPatronStartedBlinking);
+        patronBlockingStarted.RemoveListener(OnPatronBlockingStarted);
         feedingUpdate.RemoveListener(OnFeedingUpdate);
         feedingEnded.RemoveListener(OnFeedingEnded);
         caught.RemoveListener(OnCaught);
@@ -246,15 +255,21 @@ public class Game : GameView
             return;
         }
         updater();
-        if (!tutorial.isWaiting && !powerupManager.IsActive(PowerupConfigData.Type.TIMEFREEZE))
+        UpdateBlocking();
+        if (!powerupManager.IsActive(PowerupConfigData.Type.TIMEFREEZE))
         {
             levelTimeLeft = Mathf.Max(0f, levelTimeLeft - Time.deltaTime);
         }
+        hungerTime = hero.isFeeding() ? 0f : hungerTime + Time.deltaTime;
         remainingTimeUntilEndLevel = Mathf.CeilToInt(levelTimeLeft);
         timeText.text = remainingTimeUntilEndLevel / 60 + ":" + (remainingTimeUntilEndLevel % 60).ToString("00");
         if (levelTimeLeft <= 0f)
         {
             OnTimeOut();
+        }
+        else if (level.gameMode == GameDefinitions.GameModes.BELLY_RUMBLE && hungerTime > generalParameterConfigModel.GetFloat("BellyRumbleIdleTime", 5f))
+        {
+            Fail(LevelEndCause.FAIL_OBJECTIVE_UNFULFILLED);
         }
         else if (ObjectiveMet() && (mealsEaten >= level.threeStarsScore || level.gameMode == GameDefinitions.GameModes.COMPLETE_X_HAIRCUTS))
         {
@@ -273,7 +288,8 @@ public class Game : GameView
     }
 
     /// <summary>Whether the mode's own objective (beside the score) is met; a met objective with three
-    /// stars, or the haircuts of a haircut level, wins at once.</summary>
+    /// stars, or the haircuts of a haircut level, wins at once. A belly-rumble (rush) level fails when the
+    /// hero stops cutting for longer than BellyRumbleIdleTime.</summary>
     public bool ObjectiveMet()
     {
         switch (level.gameMode)
@@ -346,9 +362,35 @@ public class Game : GameView
         feedBar.Show(progress, patron);
     }
 
+    /// <summary>A finished meal counts toward the patron's blocking (one that just finished its haircut is
+    /// already waiting to respawn).</summary>
     void OnFeedingEnded(Patron patron, bool finished)
     {
         feedBar.gameObject.SetActive(false);
+        if (finished && !patron.blocking)
+        {
+            patron.DecreaseBlockingCounter();
+        }
+    }
+
+    void OnPatronBlockingStarted(Patron patron)
+    {
+        blockedPatrons.Add(patron);
+    }
+
+    /// <summary>A blocking patron lets the hero serve again after its blocking time.</summary>
+    void UpdateBlocking()
+    {
+        foreach (Patron patron in blockedPatrons.ToList())
+        {
+            if ((patron.data.blockingCooldown -= Time.deltaTime) <= 0f)
+            {
+                blockedPatrons.Remove(patron);
+                patron.blocking = false;
+                patron.SetVisibility(true);
+                patronBlockingEnded.Dispatch(patron);
+            }
+        }
     }
 
     void OnTimeOut()
@@ -379,6 +421,7 @@ public class Game : GameView
             return;
         }
         state = State.REVIVING;
+        Time.timeScale = 0f;
         watcherBeam.Stop();
         modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[1], IModalMaskType.Masked));
         reviveStart.Dispatch(reason, generalParameterConfigModel.GetFloat("ReviveTime", 5f), true);
@@ -395,6 +438,7 @@ public class Game : GameView
         numberOfRevivesUsed++;
         levelTimeLeft += additionalTime;
         state = State.PLAYING;
+        Time.timeScale = 1f;
     }
 
     void OnReviveFailed(ModalPopupRevive.ReasonForRevive reason)

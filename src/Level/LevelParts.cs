@@ -32,6 +32,10 @@ public class Seat : MonoBehaviour
     public Transform sittingSpot;
     public Transform standupSpot;
     public List<Transform> hotSpots = new List<Transform>();
+    /// <summary>The seat's marks its patron shows: served, left, and the red glow while it is leaving.</summary>
+    public Transform checkMark;
+    public Transform xMark;
+    public Transform redGlowWhenLeaving;
     [HideInInspector] public Patron patron;
     [HideInInspector] public Pickup pickup;
 

@@ -4,7 +4,8 @@ using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Offers a revive for coins or a rewarded video until its countdown runs out.</summary>
+/// <summary>Offers a revive for coins or a rewarded video until its countdown (in real time: play is
+/// frozen meanwhile) runs out.</summary>
 public class ModalPopupRevive : BaseModalView
 {
     public enum ReasonForRevive { CAUGHT, TIME_OUT }
@@ -53,7 +54,7 @@ public class ModalPopupRevive : BaseModalView
     {
         if (running)
         {
-            timeLeft -= Time.deltaTime;
+            timeLeft -= Time.unscaledDeltaTime;
             counter.text = Mathf.CeilToInt(Mathf.Max(0f, timeLeft)).ToString();
             if (timeLeft <= 0f)
             {

@@ -45,33 +45,10 @@ public class PatronSpecificBaby : PatronSpecific
     public override void OnLevelEnded() { patron.cryingFX.gameObject.SetActive(false); }
 }
 
-/// <summary>The wizard blocks after its meals, for its blocking time, then lets the hero serve again.</summary>
+/// <summary>The wizard never leaves and blocks after its meals like any patron; the level lifts its blocking.</summary>
 public class PatronSpecificWizard : PatronSpecific
 {
     public PatronSpecificWizard(Patron patron) : base(patron) { }
-
-    public override bool CanFeed() { return !patron.blocking; }
-
-    public override void EndFeeding(bool cycleFinished)
-    {
-        if (cycleFinished)
-        {
-            patron.DecreaseBlockingCounter();
-        }
-    }
-
-    public override void Update()
-    {
-        if (patron.blocking && patron.gameObject.activeSelf && patron.data.blockingCooldown > 0f)
-        {
-            patron.data.blockingCooldown -= Time.deltaTime;
-            if (patron.data.blockingCooldown <= 0f)
-            {
-                patron.blocking = false;
-                patron.SetVisibility(true);
-            }
-        }
-    }
 }
 
 /// <summary>The sleeper dozes off under the dryer after a meal and can't be served until it wakes.</summary>

@@ -36,8 +36,8 @@ public class TutorialLevel : GameView
 
     static readonly Dictionary<TutorialLevelType, Step[]> steps = new Dictionary<TutorialLevelType, Step[]>
     {
-        { TutorialLevelType.MAIN, new[] { new Step(TutorialStep.MAIN_STEP_1, Trigger.START, Trigger.FEED), new Step(TutorialStep.MAIN_STEP_2, Trigger.CUT, Trigger.FEED),
-            new Step(TutorialStep.MAIN_STEP_3, Trigger.CUT, Trigger.FEED), new Step(TutorialStep.MAIN_STEP_4, Trigger.HAIRCUT, Trigger.TAP) } },
+        { TutorialLevelType.MAIN, new[] { new Step(TutorialStep.MAIN_STEP_1, Trigger.START, Trigger.FEED), new Step(TutorialStep.MAIN_STEP_2, Trigger.CUT, Trigger.CUT),
+            new Step(TutorialStep.MAIN_STEP_3, Trigger.CUT, Trigger.HAIRCUT), new Step(TutorialStep.MAIN_STEP_4, Trigger.HAIRCUT, Trigger.TAP) } },
         { TutorialLevelType.TIMER, new[] { new Step(TutorialStep.TIMER_STEP_1, Trigger.START, Trigger.TAP) } },
         { TutorialLevelType.BEAM, new[] { new Step(TutorialStep.BEAM_1, Trigger.WARNING, Trigger.TAP), new Step(TutorialStep.BEAM_2, Trigger.WATCHING, Trigger.TAP),
             new Step(TutorialStep.BEAM_3, Trigger.WARNING, Trigger.TAP) } },
@@ -71,7 +71,7 @@ public class TutorialLevel : GameView
     public GameObject panel;
     public Text stepText;
 
-    /// <summary>True while a step holds play until the player taps.</summary>
+    /// <summary>True while a step holds play (time stands still) until the player taps.</summary>
     [HideInInspector] public bool isWaiting;
 
     Step[] sequence = new Step[0];
@@ -123,7 +123,7 @@ public class TutorialLevel : GameView
         On(Trigger.START);
     }
 
-    /// <summary>A game event: it ends the current step if it is that step's end, else starts the next
+    /// <summary>A game event: it ends the current step if it is that step's end, then starts the next
     /// step if it is the next one's start.</summary>
     public void On(Trigger trigger)
     {
@@ -131,10 +131,14 @@ public class TutorialLevel : GameView
         {
             Finish();
         }
-        else if (current == null && next < sequence.Length && sequence[next].start == trigger)
+        if (current == null && next < sequence.Length && sequence[next].start == trigger)
         {
             current = sequence[next++];
             isWaiting = current.end == Trigger.TAP;
+            if (isWaiting)
+            {
+                Time.timeScale = 0f;
+            }
             panel.SetActive(true);
             stepText.text = GameDefinitions.tutorialLevelSteps[current.step];
             tutorialStepStarted.Dispatch(current.step);
@@ -152,7 +156,11 @@ public class TutorialLevel : GameView
     {
         Step done = current;
         current = null;
-        isWaiting = false;
+        if (isWaiting)
+        {
+            isWaiting = false;
+            Time.timeScale = 1f;
+        }
         panel.SetActive(false);
         tutorialStepFinished.Dispatch(done.step);
         analytics.TutorialStepCompleteEvent(done.step.ToString());

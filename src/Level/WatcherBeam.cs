@@ -62,7 +62,7 @@ public class WatcherBeam : GameView
 
     void Update()
     {
-        if (config == null || distracted || Game.game.state != Game.State.PLAYING || Game.game.tutorial.isWaiting)
+        if (config == null || distracted || Game.game.state != Game.State.PLAYING)
         {
             return;
         }

@@ -65,6 +65,7 @@ namespace UnityEngine
         {
             var index = SceneIndex(name);
             if (index < 0) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            var first = ActiveScene == null;
             if (!additive)
             {
                 foreach (var root in Roots().Where(r => !r.keep)) DestroyNow(root);
@@ -74,7 +75,8 @@ namespace UnityEngine
             LoadedScenes.Add(slot);
             if (!additive || ActiveScene == null) ActiveScene = slot;
             Build(slot, Scenes[index].Value);
-            foreach (var b in Behaviours().ToList()) Call(b, "OnLevelWasLoaded", new object[] { index });
+            // The engine sends OnLevelWasLoaded after a single load, not for the first scene nor an additive one.
+            if (!additive && !first) foreach (var b in Behaviours().ToList()) Call(b, "OnLevelWasLoaded", new object[] { index });
             SceneLoaded?.Invoke(slot);
         }
 

@@ -1,0 +1,153 @@
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+public class LoadingTests : Play
+{
+    static string Scenes() { return string.Join(",", Engine.LoadedScenes.Select(s => s.name)); }
+
+    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name); }
+
+    void TapToPlay()
+    {
+        Boot();
+        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
+    }
+
+    [Fact]
+    public void TapToPlayLoadsTheCorridorThroughTheLoader()
+    {
+        int started = 0, last = 0;
+        Boot();
+        GameContext.Context.injectionBinder.GetInstance<StartScenesSequenceLoading>().AddListener(() => started++);
+        GameContext.Context.injectionBinder.GetInstance<LastAdditiveSceneLoaded>().AddListener(() => last++);
+        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 0.1");
+        Assert.True(Find("LevelLoadingPanel").activeSelf);
+        Assert.True(Find("TipPanel").activeSelf);
+        Run("wait 3");
+        Assert.True(Logged("Analytics event Play_Pressed"));
+        Assert.Equal("Corridor", Application.loadedLevelName);
+        Assert.Equal("Corridor,CorridorUI", Scenes());
+        Assert.Equal(1, started);
+        Assert.Equal(1, last);
+        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        Assert.Equal(672f, LevelLoader.Loader.loadingAmountImage.GetComponent<RectTransform>().sizeDelta.x);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void IntroVideoIsMarkedShownPlayedAndLeadsToTheCorridor()
+    {
+        Boot();
+        Run("wait 1", "send TapToPlay OnClickHandlerPlayVideo", "wait 4");
+        Assert.True(GameContext.Context.injectionBinder.GetInstance<MapStateModel>().IntroVideoIsDisplayed());
+        Assert.False(LevelLoader.Loader.IntroVideoIsPlayed());
+        Assert.True(Logged("PlayFullScreenMovie: IntroVideo/CT4_intro_video.mp4"));
+        Assert.True(Logged("Analytics event introStart {"));
+        Assert.True(Logged("Analytics event introComplete {gldVersion: \"0.0.1\", appVersion: \"1.0\", boosterBalance: 0, coinBalance: 0, skipIntro: False"));
+        Assert.Equal("Corridor,CorridorUI", Scenes());
+        Assert.False(Find("LevelLoadingPanel").activeSelf);
+    }
+
+    [Fact]
+    public void MapLoadsShowAnInterstitialAfterEnoughLevelLoads()
+    {
+        TapToPlay();
+        var items = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>();
+        LevelLoader.doorConfigData = items.GetItem("CorridorDoor_Biology");
+        for (var i = 0; i < 3; i++)
+        {
+            LevelLoader.LoadLevel();
+            Run("wait 3");
+            Assert.Equal("Game,GameUI", Scenes());
+        }
+        LevelLoader.LoadMap();
+        Run("wait 3");
+        Assert.Equal(1, Count("Ads: interstitial shown"));
+        Assert.Equal("Map,MapUI", Scenes());
+        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        LevelLoader.LoadMap();
+        Run("wait 3");
+        Assert.Equal(1, Count("Ads: interstitial shown"));
+        LevelLoader.doorConfigData = items.GetItem("CorridorDoor_History");
+        Assert.False(LevelLoader.Loader.LoadMapAfterFirstLevel());
+        Assert.Equal("21", LevelLoader.Loader.firstLevelName);
+        Assert.Equal(39, LevelLoader.Loader.GetLastLevelIndex());
+        LevelLoader.doorConfigData = null;
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AMatchLoadsTheGameAndItsEndTheMap()
+    {
+        TapToPlay();
+        LevelLoader.doorConfigData = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>().GetItem("CorridorDoor_Biology");
+        var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
+        var tests = GameContext.Context.injectionBinder.GetInstance<CurrencyStateModel>();
+        var before = tests.GetCurrencyAmount(Currency.Tests);
+        Run("send StartMatch StartMatch 1");
+        Assert.Equal(MatchStatus.Playing, match.MatchStatus);
+        Assert.Equal("Game", Application.loadedLevelName);
+        LevelLoader.LoadLevel();
+        Run("wait 3");
+        Assert.Equal("Game,GameUI", Scenes());
+        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        Run("send GameController Win");
+        Assert.Equal(MatchStatus.Won, match.MatchStatus);
+        Assert.Equal(before + 1, tests.GetCurrencyAmount(Currency.Tests));
+        Assert.Equal("Map", Application.loadedLevelName);
+        Run("send StartMatch StartMatch 2", "send GameController Lose");
+        Assert.Equal(MatchStatus.Lost, match.MatchStatus);
+        Run("send ChangeScene LoadLevel Corridor");
+        Assert.Equal("Corridor", Application.loadedLevelName);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ResumingAfterAnHourEndsTheMatchAndRestarts()
+    {
+        TapToPlay();
+        LevelLoader.doorConfigData = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>().GetItem("CorridorDoor_Biology");
+        var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
+        Run("send StartMatch StartMatch 1", "wait 1", "send GameApplication OnApplicationPause True");
+        ServerTime.Origin = ServerTime.Origin.AddSeconds(3700);
+        Run("send GameApplication OnApplicationPause False", "wait 1");
+        Assert.Equal(MatchStatus.Ready, match.MatchStatus);
+        Assert.Equal("Restart", Application.loadedLevelName);
+        Run("send TapToRestart OnClickHandlerLoadLevel Corridor", "wait 3");
+        Assert.Equal("Corridor,CorridorUI", Scenes());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AShortAbsenceKeepsTheMatch()
+    {
+        TapToPlay();
+        var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
+        Run("send StartMatch StartMatch 1", "send GameApplication OnApplicationPause True", "wait 2", "send GameApplication OnApplicationPause False");
+        Assert.Equal(MatchStatus.Playing, match.MatchStatus);
+        Assert.Equal("Game", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void AnalyticsEventsReachTheLogWithTheirNamesAndParameters()
+    {
+        TapToPlay();
+        Assert.True(Logged("Analytics event Play_Pressed {gldVersion: \"0.0.1\""));
+        var analytics = GameContext.Context.injectionBinder.GetInstance<DeltaDNAEventsService>();
+        var failed = new System.Collections.Generic.List<string>();
+        // The mission, power-up and level-up events read the running level (Game.game): the level's tests send them.
+        var level = new[] { "MissionStartedEvent", "MissionFailedEvent", "MissionCompletedEvent", "MissionAbandonedEvent", "PowerupEvent", "LevelUpEvent" };
+        foreach (var m in typeof(DeltaDNAEventsService).GetMethods().Where(m => m.DeclaringType == typeof(DeltaDNAEventsService) && !m.IsSpecialName && m.Name != "Init" && !level.Contains(m.Name)))
+        {
+            var before = Count("Analytics event ");
+            var args = m.GetParameters().Select(p => p.ParameterType == typeof(string) ? "3" : p.ParameterType.IsArray ? System.Array.CreateInstance(p.ParameterType.GetElementType(), 0)
+                : p.ParameterType.IsValueType ? System.Activator.CreateInstance(p.ParameterType) : System.Activator.CreateInstance(p.ParameterType)).ToArray();
+            try { m.Invoke(analytics, args); } catch (System.Exception e) { failed.Add(m.Name + ": " + e.InnerException?.Message); continue; }
+            if (Count("Analytics event ") != before + 1) failed.Add(m.Name + " logged nothing");
+        }
+        Assert.True(failed.Count == 0, string.Join(" | ", failed));
+        Assert.True(Logged("Analytics event L5_3_Selected {"));
+    }
+}

@@ -1,0 +1,194 @@
+using System.Collections.Generic;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Issue 9: the shop window, its tabs and tiles, and the purchases made from them.</summary>
+public class ShopTests : Play
+{
+    static T Get<T>() { return (T)GameContext.Context.injectionBinder.GetInstance<T>(); }
+
+    ShopWindow Open(int coins = 0, bool tutorialDone = true)
+    {
+        Boot();
+        Run("wait 1");
+        if (tutorialDone)
+        {
+            Get<MapStateModel>().SetTutorialFirstPowerupUpgradeShown();
+        }
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, coins);
+        Get<IGUIManager>().ShowWindow("Shop");
+        Run("wait 1");
+        return (ShopWindow)Get<IGUIManager>().GetWindowController("Shop");
+    }
+
+    static T Tile<T>(string title) where T : ItemController
+    {
+        return Engine.Live().Select(g => g.GetComponent<T>()).Where(t => t != null).First(t => t.GetComponentsInChildren<Text>(true).Any(x => x.name == "Title" && x.text == title));
+    }
+
+    static string TextOf(Component tile, string name)
+    {
+        return tile.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
+    }
+
+    static GameObject Find(string name)
+    {
+        return Engine.Live().First(g => g.name == name);
+    }
+
+    [Fact]
+    public void ShopOpensWithFilledTabsBalanceAndClosesWithSignals()
+    {
+        var shop = Open(1234);
+        Assert.Equal("1,234", shop.CurrentBalance.text);
+        Assert.Equal(5, shop.GetComponentInChildren<UpgradeTabController>(true).GetComponentsInChildren<UpgradeItemController>(true).Length);
+        Assert.Equal(3, shop.GetComponentInChildren<StoreTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
+        Assert.Equal(5, shop.GetComponentInChildren<SpecialTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
+        Assert.Equal("Level 0", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Level"));
+        Assert.Equal("100", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Price"));
+        Assert.True(Find("Background").activeSelf);
+        Run("send CoinsButton OnClick");
+        Assert.Equal("Coins", shop.CurrentTab.Id);
+        Assert.False(Find("Upgrades").activeSelf);
+        Assert.True(Logged("COINS"));
+        bool closed = false, refreshed = false;
+        Get<ShopClosedSignal>().AddListener(() => closed = true);
+        Get<RefreshHudButtons>().AddListener(() => refreshed = true);
+        Run("send Shop(Clone) OnClickHandlerClose", "wait 1");
+        Assert.True(closed && refreshed);
+        Assert.False(shop.gameObject.activeSelf);
+    }
+
+    static GameObject Active(string name)
+    {
+        return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+    }
+
+    static string Notice()
+    {
+        var go = Active("Notification(Clone)");
+        return go != null ? go.GetComponentInChildren<Text>(true).text : null;
+    }
+
+    [Fact]
+    public void UpgradeIsBoughtWithEnoughCoinsAndRefusedWithout()
+    {
+        var shop = Open(150);
+        var tile = Tile<UpgradeItemController>("Ghost Cloak");
+        tile.OnPurchaseButtonClicked();
+        Run("wait 0.1");
+        Assert.Equal(50, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.True(Get<InventoryStateModel>().HasItem("Invisibility_1"));
+        Assert.Equal("Level 1", TextOf(tile, "Level"));
+        Assert.Equal("250", TextOf(tile, "Price"));
+        Assert.Equal("50", shop.CurrentBalance.text);
+        Assert.True(Logged("Invisibility_1"));
+        tile.OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.Equal("Not enough coins!", Notice());
+        Assert.False(Get<InventoryStateModel>().HasItem("Invisibility_2"));
+        Run("wait 2");
+        Assert.Null(Notice());
+        Assert.Equal("Coins", shop.CurrentTab.Id);
+    }
+
+    [Fact]
+    public void CoinPackIsUnpaidAndShowsTheFailureNotice()
+    {
+        Open(0);
+        var tile = Tile<CoinItemController>("Stack of Coins");
+        Assert.Equal("$1.99", TextOf(tile, "Price"));
+        tile.OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.Equal("Purchase failed", Notice());
+        Assert.Equal(0, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+    }
+
+    [Fact]
+    public void PaidPurchasesHandOutCoinsAndPackContents()
+    {
+        Open(0);
+        var handed = new List<GameElementData>();
+        Get<CollectGameElementsSignal>().AddListener(l => handed.AddRange(l));
+        BillingService.TestPurchasesSucceed = true;
+        try
+        {
+            Tile<CoinItemController>("Stack of Coins").OnPurchaseButtonClicked();
+            Run("wait 0.5");
+            Assert.Equal(500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+            Run("send SpecialButton OnClick");
+            Tile<SpecialItemSemiPack>("Starter Pack").OnPurchaseButtonClicked();
+            Run("wait 0.5");
+        }
+        finally
+        {
+            BillingService.TestPurchasesSucceed = false;
+        }
+        Assert.Contains(handed, e => e.type == GameElementType.Currency && e.key == "SOFT");
+        Assert.Contains(handed, e => e.key == "SummonTom" && e.value == 1);
+        Assert.Contains(handed, e => e.key == "TomGhost");
+        Assert.True(Get<InventoryStateModel>().HasItem("StarterPackCost"));
+        Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSemiPack>("Starter Pack"), "Price"));
+    }
+
+    [Fact]
+    public void SpecialPacksShowContentsPricesAndOwnership()
+    {
+        var shop = Open(0);
+        var pack = Tile<SpecialItemSemiPack>("Starter Pack");
+        Assert.Equal("$2.99", TextOf(pack, "Price"));
+        Assert.Contains("thumb_coins", pack.PackIcons._images);
+        pack.OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.Equal("Purchase failed", Notice());
+        Run("wait 2");
+        Tile<SpecialItemSingle>("Summon Tom").OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.Equal("Contacting Store", Active("Overlay(Clone)").GetComponentInChildren<Text>().text);
+        Assert.Equal("Please login from settings window", Notice());
+        Get<InventoryStateModel>().IncreaseQuantity("RemoveAds", 1);
+        shop.SetTab("Special");
+        Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSingle>("No Ads"), "Price"));
+        Assert.True(Get<SettingsStateModel>().NoAds);
+    }
+
+    [Fact]
+    public void RewardVideoAddsItsReward()
+    {
+        var shop = Open(5);
+        shop.SetTab("Coins");
+        Tile<RewardItemController>("Pocket Change").OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.Equal(25, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal("25", shop.CurrentBalance.text);
+    }
+
+    [Fact]
+    public void FirstUpgradeTutorialLeadsToAnUpgradeThenClose()
+    {
+        var shop = Open(100, false);
+        Assert.False(Find("CoinsButton").GetComponent<Button>().interactable);
+        Assert.True(Find("UpgradesButton").GetComponent<Button>().interactable);
+        Assert.False(shop.CloseButton.interactable);
+        Assert.True(shop.TutorialHand.gameObject.activeSelf);
+        Tile<UpgradeItemController>("Ghost Cloak").OnPurchaseButtonClicked();
+        Assert.True(shop.CloseButton.interactable);
+        Assert.Equal(shop.CloseButtonPointer.position, shop.TutorialHand.position);
+        Run("send Shop(Clone) OnClickHandlerClose");
+        Assert.True(Get<MapStateModel>().IsTutorialFirstPowerupUpgradeShown());
+        Assert.True(Find("CoinsButton").GetComponent<Button>().interactable);
+    }
+
+    [Fact]
+    public void MysteryBoxSignalOpensItsPopup()
+    {
+        Boot();
+        Run("wait 1");
+        Get<OpenMysteryBoxSignal>().Dispatch(new MysteryBoxData());
+        Run("wait 0.1");
+        Assert.NotNull(Active("MysteryBoxRewardView(Clone)") ?? Active("MysteryBoxRewardView"));
+    }
+}
