@@ -56,6 +56,7 @@ public class LoadingTests : Play
         TapToPlay();
         var items = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>();
         LevelLoader.doorConfigData = items.GetItem("CorridorDoor_Biology");
+        GameContext.Context.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel("1");
         for (var i = 0; i < 3; i++)
         {
             LevelLoader.LoadLevel();

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The level's scenes ("Game": seats, hero, patrons, watcher and the level core; "GameUI": the level
+/// UI's animation events) and the level's prefabs.
+/// </summary>
+public static partial class Scenes
+{
+    static GameObject LevelGo(string name, Transform parent = null, params Type[] types)
+    {
+        var go = new GameObject(name, types);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static T LevelAdd<T>(string name, Transform parent = null) where T : Component { return LevelGo(name, parent).AddComponent<T>(); }
+
+    static Seat LevelSeat(string name, Vector3 pos)
+    {
+        var go = LevelGo(name);
+        go.transform.position = pos;
+        go.layer = LayerMask.NameToLayer("TouchAreas");
+        go.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
+        var seat = go.AddComponent<Seat>();
+        seat.sittingSpot = LevelGo("SittingSpot", go.transform).transform;
+        seat.standupSpot = LevelGo("StandupSpot", go.transform).transform;
+        seat.standupSpot.localPosition = new Vector3(0, -1, 0);
+        var hot = LevelGo("HotSpot", go.transform).transform;
+        hot.localPosition = new Vector3(0.8f, -0.8f, 0);
+        seat.hotSpots.Add(hot);
+        return seat;
+    }
+
+    static void LevelPrefab(string path, Func<GameObject> make) { Engine.Prefabs[path] = () => make(); }
+
+    static partial void GameScene()
+    {
+        {
+            var cam = LevelGo("Main Camera", null, typeof(Camera));
+            cam.tag = "MainCamera";
+            var nav = LevelGo("PolyNav");
+            nav.AddComponent<PolyNav2D>();
+            nav.AddComponent<BoxCollider2D>().size = new Vector2(30, 30);
+            var start = LevelSeat("StartSeat", new Vector3(0, -3, 0));
+            LevelSeat("Seat1", new Vector3(-3, 2, 0));
+            LevelSeat("Seat2", new Vector3(3, 2, 0));
+            LevelSeat("Seat3", new Vector3(0, 3, 0));
+            LevelGo("PatronEmoticonStateHolder");
+            var watcher = LevelAdd<Watcher>("Watcher");
+            watcher.animator = LevelAdd<Animator>("WatcherAnimator", LevelGo("WatcherBody", watcher.transform).transform);
+            var beam = LevelAdd<WatcherBeam>("WatcherBeam");
+            beam.watcher = watcher;
+            watcher.watcherBeam = beam;
+            var pm = LevelAdd<PowerupManager>("PowerupManager");
+            var fb = LevelAdd<FeedBar>("FeedBar");
+            var lp = LevelAdd<LevelProgressController>("LevelProgress");
+            foreach (var cp in new[] { "FirstCheckpoint", "SecondCheckpoint", "ThirdCheckpoint" })
+            {
+                var rt = LevelGo(cp, lp.transform).AddComponent<RectTransform>();
+                LevelAdd<Image>("Star", rt);
+                typeof(LevelProgressController).GetField(cp).SetValue(lp, rt);
+            }
+            LevelAdd<Outline>("Text", lp.transform).gameObject.AddComponent<Text>();
+            lp.LevelProgressText = lp.transform.Find("Text").GetComponent<Text>();
+            lp.ProgresFactor = 0.8f;
+            var tut = LevelAdd<TutorialLevel>("Tutorial");
+            var dog = LevelAdd<Dog>("Dog"); dog.runSpeed = 10f;
+            var friend = LevelAdd<DistractingFriend>("DistractingFriend"); friend.runSpeed = 10f;
+            var g = LevelAdd<Game>("Game");
+            g.powerupManager = pm; g.watcherBeam = beam; g.watcher = watcher; g.feedBar = fb; g.polyNav = nav.GetComponent<PolyNav2D>();
+            g.startSeat = start; g.levelProgress = lp; g.tutorial = tut;
+            var objective = LevelGo("Objective");
+            g.objectiveAnimator = objective.AddComponent<Animator>();
+            g.objectiveText = LevelAdd<Text>("ObjectiveText", objective.transform);
+        }
+    }
+
+    /// <summary>The level's UI scene: the animation events of its clips and popups.</summary>
+    static partial void GameUIScene()
+    {
+        LevelGo("LevelUI").AddComponent<LevelUIAnimEvents>();
+    }
+
+    static partial void LevelPrefabs()
+    {
+
+        foreach (var hero in new[] { "Hero_Male", "Hero_Female" })
+            LevelPrefab("Prefabs/" + hero, () => { var go = LevelGo(hero); go.AddComponent<PolyNavAgent>(); go.AddComponent<Hero>(); return go; });
+        foreach (var p in new[] { "PatronStudent", "PatronNerd", "PatronJock", "PatronBaby", "PatronWizard", "PatronSleeper", "PatronAlien" })
+            LevelPrefab("Prefabs/" + p, () =>
+            {
+                var go = LevelGo(p);
+                var patron = go.AddComponent<Patron>();
+                patron.visual = LevelGo("Visual", go.transform).transform;
+                LevelGo("Body", patron.visual, typeof(Animator));
+                var face = LevelGo("Face", go.transform);
+                face.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+                patron.faceController = face.AddComponent<FaceController>();
+                patron.dissapearFX = LevelGo("DissapearFX", go.transform, typeof(ParticleSystem)).transform;
+                return go;
+            });
+        LevelPrefab("Prefabs/Patron_Emoticon_State", () =>
+        {
+            var go = LevelGo("Patron_Emoticon_State");
+            var s = go.AddComponent<PatronEmoticonState>();
+            s.EmoticonIcon = LevelAdd<Image>("Emoticon", go.transform);
+            s.EmoticonIcon.gameObject.AddComponent<Animator>();
+            var t = LevelGo("Counter", go.transform);
+            t.AddComponent<Outline>();
+            s.KissingProgressCounterText = t.AddComponent<Text>();
+            return go;
+        });
+        foreach (var p in new[] { "DefaultHairStudent", "DefaultHairNerd", "DefaultHairJock", "FinalMohawk", "FinalAfro", "FinalBob", "SleepModeDryer",
+            "PowerupInvisibility", "PowerupOdie", "PowerupPookie", "PowerupTimefreeze", "PowerupLasagna" })
+            LevelPrefab("Prefabs/" + p, () => LevelGo(p));
+        LevelPrefab("Prefabs/Popup/Level/ReviveScreen", () => { var go = LevelGo("ReviveScreen"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupRevive>(); return go; });
+        LevelPrefab("Prefabs/Popup/Level/PausePanel", () => { var go = LevelGo("PausePanel"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPausePanel>(); return go; });
+        LevelPrefab("Prefabs/Popup/Level/PrelevelBooster", () => { var go = LevelGo("PrelevelBooster"); go.AddComponent<Animator>(); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPrelevelBooster>(); return go; });
+        LevelPrefab("Prefabs/Popup/Level/EndScreen", () => { var go = LevelGo("EndScreen"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupEndScreen>(); return go; });
+    }
+}
