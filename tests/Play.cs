@@ -21,6 +21,18 @@ public abstract class Play : IDisposable
     }
 
     protected void Boot() { Host.Boot(); }
+    /// <summary>Boots, starts a match in the level and loads the level's scenes, as the pre-level popup's start does.</summary>
+    protected void StartLevel(string id)
+    {
+        Boot();
+        Run("wait 1");
+        var binder = GameContext.Context.injectionBinder;
+        LevelLoader.doorConfigData = binder.GetInstance<TabTale.ItemConfigModel>().GetItem("CorridorDoor_Biology");
+        binder.GetInstance<TabTale.MatchStateModel>().StartMatchInLevel(id);
+        LevelLoader.LoadLevel();
+        Run("wait 3");
+    }
+
     protected void Run(params string[] commands) { foreach (var c in commands) Host.Execute(c); }
     protected bool Logged(string text) { return Engine.Log.Any(l => l.Contains(text)); }
     protected int Count(string text) { return Engine.Log.Count(l => l.Contains(text)); }
