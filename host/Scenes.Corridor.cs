@@ -5,15 +5,16 @@ using UnityEngine.UI;
 /// <summary>
 /// The corridor: "Corridor" holds the main camera with the corridor view, the parallax layers, the
 /// taxi and the papers; "CorridorUI" holds the HUD (UIMap with its arrows, buttons and the
-/// corridor tutorial). The doors view (DoorsController: door prefabs, locks, the unlock popup) is
-/// the default; CORRIDOR_VIEW=rooms lays out the rooms view (CorridorController: rooms along x,
-/// inertia scrolling, parallax layers, papers) instead.
+/// corridor tutorial). The doors view (DoorsController: door prefabs, without a lock as its code
+/// shows none, and the unlock popup) is the default; CORRIDOR_VIEW=rooms lays out the rooms view
+/// (CorridorController: five rooms along x with their locks, inertia scrolling, parallax layers,
+/// papers) instead.
 /// </summary>
 public static partial class Scenes
 {
     public static string CorridorView = System.Environment.GetEnvironmentVariable("CORRIDOR_VIEW");
 
-    static readonly string[] CorridorDoors = { "Biology", "History", "Chemistry" };
+    static readonly string[] CorridorDoors = { "Biology", "History", "Chemistry", "Math", "Art" };
 
     static partial void CorridorScene()
     {
@@ -30,11 +31,21 @@ public static partial class Scenes
         var taxiView = taxi.AddComponent<TaxiController>();
         taxiView.EndX = 40;
         taxiView.TaxiAudioSource = taxi.AddComponent<AudioSource>();
+        var wheel = new GameObject("Wheel");
+        wheel.transform.SetParent(taxi.transform, false);
+        wheel.transform.localPosition = new Vector3(0, -0.5f, 0);
+        wheel.AddComponent<BoxCollider>();
+        // The papers on the floor: a tap (rooms view) or the taxi's wheel driving through blows them.
         var paper = new GameObject("Paper");
         paper.transform.position = new Vector3(3, -4, -1);
-        paper.AddComponent<BoxCollider>();
+        var paperBox = paper.AddComponent<BoxCollider>();
+        paperBox.size = new Vector3(1, 1, 4);
+        paperBox.isTrigger = true;
         paper.AddComponent<Animator>();
         paper.AddComponent<PapersController>();
+        // The street's cars and birds, whose sound the settings' sound toggle starts and stops.
+        new GameObject("Cars").AddComponent<CarsController>();
+        new GameObject("Birds").AddComponent<BirdsController>();
 
         if (CorridorView == "rooms")
         {
@@ -126,9 +137,6 @@ public static partial class Scenes
             {
                 var go = new GameObject("Door_" + door);
                 go.AddComponent<BoxCollider>().size = new Vector3(4, 6, 1);
-                var lockView = go.AddComponent<UnlockDoorController>();
-                lockView.lockedVisual = new GameObject("Lock");
-                lockView.lockedVisual.transform.SetParent(go.transform, false);
                 return go;
             });
         }

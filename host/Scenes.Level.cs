@@ -48,7 +48,8 @@ public static partial class Scenes
             var start = LevelSeat("StartSeat", new Vector3(0, -3, 0));
             LevelSeat("Seat1", new Vector3(-3, 2, 0));
             LevelSeat("Seat2", new Vector3(3, 2, 0));
-            LevelSeat("Seat3", new Vector3(0, 3, 0));
+            LevelAdd<Pickup>("MysteryBox", LevelSeat("Seat3", new Vector3(0, 3, 0)).transform).pickupType = "mystery";
+            LevelAdd<Pickup>("Coin", LevelSeat("Seat4", new Vector3(3, -1, 0)).transform).pickupType = "currency";
             LevelGo("PatronEmoticonStateHolder");
             var watcher = LevelAdd<Watcher>("Watcher");
             watcher.animator = LevelAdd<Animator>("WatcherAnimator", LevelGo("WatcherBody", watcher.transform).transform);
@@ -89,7 +90,9 @@ public static partial class Scenes
     {
 
         foreach (var hero in new[] { "Hero_Male", "Hero_Female" })
-            LevelPrefab("Prefabs/" + hero, () => { var go = LevelGo(hero); go.AddComponent<PolyNavAgent>(); go.AddComponent<Hero>(); return go; });
+            LevelPrefab("Prefabs/" + hero, () => { var go = LevelGo(hero); go.AddComponent<PolyNavAgent>(); var h = go.AddComponent<Hero>(); h.eatingAnimationClip = new AnimationClip { length = 0.5f };
+                h.costumes.Add(new Costume { PowerupType = PowerupConfigData.Type.INVISIBILITY, animator = h.PowerupInvisibilityDefaultAnimator = LevelAdd<Animator>("PowerupInvisibilityDefaultAnimator", go.transform),
+                    additionalAnimator = h.PowerupInvisibilityCuttingAnimator = LevelAdd<Animator>("PowerupInvisibilityCuttingAnimator", go.transform) }); return go; });
         foreach (var p in new[] { "PatronStudent", "PatronNerd", "PatronJock", "PatronBaby", "PatronWizard", "PatronSleeper", "PatronAlien" })
             LevelPrefab("Prefabs/" + p, () =>
             {
@@ -98,7 +101,7 @@ public static partial class Scenes
                 patron.visual = LevelGo("Visual", go.transform).transform;
                 LevelGo("Body", patron.visual, typeof(Animator));
                 var face = LevelGo("Face", go.transform);
-                face.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController();
+                face.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { tags = { ["Idle"] = "Idle" } };
                 patron.faceController = face.AddComponent<FaceController>();
                 patron.dissapearFX = LevelGo("DissapearFX", go.transform, typeof(ParticleSystem)).transform;
                 return go;
@@ -114,12 +117,18 @@ public static partial class Scenes
             s.KissingProgressCounterText = t.AddComponent<Text>();
             return go;
         });
-        foreach (var p in new[] { "DefaultHairStudent", "DefaultHairNerd", "DefaultHairJock", "FinalMohawk", "FinalAfro", "FinalBob", "SleepModeDryer",
+        foreach (var p in new[] { "DefaultHairStudent", "DefaultHairNerd", "DefaultHairJock", "DefaultHairSleeper", "DefaultHairBaby", "FinalMohawk", "FinalAfro", "FinalBob", "SleepModeDryer",
             "PowerupInvisibility", "PowerupOdie", "PowerupPookie", "PowerupTimefreeze", "PowerupLasagna" })
             LevelPrefab("Prefabs/" + p, () => LevelGo(p));
         LevelPrefab("Prefabs/Popup/Level/ReviveScreen", () => { var go = LevelGo("ReviveScreen"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupRevive>(); return go; });
         LevelPrefab("Prefabs/Popup/Level/PausePanel", () => { var go = LevelGo("PausePanel"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPausePanel>(); return go; });
         LevelPrefab("Prefabs/Popup/Level/PrelevelBooster", () => { var go = LevelGo("PrelevelBooster"); go.AddComponent<Animator>(); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPrelevelBooster>(); return go; });
-        LevelPrefab("Prefabs/Popup/Level/EndScreen", () => { var go = LevelGo("EndScreen"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupEndScreen>(); return go; });
+        LevelPrefab("Prefabs/Popup/Level/EndScreen", () =>
+        {
+            var go = LevelGo("EndScreen");
+            go.AddComponent<AppModalView>();
+            go.AddComponent<ModalPopupEndScreen>().stars = new[] { LevelAdd<Image>("Star1", go.transform), LevelAdd<Image>("Star2", go.transform), LevelAdd<Image>("Star3", go.transform) };
+            return go;
+        });
     }
 }

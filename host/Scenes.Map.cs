@@ -52,6 +52,7 @@ public static partial class Scenes
         var root = new GameObject("MapUI");
         root.AddComponent<RectTransform>();
         var map = root.AddComponent<MapUI>();
+        root.AddComponent<MapPrompts>();
 
         var scroll = Child(root, "MapScroll");
         ((RectTransform)scroll.transform).sizeDelta = new Vector2(1536, 2048);
@@ -116,12 +117,12 @@ public static partial class Scenes
         // The map tutorial: balloon, hand and arrows, pointed at the HUD buttons.
         var tutorialGo = Child(root, "TutorialMap");
         var tutorial = map.tutorialMap = tutorialGo.AddComponent<TutorialMapUI>();
+        tutorialGo.AddComponent<PopupAnimEvents>();
         tutorial.ShopButton = shopHolder;
         tutorial.MeButton = meHolder;
         tutorial.GoToCorridorButton = corridor.gameObject;
         tutorial.SettingsButton = hud.transform.Find("SettingsButton").gameObject;
         tutorial.MessageButton = messages.gameObject;
-        tutorial.DailyRewardButton = map.getMoneyButton;
         tutorial.RemovePopupButton = UIButton(tutorialGo, "TutorialCloseButton", tutorial, "OnClickHandlerRemovePopup").gameObject;
         var balloon = Child(tutorialGo, "Baloon");
         tutorial.tutorialBaloon = balloon.AddComponent<TutorialBaloon>();
@@ -254,7 +255,14 @@ public static partial class Scenes
             UIButton(go, "GateCloseButton", view, "OnClickClose");
             return go;
         });
-        Prefab("Prefabs/Popup/Map/UnlockPopup", () => PopupRoot("UnlockPopup"));
+        Prefab("Prefabs/Popup/Map/UnlockPopup", () =>
+        {
+            var go = PopupRoot("UnlockPopup");
+            var view = go.AddComponent<ModalPopupUnlockGift>();
+            view.itemName = Child(go, "UnlockItemName").AddComponent<Text>();
+            UIButton(go, "UnlockCloseButton", view, "OnClickClose");
+            return go;
+        });
         Prefab("Prefabs/Popup/Map/SelectHeroPopup", () =>
         {
             var go = PopupRoot("SelectHeroPopup");
@@ -272,7 +280,18 @@ public static partial class Scenes
             UIButton(go, "CharacterCloseButton", view, "OnClickClose");
             return go;
         });
-        // Plain notices MapUI opens; their close is the modal's own.
+        Prefab("Prefabs/Popup/Map/RateUsPopUp", () =>
+        {
+            var go = PopupRoot("RateUsPopUp");
+            var view = go.AddComponent<ModalPopupRateUs>();
+            UIButton(go, "RateUsRate", view, "OnClickRate");
+            UIButton(go, "RateUsLater", view, "OnClickLater");
+            return go;
+        });
+        // Kept in the map's pool only (the shop itself is the "Shop" window).
+        Prefab("Prefabs/Popup/Map/Shop", () => PopupRoot("Shop"));
+        Prefab("Prefabs/Facebook/ModalFacebookPermissionPopup", () => PopupRoot("ModalFacebookPermissionPopup"));
+        // Plain notices MapUI opens; their close is the modal's own, or the answer that ends them.
         foreach (var name in new[] { "MessagePopup", "RewardNotificationPopup", "NotificationMaxEnergyPopup", "RestoringPurchasesPopup", "QuitAppPopup", "Empty", "GetMoreLivesPopup" })
         {
             string popup = name;
@@ -281,6 +300,8 @@ public static partial class Scenes
                 var go = PopupRoot(popup);
                 var modal = go.AddComponent<TabTale.AppModalView>();
                 UIButton(go, popup + "Close", modal, "Close");
+                if (popup == "RestoringPurchasesPopup") go.AddComponent<RestoringPurchasesCloser>();
+                if (popup == "Empty") go.AddComponent<EmptyModalCloser>();
                 return go;
             });
         }

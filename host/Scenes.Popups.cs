@@ -4,8 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The HUD's own popups: settings (sound, music, Facebook, sign-in, leaderboard, achievements,
-/// intro, daily reward, credits, privacy link, restore, close), the credits and daily-reward
-/// panels it opens, and the yearbook with its tile.
+/// intro, daily reward, credits, privacy link, restore, close), the Facebook prompt, the credits
+/// and daily-reward panels it opens, and the yearbook with its tile.
 /// </summary>
 public static partial class Scenes
 {
@@ -41,6 +41,14 @@ public static partial class Scenes
             PopupButton(go, "SettingsClose", view, "OnClickHandlerClose");
             view.connectLabel = PopupChild(go, "ConnectLabel").AddComponent<Text>();
             view.versionLabel = PopupChild(go, "VersionLabel").AddComponent<Text>();
+            return go;
+        });
+        Prefab("Prefabs/Popup/Map/PromptPopup", () =>
+        {
+            var go = HudPopup("PromptPopup");
+            var view = go.AddComponent<ModalPromptPopup>();
+            PopupButton(go, "PromptConnect", view, "OnClickConnect");
+            PopupButton(go, "PromptClose", view, "OnClickClose");
             return go;
         });
         foreach (var name in new[] { "CreditsPanel", "DailyRewardPopUp" })

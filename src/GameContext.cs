@@ -83,6 +83,7 @@ public class GameContext : MonoBehaviour
 		commandBinder.Bind<MatchStartSignal>().To<MatchStartedCommand>();
 		commandBinder.Bind<MatchEndSignal>().To<MatchEndedCommand>();
 		commandBinder.Bind<PurchaseIAPResultSignal>().To<PurchaseItemGroupCommand>();
+		commandBinder.Bind<CollectGameElementsSignal>().To<CollectGameElementsCommand>();
 		commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
 	}
 

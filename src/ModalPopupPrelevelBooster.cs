@@ -235,6 +235,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 
 	private void ReloadCoins()
 	{		
+		coinBoxAmount.text = currencyStateModel.GetCurrency(Currency.SOFT).value.ToString("N00");
 	}
 
 	/// <summary>

@@ -731,6 +731,7 @@ public class Patron : TabTale.GameView {
 				{
 					leaveTimer = leavingAnnouncementDuration;	//	delay
 				}
+				else if(leaveTimer > leavingAnnouncementDuration) return;
 
 				if(Game.game.level.gameMode == GameDefinitions.GameModes.FIRST_TO_FINISH &&
 					Game.game.level.tutorialType == TutorialLevel.TutorialLevelType.STOP_LEAVING &&

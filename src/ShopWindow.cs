@@ -72,6 +72,9 @@ public class ShopWindow : BaseWindow
 	
 	[Inject]
 	public ShopClosedSignal shopClosedSignal { get; set; }
+
+	[Inject]
+	public ShopOpenedSignal shopOpenedSignal { get; set; }
 	
 	[Inject]
 	public DeltaDNAEventsService analytics { get; set; }
@@ -186,6 +189,7 @@ public class ShopWindow : BaseWindow
 
 	public override void OnInit ()
 	{
+		shopOpenedSignal.Dispatch();
 		InitializeTabs();
 		
 		// On the first open this shows the first tab in dictionary order. Later opens keep the tab

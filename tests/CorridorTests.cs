@@ -9,13 +9,15 @@ public class CorridorTests : Play
     static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
     static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
     static float CameraX { get { return Camera.main.transform.position.x; } }
+    static GameObject Lock(string room) { return Find(room).GetComponent<UnlockDoorController>().lockedVisual; }
 
     /// <summary>Into the corridor from the start screen, the first-door tutorial already done unless asked.</summary>
-    void ToCorridor(bool firstDoorTutorialDone = true)
+    void ToCorridor(bool firstDoorTutorialDone = true, System.Action before = null)
     {
         Boot();
         Run("wait 1");
         if (firstDoorTutorialDone) Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+        before?.Invoke();
         Run("send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
     }
 
@@ -30,9 +32,11 @@ public class CorridorTests : Play
         Assert.NotNull(Find("LeftArrow"));
         Run("press 900 360", "press 850 360", "press 800 360", "release", "wait 1");
         Assert.Equal(14f, CameraX, 3);
+        Run("send RightArrow Press", "wait 1", "send RightArrow Press", "wait 1");
+        Assert.Equal(28f, CameraX, 3);
         Assert.Null(Find("RightArrow"));
         Run("send LeftArrow Press", "wait 1");
-        Assert.Equal(7f, CameraX, 3);
+        Assert.Equal(21f, CameraX, 3);
         Assert.Empty(Engine.Errors);
     }
 
@@ -107,5 +111,138 @@ public class CorridorTests : Play
         Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
         Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
         Assert.NotNull(Find("RightArrow"));
+    }
+
+    [Fact]
+    public void TheNextDoorTutorialPansPointsAndEndsWithTheUnlock()
+    {
+        ToCorridor(true, () =>
+        {
+            Get<MapStateModel>().SetTutorialGoToCorridorShown();
+            Get<CurrencyStateModel>().IncreaseCurrency(Currency.HARD, 3);
+        });
+        Run("wait 1");
+        Assert.Equal(7f, CameraX);
+        Assert.Equal(new Vector3(200, 0, 0), Find("TutorialHand").transform.position);
+        Assert.Null(Find("RightArrow"));
+        Assert.Null(Find("RestoreButton"));
+        Run("press 640 360", "release", "wait 0.5", "send UnlockDoor(Clone) OnClickUnlockWithCaps", "wait 3");
+        Assert.Equal("Map", Application.loadedLevelName);
+        Boot();
+        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
+        Assert.True(Get<MapStateModel>().IsTutorialCheckNextDoorInCorridorShown());
+        Assert.Equal(0f, CameraX);
+        Assert.NotNull(Find("RestoreButton"));
+    }
+
+    [Fact]
+    public void HudButtonsReachTheirPopupsAndTheHudComesBack()
+    {
+        ToCorridor();
+        Get<QuitAppModalOpen>().Dispatch();
+        Get<QuitAppModalOpen>().Dispatch();
+        Run("wait 0.5");
+        Assert.Single(Engine.Live(), g => g.name == "QuitAppPopup(Clone)");
+        Run("send QuitAppPopupClose Press", "wait 0.5", "send CorridorUI OnClickHandlerSettings", "wait 0.5");
+        Assert.Null(Find("UIRoot"));
+        Run("send SettingsSound Press", "send SettingsSound Press");
+        Assert.True(Find("Cars").GetComponent<CarsController>().audioSource.isPlaying);
+        Run("send SettingsSound Press");
+        Assert.False(Find("Birds").GetComponent<BirdsController>().audioSource.isPlaying);
+        Run("send SettingsClose Press", "send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
+        Run("send CorridorUI OnClickHandlerYearBook", "wait 0.5");
+        Assert.NotNull(Find("AllCharactersPopUp(Clone)"));
+        Assert.Null(Find("UIRoot"));
+        Run("send YearbookClose Press", "wait 0.1", "send AllCharactersPopUp(Clone) AnimEventModalYearBookOutFinished", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
+
+        Run("send CorridorUI OnClickHandlerGarfield", "wait 0.5");
+        Assert.Null(Find("UIRoot"));
+        Assert.Null(Camera.main);
+        Run("send TammyButton Press", "send CharacterCloseButton Press", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
+        Assert.NotNull(Camera.main);
+        Assert.Equal("tammy", UIMap.Map.meButtonIcone.sprite.name);
+
+        Run("send CorridorUI RestorePurchase");
+        Assert.NotNull(Find("RestoringPurchasesPopup(Clone)"));
+        Run("wait 0.5");
+        Assert.Null(Find("RestoringPurchasesPopup(Clone)"));
+        Assert.True(Logged("UIMap RestorePurchaseComplete"));
+        Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored", 0));
+
+        Run("send CorridorUI OnClickHandlerShop", "wait 0.5");
+        Assert.NotNull(Find("Shop(Clone)"));
+        Assert.Equal("CORRIDOR", ModalPopupShop.ShopOpenedFrom);
+        Assert.Null(Camera.main);
+        Run("send Shop(Clone) OnClickHandlerClose", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
+        Assert.NotNull(Camera.main);
+        Assert.False(Get<TabTale.IModalityManager>().IsModalPresent);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void DoorsBoughtBeforeUnlockAgainFromInventoryAndAfterARestore()
+    {
+        ToCorridor(true, () => Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1));
+        Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+        Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Art", 1);
+        Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Art"));
+        Run("send CorridorUI RestorePurchase", "wait 0.5");
+        Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Art"));
+        Assert.True(Get<MapStateModel>().IsTutorialCheckNextDoorInCorridorShown());
+        Run("send RightArrow Press", "wait 1", "send RightArrow Press", "wait 1", "send RightArrow Press", "wait 1", "send RightArrow Press", "wait 1");
+        Run("press 640 360", "release", "wait 3");
+        Assert.Equal("CorridorDoor_Art", LevelLoader.doorConfigData.id);
+        Assert.Equal("Map", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheLayersTaxiAndPapersMoveWhileBrowsing()
+    {
+        ToCorridor();
+        var taxi = Find("Taxi").transform;
+        float x = taxi.position.x;
+        Run("send RightArrow Press", "wait 1");
+        Assert.Equal(x + 3, taxi.position.x, 1);
+        Assert.Equal(0.8f * 7, Find("Clouds").transform.position.x, 3);
+        var papers = Find("Paper").GetComponent<Animator>();
+        Assert.Equal(0, papers.GetInteger("Id"));
+        Run("wait 4");
+        Assert.InRange(papers.GetInteger("Id"), 1, 3);
+        Run("wait 14");
+        Assert.Null(Find("Taxi"));
+    }
+
+    [Fact]
+    public void TheRoomsViewSweepsToTheFirstDoorForItsTutorialThenBrowsesAndEnters()
+    {
+        Scenes.CorridorView = "rooms";
+        try
+        {
+            ToCorridor(false);
+            Run("wait 5");
+            Assert.Equal(0f, CameraX);
+            Assert.Equal(new Vector3(-200, 0, 0), Find("TutorialHand").transform.position);
+            Run("press 640 360", "release", "wait 3");
+            Assert.Equal("Game", Application.loadedLevelName);
+            Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
+
+            Boot();
+            Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3", "send RightArrow Press", "wait 1");
+            Assert.Equal(7f, CameraX);
+            Assert.Equal(0.2f * 7, Find("ThirdLayer").transform.position.x, 3);
+            Assert.False(Lock("Room_Biology").activeSelf);
+            Assert.True(Lock("Room_History").activeSelf);
+            Run("press 640 360", "release", "wait 3");
+            Assert.Equal("Map", Application.loadedLevelName);
+            Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
+        }
+        finally
+        {
+            Scenes.CorridorView = null;
+        }
     }
 }

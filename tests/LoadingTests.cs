@@ -87,20 +87,20 @@ public class LoadingTests : Play
         var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
         var tests = GameContext.Context.injectionBinder.GetInstance<CurrencyStateModel>();
         var before = tests.GetCurrencyAmount(Currency.Tests);
-        Run("send StartMatch StartMatch 1");
+        Run("send StartMatch StartMatch 1", "wait 0.1");
         Assert.Equal(MatchStatus.Playing, match.MatchStatus);
         Assert.Equal("Game", Application.loadedLevelName);
         LevelLoader.LoadLevel();
         Run("wait 3");
         Assert.Equal("Game,GameUI", Scenes());
         Assert.False(Find("LevelLoadingPanel").activeSelf);
-        Run("send GameController Win");
+        Run("send GameController Win", "wait 0.1");
         Assert.Equal(MatchStatus.Won, match.MatchStatus);
         Assert.Equal(before + 1, tests.GetCurrencyAmount(Currency.Tests));
         Assert.Equal("Map", Application.loadedLevelName);
         Run("send StartMatch StartMatch 2", "send GameController Lose");
         Assert.Equal(MatchStatus.Lost, match.MatchStatus);
-        Run("send ChangeScene LoadLevel Corridor");
+        Run("send ChangeScene LoadLevel Corridor", "wait 0.1");
         Assert.Equal("Corridor", Application.loadedLevelName);
         Assert.Empty(Engine.Errors);
     }

@@ -17,9 +17,15 @@ public class MapTests : Play
         Boot();
         Run("wait 1");
         LevelLoader.doorConfigData = Get<ItemConfigModel>().GetAllConfigs().First(i => i.category == "CorridorDoors" && i.index == door);
+        Reload(3);
+    }
+
+    /// <summary>Loads the map's scenes again and runs them for the seconds.</summary>
+    void Reload(float seconds)
+    {
         Engine.LoadScene("Map", false);
         Engine.LoadScene("MapUI", true);
-        Run("wait 3");
+        Run("wait " + seconds);
     }
 
     static void Stars(int upTo, int stars)
@@ -32,18 +38,17 @@ public class MapTests : Play
         }
     }
 
-    /// <summary>A player who passed the first levels with the door open and the pin already on the current level.</summary>
-    void Played(int upTo, int stars = 2)
+    /// <summary>A player who passed the first levels with the door open and the pin on the current level (or, back
+    /// from a win, still on pinAt).</summary>
+    void Played(int upTo, int stars = 2, int pinAt = -1)
     {
         Boot();
         Run("wait 1");
         Get<MapStateModel>().AddToUnlockedDoors("CorridorDoor_Biology");
         Stars(upTo, stars);
-        Get<MapStateModel>().AddLevelWithFinishedPinAnimation(upTo);
+        Get<MapStateModel>().AddLevelWithFinishedPinAnimation(pinAt < 0 ? upTo : pinAt);
         LevelLoader.doorConfigData = Get<ItemConfigModel>().GetAllConfigs().First(i => i.category == "CorridorDoors" && i.index == 1);
-        Engine.LoadScene("Map", false);
-        Engine.LoadScene("MapUI", true);
-        Run("wait 3");
+        Reload(3);
     }
 
     /// <summary>A station's button, shown or not (hills off screen are turned off).</summary>
@@ -67,6 +72,7 @@ public class MapTests : Play
         Assert.True(Find("UnlockGiftBox(Clone)").GetComponent<Button>().interactable);
         Assert.NotNull(Any("GraduatingCapBox(Clone)"));
         Assert.Equal("graduationLevelSprite", Station(19).image.sprite.name);
+        Assert.False(Logged("no prefab"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -143,5 +149,217 @@ public class MapTests : Play
         Assert.Equal(2, Get<LevelStateModel>().GetLevelProgress("5", Game.LevelProgress.LEVEL_STARS).value);
         // The won match reloads the map (MatchEndedCommand), which now shows level 6 as current.
         Assert.Equal("currentLevelSprite", Station(6).image.sprite.name);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void BackFromAWinTheStarsPopTheGiftBoxFliesInAndThePinWalksToTheNextLevelsPopup()
+    {
+        // Level 2 just won (the pin stood on it); level 3 holds the "Odie" gift box.
+        Played(2, 3, 1);
+        int opened = -1;
+        Get<PreLevelPopupModalStarted>().AddListener(i => opened = i);
+        Run("wait 1");
+        Assert.NotNull(Find("StarsEffect(Clone)"));
+        Assert.True(Find("Level2").GetComponent<LevelStation>().star3.gameObject.activeSelf);
+        var pin = Find("MapPin").transform.position;
+        Assert.Equal(Find("Level3").transform.position.x, pin.x, 3);
+        Assert.Equal("Odie", Find("UnlockItemName").GetComponent<Text>().text);
+        Assert.True(Get<MapStateModel>().ItemIsUnlocked("Odie"));
+        Assert.Equal(-1, opened);
+        Run("send UnlockCloseButton Press", "send UnlockPopup(Clone) AnimEventUnlockPopupAnimationOutFinished", "wait 2");
+        Assert.Null(Find("UnlockPopup(Clone)"));
+        Assert.Null(Find("UnlockGiftBox(Clone)"));
+        Assert.Equal(2, opened);
+        Assert.True(Get<MapStateModel>().IsFinishedPinAnimation(2));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheDailyVideoGivesOneSummonTomOnceADayWithTheMusicMutedForTheAd()
+    {
+        Played(3);
+        var sound = Get<SoundManager>();
+        int before = Get<InventoryStateModel>().GetQuantity("SummonTom");
+        Run("send VideoButton Press");
+        Assert.True(sound.IsLayerMuted(SoundLayer.Music));
+        Run("wait 0.5");
+        Assert.False(sound.IsLayerMuted(SoundLayer.Music));
+        Assert.Equal(before + 1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.NotNull(Find("RewardNotificationPopup(Clone)"));
+        Assert.Null(Find("VideoButton"));
+        Assert.True(Logged("Analytics event rvWatched") && Logged("Analytics event rewardCollected"));
+        Reload(1);
+        Assert.Null(Find("VideoButton"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void HudButtonsUnlockAsLevelsArePassedAndTheShopMarksWhatCoinsCanBuy()
+    {
+        Played(2);
+        Assert.Null(Find("ShopHolder"));
+        Assert.NotNull(Find("CorridorButton"));
+        Run("send MapUI OnClickHandlerShop");
+        Assert.Equal("Complete level 3 to unlock!", Find("BaloonText").GetComponent<Text>().text);
+
+        Played(4);
+        Assert.NotNull(Find("YearbookButton"));
+        Assert.Null(Find("MeHolder"));
+        var mark = Find("ShopHolder").transform.Find("CallToActionMark").gameObject;
+        Assert.False(mark.activeSelf);
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 5000);
+        Assert.True(mark.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void MapTutorialsPointAtTheirButtonsAndCloseByTheirButtonOrTheStepThatEndsThem()
+    {
+        Played(4);
+        Assert.Equal("Don’t forget to UPGRADE your powerups!", Find("BaloonText").GetComponent<Text>().text);
+        var close = Find("TutorialCloseButton").GetComponent<Button>();
+        Assert.False(close.interactable);
+        Run("send TutorialMap AnimEventTutorialMapAnimInFinised", "send TutorialCloseButton Press");
+        Assert.Null(Find("TutorialCloseButton"));
+
+        Played(7);
+        Assert.NotNull(Find("MeHolder"));
+        Assert.StartsWith("You have enough coins", Find("BaloonText").GetComponent<Text>().text);
+        Run("send MeButton Press", "wait 0.5");
+        Assert.NotNull(Find("CharacterSelectionPopup(Clone)"));
+        Assert.Null(Find("TutorialCloseButton"));
+        Assert.Empty(Engine.Errors);
+
+        // At the gate's level, a closed gift popup leads to the corridor; going there ends the hint for good.
+        Played(10);
+        Get<UnlockPopupAnimationOutFinished>().Dispatch();
+        Assert.Equal("Let’s check out the history class!", Find("BaloonText").GetComponent<Text>().text);
+        Run("send CorridorButton Press");
+        Assert.True(Get<MapStateModel>().IsTutorialGoToCorridorShown());
+    }
+
+    [Fact]
+    public void AHundredStarsOnTheMapCompleteSoShinyReportedOnceAndSavedAtMatchEnd()
+    {
+        // Twenty stations of five stars: the map adds its stations' stars.
+        Played(20, 5, 19);
+        Assert.Equal(1, Count("Social: achievement ach_so_shiny progress 100"));
+        Assert.False(Logged("ach_shining_bright"));
+        Reload(2);
+        Assert.Equal(1, Count("Social: achievement ach_so_shiny progress 100"));
+        Get<MatchEndSignal>().Dispatch();
+        Run("wait 1");
+        Boot();
+        Assert.True(Get<AchievementStateModel>().GetAchievementTrackerData("So_Shiny").isDone);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheFacebookPromptAndRateUsOpenOnceAtTheirSpawnLevelsAndThePinWaitsForThem()
+    {
+        Played(3, 2, 2);
+        int opened = -1;
+        Get<PreLevelPopupModalStarted>().AddListener(i => opened = i);
+        Assert.NotNull(Find("PromptPopup(Clone)"));
+        Assert.Null(Find("RateUsPopUp(Clone)"));
+        Assert.Equal(-1, opened);
+        Run("send PromptClose Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 2");
+        Assert.Null(Find("PromptPopup(Clone)"));
+        Assert.Equal(3, opened);
+        Reload(2);
+        Assert.Null(Find("PromptPopup(Clone)"));
+
+        Played(15);
+        Assert.NotNull(Find("RateUsPopUp(Clone)"));
+        Run("send RateUsRate Press", "send RateUsPopUp(Clone) AnimEventRateUsAnimationOutFinished");
+        Assert.Null(Find("RateUsPopUp(Clone)"));
+        Assert.Equal(1, LevelLoader.Loader.neverShowRateUs);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void BackInFocusWithFullEnergyTheMapSaysSoAndACompleteChargePulsesTheHud()
+    {
+        Played(3);
+        var energy = Get<EnergySystemService>();
+        Run("send MapUI OnApplicationFocus False", "send MapUI OnApplicationFocus True", "wait 0.5");
+        Assert.Null(Find("NotificationMaxEnergyPopup(Clone)"));
+        energy.ConsumeEnergy(1);
+        Run("send MapUI OnApplicationFocus False");
+        energy.ChargeEnergy(1);
+        Run("send MapUI OnApplicationFocus True", "wait 0.5");
+        Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
+        Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        Run("wait 1");
+        Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void DebugHeartsSpendAndFillEnergyAndSkipStartsTheNextLevel()
+    {
+        Played(3);
+        var energy = Get<EnergySystemService>();
+        Run("send SpendHeartButton Press", "send SpendHeartButton Press");
+        Assert.Equal(energy.MaxEnergy - 2, energy.Energy);
+        Run("send MaxHeartsButton Press");
+        Assert.True(energy.IsEnergyFull);
+        Run("send NextLevelDebugButton Press", "wait 0.5");
+        Assert.Equal(MatchStatus.Playing, Get<MatchStateModel>().MatchStatus);
+        Assert.Equal("Game", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheSelectHeroPopupOpensOnceAtItsLevelAndThePinWalksWhenItCloses()
+    {
+        Played(5, 2, 4);
+        int opened = -1;
+        Get<PreLevelPopupModalStarted>().AddListener(i => opened = i);
+        Assert.NotNull(Find("SelectHeroPopup(Clone)"));
+        Run("send SelectTammyButton Press", "send SelectHeroPopup(Clone) AnimEventModalSelectHeroPopupAnimationOutFinished", "wait 2");
+        Assert.Equal(GameDefinitions.Cheaters.TAMMY, GameDefinitions.selectedCheater);
+        Assert.NotNull(Find("TammyPin"));
+        Assert.Null(Find("TomPin"));
+        Assert.Equal(5, opened);
+        Assert.True(Get<MapStateModel>().IsSelectHeroPopupShown());
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void HudButtonsOpenTheirPopupsAndALockedDoorAsksToBeUnlocked()
+    {
+        Played(4);
+        bool shop = false;
+        Get<ShopModalStarted>().AddListener((tab, currency) => shop = true);
+        Run("send ShopButton Press", "send YearbookButton Press", "send SettingsButton Press", "send MapUI OnClickHandlerMessage", "wait 0.5");
+        Assert.True(shop);
+        foreach (var popup in new[] { "AllCharactersPopUp(Clone)", "SettingsPopup(Clone)", "MessagePopup(Clone)" })
+            Assert.NotNull(Find(popup));
+        Run("send CorridorButton Press", "wait 3");
+        Assert.Equal("Corridor", Application.loadedLevelName);
+
+        EnterMap(2);
+        Assert.NotNull(Find("UnlockDoor(Clone)"));
+        Assert.Null(Find("ShopHolder"));
+        Run("send Level21Button Press", "wait 0.5");
+        Assert.Null(Find("PreLevelPopup(Clone)"));
+    }
+
+    [Fact]
+    public void AFinishedModelSyncReloadsTheMapOrStartsTheFirstLevel()
+    {
+        EnterMap();
+        Get<ModelSyncCompletedSignal>().Dispatch();
+        Run("wait 3");
+        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.Equal(MatchStatus.Playing, Get<MatchStateModel>().MatchStatus);
+
+        Played(3);
+        var map = Find("MapUI");
+        Get<ModelSyncCompletedSignal>().Dispatch();
+        Run("wait 3");
+        Assert.NotSame(map, Find("MapUI"));
+        Assert.Equal("Map", Application.loadedLevelName);
     }
 }

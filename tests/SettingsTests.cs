@@ -22,31 +22,43 @@ public class SettingsTests : Play, IDisposable
 
     static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
 
-    /// <summary>Opens the popup as the HUD does: the modality manager, then its started signal.</summary>
+    /// <summary>From the start screen into the corridor (its first-door tutorial done).</summary>
+    void ToCorridor()
+    {
+        Boot();
+        Run("wait 1");
+        Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+        Run("send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
+        // The corridor's ambient sounds, which the sound toggle starts and stops (not yet in its scene).
+        if (UnityEngine.Object.FindObjectOfType<CarsController>() == null)
+        {
+            new GameObject("Cars").AddComponent<CarsController>().audioSource = new GameObject("CarsSound").AddComponent<AudioSource>();
+            new GameObject("Birds").AddComponent<BirdsController>().audioSource = new GameObject("BirdsSound").AddComponent<AudioSource>();
+        }
+    }
+
+    /// <summary>Opens the popup with the corridor HUD's settings button.</summary>
     ModalPopupSettings OpenSettings()
     {
-        // The corridor's ambient sounds, which the sound toggle starts and stops.
-        new GameObject("Cars").AddComponent<CarsController>().audioSource = new GameObject("CarsSound").AddComponent<AudioSource>();
-        new GameObject("Birds").AddComponent<BirdsController>().audioSource = new GameObject("BirdsSound").AddComponent<AudioSource>();
-        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/SettingsPopup", IModalMaskType.Masked));
-        Get<SettingsPopupModalStarted>().Dispatch();
-        Run("wait 0.1");
+        Run("send CorridorUI OnClickHandlerSettings", "wait 0.1");
         return UnityEngine.Object.FindObjectOfType<ModalPopupSettings>();
     }
 
-    ModalAllCharactersPopUp OpenYearbook()
+    /// <summary>Into the first door's class, its first level won: the map and its HUD.</summary>
+    void EnterClass()
     {
-        Get<IModalityManager>().Add(new AppModalHandle("Prefabs/Popup/Map/AllCharactersPopUp", IModalMaskType.Masked));
-        Get<ModalYearBookStarted>().Dispatch();
-        Run("wait 1");
-        return UnityEngine.Object.FindObjectOfType<ModalAllCharactersPopUp>();
+        var level = new LevelStateData { id = "1", score = 100, status = MatchStatus.Won };
+        level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 2));
+        Get<LevelStateModel>().SetLevel(level);
+        Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
+        Run("press 640 360", "release", "wait 3");
+        Assert.Equal("Map", Application.loadedLevelName);
     }
 
     [Fact]
     public void SettingsShowsStateAndVersionAndClosesAfterItsOutAnimation()
     {
-        Boot();
-        Run("wait 1");
+        ToCorridor();
         var view = OpenSettings();
         Assert.Equal("v" + Application.version, view.versionLabel.text);
         Assert.True(view.fbButton.interactable);
@@ -69,8 +81,7 @@ public class SettingsTests : Play, IDisposable
     [Fact]
     public void SoundAndMusicTogglesMuteTheLayersAndSurviveARestart()
     {
-        Boot();
-        Run("wait 1");
+        ToCorridor();
         var view = OpenSettings();
         Run("send SettingsSound Press", "send SettingsMusic Press");
         Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Main));
@@ -79,8 +90,7 @@ public class SettingsTests : Play, IDisposable
         Assert.Equal("musicOff", view.musicButtonIcon.sprite.name);
         Assert.False(CarsController.Instance.audioSource.isPlaying);
 
-        Boot();
-        Run("wait 1");
+        ToCorridor();   // restarted
         Assert.True(Get<SoundManager>().IsLayerMuted(SoundLayer.Main));
         view = OpenSettings();
         Assert.Equal("musicOff", view.musicButtonIcon.sprite.name);
@@ -91,50 +101,86 @@ public class SettingsTests : Play, IDisposable
     }
 
     [Fact]
-    public void FacebookConnectReadsTheProfileAndTheRewardComesOnce()
+    public void FacebookConnectsThroughThePromptAndTheMapGivesTheRewardOnce()
     {
-        Boot();
-        Run("wait 1");
-        var facebook = Get<ISocialNetworkService>();
-        facebook.Init();
+        ToCorridor();
         var view = OpenSettings();
-
-        // Without the reward item the button opens the connect prompt first.
-        Run("send SettingsFacebook Press");
-        Assert.True(Logged("Connect to Facebook"));
-        Assert.False(facebook.IsLoggedIn);
-
+        var facebook = Get<ISocialNetworkService>();
         bool? answer = null;
         Get<SocialNetworkLoginCompletedSignal>().AddListener((ok, id) => answer = ok);
-        facebook.Login();   // the prompt's connect button
+
+        // Without the reward item the button opens the connect prompt; its connect button logs in.
+        Run("send SettingsFacebook Press", "wait 0.1");
+        Assert.True(Logged("Connect to Facebook"));
+        Assert.False(facebook.IsLoggedIn);
+        Run("send PromptConnect Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 0.1");
         Assert.True(answer);
+        Assert.Null(GameObject.Find("PromptPopup(Clone)"));
         Assert.Equal(FB.PlayerName, facebook.UserName);
         Assert.Equal(FB.PlayerEmail, facebook.Email);
         Assert.True(view.fbCheckmark.activeSelf);
         Assert.Equal("FacebookImageBackgroundSelected", view.FacebookImage.sprite.name);
 
+        // The map gives the "FbConnect" rewards on entering and then shows the prompt.
+        Run("send SettingsClose Press", "send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.1");
         var coins = Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value;
-        var services = Get<GeneralServices>();
-        services.GiveTheFbRewardsToPlayer();
-        services.GiveTheFbRewardsToPlayer();
+        EnterClass();
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
         Assert.Equal(2, Get<InventoryStateModel>().GetItem("SummonTom").quantity);
-        Assert.True(Get<InventoryStateModel>().HasItem("FbConnect"));
+        Assert.NotNull(GameObject.Find("PromptPopup(Clone)"));
+        Run("send PromptClose Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 0.1");
+        Assert.Null(GameObject.Find("PromptPopup(Clone)"));
 
-        // Logged out, the button now logs in at once (the reward item is held).
+        // Not again after a restart, still logged in.
+        ToCorridor();
+        EnterClass();
+        Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
+
+        // Logged out, the map's settings now log in at once (the reward item is held).
+        facebook = Get<ISocialNetworkService>();
         facebook.Logout();
-        Assert.False(answer);
-        Run("send SettingsPopup(Clone) OnApplicationFocus true", "send SettingsFacebook Press");
+        Assert.False(facebook.IsLoggedIn);
+        Run("send SettingsButton Press", "wait 0.1", "send SettingsFacebook Press");
         Assert.True(facebook.IsLoggedIn);
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void FacebookAnswersNameEmailPhotoInviteAndRequestThroughItsSignals()
+    {
+        Boot();
+        Run("wait 1");
+        var facebook = (FacebookService)Get<ISocialNetworkService>();
+        string name = null, email = null, photo = null;
+        bool? sent = null;
+        Get<SocialNetworkUserNameReadySignal>().AddListener(n => name = n);
+        Get<SocialNetworkUserEmailReadySignal>().AddListener(e => email = e);
+        Get<SocialNetworkPhotoSignal>().AddListener((id, texture) => photo = id);
+        Get<SocialNetworkAppRequestSignal>().AddListener((ok, message) => sent = ok);
+        facebook.RequestUserName();   // logged out: the graph refuses, nothing is sent
+        Assert.Null(name);
+
+        facebook.Login();
+        facebook.RequestUserName();
+        facebook.RequestEmail();
+        facebook.RequestPhoto(facebook.UserId, 50, 50);
+        facebook.InviteFriends();
+        facebook.FacebookNotificationRequest("Send me a life", "Lives", "life", new System.Collections.Generic.List<string> { "2" });
+        Run("wait 0.1");
+        Assert.Equal(FB.PlayerName, name);
+        Assert.Equal(FB.PlayerEmail, email);
+        Assert.Equal(FB.PlayerId, photo);
+        Assert.Equal("local://picture/" + FB.PlayerId, facebook.PhotoUrl);
+        Assert.True(Logged("Invite Friends Button - {\"did_complete\":true}"));
+        Assert.True(sent);
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void WithoutNetworkTheSocialButtonsAreOff()
     {
-        Boot();
-        Run("wait 1");
-        Get<ISocialNetworkService>().Init();
+        ToCorridor();
         Application.internetReachability = NetworkReachability.NotReachable;
         var view = OpenSettings();
         Assert.False(view.fbButton.interactable);
@@ -143,26 +189,35 @@ public class SettingsTests : Play, IDisposable
         view.OnClickHandlerGooglePlay();
         Assert.False(Get<ISocialNetworkService>().IsLoggedIn);
         Assert.False(Get<ISocialService>().IsAuthenticated);
+
+        // Back online, regaining focus turns them on again.
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Run("send SettingsPopup(Clone) OnApplicationFocus true");
+        Assert.True(view.fbButton.interactable);
     }
 
     [Fact]
     public void WithoutConsentSocialLoginIsRefused()
     {
         Environment.SetEnvironmentVariable("SOCIAL_NETWORK_ALLOWED", "0");
-        Boot();
-        Run("wait 1");
+        ToCorridor();
         var view = OpenSettings();
         Assert.Equal("You are not allowed to connect.", view.connectLabel.text);
         Assert.False(view.fbButton.interactable);
         Run("send SettingsFacebook Press");
         Assert.False(Logged("Connect to Facebook"));
+
+        // Nor does the map give the Facebook reward to a session opened elsewhere.
+        FB.LogInWithReadPermissions();
+        Run("send SettingsClose Press", "send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.1");
+        EnterClass();
+        Assert.False(Get<InventoryStateModel>().HasItem("FbConnect"));
     }
 
     [Fact]
     public void SignInAuthenticatesTheLocalPlayerAndOpensLeaderboardAndAchievements()
     {
-        Boot();
-        Run("wait 1");
+        ToCorridor();
         var view = OpenSettings();
         Run("send SettingsSignIn Press");
         Assert.True(Get<ISocialService>().IsAuthenticated);
@@ -176,8 +231,7 @@ public class SettingsTests : Play, IDisposable
     [Fact]
     public void OtherButtonsReplayTheIntroOpenTheirPopupsAndTheLink()
     {
-        Boot();
-        Run("wait 1");
+        ToCorridor();
         OpenSettings();
         Run("send SettingsReplayIntro Press", "send SettingsPolicy Press", "send SettingsCredits Press");
         Assert.True(Logged("PlayFullScreenMovie: IntroVideo/"));
@@ -188,28 +242,30 @@ public class SettingsTests : Play, IDisposable
     }
 
     [Fact]
-    public void RestorePurchasesFindsNothingAndRefreshesTheDoors()
+    public void RestorePurchasesFindsNothingRefreshesTheDoorsAndClosesItsNotice()
     {
-        Boot();
-        Run("wait 1");
+        ToCorridor();
         OpenSettings();
-        bool clicked = false;
-        Get<RestorePurchaseClicked>().AddListener(() => clicked = true);
-        Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Biology", 1);
+        Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1);   // bought before
+        Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+        ModalPopupShop.refreshAfterPurchasesRestored = false;
         Run("send SettingsRestore Press");
-        Assert.True(clicked);
-        Get<IBillingService>().RestorePurchases();   // what the HUD asks on that click
+        Assert.NotNull(GameObject.Find("RestoringPurchasesPopup(Clone)"));
         Run("wait 0.1");
         Assert.True(Logged("nothing to restore"));
-        Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Biology"));
+        Assert.Null(GameObject.Find("RestoringPurchasesPopup(Clone)"));
+        Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
+        Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);
+        Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
     public void YearbookListsSortedCharactersSwitchesTabsShowsDetailsAndCloses()
     {
-        Boot();
-        Run("wait 1");
-        var book = OpenYearbook();
+        ToCorridor();
+        Run("send CorridorUI OnClickHandlerYearBook", "wait 1");
+        var book = UnityEngine.Object.FindObjectOfType<ModalAllCharactersPopUp>();
         var list = book.listOfItemsObj.transform;
         var patrons = Get<PatronConfigModel>().GetAllPatronConfigs()
             .Where(p => p.properties.Find(x => x.id == "visible").value == "true")

@@ -29,6 +29,11 @@ public class ShopTests : Play
         return Engine.Live().Select(g => g.GetComponent<T>()).Where(t => t != null).First(t => t.GetComponentsInChildren<Text>(true).Any(x => x.name == "Title" && x.text == title));
     }
 
+    static T Only<T>() where T : Component
+    {
+        return Engine.Live().Select(g => g.GetComponent<T>()).Single(t => t != null);
+    }
+
     static string TextOf(Component tile, string name)
     {
         return tile.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
@@ -46,7 +51,7 @@ public class ShopTests : Play
         Assert.Equal("1,234", shop.CurrentBalance.text);
         Assert.Equal(5, shop.GetComponentInChildren<UpgradeTabController>(true).GetComponentsInChildren<UpgradeItemController>(true).Length);
         Assert.Equal(3, shop.GetComponentInChildren<StoreTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
-        Assert.Equal(5, shop.GetComponentInChildren<SpecialTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
+        Assert.Equal(6, shop.GetComponentInChildren<SpecialTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
         Assert.Equal("Level 0", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Level"));
         Assert.Equal("100", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Price"));
         Assert.True(Find("Background").activeSelf);
@@ -111,8 +116,6 @@ public class ShopTests : Play
     public void PaidPurchasesHandOutCoinsAndPackContents()
     {
         Open(0);
-        var handed = new List<GameElementData>();
-        Get<CollectGameElementsSignal>().AddListener(l => handed.AddRange(l));
         BillingService.TestPurchasesSucceed = true;
         try
         {
@@ -127,9 +130,11 @@ public class ShopTests : Play
         {
             BillingService.TestPurchasesSucceed = false;
         }
-        Assert.Contains(handed, e => e.type == GameElementType.Currency && e.key == "SOFT");
-        Assert.Contains(handed, e => e.key == "SummonTom" && e.value == 1);
-        Assert.Contains(handed, e => e.key == "TomGhost");
+        // The pack's items reach the inventory; its coins are handed out with quantity 0, as
+        // PurchaseItemGroupCommand sets them.
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.True(Get<InventoryStateModel>().HasItem("TomGhost"));
+        Assert.Equal(500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
         Assert.True(Get<InventoryStateModel>().HasItem("StarterPackCost"));
         Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSemiPack>("Starter Pack"), "Price"));
     }
@@ -149,8 +154,18 @@ public class ShopTests : Play
         Run("wait 0.5");
         Assert.Equal("Contacting Store", Active("Overlay(Clone)").GetComponentInChildren<Text>().text);
         Assert.Equal("Please login from settings window", Notice());
-        Get<InventoryStateModel>().IncreaseQuantity("RemoveAds", 1);
+        var full = Tile<SpecialItemFullPack>("Single-Use Pack");
+        var simple = Only<SpecialItemSimplePack>();
+        Assert.Equal("$0.99", TextOf(full, "Price"));
+        Assert.Equal("Summon Tom and a mystery box", TextOf(full, "Description"));
+        Assert.Equal("$3.99", TextOf(simple, "Price"));
+        foreach (var owned in new[] { "RemoveAds", "SummonTomPackCost", "AllClassesUnlockCost" })
+        {
+            Get<InventoryStateModel>().IncreaseQuantity(owned, 1);
+        }
         shop.SetTab("Special");
+        Assert.Equal("ACTIVE", TextOf(full, "Price"));
+        Assert.Equal("ACTIVE", TextOf(simple, "Price"));
         Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSingle>("No Ads"), "Price"));
         Assert.True(Get<SettingsStateModel>().NoAds);
     }
@@ -190,5 +205,66 @@ public class ShopTests : Play
         Get<OpenMysteryBoxSignal>().Dispatch(new MysteryBoxData());
         Run("wait 0.1");
         Assert.NotNull(Active("MysteryBoxRewardView(Clone)") ?? Active("MysteryBoxRewardView"));
+    }
+
+    [Fact]
+    public void BoostsSingleUseDoorsAndFreeItemsEndAtTheirHandlers()
+    {
+        Open(1000);
+        var groups = Get<ItemGroupConfigModel>();
+        Get<IShopManager>().HandlePurchase(groups.GetConfig("SummonTom"));
+        Assert.Equal(850, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Tile<SpecialItemFullPack>("Single-Use Pack").OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.True(Logged("purchase of pack.summontom answered Failed"));
+        Assert.Equal("Purchase failed", Notice());
+        Run("wait 2");
+        Only<SpecialItemSimplePack>().OnPurchaseButtonClicked();
+        Assert.True(Logged("DoorItemPurchaseHandler") && Logged("purchase of doors.all answered Failed"));
+        Get<IShopManager>().HandlePurchase(groups.GetConfig("SummonTomSingleUse"));
+        Assert.True(Logged("Handler: SummonTomSingleUse"));
+        Get<IShopManager>().HandlePurchase(groups.GetConfig("FreeGift"));
+        Assert.True(Logged("Handle FreeItemPurchaseHandler"));
+        Assert.Equal(850, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.False(Get<InventoryStateModel>().HasItem("SummonTomPackCost") || Get<InventoryStateModel>().HasItem("FreeGift"));
+    }
+
+    [Fact]
+    public void TabsRefreshAfterARestoreAndAfterAModelSync()
+    {
+        Boot();
+        Run("wait 1");
+        Get<MapStateModel>().SetTutorialFirstPowerupUpgradeShown();
+        LevelLoader.doorConfigData = Get<ItemConfigModel>().GetConfig("CorridorDoor_Biology");
+        Engine.LoadScene("Map", false);
+        Engine.LoadScene("MapUI", true);
+        Run("wait 3");
+        Get<IGUIManager>().ShowWindow("Shop");
+        Run("wait 1");
+        var tile = Tile<UpgradeItemController>("Ghost Cloak");
+        Get<InventoryStateModel>().IncreaseQuantity("Invisibility_1", 1);
+        Run("wait 0.5");
+        Assert.Equal("Level 0", TextOf(tile, "Level"));
+        Get<RestorePurchaseClicked>().Dispatch();
+        Run("wait 0.5");
+        Assert.Equal("Level 1", TextOf(tile, "Level"));
+        Get<InventoryStateModel>().IncreaseQuantity("Invisibility_2", 1);
+        Get<ModelSyncCompletedSignal>().Dispatch();
+        Assert.Equal("Level 2", TextOf(tile, "Level"));
+    }
+
+    [Fact]
+    public void ItemManagerConfigFillsItsListsFromTheConfigDb()
+    {
+        Boot();
+        var config = Resources.Load<ItemManagerConfig>(ItemManager.ConfigPath);
+        config.LoadItemConfigs();
+        int Count(string list) { return ((System.Collections.ICollection)typeof(ItemManagerConfig).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(config)).Count; }
+        Assert.Equal(15, Count("_upgrades"));
+        Assert.Equal(5, Count("_upgradeDict"));
+        Assert.Equal(4, Count("_coins"));
+        Assert.Equal(Get<ItemConfigModel>().GetAllConfigs().Count(), Count("_itemConfigData"));
     }
 }

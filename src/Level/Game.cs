@@ -33,7 +33,6 @@ public class Game : GameView
     [Inject] public PatronLeft patronLeft { get; set; }
     [Inject] public PatronStartedBlinking patronStartedBlinking { get; set; }
     [Inject] public PatronBlockingStarted patronBlockingStarted { get; set; }
-    [Inject] public PatronBlockingEnded patronBlockingEnded { get; set; }
     [Inject] public FeedingUpdate feedingUpdate { get; set; }
     [Inject] public FeedingEnded feedingEnded { get; set; }
     [Inject] public Caught caught { get; set; }
@@ -271,7 +270,7 @@ public class Game : GameView
         {
             Fail(LevelEndCause.FAIL_OBJECTIVE_UNFULFILLED);
         }
-        else if (ObjectiveMet() && (mealsEaten >= level.threeStarsScore || level.gameMode == GameDefinitions.GameModes.COMPLETE_X_HAIRCUTS))
+        else if (ObjectiveMet() && StarsForScore(mealsEaten) >= (level.gameMode == GameDefinitions.GameModes.COMPLETE_X_HAIRCUTS ? 1 : 3))
         {
             Win();
         }
@@ -288,7 +287,7 @@ public class Game : GameView
     }
 
     /// <summary>Whether the mode's own objective (beside the score) is met; a met objective with three
-    /// stars, or the haircuts of a haircut level, wins at once. A belly-rumble (rush) level fails when the
+    /// stars, or the haircuts of a haircut level with one star, wins at once. A belly-rumble (rush) level fails when the
     /// hero stops cutting for longer than BellyRumbleIdleTime.</summary>
     public bool ObjectiveMet()
     {
@@ -378,17 +377,15 @@ public class Game : GameView
         blockedPatrons.Add(patron);
     }
 
-    /// <summary>A blocking patron lets the hero serve again after its blocking time.</summary>
+    /// <summary>A blocking patron calms down after its blocking time (its own CalmDownFromBlocking, by message).</summary>
     void UpdateBlocking()
     {
         foreach (Patron patron in blockedPatrons.ToList())
         {
-            if ((patron.data.blockingCooldown -= Time.deltaTime) <= 0f)
+            patron.SendMessage("CalmDownFromBlocking");
+            if (!patron.blocking)
             {
                 blockedPatrons.Remove(patron);
-                patron.blocking = false;
-                patron.SetVisibility(true);
-                patronBlockingEnded.Dispatch(patron);
             }
         }
     }
@@ -493,7 +490,7 @@ public class Game : GameView
 
     public void Win()
     {
-        stars = Math.Max(1, StarsForScore(mealsEaten));
+        stars = StarsForScore(mealsEaten);
         matchStateModel.IncreaseCurrencyEarned(Currency.HARD, hardCurrencyCollectedInLevel);
         LevelStateData saved = levelStateModel.GetLevel(level.id);
         var data = new LevelStateData { id = level.id, score = Math.Max(mealsEaten, saved != null ? saved.score : 0), status = MatchStatus.Won };
@@ -551,6 +548,7 @@ public class Game : GameView
         {
             controller.Lose();
         }
+        LevelLoader.LoadMap();
     }
 
     public void AddAnimationGroupOptimizer(AnimationGroupOptimizer optimizer)

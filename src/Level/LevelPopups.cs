@@ -4,8 +4,8 @@ using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Offers a revive for coins or a rewarded video until its countdown (in real time: play is
-/// frozen meanwhile) runs out.</summary>
+/// <summary>Offers a revive for coins (the store buys the "Revive" item at its cost) or a rewarded video
+/// until its countdown (in real time: play is frozen meanwhile) runs out.</summary>
 public class ModalPopupRevive : BaseModalView
 {
     public enum ReasonForRevive { CAUGHT, TIME_OUT }
@@ -13,7 +13,9 @@ public class ModalPopupRevive : BaseModalView
     [Inject] public ReviveStart reviveStart { get; set; }
     [Inject] public ReviveSuccess reviveSuccess { get; set; }
     [Inject] public ReviveFailed reviveFailed { get; set; }
-    [Inject] public CurrencyStateModel currencyStateModel { get; set; }
+    [Inject] public StoreManager storeManager { get; set; }
+    [Inject] public InventoryStateModel inventoryStateModel { get; set; }
+    [Inject] public ItemConfigModel itemConfigModel { get; set; }
     [Inject] public RequestRewardedAdsSignal requestRewardedAdsSignal { get; set; }
     [Inject] public RewardedAdResultSignal rewardedAdResultSignal { get; set; }
     [Inject] public GeneralParameterConfigModel generalParameterConfigModel { get; set; }
@@ -25,8 +27,6 @@ public class ModalPopupRevive : BaseModalView
     ReasonForRevive reason;
     float timeLeft;
     bool running;
-
-    int Cost { get { return generalParameterConfigModel.GetInt("ReviveCoinCost", 100); } }
 
     protected override void Awake()
     {
@@ -47,7 +47,7 @@ public class ModalPopupRevive : BaseModalView
         timeLeft = reviveTime;
         running = true;
         coinButton.gameObject.SetActive(showCoinButton);
-        price.text = Cost.ToString();
+        price.text = itemConfigModel.GetItem("Revive").costs[0].value.ToString();
     }
 
     void Update()
@@ -65,9 +65,16 @@ public class ModalPopupRevive : BaseModalView
 
     public void OnClickReviveForCoins()
     {
-        if (running && currencyStateModel.DecreaseCurrency(Currency.SOFT, Cost))
+        if (running)
         {
-            Succeed();
+            storeManager.BuyItem("Revive").Done(result =>
+            {
+                if (result.resultCode == BuyItemResultCode.Success)
+                {
+                    inventoryStateModel.DecreaseQuantity("Revive", 1);
+                    Succeed();
+                }
+            });
         }
     }
 
@@ -135,6 +142,7 @@ public class ModalPopupPausePanel : BaseModalView
         OnClickResume();
         analytics.MissionAbandonedEvent(game.tutorial.IsTutorial(), level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, "QUIT", game.levelData.currentStarIndex);
         FindObjectOfType<GameController>().Lose();
+        LevelLoader.LoadMap();
     }
 }
 

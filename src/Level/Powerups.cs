@@ -30,6 +30,7 @@ public class PowerupManager : TabTale.GameView
 
     List<PowerupConfigData> spawnable = new List<PowerupConfigData>();
     float spawnTimer;
+    bool odieDistracting;
 
     protected override void Awake()
     {
@@ -141,6 +142,7 @@ public class PowerupManager : TabTale.GameView
 
     void OnOdieArrived()
     {
+        odieDistracting = true;
         Game.game.watcherBeam.Distract(true);
         Game.game.watcher.Distract();
     }
@@ -149,8 +151,9 @@ public class PowerupManager : TabTale.GameView
     {
         Powerup power = activePower;
         activePower = null;
-        if (power.powerType == PowerupConfigData.Type.ODIE && Game.game.watcherBeam.distracted)
+        if (power.powerType == PowerupConfigData.Type.ODIE && odieDistracting)
         {
+            odieDistracting = false;
             Game.game.watcher.EndDistraction();
             Game.game.watcherBeam.Distract(false);
         }

@@ -24,6 +24,7 @@ public class WatcherBeam : GameView
 
     LevelConfigData level;
     float phaseTime;
+    int distractions;
 
     protected override void Awake()
     {
@@ -121,13 +122,15 @@ public class WatcherBeam : GameView
         }
     }
 
-    /// <summary>A distraction (Odie, the friend's dance) stops the beam and holds its timer.</summary>
+    /// <summary>A distraction (Odie, the friend's dance) stops the beam, which waits anew once every
+    /// distraction has ended.</summary>
     public void Distract(bool on)
     {
-        if (on)
+        if (on && distractions == 0)
         {
             Stop();
         }
-        distracted = on;
+        distractions = Mathf.Max(0, distractions + (on ? 1 : -1));
+        distracted = distractions > 0;
     }
 }

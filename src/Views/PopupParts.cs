@@ -1,5 +1,6 @@
 // Parts of the map popups that the popups' own code fills: a yearbook tile, the map tutorial's
-// speech balloon, and the pre-level popup's friends leaderboard and its not-connected part.
+// speech balloon, the pre-level popup's friends leaderboard and its not-connected part, the Facebook
+// prompt and the restoring-purchases notice's closer.
 using System.Linq;
 using TabTale;
 using UnityEngine;
@@ -71,4 +72,65 @@ public class LevelFriendsLeaderboardView : GameView
             playerScore.text = (level != null ? level.score : 0).ToString();
         }
     }
+}
+
+/// <summary>The Facebook prompt ("Prefabs/Popup/Map/PromptPopup"): connect logs in; connect and close play
+/// the out-animation, whose end (PopupAnimEvents) closes it.</summary>
+public class ModalPromptPopup : GameView
+{
+    [Inject] public ISocialNetworkService socialNetworkService { get; set; }
+
+    public void OnClickConnect()
+    {
+        socialNetworkService.Login();
+        OnClickClose();
+    }
+
+    public void OnClickClose() { GetComponent<Animator>().SetTrigger("AnimationOut"); }
+}
+
+/// <summary>On the empty modal the HUDs add while the shop window is open: the shop's close
+/// (OnEmptyModalClose) closes it and reports it closed (FakeEmptyModalClosedSignal).</summary>
+public class EmptyModalCloser : GameView
+{
+    [Inject] public OnEmptyModalClose onEmptyModalClose { get; set; }
+    [Inject] public FakeEmptyModalClosedSignal fakeEmptyModalClosedSignal { get; set; }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        onEmptyModalClose.AddListener(Close);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        onEmptyModalClose.RemoveListener(Close);
+    }
+
+    void Close()
+    {
+        GetComponent<AppModalView>().Close();
+        fakeEmptyModalClosedSignal.Dispatch();
+    }
+}
+
+/// <summary>On the restoring-purchases notice: the restore's answer (RestoringPurchasesCloseModal) closes it.</summary>
+public class RestoringPurchasesCloser : GameView
+{
+    [Inject] public RestoringPurchasesCloseModal restoringPurchasesCloseModal { get; set; }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        restoringPurchasesCloseModal.AddListener(Close);
+    }
+
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        restoringPurchasesCloseModal.RemoveListener(Close);
+    }
+
+    void Close() { GetComponent<AppModalView>().Close(); }
 }

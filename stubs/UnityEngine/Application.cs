@@ -146,7 +146,11 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) { return new Scene { slot = Engine.LoadedScenes[index] }; }
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(int index) { LoadScene(Engine.Scenes[index].Key, LoadSceneMode.Single); }
-        public static void LoadScene(string name, LoadSceneMode mode) { Engine.LoadScene(name, mode == LoadSceneMode.Additive); }
+        public static void LoadScene(string name, LoadSceneMode mode)
+        {
+            if (Engine.SceneIndex(name) < 0) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            Engine.LoadNextFrame(() => Engine.LoadScene(name, mode == LoadSceneMode.Additive));
+        }
         public static AsyncOperation LoadSceneAsync(string name) { return LoadSceneAsync(name, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
         {

@@ -30,6 +30,7 @@ namespace UnityEngine
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
+        static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<string, Object> templates = new Dictionary<string, Object>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static List<GameObject> building;
@@ -42,9 +43,10 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var o in objects) { o.destroyed = true; foreach (var c in o.components) c.destroyed = true; }
-            objects.Clear(); doomed.Clear(); operations.Clear(); templates.Clear(); Log.Clear(); Errors.Clear();
+            objects.Clear(); doomed.Clear(); operations.Clear(); nextFrame.Clear(); templates.Clear(); Log.Clear(); Errors.Clear();
             LoadedScenes.Clear(); ActiveScene = CurrentScene = null; building = null; Frame = null; SceneLoaded = null;
             Time.Reset();
+            Random.InitState(1);
             Input.Reset();
             PlayerPrefs.Reload();
         }
@@ -244,6 +246,7 @@ namespace UnityEngine
         public static void Step(float dt)
         {
             Time.Advance(dt);
+            foreach (var load in nextFrame.ToList()) { nextFrame.Remove(load); load(); }
             foreach (var op in operations.ToList())
                 if (op.Tick()) operations.Remove(op);
             for (var pass = 0; pass < 10; pass++)
@@ -252,6 +255,7 @@ namespace UnityEngine
                 if (fresh.Count == 0) break;
                 foreach (var b in fresh) if (!b.started && b.isActiveAndEnabled) { b.started = true; Call(b, "Start", new object[0]); }
             }
+            Guard(Physics.Triggers);
             foreach (var b in Behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "Update", new object[0]);
             foreach (var b in Behaviours())
             {
@@ -280,6 +284,8 @@ namespace UnityEngine
         }
 
         internal static void Queue(AsyncOperation op) { operations.Add(op); }
+        /// <summary>A scene asked for with SceneManager.LoadScene loads at the start of the next frame, as the engine does.</summary>
+        internal static void LoadNextFrame(Action load) { nextFrame.Add(load); }
 
         static void Guard(Action action)
         {

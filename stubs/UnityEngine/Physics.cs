@@ -1,6 +1,7 @@
 // Stand-in for the engine's physics queries: LayerMask, 2D colliders with Physics2D point casts, and
 // 3D box colliders with Physics.Raycast. Colliders are boxes (or circles) placed by their object's
-// world position and scale; only live, active, enabled colliders are hit. No simulation runs.
+// world position and scale; only live, active, enabled colliders are hit. No simulation runs but the
+// trigger enters of overlapping boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -136,6 +137,7 @@ namespace UnityEngine
 
     public class Collider : Behaviour
     {
+        public bool isTrigger { get; set; }
         internal virtual Bounds Box { get { return new Bounds(); } }
         /// <summary>The world box, empty when the collider is off.</summary>
         public Bounds bounds { get { return isActiveAndEnabled ? Box : new Bounds(); } }
@@ -158,6 +160,25 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
+        static List<(Collider, Collider)> touching = new List<(Collider, Collider)>();
+
+        /// <summary>Each frame: a trigger box and a live box that begin to overlap each get OnTriggerEnter(the other).</summary>
+        internal static void Triggers()
+        {
+            var all = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToList();
+            var now = all.Where(a => a.isTrigger).SelectMany(a => all.Where(b => b != a && Overlap(a.bounds, b.bounds)).Select(b => (a, b))).ToList();
+            foreach (var (a, b) in now.Except(touching).ToList())
+            {
+                foreach (var m in a.GetComponents<MonoBehaviour>()) Engine.Call(m, "OnTriggerEnter", new object[] { b });
+                foreach (var m in b.GetComponents<MonoBehaviour>()) Engine.Call(m, "OnTriggerEnter", new object[] { a });
+            }
+            touching = now;
+        }
+
+        static bool Overlap(Bounds a, Bounds b)
+        {
+            return a.min.x <= b.max.x && b.min.x <= a.max.x && a.min.y <= b.max.y && b.min.y <= a.max.y && a.min.z <= b.max.z && b.min.z <= a.max.z;
+        }
 
         /// <summary>The nearest live collider box the ray meets within the distance.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)

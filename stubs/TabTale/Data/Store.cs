@@ -1,5 +1,6 @@
 // Stand-in for the publisher framework's store: buys items for currency (checked against and taken
-// from CurrencyStateModel, granted into InventoryStateModel) or for real money through billing.
+// from CurrencyStateModel, granted into InventoryStateModel) or for real money through billing, and
+// grants the game elements collected with CollectGameElementsSignal.
 using System;
 using System.Linq;
 using RSG;
@@ -135,6 +136,35 @@ namespace TabTale
             var promise = new Promise<BuyItemResult>();
             promise.Resolve(new BuyItemResult(code, item));
             return promise;
+        }
+    }
+
+    /// <summary>Grants the collected game elements: currencies to CurrencyStateModel, items to
+    /// InventoryStateModel, each with its value.</summary>
+    public class CollectGameElementsCommand : GameCommand
+    {
+        [Inject]
+        public System.Collections.Generic.List<GameElementData> elements { get; set; }
+
+        [Inject]
+        public CurrencyStateModel currencyStateModel { get; set; }
+
+        [Inject]
+        public InventoryStateModel inventoryStateModel { get; set; }
+
+        public override void Execute()
+        {
+            foreach (var element in elements)
+            {
+                if (element.type == GameElementType.Currency)
+                {
+                    currencyStateModel.IncreaseCurrency(element);
+                }
+                else
+                {
+                    inventoryStateModel.IncreaseQuantity(element.key, element.value);
+                }
+            }
         }
     }
 }

@@ -1,0 +1,164 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using strange.extensions.signal.impl;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 6: the pre-level booster at a level's start and the level UI's animation events.</summary>
+public class BoosterTests : Play
+{
+    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
+
+    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
+
+    static int Coins { get { return Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT); } }
+
+    static int Boosters { get { return Get<InventoryStateModel>().GetQuantity("SummonTom"); } }
+
+    int briefings;
+
+    /// <summary>A player who chose Tom (kept in the save) with these coins starts the level; when the
+    /// objective's slide-in ends the booster is offered.</summary>
+    ModalPopupPrelevelBooster Offered(int coins, string level = "5")
+    {
+        Directory.CreateDirectory(SaveFolder);
+        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":1}");
+        StartLevel(level);
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, coins);
+        Get<BriefingFinished>().AddListener(() => briefings++);
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5");
+        return Find("PrelevelBooster(Clone)").GetComponent<ModalPopupPrelevelBooster>();
+    }
+
+    /// <summary>The screen ended: the analytics sent, the briefing over, and the out-animation's end closes it.</summary>
+    void Ended(string received)
+    {
+        Assert.Equal(1, briefings);
+        Assert.True(Logged("Analytics event boosterScreen") && Logged(received));
+        Run("send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished");
+        Assert.Null(Find("PrelevelBooster(Clone)"));
+        Assert.Equal(Game.State.PLAYING, Game.game.state);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheBoosterBoughtWithCoinsIsAddedAndTheLevelGoesOn()
+    {
+        var booster = Offered(500);
+        Assert.Equal("500", booster.coinBoxAmount.text);
+        Assert.Equal("150", booster.coinButtonPriceAmount.text);
+        Assert.Equal("6", booster.Counter.text);
+        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
+        Assert.Equal(350, Coins);
+        Assert.Equal(1, Boosters);
+        Ended("boosterReceivedCoin: 1");
+    }
+
+    [Fact]
+    public void WithoutEnoughCoinsTheStoreIsAskedForCoinsAndTheCountdownGoesOn()
+    {
+        var booster = Offered(100);
+        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
+        Assert.True(Logged("Billing: purchase of coins.stack answered Failed"));
+        Assert.Equal(100, Coins);
+        Assert.Equal(0, Boosters);
+        Assert.Equal(0, briefings);
+        Run("wait 2.2");
+        Assert.Equal("3", booster.Counter.text);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AWatchedVideoAddsTheBooster()
+    {
+        Offered(0);
+        Run("send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.2");
+        Assert.Equal(1, Boosters);
+        Assert.True(Logged("Analytics event rvWatched"));
+        Ended("boosterReceivedRV: 1");
+        Get<RequestRewardedAdsSignal>().Dispatch(new GameElementData(GameElementType.Item, "Revive", 1));
+        Run("wait 0.2");
+        Assert.Equal(1, briefings);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheCountdownEndsTheScreenWithoutTheBoosterAndABackgroundTapShortensIt()
+    {
+        var booster = Offered(500);
+        Run("send PrelevelBooster(Clone) OnClickBackground", "wait 4");
+        Assert.Equal(0, briefings);
+        Assert.Equal("1", booster.Counter.text);
+        Run("wait 1");
+        Assert.Equal(0, Boosters);
+        Assert.Equal(500, Coins);
+        Ended("boosterReceived: 0");
+    }
+
+    [Fact]
+    public void EachLevelUIAnimationEventSendsItsOwnSignalToItsListeners()
+    {
+        var booster = Offered(0, "6");
+        var events = Find("LevelUI").GetComponent<LevelUIAnimEvents>();
+        var fired = new List<string>();
+        foreach (var p in typeof(LevelUIAnimEvents).GetProperties().Where(p => p.PropertyType.BaseType == typeof(Signal)))
+            ((Signal)p.GetValue(events)).AddListener(() => fired.Add(p.Name));
+        bool? notified = null;
+        Get<BoosterNotificationAnimStarted>().AddListener(b => notified = b);
+        booster.WatchVideo.interactable = false;
+        var methods = typeof(LevelUIAnimEvents).GetMethods().Where(m => m.Name.StartsWith("AnimEvent") && m.Name != "AnimEventObjectiveMsgSlideInFinished").ToList();
+        foreach (var m in methods) Run("send LevelUI " + m.Name);
+        Assert.Equal(17, methods.Count);
+        Assert.Equal(methods.Count, fired.Count);
+        Assert.Equal(methods.Count, fired.Distinct().Count());
+        Assert.True(booster.WatchVideo.interactable);
+        Assert.Equal(Game.State.PLAYING, Game.game.state);
+        Assert.All(Game.game.patrons, p => Assert.False(p.EmoticonIcon.gameObject.activeSelf));
+        Run("wait 0.5");
+        Assert.False(notified);
+        Assert.Null(Find("PrelevelBooster(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ABoughtCoinStackPaysForTheBooster()
+    {
+        var booster = Offered(100);
+        BillingService.TestPurchasesSucceed = true;
+        try { Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins"); }
+        finally { BillingService.TestPurchasesSucceed = false; }
+        Assert.Equal(450, Coins);
+        Assert.Equal("450", booster.coinBoxAmount.text);
+        Assert.Equal(1, Boosters);
+        Ended("boosterReceivedCoin: 1");
+    }
+
+    [Fact]
+    public void OfflineBuyAndWatchDoNothingAndCloseEndsTheScreenWithoutTheBooster()
+    {
+        var booster = Offered(500);
+        Application.internetReachability = NetworkReachability.NotReachable;
+        try { Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 1.2"); }
+        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        Assert.Equal(2, Count("No internet connection"));
+        Assert.Equal("4", booster.Counter.text);
+        Run("send PrelevelBooster(Clone) OnClickClose");
+        Assert.Equal(500, Coins);
+        Assert.Equal(0, Boosters);
+        Ended("boosterReceived: 0");
+    }
+
+    [Fact]
+    public void APlayerWhoChoseNoHeroIsNotOfferedTheBoosterAndTheBriefingEndsByItself()
+    {
+        StartLevel("5");
+        Get<BriefingFinished>().AddListener(() => briefings++);
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 1");
+        Assert.Null(Find("PrelevelBooster(Clone)"));
+        Assert.Equal(0, briefings);
+        Run("wait 1.2");
+        Assert.Equal(1, briefings);
+    }
+}

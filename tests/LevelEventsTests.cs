@@ -1,0 +1,435 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using TabTale;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 8: the watcher's beam and being caught, revive, power-ups, Odie, the friend,
+/// intervention and the tutorial level, played through the real Game and GameUI scenes.</summary>
+public class LevelEventsTests : Play
+{
+    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
+    static Game G { get { return Game.game; } }
+    static WatcherBeam Beam { get { return G.watcherBeam; } }
+    static PowerupManager Powers { get { return G.powerupManager; } }
+
+    /// <summary>A touch on a seat (the camera maps 72 pixels to a unit around the screen's centre).</summary>
+    static string Press(Component c)
+    {
+        var p = c.transform.position;
+        return string.Format(CultureInfo.InvariantCulture, "press {0} {1}", 640 + 72 * p.x, 360 + 72 * p.y);
+    }
+
+    static Seat Seat(string name) { return UnityEngine.Object.FindObjectsOfType<Seat>().First(s => s.name == name); }
+
+    /// <summary>Starts the level (with a fixed random sequence) and plays its briefing's clip events.</summary>
+    void Playing(string id)
+    {
+        UnityEngine.Random.InitState(8);
+        StartLevel(id);
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
+    }
+
+    /// <summary>Plays on in tenths of a second until the condition holds (or fails after the time).</summary>
+    void Until(Func<bool> done, float seconds = 20f)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.1f)
+        {
+            Run("wait 0.1");
+        }
+        Assert.True(done());
+    }
+
+    /// <summary>The player holds a client's seat: the hero walks there and cuts until the beam catches him.</summary>
+    void CaughtCutting()
+    {
+        Playing("2");
+        Run(Press(Seat("Seat1")));
+        Until(() => G.state == Game.State.REVIVING);
+        Run("release");
+    }
+
+    [Fact]
+    public void TheBeamWarnsWatchesAndCatchesTheHeroCuttingAwayFromHisSeatOnce()
+    {
+        Playing("2");
+        int caught = 0;
+        var reasons = new List<ModalPopupRevive.ReasonForRevive>();
+        Get<Caught>().AddListener(() => caught++);
+        Get<ReviveStart>().AddListener((reason, time, coins) => reasons.Add(reason));
+        Animator watcher = G.watcher.animator;
+        Until(() => Beam.phase == WatcherBeam.Phase.WARNING);
+        Assert.True(watcher.GetBool("warn") && !watcher.GetBool("watch"));
+        Until(() => Beam.phase == WatcherBeam.Phase.WATCHING);
+        Run("wait 1");
+        Assert.True(watcher.GetBool("watch") && Beam.beam.activeSelf);
+        Assert.Equal(0, caught);
+        Until(() => Beam.phase == WatcherBeam.Phase.IDLE);
+        Assert.True(watcher.GetBool("stop watching") && !Beam.beam.activeSelf);
+        Run(Press(Seat("Seat1")));
+        Until(() => caught > 0);
+        Run("wait 0.5");
+        Assert.Equal(1, caught);
+        Assert.Equal(new[] { ModalPopupRevive.ReasonForRevive.CAUGHT }, reasons);
+        Assert.Equal(Game.CaughtBy.SECURITY, G.coughtBy);
+        Assert.Equal(Game.State.REVIVING, G.state);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.NotNull(Find("ReviveScreen(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void AnAngryClientAlertsTheWatcherAndTheBeamComesSooner()
+    {
+        Playing("5");
+        float start = Time.time, alertedAt = -1f;
+        Get<AlertWatcher>().AddListener(p => alertedAt = Time.time);
+        Run(Press(Seat("Seat1")));
+        Until(() => alertedAt > 0f);
+        Assert.True(Beam.Timer >= Beam.BeamAppearTime - Beam.config.alertedAppearTime);
+        Assert.Same(G.patrons[0], Beam.lastTargetedPatron);
+        Until(() => Beam.phase == WatcherBeam.Phase.WARNING);
+        Assert.InRange(Time.time - alertedAt, Beam.config.alertedAppearTime - 0.2f, Beam.config.alertedAppearTime + 0.2f);
+        Assert.True(Time.time - start < Beam.BeamAppearTime - 1f);
+    }
+
+    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
+
+    [Fact]
+    public void ARevivePaidWithCoinsPutsTheHeroBackOnHisSeatAndPlayGoesOn()
+    {
+        CaughtCutting();
+        int revived = 0;
+        Get<ReviveSuccess>().AddListener(t => revived++);
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 150);
+        Assert.Equal("100", Find("ReviveScreen(Clone)").GetComponent<ModalPopupRevive>().price.text);
+        Run("send ReviveScreen(Clone) OnClickReviveForCoins", "wait 0.5");
+        Assert.Equal(1, revived);
+        Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("Revive"));
+        Assert.Equal(50, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Null(Find("ReviveScreen(Clone)"));
+        Assert.Equal(1, G.numberOfRevivesUsed);
+        Assert.True(G.hero.isSafe());
+        float left = G.levelTimeLeft;
+        Run("wait 1");
+        Assert.Equal(Game.State.PLAYING, G.state);
+        Assert.InRange(left - G.levelTimeLeft, 0.9f, 1.1f);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void ARevivePaidWithAVideoIsTheLastTheNextCatchFailsTheLevel()
+    {
+        CaughtCutting();
+        Game.LevelEndCause? failed = null;
+        Get<LevelFailed>().AddListener(c => failed = c);
+        Run("send ReviveScreen(Clone) OnClickReviveForVideo", "wait 0.2");
+        Assert.True(Logged("Ads: rewarded video watched"));
+        Assert.True(G.RVWatchedForRevive && G.hero.isSafe());
+        Run(Press(Seat("Seat1")));
+        Until(() => failed != null);
+        Assert.Equal(Game.LevelEndCause.FAIL_CAUGHT, failed);
+        Assert.Null(Find("ReviveScreen(Clone)"));
+        Assert.True(Logged("rvRevive: \"True\", revive: 1"));
+    }
+
+    [Fact]
+    public void ADeclinedReviveFailsTheLevelAsCaught()
+    {
+        CaughtCutting();
+        ModalPopupRevive.ReasonForRevive? declined = null;
+        Game.LevelEndCause? failed = null;
+        Get<ReviveFailed>().AddListener(r => declined = r);
+        Get<LevelFailed>().AddListener(c => failed = c);
+        Run("send ReviveScreen(Clone) OnClickDecline", "wait 2.5");
+        Assert.Equal(ModalPopupRevive.ReasonForRevive.CAUGHT, declined);
+        Assert.Equal(Game.LevelEndCause.FAIL_CAUGHT, failed);
+        Assert.Equal(HeroData.State.FAILED, G.hero.data.state);
+        Assert.True(G.watcher.animator.GetBool("caught"));
+        Assert.True(Logged("terminationReason: \"FAIL_CAUGHT\""));
+        Assert.NotNull(Find("EndScreen(Clone)"));
+    }
+
+    [Fact]
+    public void TheReviveCountdownRunsInRealTimeAndDeclinesWhenItEnds()
+    {
+        CaughtCutting();
+        Game.LevelEndCause? failed = null;
+        Get<LevelFailed>().AddListener(c => failed = c);
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 99);
+        Run("send ReviveScreen(Clone) OnClickReviveForCoins", "wait 4");
+        Assert.Equal(99, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal("1", Find("ReviveScreen(Clone)").GetComponent<ModalPopupRevive>().counter.text);
+        Assert.Null(failed);
+        Run("wait 1.2");
+        Assert.Equal(Game.LevelEndCause.FAIL_CAUGHT, failed);
+    }
+
+    int blinks, finished;
+
+    /// <summary>Puts the power-up on a seat at play's start (the beam is seconds away); the player holds
+    /// its seat until the hero picks it up, then lets go and the hero goes back to his seat.</summary>
+    Powerup PickedUp(string level, string id)
+    {
+        Playing(level);
+        Get<PowerUpBlink>().AddListener(p => blinks++);
+        Get<PowerUpFinished>().AddListener(p => finished++);
+        Powerup power = Powers.Spawn(Get<PowerupConfigModel>().GetConfig(id));
+        Run(Press(power.seat));
+        Until(() => Powers.activePower == power, 3f);
+        return power;
+    }
+
+    /// <summary>Plays until the active power-up has blinked once and run out.</summary>
+    void RunsOut()
+    {
+        Until(() => finished == 1, 8f);
+        Assert.Equal(1, blinks);
+        Assert.Null(Powers.activePower);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void InvisibilityPickedUpOnASeatHidesTheHeroFromTheBeamUntilItRunsOut()
+    {
+        Playing("2");
+        int caught = 0;
+        Get<Caught>().AddListener(() => caught++);
+        Get<PowerUpBlink>().AddListener(p => blinks++);
+        Get<PowerUpFinished>().AddListener(p => finished++);
+        Until(() => G.invisibilitySpawn == 2, 25f);
+        Powerup power = Powers.powers.Single();
+        Run(Press(power.seat));
+        Until(() => Powers.activePower == power, 2f);
+        Assert.Equal(1, G.invisibilityUsed);
+        Assert.True(G.hero.PowerupInvisibilityDefaultAnimator.transform.position.z > -1000f);
+        Until(() => Beam.phase == WatcherBeam.Phase.WATCHING);
+        Run("wait 1");
+        Assert.False(G.hero.isSafe());
+        Assert.Equal(0, caught);
+        RunsOut();
+    }
+
+    [Fact]
+    public void LasagnaDoublesTheCuttingSpeedUntilItRunsOut()
+    {
+        PickedUp("2", "Lasagna");
+        Run("release");
+        Assert.Equal(2f, G.hero.feedingSpeedupFactor());
+        Assert.True(G.hero.superFX.gameObject.activeSelf);
+        RunsOut();
+        Assert.Equal(1f, G.hero.feedingSpeedupFactor());
+        Assert.False(G.hero.superFX.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void PookieKeepsAFedClientCalmUntilItRunsOut()
+    {
+        PickedUp("5", "Pookie");
+        int alerts = 0;
+        Get<AlertWatcher>().AddListener(p => alerts++);
+        Run("release", Press(Seat("Seat1")));
+        Patron jock = G.patrons[0];
+        Until(() => jock.data.succesiveFeedsCount >= 2 || jock.blocking, 5f);
+        Assert.Equal(PatronConfigData.Mood.CALM, jock.data.mood);
+        Assert.True(G.hero.cuteFX.gameObject.activeSelf);
+        Run("release");
+        RunsOut();
+        Assert.Equal(0, alerts);
+        Assert.False(G.hero.cuteFX.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TimeFreezeStopsTheClockUntilItRunsOut()
+    {
+        PickedUp("2", "Timefreeze");
+        Run("release");
+        float left = G.levelTimeLeft;
+        Run("wait 2");
+        Assert.Equal(left, G.levelTimeLeft);
+        RunsOut();
+        Run("wait 1");
+        Assert.InRange(left - G.levelTimeLeft, 0.8f, 1.1f);
+    }
+
+    [Fact]
+    public void OdieRunsInAndDistractsTheWatcherUntilItRunsOut()
+    {
+        int arrived = 0;
+        PickedUp("2", "Odie");
+        Get<OdieArrived>().AddListener(() => arrived++);
+        Run("release");
+        Until(() => arrived == 1, 2f);
+        Assert.True(Beam.distracted && G.watcher.animator.GetBool("distract"));
+        float timer = Beam.Timer;
+        Run("wait 2");
+        Assert.Equal(timer, Beam.Timer);
+        RunsOut();
+        Assert.True(!Beam.distracted && G.watcher.animator.GetBool("end distraction"));
+        Run("wait 2");
+        Assert.True(Beam.Timer > timer);
+        Assert.Equal(20f, UnityEngine.Object.FindObjectOfType<Dog>().transform.position.x);
+    }
+
+    [Fact]
+    public void AMysteryBoxAndACoinOnSeatsArePickedUpAndCounted()
+    {
+        Playing("2");
+        Run(Press(Seat("Seat3")));
+        Until(() => Seat("Seat3").pickup == null, 3f);
+        Assert.Equal(1, G.mysteryBoxesCollectedInLevel);
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("MysteryBox"));
+        Run(Press(Seat("Seat4")));
+        Until(() => Seat("Seat4").pickup == null, 3f);
+        Assert.Equal(1, G.hardCurrencyCollectedInLevel);
+        Assert.Null(Find("Coin"));
+    }
+
+    int runs, dances, ended;
+
+    /// <summary>A player who chose Tom (kept in the save) gets the booster offered at the level's start,
+    /// watches a video for it and plays.</summary>
+    void PlayingWithTheBooster()
+    {
+        Directory.CreateDirectory(SaveFolder);
+        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":1}");
+        StartLevel("5");
+        Get<TomRunStarted>().AddListener(() => runs++);
+        Get<TomDanceStarted>().AddListener(() => dances++);
+        Get<TomDanceEnded>().AddListener(() => ended++);
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.5",
+            "send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1");
+    }
+
+    [Fact]
+    public void TheFriendSummonedWithTheBoughtBoosterDancesToDistractTheWatcherThenLeaves()
+    {
+        PlayingWithTheBooster();
+        Assert.Equal(Game.State.PLAYING, G.state);
+        var friend = UnityEngine.Object.FindObjectOfType<DistractingFriend>();
+        Assert.True(friend.tammyVisuals.gameObject.activeSelf && !friend.tomVisuals.gameObject.activeSelf);
+        Run("send Game OnClickSummonFriend");
+        Assert.Equal(1, runs);
+        Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Until(() => dances == 1, 2f);
+        Assert.True(Beam.distracted && G.watcher.animator.GetBool("dance start") && friend.tammyAnimator.GetBool("slide_stop"));
+        Run("send Game OnClickSummonFriend", "wait 4");
+        Assert.Equal(1, runs);
+        Assert.Equal(0, ended);
+        Until(() => ended == 1, 2f);
+        Assert.True(!Beam.distracted && G.watcher.animator.GetBool("dance end"));
+        Run("wait 2");
+        Assert.Equal(10f, friend.transform.position.x);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheTutorialLevelShowsItsStepsAndHoldsPlayAtTheStepThatWaitsForATap()
+    {
+        var started = new List<TutorialLevel.TutorialStep>();
+        var done = new List<TutorialLevel.TutorialStep>();
+        StartLevel("1");
+        Get<TutorialStepStarted>().AddListener(s => started.Add(s));
+        Get<TutorialStepFinished>().AddListener(s => done.Add(s));
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
+        TutorialLevel tutorial = G.tutorial;
+        Assert.Equal("Hold to cut!", tutorial.stepText.text);
+        Run(Press(Seat("Seat1")));
+        Until(() => started.Count == 4, 10f);
+        Assert.Equal(new[] { TutorialLevel.TutorialStep.MAIN_STEP_1, TutorialLevel.TutorialStep.MAIN_STEP_2, TutorialLevel.TutorialStep.MAIN_STEP_3, TutorialLevel.TutorialStep.MAIN_STEP_4 }, started);
+        Assert.Equal(started.Take(3), done);
+        Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_4], tutorial.stepText.text);
+        Assert.True(tutorial.isWaiting && tutorial.panel.activeSelf);
+        float left = G.levelTimeLeft, timer = Beam.Timer;
+        Run("release", "wait 2");
+        Assert.Equal(left, G.levelTimeLeft);
+        Assert.Equal(timer, Beam.Timer);
+        Run("send Tutorial OnClickContinue", "wait 1");
+        Assert.Equal(started, done);
+        Assert.False(tutorial.isWaiting || tutorial.panel.activeSelf);
+        Assert.True(G.levelTimeLeft < left);
+        Assert.Equal(4, Count("Analytics event tutorialStepCompleted"));
+    }
+
+    [Fact]
+    public void AnInterventionPointHelpsAPlayerBehindTimeAndReachesTheAnalytics()
+    {
+        Playing("4");
+        float beamTimer = 0f, spawnInterval = 0f;
+        while (G.interventionOne == "NONE" && G.levelTimeLeft > 25f)
+        {
+            beamTimer = Beam.Timer;
+            spawnInterval = Powers.PowerupSpawnInterval;
+            Run("wait 0.1");
+        }
+        Assert.Equal(30f, G.levelTotalTime - G.levelTimeLeft, 0);
+        if (G.interventionOne == "HELP_WATCHER_WARNING_TIMER")
+        {
+            Assert.Equal(beamTimer + 0.1f - 0.5f * Beam.BeamAppearTime, Beam.Timer, 1);
+        }
+        else
+        {
+            Assert.Equal("HELP_SPAWN_POWERUP_TIMER", G.interventionOne);
+            Assert.Equal(spawnInterval - 0.5f * Powers.LastPowerupSpawnInterval, Powers.PowerupSpawnInterval, 1);
+        }
+        Run("send Game OnClickPause", "send PausePanel(Clone) OnClickQuit");
+        Assert.True(Logged("interventionOne: \"" + G.interventionOne + "\""));
+    }
+
+    [Fact]
+    public void OdieArrivingDuringTheFriendsDanceKeepsTheWatcherDistractedUntilBothEnd()
+    {
+        PlayingWithTheBooster();
+        Get<PowerUpFinished>().AddListener(p => finished++);
+        Run("send Game OnClickSummonFriend");
+        Until(() => dances == 1, 2f);
+        Powerup odie = Powers.Spawn(Get<PowerupConfigModel>().GetConfig("Odie"));
+        Run(Press(odie.seat));
+        Until(() => G.watcher.animator.GetBool("distract"), 3f);
+        Run("release");
+        Until(() => ended == 1, 5f);
+        Assert.True(Beam.distracted && !G.watcher.animator.GetBool("end distraction"));
+        Until(() => finished == 1, 5f);
+        Assert.True(!Beam.distracted && G.watcher.animator.GetBool("end distraction"));
+    }
+
+    [Fact]
+    public void ADisruptingInterventionHurriesTheBeamOrDelaysPowerUpsForAPlayerAheadOfTime()
+    {
+        Playing("4");
+        float beamTimer = 0f, spawnInterval = 0f;
+        while (G.interventionOne == "NONE" && G.levelTimeLeft > 25f)
+        {
+            beamTimer = Beam.Timer;
+            spawnInterval = Powers.PowerupSpawnInterval;
+            bool quiet = Beam.phase == WatcherBeam.Phase.IDLE && Beam.Timer < Beam.BeamAppearTime - 2f;
+            Run(quiet ? Press(Seat("Seat2")) : "release", "wait 0.1");
+        }
+        Assert.True(G.mealsEaten > 0);
+        if (G.interventionOne == "DISRUPT_WATCHER_WARNING_TIMER")
+        {
+            Assert.Equal(beamTimer + 0.1f + 0.2f * Beam.BeamAppearTime, Beam.Timer, 1);
+        }
+        else
+        {
+            Assert.Equal("DISRUPT_SPAWN_POWERUP_TIMER", G.interventionOne);
+            Assert.Equal(spawnInterval + 0.2f * Powers.LastPowerupSpawnInterval, Powers.PowerupSpawnInterval, 1);
+        }
+    }
+
+    [Fact]
+    public void RunningOutOfTimeOffersAReviveThatAddsTime()
+    {
+        Playing("2");
+        ModalPopupRevive.ReasonForRevive? reason = null;
+        Get<ReviveStart>().AddListener((r, t, coins) => reason = r);
+        Until(() => G.state == Game.State.REVIVING, 75f);
+        Assert.Equal(ModalPopupRevive.ReasonForRevive.TIME_OUT, reason);
+        Run("send ReviveScreen(Clone) OnClickReviveForVideo", "wait 0.2");
+        Assert.Equal(Game.State.PLAYING, G.state);
+        Assert.InRange(G.levelTimeLeft, 9.5f, 10f);
+    }
+}
