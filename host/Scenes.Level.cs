@@ -90,7 +90,12 @@ public static partial class Scenes
     {
 
         foreach (var hero in new[] { "Hero_Male", "Hero_Female" })
-            LevelPrefab("Prefabs/" + hero, () => { var go = LevelGo(hero); go.AddComponent<PolyNavAgent>(); var h = go.AddComponent<Hero>(); h.eatingAnimationClip = new AnimationClip { length = 0.5f };
+            LevelPrefab("Prefabs/" + hero, () => { var go = LevelGo(hero); go.layer = LayerMask.NameToLayer("Hero"); go.AddComponent<PolyNavAgent>(); var h = go.AddComponent<Hero>(); h.eatingAnimationClip = new AnimationClip { length = 0.5f };
+                // The hero's states; sitting idle picks one of its variations (PickRandom on the Idle state).
+                h.defaultHeroAnimator = LevelAdd<Animator>("defaultHeroAnimator", go.transform);
+                h.defaultHeroAnimator.runtimeAnimatorController = new RuntimeAnimatorController { transitions = { ["sit"] = "Idle", ["walk"] = "Walking", ["beg"] = "Cutting", ["stand"] = "Standing" }, tags = { ["Idle"] = "Idle" },
+                    behaviours = { ["Idle"] = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<PickRandom>() } } };
+                ((PickRandom)h.defaultHeroAnimator.runtimeAnimatorController.behaviours["Idle"][0]).numberOfVariations = 3;
                 h.costumes.Add(new Costume { PowerupType = PowerupConfigData.Type.INVISIBILITY, animator = h.PowerupInvisibilityDefaultAnimator = LevelAdd<Animator>("PowerupInvisibilityDefaultAnimator", go.transform),
                     additionalAnimator = h.PowerupInvisibilityCuttingAnimator = LevelAdd<Animator>("PowerupInvisibilityCuttingAnimator", go.transform) }); return go; });
         foreach (var p in new[] { "PatronStudent", "PatronNerd", "PatronJock", "PatronBaby", "PatronWizard", "PatronSleeper", "PatronAlien" })

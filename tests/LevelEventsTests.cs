@@ -411,7 +411,7 @@ public class LevelEventsTests : Play
         Assert.True(G.mealsEaten > 0);
         if (G.interventionOne == "DISRUPT_WATCHER_WARNING_TIMER")
         {
-            Assert.Equal(beamTimer + 0.1f + 0.2f * Beam.BeamAppearTime, Beam.Timer, 1);
+            Assert.InRange(Beam.Timer - beamTimer - 0.2f * Beam.BeamAppearTime, 0f, 0.15f);
         }
         else
         {

@@ -54,13 +54,14 @@ public class LevelTests : Play
         Playing("2");
         Run("press 856 504", "wait 0.5");
         Assert.Equal(HeroData.State.WALKING, G.hero.data.state);
-        Assert.True(G.hero.defaultHeroAnimator.GetBool("walk"));
+        Assert.True(G.hero.defaultHeroAnimator.GetCurrentAnimatorStateInfo(0).IsName("Walking"));
         Run("wait 1.5");
         Assert.Equal(HeroData.State.CUTTING, G.hero.data.state);
         Assert.Equal("Seat2", G.hero.data.seat.name);
         Run("release", "wait 2");
         Assert.Equal(HeroData.State.SITTING, G.hero.data.state);
         Assert.Equal(G.startSeat.sittingSpot.position, G.hero.transform.position);
+        Assert.InRange(G.hero.defaultHeroAnimator.GetInteger("next_idle_state_index"), 1, 3);
         Assert.Empty(Engine.Errors);
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for the engine's animation system (Animator, AnimatorStateInfo, AnimatorClipInfo,
 // RuntimeAnimatorController, AnimatorOverrideController, AnimationClip, StateMachineBehaviour):
 // an Animator keeps its parameters and its current state; clips do not run. A trigger that the
-// controller's table leads to a state (as the host lays it out) moves the animator into it.
+// controller's table leads to a state (as the host lays it out) moves the animator into it, and the
+// state's behaviours are told it was entered.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -21,6 +22,8 @@ namespace UnityEngine
         public virtual Dictionary<string, string> transitions { get; set; } = new Dictionary<string, string>();
         /// <summary>State name to its tag.</summary>
         public virtual Dictionary<string, string> tags { get; set; } = new Dictionary<string, string>();
+        /// <summary>State name to the behaviours told when the animator enters it.</summary>
+        public virtual Dictionary<string, StateMachineBehaviour[]> behaviours { get; set; } = new Dictionary<string, StateMachineBehaviour[]>();
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -35,6 +38,7 @@ namespace UnityEngine
         public override string defaultState { get { return runtimeAnimatorController?.defaultState; } }
         public override Dictionary<string, string> transitions { get { return runtimeAnimatorController?.transitions ?? new Dictionary<string, string>(); } }
         public override Dictionary<string, string> tags { get { return runtimeAnimatorController?.tags ?? new Dictionary<string, string>(); } }
+        public override Dictionary<string, StateMachineBehaviour[]> behaviours { get { return runtimeAnimatorController?.behaviours ?? new Dictionary<string, StateMachineBehaviour[]>(); } }
     }
 
     public struct AnimatorStateInfo
@@ -106,6 +110,8 @@ namespace UnityEngine
         {
             state = stateName ?? "";
             enteredAt = Time.time;
+            if (controller != null && controller.behaviours.TryGetValue(state, out var entered))
+                foreach (var b in entered) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
         }
 
         AnimationClip Clip { get { return controller?.animationClips.FirstOrDefault(c => c != null && c.name == state); } }
