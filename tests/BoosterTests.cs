@@ -150,10 +150,14 @@ public class BoosterTests : Play
         Ended("boosterReceived: 0");
     }
 
-    [Fact]
-    public void APlayerWhoChoseNoHeroIsNotOfferedTheBoosterAndTheBriefingEndsByItself()
+    [Theory]
+    [InlineData(0, "5")]
+    [InlineData(1, "2")]
+    public void NoHeroOrALevelBeforeTheSummonTutorialGetsNoBoosterAndTheBriefingEndsByItself(int hero, string level)
     {
-        StartLevel("5");
+        Directory.CreateDirectory(SaveFolder);
+        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":" + hero + "}");
+        StartLevel(level);
         Get<BriefingFinished>().AddListener(() => briefings++);
         Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 1");
         Assert.Null(Find("PrelevelBooster(Clone)"));
