@@ -344,7 +344,7 @@ public class LevelEventsTests : Play
         Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_4], tutorial.stepText.text);
         Assert.True(tutorial.isWaiting && tutorial.panel.activeSelf);
         float left = G.levelTimeLeft, timer = Beam.Timer;
-        Run("release", "wait 2");
+        Run("release", "wait 2", "send Game OnClickPause", "wait 0.5", "send PausePanel(Clone) OnClickResume", "wait 1");
         Assert.Equal(left, G.levelTimeLeft);
         Assert.Equal(timer, Beam.Timer);
         Run("send Tutorial OnClickContinue", "wait 1");

@@ -448,7 +448,7 @@ public class Game : GameView
         if (state == State.PLAYING || state == State.PAUSED)
         {
             state = paused ? State.PAUSED : State.PLAYING;
-            Time.timeScale = paused ? 0f : 1f;
+            Time.timeScale = paused || tutorial.isWaiting ? 0f : 1f;
         }
     }
 
