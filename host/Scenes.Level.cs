@@ -40,18 +40,23 @@ public static partial class Scenes
     static partial void GameScene()
     {
         {
+            // The room lies above the floor line (a seat's depth grows with its height), the watcher at its front.
+            var up = new Vector3(0, 7, 0);
             var cam = LevelGo("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
+            cam.transform.position = up;
             var nav = LevelGo("PolyNav");
+            nav.transform.position = up;
             nav.AddComponent<PolyNav2D>();
             nav.AddComponent<BoxCollider2D>().size = new Vector2(30, 30);
-            var start = LevelSeat("StartSeat", new Vector3(0, -3, 0));
-            LevelSeat("Seat1", new Vector3(-3, 2, 0));
-            LevelSeat("Seat2", new Vector3(3, 2, 0));
-            LevelAdd<Pickup>("MysteryBox", LevelSeat("Seat3", new Vector3(0, 3, 0)).transform).pickupType = "mystery";
-            LevelAdd<Pickup>("Coin", LevelSeat("Seat4", new Vector3(3, -1, 0)).transform).pickupType = "currency";
+            var start = LevelSeat("StartSeat", up + new Vector3(0, -3, 0));
+            LevelSeat("Seat1", up + new Vector3(-3, 2, 0));
+            LevelSeat("Seat2", up + new Vector3(3, 2, 0));
+            LevelAdd<Pickup>("MysteryBox", LevelSeat("Seat3", up + new Vector3(0, 3, 0)).transform).pickupType = "mystery";
+            LevelAdd<Pickup>("Coin", LevelSeat("Seat4", up + new Vector3(3, -1, 0)).transform).pickupType = "currency";
             LevelGo("PatronEmoticonStateHolder");
             var watcher = LevelAdd<Watcher>("Watcher");
+            watcher.transform.position = new Vector3(0, 12.5f, 0);
             watcher.animator = LevelAdd<Animator>("WatcherAnimator", LevelGo("WatcherBody", watcher.transform).transform);
             var beam = LevelAdd<WatcherBeam>("WatcherBeam");
             beam.watcher = watcher;

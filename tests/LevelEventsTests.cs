@@ -19,8 +19,8 @@ public class LevelEventsTests : Play
     /// <summary>A touch on a seat (the camera maps 72 pixels to a unit around the screen's centre).</summary>
     static string Press(Component c)
     {
-        var p = c.transform.position;
-        return string.Format(CultureInfo.InvariantCulture, "press {0} {1}", 640 + 72 * p.x, 360 + 72 * p.y);
+        var p = Camera.main.WorldToScreenPoint(c.transform.position);
+        return string.Format(CultureInfo.InvariantCulture, "press {0} {1}", p.x, p.y);
     }
 
     static Seat Seat(string name) { return UnityEngine.Object.FindObjectsOfType<Seat>().First(s => s.name == name); }
@@ -211,6 +211,7 @@ public class LevelEventsTests : Play
         Assert.False(G.hero.isSafe());
         Assert.Equal(0, caught);
         RunsOut();
+        Assert.True(G.hero.PowerupInvisibilityDefaultAnimator.transform.position.z < -1000f);
     }
 
     [Fact]
