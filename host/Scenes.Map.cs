@@ -153,7 +153,7 @@ public static partial class Scenes
         var go = new GameObject("Hill" + hill);
         go.AddComponent<RectTransform>();
         var element = go.AddComponent<MapPrefabElement>();
-        element.height = 2300;
+        element.height = hill % 2 == 1 ? 2000 : 2547; // a door's two hills fill MapUI's map height of 4547
         element.levels = new List<LevelStation>();
         int first = (hill - 1) * 10 + 1;
         for (int s = 0; s < 10; s++)

@@ -73,6 +73,14 @@ public class MapTests : Play
         Assert.NotNull(Any("GraduatingCapBox(Clone)"));
         Assert.Equal("graduationLevelSprite", Station(19).image.sprite.name);
         Assert.False(Logged("no prefab"));
+        // Scrolled to the top, the door's first hill turns off; back down it turns on.
+        var map = Object.FindObjectOfType<MapUI>();
+        map.mapRect.localPosition = new Vector3(0, -2450, 0);
+        Run("wait 0.1");
+        Assert.False(Any("Hill1(Clone)").activeSelf);
+        map.mapRect.localPosition = Vector3.zero;
+        Run("wait 0.1");
+        Assert.True(Any("Hill1(Clone)").activeSelf);
         Assert.Empty(Engine.Errors);
     }
 
