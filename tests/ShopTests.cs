@@ -130,11 +130,10 @@ public class ShopTests : Play
         {
             BillingService.TestPurchasesSucceed = false;
         }
-        // The pack's items reach the inventory; its coins are handed out with quantity 0, as
-        // PurchaseItemGroupCommand sets them.
+        // The pack's items and coins reach the inventory and the balance with their quantities.
         Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Assert.True(Get<InventoryStateModel>().HasItem("TomGhost"));
-        Assert.Equal(500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal(1500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
         Assert.True(Get<InventoryStateModel>().HasItem("StarterPackCost"));
         Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSemiPack>("Starter Pack"), "Price"));
     }

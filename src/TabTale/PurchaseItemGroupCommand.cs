@@ -86,9 +86,6 @@ namespace TabTale
 			case ItemType.Currency:
 				gameElementType = GameElementType.Currency;
 				gameElementKey = item.itemTypeKey;
-				// This sets the quantity on the config item passed in, so the currency element is
-				// granted with quantity 0.
-				item.quantity = 0;
 				break;
 			}
 
