@@ -96,8 +96,11 @@ public static partial class Scenes
 
         foreach (var hero in new[] { "Hero_Male", "Hero_Female" })
             LevelPrefab("Prefabs/" + hero, () => { var go = LevelGo(hero); go.layer = LayerMask.NameToLayer("Hero"); go.AddComponent<PolyNavAgent>(); var h = go.AddComponent<Hero>(); h.eatingAnimationClip = new AnimationClip { length = 0.5f };
-                // The hero's states; sitting idle picks one of its variations (PickRandom on the Idle state).
-                h.defaultHeroAnimator = LevelAdd<Animator>("defaultHeroAnimator", go.transform);
+                // The hero's states; sitting idle picks one of its variations (PickRandom on the Idle state), walking faces its way (CharacterMovement).
+                h.visual = LevelGo("visual", go.transform).transform;
+                h.visual.gameObject.layer = go.layer;
+                h.defaultHeroAnimator = LevelAdd<Animator>("defaultHeroAnimator", h.visual);
+                h.defaultHeroAnimator.gameObject.AddComponent<CharacterMovement>();
                 h.defaultHeroAnimator.runtimeAnimatorController = new RuntimeAnimatorController { transitions = { ["sit"] = "Idle", ["walk"] = "Walking", ["beg"] = "Cutting", ["stand"] = "Standing" }, tags = { ["Idle"] = "Idle" },
                     behaviours = { ["Idle"] = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<PickRandom>() } } };
                 ((PickRandom)h.defaultHeroAnimator.runtimeAnimatorController.behaviours["Idle"][0]).numberOfVariations = 3;

@@ -55,6 +55,7 @@ public class LevelTests : Play
         Run("press 856 504", "wait 0.5");
         Assert.Equal(HeroData.State.WALKING, G.hero.data.state);
         Assert.True(G.hero.defaultHeroAnimator.GetCurrentAnimatorStateInfo(0).IsName("Walking"));
+        Assert.Equal(1f, G.hero.defaultHeroAnimator.GetFloat("y"));
         Run("wait 1.5");
         Assert.Equal(HeroData.State.CUTTING, G.hero.data.state);
         Assert.Equal("Seat2", G.hero.data.seat.name);
