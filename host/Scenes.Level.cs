@@ -101,6 +101,8 @@ public static partial class Scenes
                 h.visual.gameObject.layer = go.layer;
                 h.defaultHeroAnimator = LevelAdd<Animator>("defaultHeroAnimator", h.visual);
                 h.defaultHeroAnimator.gameObject.AddComponent<CharacterMovement>();
+                h.cuttingHeroAnimator = LevelAdd<Animator>("cuttingHeroAnimator", h.visual);
+                h.cuttingHeroAnimator.gameObject.AddComponent<HeroAnimatorFXSoundDispatch>(); // the cutting clips' sound events
                 h.defaultHeroAnimator.runtimeAnimatorController = new RuntimeAnimatorController { transitions = { ["sit"] = "Idle", ["walk"] = "Walking", ["beg"] = "Cutting", ["stand"] = "Standing" }, tags = { ["Idle"] = "Idle" },
                     behaviours = { ["Idle"] = new StateMachineBehaviour[] { ScriptableObject.CreateInstance<PickRandom>() } } };
                 ((PickRandom)h.defaultHeroAnimator.runtimeAnimatorController.behaviours["Idle"][0]).numberOfVariations = 3;

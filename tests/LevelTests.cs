@@ -76,6 +76,8 @@ public class LevelTests : Play
         Assert.Equal(1, G.mealsEaten);
         Assert.Equal("mohawk_phase1", patron.Hair.sprite.name);
         Assert.Equal("1/3", counter.text);
+        Run("send cuttingHeroAnimator CuttingHairHero");
+        Assert.True(Get<TabTale.SoundManager>().IsClipPlaying(CustomSoundMapping.Map.HeroCuttingHair, TabTale.SoundLayer.Main));
         Run("wait 2");
         Assert.Equal(3, G.mealsEaten);
         Assert.Equal(1, G.finishedHaircuts);
