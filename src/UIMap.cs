@@ -351,7 +351,7 @@ public class UIMap : GameView
     }
 
     /// <summary>
-    /// insufficientCurrencyType is accepted but not used here.
+    /// insufficientCurrencyType is passed on with the shop started signal.
     /// </summary>
     private void OpenShop(string insufficientCurrencyType = "")
     {
@@ -362,6 +362,7 @@ public class UIMap : GameView
                     "Prefabs/Popup/Map/Empty", IModalMaskType.NonMasked), false);
 
         GuiManager.ShowWindow("Shop");
+        ShopModalStarted.Dispatch(ModalPopupShop.ShopTabs.NONE, insufficientCurrencyType);
     }
 
     private void OpenYearBook()

@@ -176,6 +176,7 @@ public class CorridorTests : Play
         Assert.NotNull(Find("Shop(Clone)"));
         Assert.Equal("CORRIDOR", ModalPopupShop.ShopOpenedFrom);
         Assert.Null(Camera.main);
+        Assert.Null(Find("UIRoot"));
         Run("send Shop(Clone) OnClickHandlerClose", "wait 0.5");
         Assert.NotNull(Find("UIRoot"));
         Assert.NotNull(Camera.main);
