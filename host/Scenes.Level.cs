@@ -74,6 +74,7 @@ public static partial class Scenes
             lp.LevelProgressText = lp.transform.Find("Text").GetComponent<Text>();
             lp.ProgresFactor = 0.8f;
             var tut = LevelAdd<TutorialLevel>("Tutorial");
+            tut.panel = LevelGo("panel", tut.transform, typeof(Animator));
             var dog = LevelAdd<Dog>("Dog"); dog.runSpeed = 10f;
             var friend = LevelAdd<DistractingFriend>("DistractingFriend"); friend.runSpeed = 10f;
             var g = LevelAdd<Game>("Game");
@@ -135,12 +136,12 @@ public static partial class Scenes
         foreach (var p in new[] { "DefaultHairStudent", "DefaultHairNerd", "DefaultHairJock", "DefaultHairSleeper", "DefaultHairBaby", "FinalMohawk", "FinalAfro", "FinalBob", "SleepModeDryer",
             "PowerupInvisibility", "PowerupOdie", "PowerupPookie", "PowerupTimefreeze", "PowerupLasagna" })
             LevelPrefab("Prefabs/" + p, () => LevelGo(p));
-        LevelPrefab("Prefabs/Popup/Level/ReviveScreen", () => { var go = LevelGo("ReviveScreen"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupRevive>(); return go; });
-        LevelPrefab("Prefabs/Popup/Level/PausePanel", () => { var go = LevelGo("PausePanel"); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPausePanel>(); return go; });
+        LevelPrefab("Prefabs/Popup/Level/ReviveScreen", () => { var go = LevelGo("ReviveScreen", null, typeof(Animator)); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupRevive>(); return go; });
+        LevelPrefab("Prefabs/Popup/Level/PausePanel", () => { var go = LevelGo("PausePanel", null, typeof(Animator)); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPausePanel>(); return go; });
         LevelPrefab("Prefabs/Popup/Level/PrelevelBooster", () => { var go = LevelGo("PrelevelBooster"); go.AddComponent<Animator>(); go.AddComponent<AppModalView>(); go.AddComponent<ModalPopupPrelevelBooster>(); return go; });
         LevelPrefab("Prefabs/Popup/Level/EndScreen", () =>
         {
-            var go = LevelGo("EndScreen");
+            var go = LevelGo("EndScreen", null, typeof(Animator));
             go.AddComponent<AppModalView>();
             go.AddComponent<ModalPopupEndScreen>().stars = new[] { LevelAdd<Image>("Star1", go.transform), LevelAdd<Image>("Star2", go.transform), LevelAdd<Image>("Star3", go.transform) };
             return go;

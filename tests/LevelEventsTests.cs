@@ -106,7 +106,7 @@ public class LevelEventsTests : Play
         Get<ReviveSuccess>().AddListener(t => revived++);
         Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 150);
         Assert.Equal("100", Find("ReviveScreen(Clone)").GetComponent<ModalPopupRevive>().price.text);
-        Run("send ReviveScreen(Clone) OnClickReviveForCoins", "wait 0.5");
+        Run("send ReviveScreen(Clone) OnClickReviveForCoins", "send LevelUI AnimEventReviveAnimationOutFinished", "wait 0.5");
         Assert.Equal(1, revived);
         Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("Revive"));
         Assert.Equal(50, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
@@ -126,7 +126,7 @@ public class LevelEventsTests : Play
         CaughtCutting();
         Game.LevelEndCause? failed = null;
         Get<LevelFailed>().AddListener(c => failed = c);
-        Run("send ReviveScreen(Clone) OnClickReviveForVideo", "wait 0.2");
+        Run("send ReviveScreen(Clone) OnClickReviveForVideo", "wait 0.2", "send LevelUI AnimEventReviveAnimationOutFinished");
         Assert.True(Logged("Ads: rewarded video watched"));
         Assert.True(G.RVWatchedForRevive && G.hero.isSafe());
         Run(Press(Seat("Seat1")));
@@ -348,7 +348,7 @@ public class LevelEventsTests : Play
         Run("release", "wait 2", "send Game OnClickPause", "wait 0.5", "send PausePanel(Clone) OnClickResume", "wait 1");
         Assert.Equal(left, G.levelTimeLeft);
         Assert.Equal(timer, Beam.Timer);
-        Run("send Tutorial OnClickContinue", "wait 1");
+        Run("send Tutorial OnClickContinue", "send LevelUI AnimEventTutorialLevelAnimOutFinised", "wait 1");
         Assert.Equal(started, done);
         Assert.False(tutorial.isWaiting || tutorial.panel.activeSelf);
         Assert.True(G.levelTimeLeft < left);

@@ -1,5 +1,5 @@
 // The level's popups the level core opens: the revive offer after being caught or running out of
-// time, and the pause panel.
+// time, the pause panel and the end screen. Each closes when its out-animation ends (LevelUIAnimEvents).
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,6 +19,7 @@ public class ModalPopupRevive : BaseModalView
     [Inject] public RequestRewardedAdsSignal requestRewardedAdsSignal { get; set; }
     [Inject] public RewardedAdResultSignal rewardedAdResultSignal { get; set; }
     [Inject] public GeneralParameterConfigModel generalParameterConfigModel { get; set; }
+    [Inject] public ReviveAnimationOutFinished reviveAnimationOutFinished { get; set; }
 
     public Text counter;
     public Text price;
@@ -33,12 +34,14 @@ public class ModalPopupRevive : BaseModalView
         base.Awake();
         reviveStart.AddListener(OnReviveStart);
         rewardedAdResultSignal.AddListener(OnRewardedAdResult);
+        reviveAnimationOutFinished.AddListener(OnAnimationOutFinished);
     }
 
     protected override void OnDestroy()
     {
         reviveStart.RemoveListener(OnReviveStart);
         rewardedAdResultSignal.RemoveListener(OnRewardedAdResult);
+        reviveAnimationOutFinished.RemoveListener(OnAnimationOutFinished);
     }
 
     void OnReviveStart(ReasonForRevive reason, float reviveTime, bool showCoinButton)
@@ -119,6 +122,11 @@ public class ModalPopupRevive : BaseModalView
     void Close()
     {
         running = false;
+        GetComponent<Animator>().SetTrigger("AnimationOut");
+    }
+
+    void OnAnimationOutFinished()
+    {
         GetComponent<AppModalView>().Close();
     }
 }
@@ -128,11 +136,28 @@ public class ModalPopupPausePanel : BaseModalView
 {
     [Inject] public LevelTogglePause levelTogglePause { get; set; }
     [Inject] public DeltaDNAEventsService analytics { get; set; }
+    [Inject] public PausePanelAnimationOutFinished pausePanelAnimationOutFinished { get; set; }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        pausePanelAnimationOutFinished.AddListener(OnAnimationOutFinished);
+    }
+
+    protected override void OnDestroy()
+    {
+        pausePanelAnimationOutFinished.RemoveListener(OnAnimationOutFinished);
+    }
 
     public void OnClickResume()
     {
-        GetComponent<AppModalView>().Close();
+        GetComponent<Animator>().SetTrigger("AnimationOut");
         levelTogglePause.Dispatch(false);
+    }
+
+    void OnAnimationOutFinished()
+    {
+        GetComponent<AppModalView>().Close();
     }
 
     public void OnClickQuit()
@@ -146,10 +171,12 @@ public class ModalPopupPausePanel : BaseModalView
     }
 }
 
-/// <summary>The level's end screen: the result, score and stars; continue ends the match and opens the map.</summary>
+/// <summary>The level's end screen: the result, score and stars; continue ends the match and opens the map
+/// once the screen has slid out.</summary>
 public class ModalPopupEndScreen : BaseModalView
 {
     [Inject] public ShowEndScreen showEndScreen { get; set; }
+    [Inject] public EndScreenAnimationOutFinished endScreenAnimationOutFinished { get; set; }
 
     public Text title;
     public Text score;
@@ -161,11 +188,13 @@ public class ModalPopupEndScreen : BaseModalView
     {
         base.Awake();
         showEndScreen.AddListener(OnShowEndScreen);
+        endScreenAnimationOutFinished.AddListener(OnAnimationOutFinished);
     }
 
     protected override void OnDestroy()
     {
         showEndScreen.RemoveListener(OnShowEndScreen);
+        endScreenAnimationOutFinished.RemoveListener(OnAnimationOutFinished);
     }
 
     void OnShowEndScreen(Game.LevelEndCause cause)
@@ -180,6 +209,11 @@ public class ModalPopupEndScreen : BaseModalView
     }
 
     public void OnClickContinue()
+    {
+        GetComponent<Animator>().SetTrigger("AnimationOut");
+    }
+
+    void OnAnimationOutFinished()
     {
         GetComponent<AppModalView>().Close();
         Game.game.OnClickEndScreenContinue();

@@ -67,6 +67,7 @@ public class TutorialLevel : GameView
     [Inject] public PatronStartedBlinking patronStartedBlinking { get; set; }
     [Inject] public PatronLeft patronLeft { get; set; }
     [Inject] public DeltaDNAEventsService analytics { get; set; }
+    [Inject] public TutorialLevelAnimOutFinised tutorialLevelAnimOutFinised { get; set; }
 
     public GameObject panel;
     public Text stepText;
@@ -92,6 +93,7 @@ public class TutorialLevel : GameView
         patronBlockingStarted.AddListener(OnBlock);
         patronStartedBlinking.AddListener(OnLeaving);
         patronLeft.AddListener(OnLeft);
+        tutorialLevelAnimOutFinised.AddListener(OnAnimOutFinished);
     }
 
     protected override void OnDestroy()
@@ -107,6 +109,7 @@ public class TutorialLevel : GameView
         patronBlockingStarted.RemoveListener(OnBlock);
         patronStartedBlinking.RemoveListener(OnLeaving);
         patronLeft.RemoveListener(OnLeft);
+        tutorialLevelAnimOutFinised.RemoveListener(OnAnimOutFinished);
     }
 
     public bool IsTutorial()
@@ -161,9 +164,18 @@ public class TutorialLevel : GameView
             isWaiting = false;
             Time.timeScale = 1f;
         }
-        panel.SetActive(false);
+        panel.GetComponent<Animator>().SetTrigger("AnimationOut");
         tutorialStepFinished.Dispatch(done.step);
         analytics.TutorialStepCompleteEvent(done.step.ToString());
+    }
+
+    /// <summary>The message has slid out: it hides unless the next step already shows.</summary>
+    void OnAnimOutFinished()
+    {
+        if (current == null)
+        {
+            panel.SetActive(false);
+        }
     }
 
     void OnFeedingStarted(Patron patron) { On(Trigger.FEED); }
