@@ -306,6 +306,18 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
+    public void APlayerWhoChoseNoHeroCannotSummonAFriendWithAToken()
+    {
+        Playing("2");
+        Get<InventoryStateModel>().IncreaseQuantity("SummonTom", 1);
+        Get<TomRunStarted>().AddListener(() => runs++);
+        Run("send Game OnClickSummonFriend", "wait 2");
+        Assert.Equal(0, runs);
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void TheFriendSummonedWithTheBoughtBoosterDancesToDistractTheWatcherThenLeaves()
     {
         PlayingWithTheBooster();

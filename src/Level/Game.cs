@@ -462,10 +462,10 @@ public class Game : GameView
         }
     }
 
-    /// <summary>The in-level distraction token: the friend runs in if the player owns one.</summary>
+    /// <summary>The in-level distraction token: the chosen hero's friend runs in if the player owns one.</summary>
     public void OnClickSummonFriend()
     {
-        if (state == State.PLAYING && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
+        if (state == State.PLAYING && GameDefinitions.selectedCheater != GameDefinitions.Cheaters.NONE && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
         {
             inventoryStateModel.DecreaseQuantity("SummonTom", 1);
             numberUsedBoosters++;
