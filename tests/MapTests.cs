@@ -128,8 +128,10 @@ public class MapTests : Play
     public void AGiftBoxOpensTheUnlockPopupAndAGateBoughtWithCoinsLetsThePlayerOn()
     {
         Played(2);
-        Run("send UnlockGiftBox(Clone) Press", "wait 0.5");
-        Assert.NotNull(Find("UnlockPopup(Clone)"));
+        Engine.LoadScene("Map", false); // the map entered again: the box is a fresh copy of its prefab
+        Engine.LoadScene("MapUI", true);
+        Run("wait 3", "send UnlockGiftBox(Clone) Press", "wait 0.5");
+        Assert.Single(Engine.Live(), g => g.name == "UnlockPopup(Clone)");
         Run("send UnlockPopup(Clone) AnimEventUnlockPopupAnimationOutFinished", "wait 0.5");
         Assert.Null(Find("UnlockPopup(Clone)"));
 

@@ -385,6 +385,7 @@ namespace UnityEngine
             if (value == null || value is string || value.GetType().IsValueType || value is Delegate) return value;
             if (map.TryGetValue(value, out var mapped)) return mapped;
             if (value is Object) return value;
+            if (value is Events.UnityEvent) return Activator.CreateInstance(value.GetType()); // listeners added at run time are not copied
             if (value is Array array)
             {
                 var copy = (Array)array.Clone();
