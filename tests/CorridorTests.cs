@@ -86,21 +86,6 @@ public class CorridorTests : Play
     }
 
     [Fact]
-    public void HudButtonsOpenTheirPopupsAndComeBack()
-    {
-        ToCorridor();
-        var energy = Get<EnergySystemService>();
-        Run("send CorridorUI OnClickHandlerDebugSpendHeart");
-        Run("send CorridorUI OnClickHandlerMessage", "wait 0.5");
-        Assert.NotNull(Find("MessagePopup(Clone)"));
-        Assert.Null(Find("UIRoot"));
-        Run("send MessagePopup(Clone) Close", "wait 0.5");
-        Assert.NotNull(Find("UIRoot"));
-        Run("send CorridorUI OnClickHandlerDebugMaxHearts");
-        Assert.Equal(energy.MaxEnergy, energy.Energy);
-    }
-
-    [Fact]
     public void TheFirstDoorTutorialPointsThenStaysFinishedAfterARestart()
     {
         ToCorridor(false);
@@ -139,6 +124,15 @@ public class CorridorTests : Play
     public void HudButtonsReachTheirPopupsAndTheHudComesBack()
     {
         ToCorridor();
+        var energy = Get<EnergySystemService>();
+        Run("send CorridorUI OnClickHandlerDebugSpendHeart");
+        Run("send CorridorUI OnClickHandlerMessage", "wait 0.5");
+        Assert.NotNull(Find("MessagePopup(Clone)"));
+        Assert.Null(Find("UIRoot"));
+        Run("send MessagePopup(Clone) Close", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
+        Run("send CorridorUI OnClickHandlerDebugMaxHearts");
+        Assert.Equal(energy.MaxEnergy, energy.Energy);
         Get<QuitAppModalOpen>().Dispatch();
         Get<QuitAppModalOpen>().Dispatch();
         Run("wait 0.5");

@@ -18,7 +18,6 @@ public class PolyNavAgent : MonoBehaviour
 
     public Vector2 position { get { return transform.position; } set { transform.position = new Vector3(value.x, value.y, transform.position.z); } }
     public Vector2 movingDirection { get; private set; }
-    public bool hasPath { get { return destination != null; } }
 
     /// <summary>Starts walking; an agent already within its stopping distance arrives at once.</summary>
     public bool SetDestination(Vector2 goal, Action<bool> callback)

@@ -112,7 +112,6 @@ namespace TabTale
 
         public static DateTime Now { get { return Origin.AddSeconds(Time.realtimeSinceStartup); } }
 
-        public DateTime GetServerTime() { return Now; }
 
         public DateTime GetLocalTime() { return Now.ToLocalTime(); }
     }

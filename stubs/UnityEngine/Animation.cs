@@ -50,7 +50,6 @@ namespace UnityEngine
         public bool IsTag(string t) { return t == tag; }
         public float length { get { return clipLength; } }
         /// <summary>Seconds in the state over the clip's length: the clip would have played that far.</summary>
-        public float normalizedTime { get { return time / clipLength; } }
     }
 
     public struct AnimatorClipInfo
@@ -96,9 +95,7 @@ namespace UnityEngine
         public float GetFloat(string name) { return parameters.TryGetValue(StringToHash(name), out var v) ? (float)v : 0f; }
         public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
         public int GetInteger(string name) { return parameters.TryGetValue(StringToHash(name), out var v) ? (int)v : 0; }
-        public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
         public bool GetBool(string name) { return parameters.TryGetValue(StringToHash(name), out var v) && (bool)v; }
-        public void ResetTrigger(string name) { parameters.Remove(StringToHash(name)); }
         /// <summary>Sets the trigger; when the controller leads it to a state, the animator takes that transition and the trigger is used up.</summary>
         public void SetTrigger(string name)
         {

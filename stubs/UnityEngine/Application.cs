@@ -15,15 +15,8 @@ namespace UnityEngine
     public static class Application
     {
         public static string version { get; set; } = "1.0";
-        public static string productName { get { return "Game"; } }
-        public static string identifier { get { return "game"; } }
-        public static string bundleIdentifier { get { return identifier; } }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
-        public static int targetFrameRate { get; set; } = 30;
-        public static bool runInBackground { get; set; }
         public static string persistentDataPath
         {
             get
@@ -34,21 +27,15 @@ namespace UnityEngine
                 return path;
             }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
-        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
-        public static string temporaryCachePath { get { return Path.GetTempPath(); } }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); QuitRequested = true; }
         public static bool QuitRequested { get; set; }
 
-        public static int loadedLevel { get { return Engine.ActiveScene?.buildIndex ?? -1; } }
         public static string loadedLevelName { get { return Engine.ActiveScene?.name; } }
-        public static int levelCount { get { return Engine.Scenes.Count; } }
         public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
         public static void LoadLevel(int index) { SceneManager.LoadScene(index); }
-        public static void LoadLevelAdditive(string name) { SceneManager.LoadScene(name, LoadSceneMode.Additive); }
         public static AsyncOperation LoadLevelAsync(string name) { return SceneManager.LoadSceneAsync(name); }
         public static AsyncOperation LoadLevelAsync(int index) { return SceneManager.LoadSceneAsync(Engine.Scenes[index].Key); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return SceneManager.LoadSceneAsync(name, LoadSceneMode.Additive); }
@@ -72,7 +59,6 @@ namespace UnityEngine
             return Engine.Prefabs.Keys.Where(k => k.StartsWith(path.TrimEnd('/') + "/")).Select(Load<T>).Where(o => o != null).ToArray();
         }
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(() => { }); }
-        public static void UnloadAsset(Object asset) { }
     }
 
     public static class PlayerPrefs
@@ -110,8 +96,6 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) ? v is float f ? f : v is int i ? i : defaultValue : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             var data = new JsonData();
@@ -132,18 +116,12 @@ namespace UnityEngine.SceneManagement
         internal Engine.SceneSlot slot;
         public string name { get { return slot?.name; } }
         public int buildIndex { get { return slot?.buildIndex ?? -1; } }
-        public bool isLoaded { get { return slot != null && Engine.LoadedScenes.Contains(slot); } }
-        public bool IsValid() { return slot != null; }
     }
 
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         static SceneManager() { Engine.SceneLoaded += s => sceneLoaded?.Invoke(new Scene { slot = s }, LoadSceneMode.Single); }
-        public static Scene GetActiveScene() { return new Scene { slot = Engine.ActiveScene }; }
-        public static int sceneCount { get { return Engine.LoadedScenes.Count; } }
-        public static int sceneCountInBuildSettings { get { return Engine.Scenes.Count; } }
-        public static Scene GetSceneAt(int index) { return new Scene { slot = Engine.LoadedScenes[index] }; }
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(int index) { LoadScene(Engine.Scenes[index].Key, LoadSceneMode.Single); }
         public static void LoadScene(string name, LoadSceneMode mode)

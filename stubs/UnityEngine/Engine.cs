@@ -421,7 +421,6 @@ namespace UnityEngine
         public float progress { get; private set; }
         public bool isDone { get; private set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action load) { this.load = load; Engine.Queue(this); }
@@ -445,11 +444,8 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; internal set; }
 
         internal static void Advance(float dt)
@@ -462,8 +458,6 @@ namespace UnityEngine
         internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0; timeScale = 1; frameCount = 0; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
-
     public static class Debug
     {
         public static bool isDebugBuild { get { return true; } }
@@ -475,7 +469,6 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
@@ -485,8 +478,5 @@ namespace UnityEngine
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
         public static void Assert(bool condition) { if (!condition) Write("Assert: ", "failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write("Assert: ", message); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f) { }
-        public static void Break() { }
     }
 }

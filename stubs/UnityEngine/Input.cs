@@ -34,8 +34,6 @@ namespace UnityEngine
         internal static void NextFrame() { pressedThisFrame = releasedThisFrame = false; lastPoint = point; }
         internal static void Reset() { down = pressedThisFrame = releasedThisFrame = false; point = lastPoint = Vector2.zero; }
 
-        public static bool touchSupported { get { return true; } }
-        public static bool multiTouchEnabled { get; set; }
         public static int touchCount { get { return down || releasedThisFrame ? 1 : 0; } }
         public static Touch GetTouch(int index)
         {
@@ -53,13 +51,8 @@ namespace UnityEngine
         }
         public static Vector3 mousePosition { get { return point; } }
         public static bool GetMouseButton(int button) { return button == 0 && down; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && pressedThisFrame; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && releasedThisFrame; }
         public static bool GetKeyDown(KeyCode key) { return false; }
         public static bool GetKeyDown(string name) { return false; }
-        public static bool GetKeyUp(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool anyKeyDown { get { return pressedThisFrame; } }
-        public static float GetAxis(string axis) { return 0f; }
     }
 }

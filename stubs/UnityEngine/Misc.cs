@@ -14,7 +14,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool mute { get; set; }
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }

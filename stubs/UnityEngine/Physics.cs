@@ -1,5 +1,5 @@
 // Stand-in for the engine's physics queries: LayerMask, 2D colliders with Physics2D point casts, and
-// 3D box colliders with Physics.Raycast. Colliders are boxes (or circles) placed by their object's
+// 3D box colliders with Physics.Raycast. Colliders are boxes placed by their object's
 // world position and scale; only live, active, enabled colliders are hit. No simulation runs but the
 // trigger enters of overlapping boxes.
 using System;
@@ -44,24 +44,13 @@ namespace UnityEngine
                 return new Bounds(center, new Vector3(Math.Abs(Size.x * s.x), Math.Abs(Size.y * s.y)));
             }
         }
-        internal virtual bool OverlapPoint(Vector2 p) { var b = bounds; return isActiveAndEnabled && p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
+        internal bool OverlapPoint(Vector2 p) { var b = bounds; return isActiveAndEnabled && p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
     }
 
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = Vector2.one;
         internal override Vector2 Size { get { return size; } }
-    }
-
-    public class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-        internal override Vector2 Size { get { return Vector2.one * 2 * radius; } }
-        internal override bool OverlapPoint(Vector2 p)
-        {
-            var b = bounds;
-            return isActiveAndEnabled && Vector2.Distance(p, b.center) <= b.extents.x;
-        }
     }
 
     public struct RaycastHit2D

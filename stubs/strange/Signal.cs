@@ -17,7 +17,6 @@ namespace strange.extensions.signal.impl
         protected void Add(Delegate d) { if (!listeners.Contains(d)) listeners.Add(d); }
         protected void Once(Delegate d) { Add(d); if (!once.Contains(d)) once.Add(d); }
         protected void Remove(Delegate d) { listeners.Remove(d); once.Remove(d); }
-        public void RemoveAllListeners() { listeners.Clear(); once.Clear(); baseListeners.Clear(); }
 
         // Calls a snapshot of the listeners; a once-listener is dropped as it is called.
         protected void Fire(object[] args, Action<Delegate> call)

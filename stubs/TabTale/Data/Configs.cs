@@ -109,7 +109,6 @@ namespace TabTale
     {
         public string iapId;
         public string price;
-        public bool consumable;
 
         public override string GetTableName() { return "iap_config"; }
     }
