@@ -64,7 +64,7 @@ public static partial class Scenes
         map.mapModelParent = content;
 
         map.mapPrefabs = new List<GameObject>();
-        for (int i = 1; i <= 4; i++) map.mapPrefabs.Add((GameObject)Resources.Load("Prefabs/Map/Hill" + i));
+        for (int i = 1; i <= 10; i++) map.mapPrefabs.Add((GameObject)Resources.Load("Prefabs/Map/Hill" + i));
         map.gateIndexes = new[] { 10 };
         map.gateRequirements = new[] { 25 };
         map.starsEffectMapPrefab = (GameObject)Resources.Load("Prefabs/Map/StarsEffect");
@@ -198,7 +198,7 @@ public static partial class Scenes
 
     static partial void MapPrefabs()
     {
-        for (int i = 1; i <= 4; i++)
+        for (int i = 1; i <= 10; i++)
         {
             int hill = i;
             Prefab("Prefabs/Map/Hill" + hill, () => MapHill(hill));

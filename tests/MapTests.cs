@@ -349,11 +349,18 @@ public class MapTests : Play
         Run("send CorridorButton Press", "wait 3");
         Assert.Equal("Corridor", Application.loadedLevelName);
 
-        EnterMap(2);
-        Assert.NotNull(Find("UnlockDoor(Clone)"));
-        Assert.Null(Find("ShopHolder"));
-        Run("send Level21Button Press", "wait 0.5");
-        Assert.Null(Find("PreLevelPopup(Clone)"));
+        // Every locked class shows its twenty stations and asks to be unlocked.
+        for (int door = 2; door <= 5; door++)
+        {
+            EnterMap(door);
+            int first = door * 20 - 19;
+            Assert.Equal(Enumerable.Range(first, 20).Select(n => n.ToString()), Engine.Live().Select(g => g.GetComponent<LevelStation>()).Where(s => s != null && !s.isGate).Select(s => s.buttonText.text));
+            Assert.NotNull(Find("UnlockDoor(Clone)"));
+            Assert.Null(Find("ShopHolder"));
+            Run("send Level" + first + "Button Press", "wait 0.5");
+            Assert.Null(Find("PreLevelPopup(Clone)"));
+            Assert.Empty(Engine.Errors);
+        }
     }
 
     [Fact]
