@@ -120,6 +120,7 @@ public static partial class Scenes
                 face.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { tags = { ["Idle"] = "Idle" } };
                 patron.faceController = face.AddComponent<FaceController>();
                 patron.dissapearFX = LevelGo("DissapearFX", go.transform, typeof(ParticleSystem)).transform;
+                (patron.teleportFX = LevelGo("teleportFX", go.transform).transform).gameObject.SetActive(false); // the alien's, shown as it beams away
                 return go;
             });
         LevelPrefab("Prefabs/Patron_Emoticon_State", () =>

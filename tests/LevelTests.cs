@@ -173,6 +173,20 @@ public class LevelTests : Play
         Assert.Empty(Engine.Errors);
     }
 
+    [Fact]
+    public void AServedAlienBeamsAwayAndAWizardBlocksEachReportingItsAchievement()
+    {
+        Playing("41");
+        Assert.Equal(new[] { "Wizard", "Alien" }, G.patrons.Select(p => p.config.id));
+        Assert.False(G.patrons[1].teleportFX.gameObject.activeSelf);
+        Serve("856 504", () => Logged("Social: achievement ach_hacker progress 100"));
+        Assert.True(G.patrons[1].teleportFX.gameObject.activeSelf);
+        Assert.False(Logged("ach_you_shall_not_pass"));
+        Serve("424 504", () => G.patrons[0].blocking);
+        Assert.True(Logged("Social: achievement ach_you_shall_not_pass progress 100"));
+        Assert.Empty(Engine.Errors);
+    }
+
     [Theory]
     [InlineData("2", null, 77, Game.LevelEndCause.FAIL_TIME_OUT)]
     [InlineData("25", null, 10, Game.LevelEndCause.FAIL_ALL_PATRONS_LEFT)]
