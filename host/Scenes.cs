@@ -32,7 +32,7 @@ public static partial class Scenes
             config.LoadItemConfigs();
             config.Upgrades.AddRange(new[] { "Invisibility", "Odie", "Pookie", "Timefreeze", "Lasagna" });
             config.Coins.AddRange(new[] { "PocketChange", "StackOfCoins", "BagOfCoins" });
-            config.Specials.AddRange(new[] { "SummonTom", "SummonTomPack", "StarterPack", "RemoveAds", "FreeGift", "CorridorDoors" });
+            config.Specials.AddRange(new[] { "SummonTom", "SummonTomPack", "StarterPack", "RemoveAds", "FreeGift", "AllCostumesUnlock", "CorridorDoors" });
             return config;
         });
         CorridorPrefabs();

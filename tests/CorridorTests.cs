@@ -81,6 +81,7 @@ public class CorridorTests : Play
         Run("send RightArrow Press", "wait 1", "send RightArrow Press", "wait 1", "press 640 360", "release", "wait 0.5");
         Assert.Equal("$0.99", Find("Price").GetComponent<UnityEngine.UI.Text>().text);
         Run("send UnlockDoor(Clone) OnClickBuy", "wait 1");
+        Assert.True(Logged("Billing: purchase of door.chemistry answered Failed"));
         Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
         Assert.Equal("Corridor", Application.loadedLevelName);
     }

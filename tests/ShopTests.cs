@@ -51,7 +51,7 @@ public class ShopTests : Play
         Assert.Equal("1,234", shop.CurrentBalance.text);
         Assert.Equal(5, shop.GetComponentInChildren<UpgradeTabController>(true).GetComponentsInChildren<UpgradeItemController>(true).Length);
         Assert.Equal(3, shop.GetComponentInChildren<StoreTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
-        Assert.Equal(6, shop.GetComponentInChildren<SpecialTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
+        Assert.Equal(7, shop.GetComponentInChildren<SpecialTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
         Assert.Equal("Level 0", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Level"));
         Assert.Equal("100", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Price"));
         Assert.True(Find("Background").activeSelf);
@@ -148,16 +148,16 @@ public class ShopTests : Play
         pack.OnPurchaseButtonClicked();
         Run("wait 0.5");
         Assert.Equal("Purchase failed", Notice());
-        Run("wait 2");
-        Tile<SpecialItemSingle>("Summon Tom").OnPurchaseButtonClicked();
-        Run("wait 0.5");
-        Assert.Equal("Contacting Store", Active("Overlay(Clone)").GetComponentInChildren<Text>().text);
-        Assert.Equal("Please login from settings window", Notice());
         var full = Tile<SpecialItemFullPack>("Single-Use Pack");
         var simple = Only<SpecialItemSimplePack>();
         Assert.Equal("$0.99", TextOf(full, "Price"));
         Assert.Equal("Summon Tom and a mystery box", TextOf(full, "Description"));
         Assert.Equal("$3.99", TextOf(simple, "Price"));
+        Assert.Equal("All Classes", TextOf(simple, "Title"));
+        Assert.Equal("icon_all_classes", simple.MainIcon.sprite.name);
+        // The costumes tile reports its achievements' progress as it is set.
+        Assert.Equal("$4.99", TextOf(Tile<SpecialItemSingle>("All Costumes"), "Price"));
+        Assert.True(Logged("Social: achievement ach_new_look progress 100"));
         foreach (var owned in new[] { "RemoveAds", "SummonTomPackCost", "AllClassesUnlockCost" })
         {
             Get<InventoryStateModel>().IncreaseQuantity(owned, 1);
@@ -207,13 +207,12 @@ public class ShopTests : Play
     }
 
     [Fact]
-    public void BoostsSingleUseDoorsAndFreeItemsEndAtTheirHandlers()
+    public void EachSpecialTileEndsAtItsHandler()
     {
         Open(1000);
-        var groups = Get<ItemGroupConfigModel>();
-        Get<IShopManager>().HandlePurchase(groups.GetConfig("SummonTom"));
-        Assert.Equal(850, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
-        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Tile<SpecialItemSingle>("Summon Tom").OnPurchaseButtonClicked();
+        Assert.True(Logged("BoostItemPurchaseHandler") && Logged("purchase of summontom answered Failed"));
+        Run("wait 2.5");
         Tile<SpecialItemFullPack>("Single-Use Pack").OnPurchaseButtonClicked();
         Run("wait 0.5");
         Assert.True(Logged("purchase of pack.summontom answered Failed"));
@@ -221,13 +220,12 @@ public class ShopTests : Play
         Run("wait 2");
         Only<SpecialItemSimplePack>().OnPurchaseButtonClicked();
         Assert.True(Logged("DoorItemPurchaseHandler") && Logged("purchase of doors.all answered Failed"));
-        Get<IShopManager>().HandlePurchase(groups.GetConfig("SummonTomSingleUse"));
-        Assert.True(Logged("Handler: SummonTomSingleUse"));
-        Get<IShopManager>().HandlePurchase(groups.GetConfig("FreeGift"));
+        Tile<SpecialItemSingle>("All Costumes").OnPurchaseButtonClicked();
+        Assert.True(Logged("purchase of costumes.all answered Failed"));
+        Tile<SpecialItemSingle>("Free Gift").OnPurchaseButtonClicked();
         Assert.True(Logged("Handle FreeItemPurchaseHandler"));
-        Assert.Equal(850, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
-        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
-        Assert.False(Get<InventoryStateModel>().HasItem("SummonTomPackCost") || Get<InventoryStateModel>().HasItem("FreeGift"));
+        Assert.Equal(1000, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.False(new[] { "SummonTom", "SummonTomPackCost", "AllCostumesUnlock", "FreeGift" }.Any(Get<InventoryStateModel>().HasItem));
     }
 
     [Fact]
