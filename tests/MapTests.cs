@@ -241,9 +241,11 @@ public class MapTests : Play
         Assert.Null(Find("TutorialCloseButton"));
         Assert.Empty(Engine.Errors);
 
-        // At the gate's level, a closed gift popup leads to the corridor; going there ends the hint for good.
-        Played(10);
-        Get<UnlockPopupAnimationOutFinished>().Dispatch();
+        // Level 10 just won, past the gate: the gift popup of level 11, once closed, leads to the corridor; going there ends the hint for good.
+        Played(10, 3, 9);
+        Run("send PromptClose Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 4");
+        Assert.Equal("Time Freeze", Find("UnlockItemName").GetComponent<Text>().text);
+        Run("send UnlockCloseButton Press", "send UnlockPopup(Clone) AnimEventUnlockPopupAnimationOutFinished");
         Assert.Equal("Let’s check out the history class!", Find("BaloonText").GetComponent<Text>().text);
         Run("send CorridorButton Press");
         Assert.True(Get<MapStateModel>().IsTutorialGoToCorridorShown());

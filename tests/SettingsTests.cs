@@ -264,6 +264,7 @@ public class SettingsTests : Play, IDisposable
     public void YearbookListsSortedCharactersSwitchesTabsShowsDetailsAndCloses()
     {
         ToCorridor();
+        Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1); // the map's pin walked on to level 2: level 1 is won
         Run("send CorridorUI OnClickHandlerYearBook", "wait 1");
         var book = UnityEngine.Object.FindObjectOfType<ModalAllCharactersPopUp>();
         var list = book.listOfItemsObj.transform;
@@ -275,6 +276,7 @@ public class SettingsTests : Play, IDisposable
         var first = list.GetChild(0).GetChild(0).GetComponent<AllCharactersProperty>();
         Assert.Equal(patrons[0].properties.Find(x => x.id == "yearbooknameunlocked").value, first.yearbooknameunlocked);
         Assert.True(first.selectHighlight.gameObject.activeSelf);
+        Assert.False(first.UnlockImgHolder.gameObject.activeSelf);
         var last = list.GetChild(list.childCount - 1).GetChild(0).GetComponent<AllCharactersProperty>();
         Assert.Equal("yearbook_locked", last.UnlockImgHolder.sprite.name);
         Assert.True(last.UnlockImgHolder.gameObject.activeSelf);
@@ -286,9 +288,11 @@ public class SettingsTests : Play, IDisposable
 
         Run("send YearbookBossesTab Press", "wait 0.2");
         Assert.Equal(Get<WatcherConfigModel>().GetAllWatcherConfigs().Count, list.childCount);
+        Assert.Equal(new[] { false, true }, list.Cast<Transform>().Select(t => t.GetChild(0).GetComponent<AllCharactersProperty>().UnlockImgHolder.gameObject.activeSelf));
         Assert.False(book.watcherButton.interactable);
         Run("send YearbookHairstylesTab Press", "wait 0.2");
         Assert.Equal(Get<HairstyleConfigModel>().GetAllHairstyleConfigs().Count(h => h.visible), list.childCount);
+        Assert.False(list.GetChild(0).GetChild(0).GetComponent<AllCharactersProperty>().UnlockImgHolder.gameObject.activeSelf);
 
         Run("send YearbookClose Press", "wait 0.1", "send AllCharactersPopUp(Clone) AnimEventModalYearBookOutFinished", "wait 0.1");
         Assert.False(Get<IModalityManager>().IsModalPresent);
