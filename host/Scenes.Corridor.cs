@@ -68,6 +68,7 @@ public static partial class Scenes
         }
 
         var doors = camera.AddComponent<DoorsController>();
+        doors.MaxSpeed = 2.5f; // an arrow moves a door in MaxSpeed - Speed = 0.5 s, as a swipe does
         doors.DoorsParent = new GameObject("Doors").transform;
         doors.Background = background.transform;
         Layer<ParallaxController>("Clouds", 0.8f, cam);
@@ -96,8 +97,10 @@ public static partial class Scenes
         ui.RightCorridorArrowButton = CorridorButton(hud, "RightArrow", ui, "OnClickHandlerRightCorridorArrow");
         var shopHolder = CorridorChild(hud, "ShopHolder");
         var shop = CorridorButton(shopHolder, "ShopButton", ui, "OnClickHandlerShop");
+        CorridorChild(shopHolder, "CallToActionMark").AddComponent<CallToActionMarkerController>();
         var meHolder = CorridorChild(hud, "MeHolder");
         var me = CorridorButton(meHolder, "MeButton", ui, "OnClickHandlerGarfield");
+        CorridorChild(meHolder, "CallToActionMark");
         ui.meButtonIcone = me.image;
         ui.tom = CorridorArt("tom");
         ui.tammy = CorridorArt("tammy");
@@ -121,6 +124,9 @@ public static partial class Scenes
         var tutorialGo = CorridorChild(hud, "TutorialMap");
         tutorial.tutorialHand = CorridorChild(tutorialGo, "TutorialHand");
         tutorial.allTutorialosArrows.Add(tutorial.tutorialHand.AddComponent<Pulsar>());
+        tutorial.tutorialHand.SetActive(false); // its pulse shows it
+        tutorial.tutorialDarkOverlay = CorridorChild(tutorialGo, "TutorialDarkOverlay");
+        tutorial.tutorialDarkOverlay.SetActive(false); // shown with a tutorial message
         var first = CorridorChild(tutorialGo, "CorridorFirstTutorialPosHolder");
         first.transform.position = new Vector3(-200, 0, 0);
         var next = CorridorChild(tutorialGo, "CorridorNextDoorPosHolder");

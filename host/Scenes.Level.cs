@@ -75,6 +75,8 @@ public static partial class Scenes
             lp.ProgresFactor = 0.8f;
             var tut = LevelAdd<TutorialLevel>("Tutorial");
             tut.panel = LevelGo("panel", tut.transform, typeof(Animator));
+            tut.stepText = LevelAdd<Text>("stepText", tut.panel.transform);
+            tut.panel.SetActive(false); // shown by a tutorial step
             var dog = LevelAdd<Dog>("Dog"); dog.runSpeed = 10f;
             var friend = LevelAdd<DistractingFriend>("DistractingFriend"); friend.runSpeed = 10f;
             var g = LevelAdd<Game>("Game");

@@ -78,7 +78,7 @@ public static partial class Scenes
         var images = new GameObject("MapImagesHolder").AddComponent<MapImagesHolder>();
         images.shopImages = new List<Image>();
         images.returnPoint = Child(images.gameObject, "ReturnPoint");
-        foreach (var name in new[] { "notConnectedImage", "notConnectedSummonTom" })
+        foreach (var name in new[] { "icon_summon_tom" }) // named as the items' images that ItemServices.SetImageOnItemHolder looks up
             Child(images.gameObject, name).AddComponent<Image>().sprite = MapArt(name);
 
         // The HUD: the buttons MapUI shows as they unlock, its debug buttons and the daily video.
@@ -124,6 +124,9 @@ public static partial class Scenes
         tutorial.SettingsButton = hud.transform.Find("SettingsButton").gameObject;
         tutorial.MessageButton = messages.gameObject;
         tutorial.RemovePopupButton = UIButton(tutorialGo, "TutorialCloseButton", tutorial, "OnClickHandlerRemovePopup").gameObject;
+        tutorial.tutorialDarkOverlay = Child(tutorialGo, "TutorialDarkOverlay");
+        tutorial.RemovePopupButton.SetActive(false); // both shown with a tutorial message
+        tutorial.tutorialDarkOverlay.SetActive(false);
         var balloon = Child(tutorialGo, "Baloon");
         tutorial.tutorialBaloon = balloon.AddComponent<TutorialBaloon>();
         tutorial.baloonText = tutorial.tutorialBaloon.text = Child(balloon, "BaloonText").AddComponent<Text>();
@@ -132,7 +135,10 @@ public static partial class Scenes
         tutorial.tutorialArrowEvents = Child(tutorialGo, "ArrowEvents");
         tutorial.tutorialArrowLifes = Child(tutorialGo, "ArrowLifes");
         foreach (var pointer in new[] { tutorial.tutorialHand, tutorial.tutorialArrowShop, tutorial.tutorialArrowEvents, tutorial.tutorialArrowLifes })
+        {
             tutorial.allTutorialosArrows.Add(pointer.AddComponent<Pulsar>());
+            pointer.SetActive(false); // its pulse shows it
+        }
         tutorial.shopTutorialPosHolder = Child(tutorialGo, "ShopTutorialPos");
         tutorial.characterSelTutorialPosHolder = Child(tutorialGo, "CharacterSelTutorialPos");
         tutorial.goToCorridorTutorialPosHolder = Child(tutorialGo, "GoToCorridorTutorialPos");
@@ -237,6 +243,9 @@ public static partial class Scenes
             view.star1 = Child(go, "Star1").AddComponent<Image>();
             view.star2 = Child(go, "Star2").AddComponent<Image>();
             view.star3 = Child(go, "Star3").AddComponent<Image>();
+            view.Hard = Child(go, "Hard");
+            view.Medium = Child(go, "Medium");
+            view.Hard.SetActive(false); // one badge shows at a time
             view.startButton = UIButton(go, "StartButton", view, "OnClickHandlerStart");
             view.closeButton = UIButton(go, "CloseButton", view, "OnClickHandlerClosePreLevel");
             view.startButton.interactable = view.closeButton.interactable = false;

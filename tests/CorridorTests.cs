@@ -27,7 +27,11 @@ public class CorridorTests : Play
         ToCorridor();
         Assert.Equal(0f, CameraX);
         Assert.False(Find("LeftArrow") != null);
-        Run("send RightArrow Press", "wait 1");
+        Assert.Null(Find("TutorialHand") ?? Find("TutorialDarkOverlay"));
+        Assert.False(Logged("Couldn't find shop action mark"));
+        Run("send RightArrow Press", "wait 0.2");
+        Assert.InRange(CameraX, 0.5f, 6.5f);
+        Run("wait 0.8");
         Assert.Equal(7f, CameraX, 3);
         Assert.NotNull(Find("LeftArrow"));
         Run("press 900 360", "press 850 360", "press 800 360", "release", "wait 1");

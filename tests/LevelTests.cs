@@ -41,6 +41,7 @@ public class LevelTests : Play
         Assert.Equal(G.startSeat.sittingSpot.position, G.hero.transform.position);
         Assert.Equal("Score 6 points!", G.objectiveText.text);
         Assert.Equal("0/6", G.levelProgress.LevelProgressText.text);
+        Assert.Null(Find("panel"));
         Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1.5");
         Assert.Equal(Game.State.PLAYING, G.state);
         Assert.Equal(HeroData.State.SITTING, G.hero.data.state);

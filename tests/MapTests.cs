@@ -73,6 +73,7 @@ public class MapTests : Play
         Assert.NotNull(Any("GraduatingCapBox(Clone)"));
         Assert.Equal("graduationLevelSprite", Station(19).image.sprite.name);
         Assert.False(Logged("no prefab"));
+        Assert.Null(Find("TutorialCloseButton") ?? Find("TutorialDarkOverlay") ?? Find("TutorialHand"));
         // Scrolled to the top, the door's first hill turns off; back down it turns on.
         var map = Object.FindObjectOfType<MapUI>();
         map.mapRect.localPosition = new Vector3(0, -2450, 0);
@@ -111,6 +112,8 @@ public class MapTests : Play
         var config = Get<LevelConfigModel>().GetLevelConfigById("4");
         Assert.Equal(string.Format(GameDefinitions.objectives[config.gameMode], config.minFinishedHaircuts), popup.objective1Text.text);
         Assert.False(popup.startButton.interactable);
+        Assert.Equal("icon_summon_tom", popup.notConnectedPart.rewardTokenImgHolder.GetComponentInChildren<Image>(true).name);
+        Assert.True(popup.Medium.activeSelf ^ popup.Hard.activeSelf);
         Run("send PreLevelPopup(Clone) AnimEventPreLevelPopupAnimationInFinished");
         Assert.True(popup.startButton.interactable);
 
@@ -230,8 +233,10 @@ public class MapTests : Play
         Assert.Equal("Don’t forget to UPGRADE your powerups!", Find("BaloonText").GetComponent<Text>().text);
         var close = Find("TutorialCloseButton").GetComponent<Button>();
         Assert.False(close.interactable);
+        Assert.NotNull(Find("TutorialDarkOverlay"));
+        Assert.NotNull(Find("TutorialHand"));
         Run("send TutorialMap AnimEventTutorialMapAnimInFinised", "send TutorialCloseButton Press");
-        Assert.Null(Find("TutorialCloseButton"));
+        Assert.Null(Find("TutorialCloseButton") ?? Find("TutorialDarkOverlay") ?? Find("TutorialHand"));
 
         Played(7);
         Assert.NotNull(Find("MeHolder"));

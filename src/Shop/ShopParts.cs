@@ -79,7 +79,8 @@ public class UpgradeItemController : ItemController
 }
 
 /// <summary>
-/// Pulses its object's scale (the tutorial hands and arrows): once, or until KillPulse.
+/// Shows its object and pulses its scale (the tutorial hands and arrows): once, or until KillPulse
+/// hides it again.
 /// </summary>
 public class Pulsar : MonoBehaviour
 {
@@ -92,6 +93,7 @@ public class Pulsar : MonoBehaviour
 	public void StartPulse(bool once)
 	{
 		KillPulse();
+		gameObject.SetActive(true);
 		_scale = transform.localScale;
 		_tween = Go.to(transform, Duration, new GoTweenConfig().scale(_scale * Scale).setIterations(once ? 2 : -1, GoLoopType.PingPong).setEaseType(GoEaseType.SineInOut));
 	}
@@ -103,6 +105,7 @@ public class Pulsar : MonoBehaviour
 			_tween.destroy();
 			_tween = null;
 			transform.localScale = _scale;
+			gameObject.SetActive(false);
 		}
 	}
 }
