@@ -67,7 +67,7 @@ public class LevelTests : Play
     }
 
     [Fact]
-    public void CuttingAdvancesTheHairstyleAndAFinishedHaircutScoresDropsCoinsAndBringsANewClient()
+    public void CuttingAdvancesTheHairstyleAndAFinishedHaircutScoresDropsCoinsHidesTheFeedBarAndBringsANewClient()
     {
         Playing("2");
         var patron = G.patrons[0];
@@ -76,6 +76,7 @@ public class LevelTests : Play
         Assert.Equal(1, G.mealsEaten);
         Assert.Equal("mohawk_phase1", patron.Hair.sprite.name);
         Assert.Equal("1/3", counter.text);
+        Assert.True(G.feedBar.gameObject.activeSelf);
         Run("send cuttingHeroAnimator CuttingHairHero");
         Assert.True(Get<TabTale.SoundManager>().IsClipPlaying(CustomSoundMapping.Map.HeroCuttingHair, TabTale.SoundLayer.Main));
         Run("wait 2");
@@ -84,6 +85,7 @@ public class LevelTests : Play
         Assert.Equal(5, Get<MatchStateModel>().GetState().earned.Single(e => e.key == "SOFT").value);
         Assert.True(patron.DefaultHairstyleHolder.Find("FinalMohawk(Clone)").gameObject.activeSelf);
         Assert.Equal("3/6", G.levelProgress.LevelProgressText.text);
+        Assert.False(G.feedBar.gameObject.activeSelf);
         Run("release", "wait 5");
         Assert.True(patron.visual.gameObject.activeSelf);
         Assert.Equal("0/3", counter.text);
@@ -112,6 +114,7 @@ public class LevelTests : Play
         Run("wait 1");
         Assert.True(jock.blocking);
         Assert.False(jock.visual.gameObject.activeSelf);
+        Assert.False(G.feedBar.gameObject.activeSelf);
         Assert.Equal(HeroData.State.STANDING, G.hero.data.state);
         Assert.True(jock.animator.GetBool("block"));
         Run("wait 3");

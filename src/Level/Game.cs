@@ -356,9 +356,16 @@ public class Game : GameView
         }
     }
 
+    /// <summary>
+    /// The bar shows only while a client is being cut: the update that follows a finished haircut or
+    /// a block (the hero stood up) leaves it hidden.
+    /// </summary>
     void OnFeedingUpdate(float progress, Patron patron)
     {
-        feedBar.Show(progress, patron);
+        if (hero.isFeeding())
+        {
+            feedBar.Show(progress, patron);
+        }
     }
 
     /// <summary>A finished meal counts toward the patron's blocking (one that just finished its haircut is
