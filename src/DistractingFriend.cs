@@ -60,9 +60,8 @@ public class DistractingFriend : GameView {
         leftFlip = new Vector3(-1.0f, 1.0f, 1.0f);
         rightFlip = new Vector3(1.0f, 1.0f, 1.0f);
 
-        // If selectedCheater is neither TOM nor TAMMY, animator stays null and the SetTrigger
-        // calls in the handlers would throw.
-        if (GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TOM)
+        // No choice yet counts as TOM, as on the map, so the friend is then Tammy.
+        if (GameDefinitions.selectedCheater != GameDefinitions.Cheaters.TAMMY)
         {
             tomVisuals.gameObject.SetActive(false);
             tammyVisuals.gameObject.SetActive(true);

@@ -150,14 +150,10 @@ public class BoosterTests : Play
         Ended("boosterReceived: 0");
     }
 
-    [Theory]
-    [InlineData(0, "5")]
-    [InlineData(1, "2")]
-    public void NoHeroOrALevelBeforeTheSummonTutorialGetsNoBoosterAndTheBriefingEndsByItself(int hero, string level)
+    [Fact]
+    public void ALevelBeforeTheSummonTutorialGetsNoBoosterAndTheBriefingEndsByItself()
     {
-        Directory.CreateDirectory(SaveFolder);
-        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":" + hero + "}");
-        StartLevel(level);
+        StartLevel("2");
         Get<BriefingFinished>().AddListener(() => briefings++);
         Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 1");
         Assert.Null(Find("PrelevelBooster(Clone)"));

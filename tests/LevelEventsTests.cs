@@ -306,14 +306,22 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
-    public void APlayerWhoChoseNoHeroCannotSummonAFriendWithAToken()
+    public void ANewPlayersSummonTutorialLevelOffersTheBoosterAndTheTokenSummonsTammy()
     {
-        Playing("2");
-        Get<InventoryStateModel>().IncreaseQuantity("SummonTom", 1);
-        Get<TomRunStarted>().AddListener(() => runs++);
-        Run("send Game OnClickSummonFriend", "wait 2");
-        Assert.Equal(0, runs);
-        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        var started = new List<TutorialLevel.TutorialStep>();
+        StartLevel("3");
+        Get<TutorialStepStarted>().AddListener(s => started.Add(s));
+        Get<TomDanceStarted>().AddListener(() => dances++);
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.5",
+            "send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1");
+        Assert.Equal(new[] { TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1 }, started);
+        var friend = UnityEngine.Object.FindObjectOfType<DistractingFriend>();
+        Assert.True(friend.tammyVisuals.gameObject.activeSelf && !friend.tomVisuals.gameObject.activeSelf);
+        Run("send Game OnClickSummonFriend");
+        Until(() => dances == 1, 2f);
+        Assert.True(Beam.distracted && friend.tammyAnimator.GetBool("slide_stop"));
+        Assert.Equal(TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2, started.Last());
+        Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -208,7 +208,7 @@ public class Game : GameView
 
     void OnObjectiveSlideInFinished()
     {
-        boosterOffered = GameDefinitions.selectedCheater != GameDefinitions.Cheaters.NONE && generalServices.IsDistractionTokenAllowed(level.id);
+        boosterOffered = generalServices.IsDistractionTokenAllowed(level.id);
         if (boosterOffered)
         {
             modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[4], IModalMaskType.Masked));
@@ -469,10 +469,10 @@ public class Game : GameView
         }
     }
 
-    /// <summary>The in-level distraction token: the chosen hero's friend runs in if the player owns one.</summary>
+    /// <summary>The in-level distraction token: the friend runs in if the player owns one.</summary>
     public void OnClickSummonFriend()
     {
-        if (state == State.PLAYING && GameDefinitions.selectedCheater != GameDefinitions.Cheaters.NONE && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
+        if (state == State.PLAYING && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
         {
             inventoryStateModel.DecreaseQuantity("SummonTom", 1);
             numberUsedBoosters++;
