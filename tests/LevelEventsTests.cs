@@ -82,6 +82,20 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
+    public void InANowhereToRunLevelTheBeamCatchesTheHeroOnHisStartSeat()
+    {
+        Playing("9");
+        var reasons = new List<ModalPopupRevive.ReasonForRevive>();
+        Get<ReviveStart>().AddListener((reason, time, coins) => reasons.Add(reason));
+        Until(() => Beam.phase == WatcherBeam.Phase.WARNING);
+        Until(() => reasons.Count > 0, 2f);
+        Assert.True(G.hero.isSafe());
+        Assert.Equal(new[] { ModalPopupRevive.ReasonForRevive.CAUGHT }, reasons);
+        Assert.Equal(Game.State.REVIVING, G.state);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void AnAngryClientAlertsTheWatcherAndTheBeamComesSooner()
     {
         Playing("5");

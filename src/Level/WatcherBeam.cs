@@ -1,5 +1,6 @@
 // The watcher's beam: on the level's clock it warns, then watches for the beam's time, and any
-// hero caught cutting outside safety is reported through Hero.ReactToBeamHit.
+// hero caught cutting outside safety is reported through Hero.ReactToBeamHit (a nowhere-to-run
+// level has no safety).
 using System.Linq;
 using TabTale;
 using UnityEngine;
@@ -10,6 +11,7 @@ public class WatcherBeam : GameView
 
     [Inject] public AlertWatcher alertWatcher { get; set; }
     [Inject] public WatcherBeamConfigModel watcherBeamConfigModel { get; set; }
+    [Inject] public Caught caught { get; set; }
 
     public Watcher watcher;
     public GameObject beam;
@@ -90,12 +92,32 @@ public class WatcherBeam : GameView
                 }
                 break;
             case Phase.WATCHING:
-                Game.game.hero.ReactToBeamHit(isPrincipal);
+                if (level.gameMode == GameDefinitions.GameModes.NOWHERE_TO_RUN && (Game.game.hero.isSafe() || Game.game.hero.inSafeZone()))
+                {
+                    CatchAtStartSeat();
+                }
+                else
+                {
+                    Game.game.hero.ReactToBeamHit(isPrincipal);
+                }
                 if (phase == Phase.WATCHING && (phaseTime -= Time.deltaTime) <= 0f)
                 {
                     Stop();
                 }
                 break;
+        }
+    }
+
+    /// <summary>
+    /// A nowhere-to-run level has no shelter: the beam catches the hero on his start seat too, unless
+    /// he is invisible.
+    /// </summary>
+    void CatchAtStartSeat()
+    {
+        if (!Game.game.powerupManager.IsActive(PowerupConfigData.Type.INVISIBILITY) && Game.game.hero.isPlaying())
+        {
+            Game.game.coughtBy = isPrincipal ? Game.CaughtBy.PRINCIPAL : Game.CaughtBy.SECURITY;
+            caught.Dispatch();
         }
     }
 
