@@ -184,11 +184,12 @@ public class LevelEventsTests : Play
 
     int blinks, finished;
 
-    /// <summary>Puts the power-up on a seat at play's start (the beam is seconds away); the player holds
+    /// <summary>Puts the power-up (with the upgrades bought) on a seat at play's start (the beam is seconds away); the player holds
     /// its seat until the hero picks it up, then lets go and the hero goes back to his seat.</summary>
-    Powerup PickedUp(string level, string id)
+    Powerup PickedUp(string level, string id, int upgrades = 0)
     {
         Playing(level);
+        for (int i = 1; i <= upgrades; i++) Get<InventoryStateModel>().IncreaseQuantity(id + "_" + i, 1);
         Get<PowerUpBlink>().AddListener(p => blinks++);
         Get<PowerUpFinished>().AddListener(p => finished++);
         Powerup power = Powers.Spawn(Get<PowerupConfigModel>().GetConfig(id));
@@ -268,6 +269,20 @@ public class LevelEventsTests : Play
         RunsOut();
         Run("wait 1");
         Assert.InRange(left - G.levelTimeLeft, 0.8f, 1.1f);
+    }
+
+    [Fact]
+    public void AnUpgradedPowerUpLastsItsLevelsTimeAndTheLevelsEndReportsTheLevel()
+    {
+        PickedUp("2", "Lasagna", 1);
+        float start = Time.time;
+        Run("release");
+        RunsOut();
+        Assert.InRange(Time.time - start, 6.9f, 7.1f);
+        Run(Press(Seat("Seat1")));
+        Until(() => G.state == Game.State.REVIVING);
+        Run("release", "send ReviveScreen(Clone) OnClickDecline", "wait 0.5");
+        Assert.True(Logged("lasagnaLevel: 1, lasagnaSpawn: 1, lasagnaUsed: 1") && Logged("invisibilityLevel: 0,"));
     }
 
     [Fact]

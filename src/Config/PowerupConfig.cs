@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using TabTale;
 
 /// <summary>
-/// A power-up from powerup_config: how long it lasts once taken (blinking for its last blinkTime
-/// seconds), how long it lies on a seat before it goes, and its prefab. SUMMON_TOM is the friend
-/// called with a token; it is not spawned on seats.
+/// A power-up from powerup_config: how long it lasts once taken at each level the player owns of it
+/// (durations[0] before any upgrade; blinking for its last blinkTime seconds), how long it lies on
+/// a seat before it goes, and its prefab. SUMMON_TOM is the friend called with a token; it is not
+/// spawned on seats.
 /// </summary>
 public class PowerupConfigData : IConfigData
 {
@@ -11,7 +13,7 @@ public class PowerupConfigData : IConfigData
 
     public string id;
     public Type type;
-    public float duration;
+    public List<float> durations = new List<float>();
     public float blinkTime;
     public float lifetime;
     public string prefab = string.Empty;

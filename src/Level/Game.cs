@@ -533,7 +533,8 @@ public class Game : GameView
     {
         yield return null;
         levelEndAnimationsStarted.Dispatch();
-        analytics.PowerupEvent(level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, levelData.currentStarIndex, endCause.ToString(), 0, 0, 0, 0, 0);
+        analytics.PowerupEvent(level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, levelData.currentStarIndex, endCause.ToString(),
+            powerupManager.GetLevel("Invisibility"), powerupManager.GetLevel("Lasagna"), powerupManager.GetLevel("Odie"), powerupManager.GetLevel("Pookie"), powerupManager.GetLevel("Timefreeze"));
         yield return new WaitForSeconds(2f);
         modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[2], IModalMaskType.Masked));
         showEndScreen.Dispatch(endCause);

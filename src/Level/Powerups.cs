@@ -1,5 +1,5 @@
 // Power-ups: spawned on free seats at the level's interval, picked up by the hero, lasting their
-// config's time, blinking near their end and finishing.
+// config's time for the level owned, blinking near their end and finishing.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -22,6 +22,8 @@ public class PowerupManager : TabTale.GameView
     [Inject] public OdieArrived odieArrived { get; set; }
     [Inject] public PowerupConfigModel powerupConfigModel { get; set; }
     [Inject] public GameStorage gameStorage { get; set; }
+    [Inject] public TabTale.ItemGroupConfigModel itemGroupConfigModel { get; set; }
+    [Inject] public ItemServices itemServices { get; set; }
 
     [HideInInspector] public List<Powerup> powers = new List<Powerup>();
     [HideInInspector] public Powerup activePower;
@@ -136,8 +138,16 @@ public class PowerupManager : TabTale.GameView
         powers.Remove(power);
         power.gameObject.SetActive(false);
         power.seat = null;
-        power.timeLeft = power.config.duration;
+        power.timeLeft = power.config.durations[GetLevel(power.config.id)];
         activePower = power;
+    }
+
+    /// <summary>
+    /// The level the player owns of the power-up: the items of its shop group bought.
+    /// </summary>
+    public int GetLevel(string id)
+    {
+        return itemServices.GetLevelOfItem(itemGroupConfigModel.GetConfig(id));
     }
 
     void OnOdieArrived()
