@@ -82,6 +82,20 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
+    public void InANowhereToRunLevelTheBeamCatchesTheHeroOnHisStartSeat()
+    {
+        Playing("9");
+        var reasons = new List<ModalPopupRevive.ReasonForRevive>();
+        Get<ReviveStart>().AddListener((reason, time, coins) => reasons.Add(reason));
+        Until(() => Beam.phase == WatcherBeam.Phase.WARNING);
+        Until(() => reasons.Count > 0, 2f);
+        Assert.True(G.hero.isSafe());
+        Assert.Equal(new[] { ModalPopupRevive.ReasonForRevive.CAUGHT }, reasons);
+        Assert.Equal(Game.State.REVIVING, G.state);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void AnAngryClientAlertsTheWatcherAndTheBeamComesSooner()
     {
         Playing("5");
@@ -170,11 +184,12 @@ public class LevelEventsTests : Play
 
     int blinks, finished;
 
-    /// <summary>Puts the power-up on a seat at play's start (the beam is seconds away); the player holds
+    /// <summary>Puts the power-up (with the upgrades bought) on a seat at play's start (the beam is seconds away); the player holds
     /// its seat until the hero picks it up, then lets go and the hero goes back to his seat.</summary>
-    Powerup PickedUp(string level, string id)
+    Powerup PickedUp(string level, string id, int upgrades = 0)
     {
         Playing(level);
+        for (int i = 1; i <= upgrades; i++) Get<InventoryStateModel>().IncreaseQuantity(id + "_" + i, 1);
         Get<PowerUpBlink>().AddListener(p => blinks++);
         Get<PowerUpFinished>().AddListener(p => finished++);
         Powerup power = Powers.Spawn(Get<PowerupConfigModel>().GetConfig(id));
@@ -257,6 +272,20 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
+    public void AnUpgradedPowerUpLastsItsLevelsTimeAndTheLevelsEndReportsTheLevel()
+    {
+        PickedUp("2", "Lasagna", 1);
+        float start = Time.time;
+        Run("release");
+        RunsOut();
+        Assert.InRange(Time.time - start, 6.9f, 7.1f);
+        Run(Press(Seat("Seat1")));
+        Until(() => G.state == Game.State.REVIVING);
+        Run("release", "send ReviveScreen(Clone) OnClickDecline", "wait 0.5");
+        Assert.True(Logged("lasagnaLevel: 1, lasagnaSpawn: 1, lasagnaUsed: 1") && Logged("invisibilityLevel: 0,"));
+    }
+
+    [Fact]
     public void OdieRunsInAndDistractsTheWatcherUntilItRunsOut()
     {
         int arrived = 0;
@@ -306,14 +335,22 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
-    public void APlayerWhoChoseNoHeroCannotSummonAFriendWithAToken()
+    public void ANewPlayersSummonTutorialLevelOffersTheBoosterAndTheTokenSummonsTammy()
     {
-        Playing("2");
-        Get<InventoryStateModel>().IncreaseQuantity("SummonTom", 1);
-        Get<TomRunStarted>().AddListener(() => runs++);
-        Run("send Game OnClickSummonFriend", "wait 2");
-        Assert.Equal(0, runs);
-        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        var started = new List<TutorialLevel.TutorialStep>();
+        StartLevel("3");
+        Get<TutorialStepStarted>().AddListener(s => started.Add(s));
+        Get<TomDanceStarted>().AddListener(() => dances++);
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.5",
+            "send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1");
+        Assert.Equal(new[] { TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1 }, started);
+        var friend = UnityEngine.Object.FindObjectOfType<DistractingFriend>();
+        Assert.True(friend.tammyVisuals.gameObject.activeSelf && !friend.tomVisuals.gameObject.activeSelf);
+        Run("send Game OnClickSummonFriend");
+        Until(() => dances == 1, 2f);
+        Assert.True(Beam.distracted && friend.tammyAnimator.GetBool("slide_stop"));
+        Assert.Equal(TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2, started.Last());
+        Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -208,7 +208,7 @@ public class Game : GameView
 
     void OnObjectiveSlideInFinished()
     {
-        boosterOffered = GameDefinitions.selectedCheater != GameDefinitions.Cheaters.NONE && generalServices.IsDistractionTokenAllowed(level.id);
+        boosterOffered = generalServices.IsDistractionTokenAllowed(level.id);
         if (boosterOffered)
         {
             modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[4], IModalMaskType.Masked));
@@ -356,9 +356,16 @@ public class Game : GameView
         }
     }
 
+    /// <summary>
+    /// The bar shows only while a client is being cut: the update that follows a finished haircut or
+    /// a block (the hero stood up) leaves it hidden.
+    /// </summary>
     void OnFeedingUpdate(float progress, Patron patron)
     {
-        feedBar.Show(progress, patron);
+        if (hero.isFeeding())
+        {
+            feedBar.Show(progress, patron);
+        }
     }
 
     /// <summary>A finished meal counts toward the patron's blocking (one that just finished its haircut is
@@ -462,10 +469,10 @@ public class Game : GameView
         }
     }
 
-    /// <summary>The in-level distraction token: the chosen hero's friend runs in if the player owns one.</summary>
+    /// <summary>The in-level distraction token: the friend runs in if the player owns one.</summary>
     public void OnClickSummonFriend()
     {
-        if (state == State.PLAYING && GameDefinitions.selectedCheater != GameDefinitions.Cheaters.NONE && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
+        if (state == State.PLAYING && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
         {
             inventoryStateModel.DecreaseQuantity("SummonTom", 1);
             numberUsedBoosters++;
@@ -526,7 +533,8 @@ public class Game : GameView
     {
         yield return null;
         levelEndAnimationsStarted.Dispatch();
-        analytics.PowerupEvent(level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, levelData.currentStarIndex, endCause.ToString(), 0, 0, 0, 0, 0);
+        analytics.PowerupEvent(level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, levelData.currentStarIndex, endCause.ToString(),
+            powerupManager.GetLevel("Invisibility"), powerupManager.GetLevel("Lasagna"), powerupManager.GetLevel("Odie"), powerupManager.GetLevel("Pookie"), powerupManager.GetLevel("Timefreeze"));
         yield return new WaitForSeconds(2f);
         modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[2], IModalMaskType.Masked));
         showEndScreen.Dispatch(endCause);
