@@ -44,20 +44,28 @@ public static class Host
 
     static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
 
-    /// <summary>Calls a method by name on the components of an active object, as a button or an animation event does.</summary>
+    /// <summary>Calls a method by name on the components of an active object, as a button or an animation event does:
+    /// NAME#N names the Nth active object of that name, in the order they were made; the overload is the one the words parse as.</summary>
     public static void Send(string objectName, string method, params string[] args)
     {
-        var go = Engine.Live().FirstOrDefault(g => g.name == objectName && g.activeInHierarchy);
+        int nth, hash = objectName.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(objectName.Substring(hash + 1), out nth)) objectName = objectName.Substring(0, hash); else nth = 1;
+        var go = Engine.Live().Where(g => g.name == objectName && g.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
         if (go == null) { Console.WriteLine("No active object " + objectName); return; }
         var called = false;
         foreach (var c in go.GetComponents<MonoBehaviour>())
         {
-            var m = c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-            if (m == null) continue;
-            var values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-            Engine.Call(c, method, values);
-            called = true;
+            // Overloads taking strings come last, as any word reads as a string.
+            foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .Where(x => x.Name == method && x.GetParameters().Length == args.Length).OrderBy(x => x.GetParameters().Count(p => p.ParameterType == typeof(string))))
+            {
+                object[] values;
+                try { values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray(); }
+                catch (Exception) { continue; }
+                try { m.Invoke(c, values); } catch (Exception e) { Engine.Report(e); }
+                called = true;
+                break;
+            }
         }
         if (!called) Console.WriteLine("No method " + method + " on " + objectName);
     }

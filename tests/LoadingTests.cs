@@ -102,6 +102,9 @@ public class LoadingTests : Play
         Assert.Equal(MatchStatus.Lost, match.MatchStatus);
         Run("send ChangeScene LoadLevel Corridor", "wait 0.1");
         Assert.Equal("Corridor", Application.loadedLevelName);
+        Run("send ChangeScene LoadLevel 2", "wait 0.1", "send ChangeScene LoadLevel Nowhere", "wait 0.1");
+        Assert.Equal("Restart", Application.loadedLevelName);
+        Assert.True(Logged("Error: Scene 'Nowhere' couldn't be loaded"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for the engine's Application, SceneManager, Resources and PlayerPrefs: scenes come from
-// the host's scene table, prefabs from its prefab table, and PlayerPrefs are saved as JSON in the
-// save folder ($PERSISTENT_DATA_PATH, else ./save).
+// the host's scene table (one not in it logs the engine's error), prefabs from its prefab table,
+// and PlayerPrefs are saved as JSON in the save folder ($PERSISTENT_DATA_PATH, else ./save).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -126,14 +126,12 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int index) { LoadScene(Engine.Scenes[index].Key, LoadSceneMode.Single); }
         public static void LoadScene(string name, LoadSceneMode mode)
         {
-            if (Engine.SceneIndex(name) < 0) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-            Engine.LoadNextFrame(() => Engine.LoadScene(name, mode == LoadSceneMode.Additive));
+            if (Engine.InBuild(name)) Engine.LoadNextFrame(() => Engine.LoadScene(name, mode == LoadSceneMode.Additive));
         }
         public static AsyncOperation LoadSceneAsync(string name) { return LoadSceneAsync(name, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode)
         {
-            if (Engine.SceneIndex(name) < 0) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
-            return new AsyncOperation(() => Engine.LoadScene(name, mode == LoadSceneMode.Additive));
+            return !Engine.InBuild(name) ? null : new AsyncOperation(() => Engine.LoadScene(name, mode == LoadSceneMode.Additive));
         }
     }
 }

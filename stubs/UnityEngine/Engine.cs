@@ -62,11 +62,19 @@ namespace UnityEngine
 
         public static int SceneIndex(string name) { return Scenes.FindIndex(s => s.Key == name); }
 
+        /// <summary>True when the scene is in the build; else the engine's error is logged.</summary>
+        public static bool InBuild(string name)
+        {
+            if (SceneIndex(name) >= 0) return true;
+            Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+            return false;
+        }
+
         /// <summary>Loads a scene now: single mode drops every object not kept across loads.</summary>
         public static void LoadScene(string name, bool additive)
         {
+            if (!InBuild(name)) return;
             var index = SceneIndex(name);
-            if (index < 0) throw new ArgumentException("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
             var first = ActiveScene == null;
             if (!additive)
             {
