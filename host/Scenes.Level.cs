@@ -86,10 +86,14 @@ public static partial class Scenes
         }
     }
 
-    /// <summary>The level's UI scene: the animation events of its clips and popups.</summary>
+    /// <summary>The level's UI scene: the animation events of its clips and popups, the pause and summon buttons.</summary>
     static partial void GameUIScene()
     {
         LevelGo("LevelUI").AddComponent<LevelUIAnimEvents>();
+        // The level UI's buttons call the level core (Game) of the "Game" scene loaded before.
+        var game = UnityEngine.Object.FindObjectOfType<Game>();
+        OnClick(LevelAdd<Button>("PauseButton"), game, "OnClickPause");
+        OnClick(LevelAdd<Button>("SummonFriendButton"), game, "OnClickSummonFriend");
     }
 
     static partial void LevelPrefabs()

@@ -16,6 +16,7 @@ public static partial class Scenes
         tap.transform.SetParent(screen.transform, false);
         tap.AddComponent<Button>();
         tap.AddComponent<GameRestart>();
+        OnClick(tap.transform, tap.GetComponent<GameRestart>(), "OnClickHandlerLoadLevel", "Corridor");
 
         var go = new GameObject("LevelLoader");
         var loader = go.AddComponent<LevelLoader>();
@@ -69,5 +70,6 @@ public static partial class Scenes
         tap.transform.SetParent(screen.transform, false);
         tap.AddComponent<Button>();
         tap.AddComponent<GameRestart>();
+        OnClick(tap.transform, tap.GetComponent<GameRestart>(), "OnClickHandlerLoadLevel", "Corridor");
     }
 }

@@ -119,8 +119,18 @@ public static partial class Scenes
     {
         public MonoBehaviour target;
         public string method;
+        public string argument;
 
-        void Awake() { GetComponent<Button>().onClick.AddListener(() => Engine.Call(target, method, new object[0])); }
+        void Awake() { GetComponent<Button>().onClick.AddListener(() => Engine.Call(target, method, argument == null ? new object[0] : new object[] { argument })); }
+    }
+
+    /// <summary>Gives a scene's or prefab's button the onClick entry its view expects: a method by name, with its string argument if any.</summary>
+    static void OnClick(Component button, MonoBehaviour target, string method, string argument = null)
+    {
+        var click = button.gameObject.AddComponent<PopupClick>();
+        click.target = target;
+        click.method = method;
+        click.argument = argument;
     }
 
     /// <summary>A popup's root: its Animator (triggers kept) and its animation events.</summary>

@@ -23,6 +23,7 @@ public static partial class Scenes
             background.AddComponent<WindowBackgroundController>().ColorWhenVisible = new Color(0, 0, 0, 0.6f);
             shop.CurrentBalance = Child<Text>(go, "Balance");
             shop.CloseButton = Child<Button>(go, "CloseButton");
+            OnClick(shop.CloseButton, shop, "OnClickHandlerClose");
             TabButton(go, "Upgrades");
             TabButton(go, "Coins");
             TabButton(go, "Special");
@@ -100,6 +101,7 @@ public static partial class Scenes
         var button = go.AddComponent<TabButton>();
         button.Id = id;
         button.Active = Child<Transform>(go, "Active").gameObject;
+        OnClick(button, button, "OnClick");
     }
 
     /// <summary>A tab: its controller, a scroll view and the layout group its tiles go under.</summary>
@@ -119,6 +121,7 @@ public static partial class Scenes
         var go = new GameObject(name);
         var tile = go.AddComponent<T>();
         Child<Button>(go, "BuyButton");
+        OnClick(go.transform.Find("BuyButton"), tile, "OnPurchaseButtonClicked");
         return tile;
     }
 }

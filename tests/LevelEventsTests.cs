@@ -324,7 +324,7 @@ public class LevelEventsTests : Play
         Assert.Equal(Game.State.PLAYING, G.state);
         var friend = UnityEngine.Object.FindObjectOfType<DistractingFriend>();
         Assert.True(friend.tammyVisuals.gameObject.activeSelf && !friend.tomVisuals.gameObject.activeSelf);
-        Run("send Game OnClickSummonFriend");
+        Run("send SummonFriendButton Press");
         Assert.Equal(1, runs);
         Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Until(() => dances == 1, 2f);

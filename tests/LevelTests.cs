@@ -200,7 +200,7 @@ public class LevelTests : Play
     public void ThePausePanelStopsTheClockResumesItAndQuitsTheLevelLost()
     {
         Playing("2");
-        Run("send Game OnClickPause", "wait 1");
+        Run("send PauseButton Press", "wait 1");
         Assert.Equal(Game.State.PAUSED, G.state);
         float left = G.levelTimeLeft;
         Run("wait 1");

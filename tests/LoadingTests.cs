@@ -22,7 +22,7 @@ public class LoadingTests : Play
         Boot();
         GameContext.Context.injectionBinder.GetInstance<StartScenesSequenceLoading>().AddListener(() => started++);
         GameContext.Context.injectionBinder.GetInstance<LastAdditiveSceneLoaded>().AddListener(() => last++);
-        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 0.1");
+        Run("wait 1", "send TapToPlay Press", "wait 0.1");
         Assert.True(Find("LevelLoadingPanel").activeSelf);
         Assert.True(Find("TipPanel").activeSelf);
         Run("wait 3");
@@ -119,7 +119,7 @@ public class LoadingTests : Play
         Run("send GameApplication OnApplicationPause False", "wait 1");
         Assert.Equal(MatchStatus.Ready, match.MatchStatus);
         Assert.Equal("Restart", Application.loadedLevelName);
-        Run("send TapToRestart OnClickHandlerLoadLevel Corridor", "wait 3");
+        Run("send TapToRestart Press", "wait 3");
         Assert.Equal("Corridor,CorridorUI", Scenes());
         Assert.Empty(Engine.Errors);
     }

@@ -55,14 +55,14 @@ public class ShopTests : Play
         Assert.Equal("Level 0", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Level"));
         Assert.Equal("100", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Price"));
         Assert.True(Find("Background").activeSelf);
-        Run("send CoinsButton OnClick");
+        Run("send CoinsButton Press");
         Assert.Equal("Coins", shop.CurrentTab.Id);
         Assert.False(Find("Upgrades").activeSelf);
         Assert.True(Logged("COINS"));
         bool closed = false, refreshed = false;
         Get<ShopClosedSignal>().AddListener(() => closed = true);
         Get<RefreshHudButtons>().AddListener(() => refreshed = true);
-        Run("send Shop(Clone) OnClickHandlerClose", "wait 1");
+        Run("send CloseButton Press", "wait 1");
         Assert.True(closed && refreshed);
         Assert.False(shop.gameObject.activeSelf);
     }
@@ -188,10 +188,17 @@ public class ShopTests : Play
         Assert.True(Find("UpgradesButton").GetComponent<Button>().interactable);
         Assert.False(shop.CloseButton.interactable);
         Assert.True(shop.TutorialHand.gameObject.activeSelf);
-        Tile<UpgradeItemController>("Ghost Cloak").OnPurchaseButtonClicked();
+        Run("send CloseButton Press");
+        Assert.True(shop.gameObject.activeSelf);
+        // The tiles' buttons, tapped by their order: the second (Odie) is bought, the third then costs too much.
+        Run("send BuyButton#2 Press", "wait 0.1");
+        Assert.True(Get<InventoryStateModel>().HasItem("Odie_1"));
         Assert.True(shop.CloseButton.interactable);
         Assert.Equal(shop.CloseButtonPointer.position, shop.TutorialHand.position);
-        Run("send Shop(Clone) OnClickHandlerClose");
+        Run("send BuyButton#3 Press", "wait 0.1");
+        Assert.False(Get<InventoryStateModel>().HasItem("Pookie_1"));
+        Run("send CloseButton Press");
+        Assert.False(shop.gameObject.activeSelf);
         Assert.True(Get<MapStateModel>().IsTutorialFirstPowerupUpgradeShown());
         Assert.True(Find("CoinsButton").GetComponent<Button>().interactable);
     }
