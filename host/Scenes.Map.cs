@@ -305,5 +305,7 @@ public static partial class Scenes
                 return go;
             });
         }
+        // The GUI manager's "Level" window, which a station opens after the Z key (LevelStation): its number text.
+        Prefab("Prefabs/Windows/Level", () => new GameObject("Level").AddComponent<LevelWindow>().gameObject);
     }
 }

@@ -43,6 +43,18 @@ public class GameContext : MonoBehaviour
 		HeroChoiceView.LoadChoice();
 	}
 
+	/// <summary>
+	/// The device's back key: the top popup takes it, and with no popup that takes it the quit
+	/// popup is asked for.
+	/// </summary>
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.Escape) && !((ModalityManager)injectionBinder.GetInstance<IModalityManager>()).HandleBackButton())
+		{
+			injectionBinder.GetInstance<QuitAppModalOpen>().Dispatch();
+		}
+	}
+
 	void MapBindings()
 	{
 		injectionBinder.Bind<GameConfig>().ToValue(gameConfig);

@@ -85,6 +85,15 @@ public class BoosterTests : Play
     }
 
     [Fact]
+    public void TheBackKeyEndsTheScreenWithoutTheBooster()
+    {
+        Offered(500);
+        Run("key Escape");
+        Assert.Equal(0, Boosters);
+        Ended("boosterReceived: 0");
+    }
+
+    [Fact]
     public void TheCountdownEndsTheScreenWithoutTheBoosterAndABackgroundTapShortensIt()
     {
         var booster = Offered(500);

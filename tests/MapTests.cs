@@ -152,6 +152,37 @@ public class MapTests : Play
     }
 
     [Fact]
+    public void AfterTheZKeyAStationOpensTheLevelWindowAndSpaceSwapsThePreLevelBadges()
+    {
+        Played(3);
+        Run("key Z", "send Level3Button Press", "wait 0.1");
+        Assert.Equal("3", Find("Level(Clone)").GetComponent<LevelWindow>().LevelNumber.text);
+        Assert.Null(Find("PreLevelPopup(Clone)"));
+        Run("key Z", "send Level2Button Press", "wait 0.5");
+        var popup = Find("PreLevelPopup(Clone)").GetComponent<ModalPopupPreLevel>();
+        bool hard = popup.Hard.activeSelf;
+        Run("key Space");
+        Assert.Equal(!hard, popup.Hard.activeSelf);
+        Assert.Equal(hard, popup.Medium.activeSelf);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TheBackKeyOnTheMapOpensTheQuitPopupThatItsButtonOrTheKeyCloses()
+    {
+        Played(2);
+        Run("key Escape", "wait 0.5");
+        Assert.NotNull(Find("QuitAppPopup(Clone)"));
+        Run("send QuitAppPopupClose Press", "wait 0.5");
+        Assert.Null(Find("QuitAppPopup(Clone)"));
+        Run("key Escape", "wait 0.5");
+        Assert.NotNull(Find("QuitAppPopup(Clone)"));
+        Run("key Escape", "wait 0.5");
+        Assert.Null(Find("QuitAppPopup(Clone)"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void TheDebugWinButtonMarksLevelsUpToTheTappedOneWon()
     {
         Played(1);

@@ -72,7 +72,8 @@ public class SettingsTests : Play, IDisposable
 
         // The back button takes the same animated way out.
         OpenSettings();
-        Assert.True(((ModalityManager)Get<IModalityManager>()).HandleBackButton());
+        Run("key Escape");
+        Assert.True(Get<IModalityManager>().IsModalPresent);
         Run("send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.1");
         Assert.False(Get<IModalityManager>().IsModalPresent);
         Assert.Empty(Engine.Errors);

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Input: one touch (and the mouse's left button) that the host holds
-// and frees at a screen point; keys are never down.
+// and frees at a screen point, and keys the host presses for one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,6 +20,7 @@ namespace UnityEngine
     {
         static bool down, pressedThisFrame, releasedThisFrame;
         static Vector2 point, lastPoint;
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
 
         /// <summary>The host holds the touch at a screen point (or moves it there while held).</summary>
         public static void Press(Vector2 screenPoint)
@@ -31,8 +32,11 @@ namespace UnityEngine
         /// <summary>The host frees the touch.</summary>
         public static void Release() { if (down) releasedThisFrame = true; down = false; }
 
-        internal static void NextFrame() { pressedThisFrame = releasedThisFrame = false; lastPoint = point; }
-        internal static void Reset() { down = pressedThisFrame = releasedThisFrame = false; point = lastPoint = Vector2.zero; }
+        /// <summary>The host presses a key: it reads as down in the coming frame.</summary>
+        public static void PressKey(KeyCode key) { keys.Add(key); }
+
+        internal static void NextFrame() { pressedThisFrame = releasedThisFrame = false; lastPoint = point; keys.Clear(); }
+        internal static void Reset() { down = pressedThisFrame = releasedThisFrame = false; point = lastPoint = Vector2.zero; keys.Clear(); }
 
         public static int touchCount { get { return down || releasedThisFrame ? 1 : 0; } }
         public static Touch GetTouch(int index)
@@ -52,7 +56,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return point; } }
         public static bool GetMouseButton(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && releasedThisFrame; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKeyDown(string name) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
+        public static bool GetKeyDown(string name) { return keys.Contains((KeyCode)System.Enum.Parse(typeof(KeyCode), name, true)); }
     }
 }
