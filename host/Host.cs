@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the engine's part: the scene and prefab tables, the frame loop at 30 frames a second of
-/// game time, and the commands wait, send, press, release, key, show, load and quit.
+/// game time, and the commands wait, send, press, release, key, away, show, load and quit.
 /// </summary>
 public static class Host
 {
@@ -35,6 +35,7 @@ public static class Host
             case "press": Input.Press(new Vector2(Number(words[1]), Number(words[2]))); Engine.Step(1f / FramesPerSecond); break;
             case "release": Input.Release(); Engine.Step(1f / FramesPerSecond); break;
             case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Step(1f / FramesPerSecond); break;
+            case "away": Engine.Away(Number(words[1])); break;
             case "show": Console.Write(Show()); break;
             case "load": Engine.LoadScene(words[1], false); break;
             case "quit": return false;

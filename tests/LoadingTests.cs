@@ -108,16 +108,19 @@ public class LoadingTests : Play
         Assert.Empty(Engine.Errors);
     }
 
+    /// <summary>A level paused with its button, then the app in the background for the seconds.</summary>
+    void AwayFromAPausedLevel(float seconds)
+    {
+        StartLevel("2");
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
+        Run("send PauseButton Press", "wait 0.5", "away " + seconds, "wait 1");
+    }
+
     [Fact]
     public void ResumingAfterAnHourEndsTheMatchAndRestarts()
     {
-        TapToPlay();
-        LevelLoader.doorConfigData = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>().GetItem("CorridorDoor_Biology");
-        var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
-        Run("send StartMatch StartMatch 1", "wait 1", "send GameApplication OnApplicationPause True");
-        ServerTime.Origin = ServerTime.Origin.AddSeconds(3700);
-        Run("send GameApplication OnApplicationPause False", "wait 1");
-        Assert.Equal(MatchStatus.Ready, match.MatchStatus);
+        AwayFromAPausedLevel(3700);
+        Assert.Equal(MatchStatus.Ready, GameContext.Context.injectionBinder.GetInstance<MatchStateModel>().MatchStatus);
         Assert.Equal("Restart", Application.loadedLevelName);
         Run("send TapToRestart Press", "wait 3");
         Assert.Equal("Corridor,CorridorUI", Scenes());
@@ -125,13 +128,14 @@ public class LoadingTests : Play
     }
 
     [Fact]
-    public void AShortAbsenceKeepsTheMatch()
+    public void AShorterAbsenceKeepsThePausedLevelToResume()
     {
-        TapToPlay();
-        var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
-        Run("send StartMatch StartMatch 1", "send GameApplication OnApplicationPause True", "wait 2", "send GameApplication OnApplicationPause False");
-        Assert.Equal(MatchStatus.Playing, match.MatchStatus);
-        Assert.Equal("Game", Application.loadedLevelName);
+        AwayFromAPausedLevel(3595);
+        Assert.True(Logged("focus lost") && Logged("OnGameResume Time: 3595") && Logged("focus gained"));
+        Assert.Equal(Game.State.PAUSED, Game.game.state);
+        Run("send PausePanel(Clone) OnClickResume", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
+        Assert.Equal(Game.State.PLAYING, Game.game.state);
+        Assert.Equal("Game,GameUI", Scenes());
     }
 
     [Fact]

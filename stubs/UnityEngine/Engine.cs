@@ -1,6 +1,7 @@
 // Stand-in for the engine's player loop: the scene table the host fills, scene loading (single,
 // additive, async), the frame loop (Start, Update, coroutines, Invoke, LateUpdate, delayed
-// Destroy), cloning of prefabs, and the engine's messages, called by name as the engine does.
+// Destroy), cloning of prefabs, the app's time in the background, and the engine's messages,
+// called by name as the engine does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -291,6 +292,19 @@ namespace UnityEngine
             for (var i = 0; i < frames; i++) Step(1f / fps);
         }
 
+        /// <summary>The app in the background for the seconds: focus lost and paused, the real-time clock moved
+        /// with no frames run, then paused no more and focused again.</summary>
+        public static void Away(float seconds)
+        {
+            Message("OnApplicationFocus", false);
+            Message("OnApplicationPause", true);
+            Time.away += seconds;
+            Message("OnApplicationPause", false);
+            Message("OnApplicationFocus", true);
+        }
+
+        static void Message(string name, bool value) { foreach (var b in Behaviours()) Call(b, name, new object[] { value }); }
+
         internal static void Queue(AsyncOperation op) { operations.Add(op); }
         /// <summary>A scene asked for with SceneManager.LoadScene loads at the start of the next frame, as the engine does.</summary>
         internal static void LoadNextFrame(Action load) { nextFrame.Add(load); }
@@ -448,11 +462,15 @@ namespace UnityEngine
 
     public static class Time
     {
+        // Kept in doubles, so that S seconds of frames read as S.
+        static double scaled, unscaled;
+        internal static double away;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float time { get { return (float)scaled; } }
+        public static float unscaledTime { get { return (float)unscaled; } }
+        /// <summary>Real time: the frames' time and the time the app spent in the background.</summary>
+        public static float realtimeSinceStartup { get { return (float)(unscaled + away); } }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
@@ -460,10 +478,10 @@ namespace UnityEngine
         {
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
-            unscaledTime += dt;
-            time += deltaTime;
+            unscaled += dt;
+            scaled += deltaTime;
         }
-        internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { deltaTime = unscaledDeltaTime = 0; scaled = unscaled = away = 0; timeScale = 1; frameCount = 0; }
     }
 
     public static class Debug
