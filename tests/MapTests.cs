@@ -147,6 +147,8 @@ public class MapTests : Play
         Assert.Equal(before - 100, coins.GetCurrencyAmount(Currency.SOFT));
         Assert.True(Station(11).interactable);
         Assert.Equal("currentLevelSprite", Station(11).image.sprite.name);
+        // Scrolled near the gate (0 is the map's bottom, as MapUI counts), the next hill's stations show.
+        Assert.True(Station(11).gameObject.activeInHierarchy && Station(20).gameObject.activeInHierarchy);
         Assert.Equal("gateSpriteUnlocked", Any("Gate1Button").GetComponent<Image>().sprite.name);
         Assert.Empty(Engine.Errors);
     }

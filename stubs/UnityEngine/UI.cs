@@ -75,12 +75,13 @@ namespace UnityEngine.UI
         public RectTransform content { get; set; }
         public bool vertical { get; set; } = true;
 
-        // Normalized 1 shows the top of the content, 0 its bottom.
+        // Normalized 0 shows the bottom of the content, at y 0; 1 its top, the content moved down by its hidden height
+        // (MapUI reads the scroll as -y).
         float Hidden { get { return content.sizeDelta.y - ((RectTransform)gameObject.AddComponent(typeof(RectTransform))).sizeDelta.y; } }
         public float verticalNormalizedPosition
         {
-            get { return content == null || Hidden <= 0 ? 1f : 1f - content.anchoredPosition.y / Hidden; }
-            set { if (content != null) content.anchoredPosition = new Vector2(content.anchoredPosition.x, (1f - value) * Math.Max(0f, Hidden)); }
+            get { return content == null || Hidden <= 0 ? 0f : -content.anchoredPosition.y / Hidden; }
+            set { if (content != null) content.anchoredPosition = new Vector2(content.anchoredPosition.x, -value * Math.Max(0f, Hidden)); }
         }
     }
 
