@@ -6,7 +6,7 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the engine's part: the scene and prefab tables, the frame loop at 30 frames a second of
-/// game time, and the commands wait, send, press, release, show and quit.
+/// game time, and the commands wait, send, press, release, key, away, show, load and quit.
 /// </summary>
 public static class Host
 {
@@ -34,6 +34,8 @@ public static class Host
             case "send": Send(words[1], words[2], words.Skip(3).ToArray()); break;
             case "press": Input.Press(new Vector2(Number(words[1]), Number(words[2]))); Engine.Step(1f / FramesPerSecond); break;
             case "release": Input.Release(); Engine.Step(1f / FramesPerSecond); break;
+            case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Step(1f / FramesPerSecond); break;
+            case "away": Engine.Away(Number(words[1])); break;
             case "show": Console.Write(Show()); break;
             case "load": Engine.LoadScene(words[1], false); break;
             case "quit": return false;
@@ -44,20 +46,28 @@ public static class Host
 
     static float Number(string word) { return float.Parse(word, CultureInfo.InvariantCulture); }
 
-    /// <summary>Calls a method by name on the components of an active object, as a button or an animation event does.</summary>
+    /// <summary>Calls a method by name on the components of an active object, as a button or an animation event does:
+    /// NAME#N names the Nth active object of that name, in the order they were made; the overload is the one the words parse as.</summary>
     public static void Send(string objectName, string method, params string[] args)
     {
-        var go = Engine.Live().FirstOrDefault(g => g.name == objectName && g.activeInHierarchy);
+        int nth, hash = objectName.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(objectName.Substring(hash + 1), out nth)) objectName = objectName.Substring(0, hash); else nth = 1;
+        var go = Engine.Live().Where(g => g.name == objectName && g.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
         if (go == null) { Console.WriteLine("No active object " + objectName); return; }
         var called = false;
         foreach (var c in go.GetComponents<MonoBehaviour>())
         {
-            var m = c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
-                .FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-            if (m == null) continue;
-            var values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-            Engine.Call(c, method, values);
-            called = true;
+            // Overloads taking strings come last, as any word reads as a string.
+            foreach (var m in c.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .Where(x => x.Name == method && x.GetParameters().Length == args.Length).OrderBy(x => x.GetParameters().Count(p => p.ParameterType == typeof(string))))
+            {
+                object[] values;
+                try { values = m.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray(); }
+                catch (Exception) { continue; }
+                try { m.Invoke(c, values); } catch (Exception e) { Engine.Report(e); }
+                called = true;
+                break;
+            }
         }
         if (!called) Console.WriteLine("No method " + method + " on " + objectName);
     }
