@@ -215,7 +215,7 @@ public class MapTests : Play
         Assert.Equal(-1, opened);
         Run("send UnlockCloseButton Press", "send UnlockPopup(Clone) AnimEventUnlockPopupAnimationOutFinished", "wait 2");
         Assert.Null(Find("UnlockPopup(Clone)"));
-        Assert.Null(Find("UnlockGiftBox(Clone)"));
+        Assert.Equal("Level11", Find("UnlockGiftBox(Clone)").transform.parent.parent.name);
         Assert.Equal(2, opened);
         Assert.True(Get<MapStateModel>().IsFinishedPinAnimation(2));
         Assert.Empty(Engine.Errors);
