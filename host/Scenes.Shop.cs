@@ -88,7 +88,15 @@ public static partial class Scenes
             tile.OnPurchaseButton = tile.GetComponentInChildren<Button>(true);
             return tile.gameObject;
         });
-        Prefab("Prefabs/MysteryBox/MysteryBoxRewardView", () => new GameObject("MysteryBoxRewardView"));
+        Prefab("Prefabs/MysteryBox/MysteryBoxRewardView", () =>
+        {
+            // Its clips' events are LevelUIAnimEvents' AnimEventMysteryBoxRewardView*.
+            var go = new GameObject("MysteryBoxRewardView", typeof(Animator), typeof(AppModalView), typeof(LevelUIAnimEvents));
+            var view = go.AddComponent<ModalMysteryBoxReward>();
+            view.rewardsText = Child<Text>(go, "Rewards");
+            UIButton(go, "MysteryBoxClose", view, "OnClickClose");
+            return go;
+        });
     }
 
     /// <summary>A tab button: its TabButton (with the highlight) and Button, named IdButton.</summary>

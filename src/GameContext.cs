@@ -85,6 +85,7 @@ public class GameContext : MonoBehaviour
 		commandBinder.Bind<PurchaseIAPResultSignal>().To<PurchaseItemGroupCommand>();
 		commandBinder.Bind<CollectGameElementsSignal>().To<CollectGameElementsCommand>();
 		commandBinder.Bind<OpenMysteryBoxSignal>().To<ShowMysteryBoxModalCommand>();
+		commandBinder.Bind<SingleUseItemQuantuityChanged>().To<OpenReceivedMysteryBoxCommand>();
 	}
 
 	static bool Derives(Type type, Type generic)

@@ -276,13 +276,22 @@ public class LevelEventsTests : Play
     }
 
     [Fact]
-    public void AMysteryBoxAndACoinOnSeatsArePickedUpAndCounted()
+    public void AMysteryBoxAndACoinOnSeatsArePickedUpAndCountedAndTheBoxOpensItsRewardWithPlayPaused()
     {
         Playing("2");
         Run(Press(Seat("Seat3")));
         Until(() => Seat("Seat3").pickup == null, 3f);
         Assert.Equal(1, G.mysteryBoxesCollectedInLevel);
-        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("MysteryBox"));
+        // The box opens at once: what it holds lands, the box is spent and play waits for the popup.
+        Run("wait 0.1");
+        Assert.Equal("SOFT x200\nSummonTom x1", Find("Rewards").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("MysteryBox"));
+        Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
+        Assert.Equal(200, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Assert.Equal(Game.State.PAUSED, G.state);
+        Run("send MysteryBoxClose Press", "send LevelUI AnimEventMysteryBoxRewardViewAnimationOutFinished", "wait 0.1");
+        Assert.Null(Find("MysteryBoxRewardView(Clone)"));
+        Assert.Equal(Game.State.PLAYING, G.state);
         Run(Press(Seat("Seat4")));
         Until(() => Seat("Seat4").pickup == null, 3f);
         Assert.Equal(1, G.hardCurrencyCollectedInLevel);

@@ -184,7 +184,8 @@ public class LevelTests : Play
         Playing(level);
         Game.LevelEndCause? failed = null;
         Get<LevelFailed>().AddListener(c => failed = c);
-        Run(seat == null ? "release" : "press " + seat, "wait " + seconds);
+        // Seat3's mystery box opens its popup and holds play until the popup's out-animation ends.
+        Run(seat == null ? "release" : "press " + seat, "wait 2", "send LevelUI AnimEventMysteryBoxRewardViewAnimationOutFinished", "wait " + seconds);
         Assert.Equal(cause, failed);
         Assert.Equal(HeroData.State.FAILED, G.hero.data.state);
         Assert.True(G.hero.defaultHeroAnimator.GetBool("lose"));

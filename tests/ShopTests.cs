@@ -197,16 +197,6 @@ public class ShopTests : Play
     }
 
     [Fact]
-    public void MysteryBoxSignalOpensItsPopup()
-    {
-        Boot();
-        Run("wait 1");
-        Get<OpenMysteryBoxSignal>().Dispatch(new MysteryBoxData());
-        Run("wait 0.1");
-        Assert.NotNull(Active("MysteryBoxRewardView(Clone)") ?? Active("MysteryBoxRewardView"));
-    }
-
-    [Fact]
     public void BoostsSingleUseDoorsAndFreeItemsEndAtTheirHandlers()
     {
         Open(1000);

@@ -110,8 +110,11 @@ public class Pulsar : MonoBehaviour
 /// <summary>Marks the call-to-action badge of a HUD button.</summary>
 public class CallToActionMarkerController : MonoBehaviour { }
 
-/// <summary>The mystery box the reward popup opens, sent with OpenMysteryBoxSignal.</summary>
-public class MysteryBoxData { }
+/// <summary>The mystery box the reward popup opens, sent with OpenMysteryBoxSignal: the box's item.</summary>
+public class MysteryBoxData
+{
+	public string itemId;
+}
 
 /// <summary>
 /// Whether an interstitial is due: after the play sessions (each level load) counted since the
