@@ -81,6 +81,9 @@ public class ShopWindow : BaseWindow
 
 	[Inject]
 	public ModelSyncCompletedSignal completeModalSyncSignal{ get; set; }
+
+	[Inject]
+	public PowerupUpgradedFirstTimeInShop powerupUpgradedFirstTimeInShop { get; set; }
 	
 	public TabController CurrentTab
 	{
@@ -443,6 +446,7 @@ public class ShopWindow : BaseWindow
 				TutorialHand.transform.position = CloseButtonPointer.position;
 				TutorialHand.transform.rotation = CloseButtonPointer.rotation;
 				CloseButton.interactable = true;
+				powerupUpgradedFirstTimeInShop.Dispatch();
 			}
 		}
 		

@@ -250,6 +250,26 @@ public class MapTests : Play
     }
 
     [Fact]
+    public void TheFirstUpgradeBoughtInTheShopEndsTheMapsUpgradeHint()
+    {
+        Played(4);
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 500);
+        int sent = 0;
+        Get<PowerupUpgradedFirstTimeInShop>().AddListener(() => sent++);
+        Assert.Equal("Don’t forget to UPGRADE your powerups!", Find("BaloonText").GetComponent<Text>().text);
+        Run("send ShopButton Press", "wait 0.5", "send UI_Item_Upgrade(Clone) OnPurchaseButtonClicked", "wait 0.5");
+        Assert.Equal(1, sent);
+        Assert.True(Get<InventoryStateModel>().HasItem("Invisibility_1"));
+        Assert.True(Object.FindObjectOfType<TutorialMapUI>().TutorialMapAnimator.GetBool("TriggerTutorialMapPopupOut"));
+        Assert.Null(Find("TutorialCloseButton"));
+        // Later upgrades are not the first.
+        Run("send Shop(Clone) OnClickHandlerClose", "wait 0.5", "send ShopButton Press", "wait 0.5", "send UI_Item_Upgrade(Clone) OnPurchaseButtonClicked", "wait 0.5");
+        Assert.Equal(1, sent);
+        Assert.True(Get<InventoryStateModel>().HasItem("Invisibility_2"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void AHundredStarsOnTheMapCompleteSoShinyReportedOnceAndSavedAtMatchEnd()
     {
         // Twenty stations of five stars: the map adds its stations' stars.
