@@ -38,6 +38,7 @@ public class GameContext : MonoBehaviour
 		GameView.Binder = injectionBinder;
 		var start = GameApplication.Instance;
 		injectionBinder.GetInstance<IRewardedAds>();
+		injectionBinder.Bind<ISocialSync>().ToValue(injectionBinder.GetInstance<SocialSync>());
 		injectionBinder.GetInstance<ISocialNetworkService>().Init();
 		injectionBinder.GetInstance<TextConfigModel>().FillObjectives();
 		HeroChoiceView.LoadChoice();
@@ -67,7 +68,6 @@ public class GameContext : MonoBehaviour
 		injectionBinder.Bind<IBillingService>().To<BillingService>().ToSingleton();
 		injectionBinder.Bind<ISocialService>().To<SocialService>().ToSingleton();
 		injectionBinder.Bind<ISocialNetworkService>().To<FacebookService>().ToSingleton();
-		injectionBinder.Bind<ISocialSync>().To<SocialSync>().ToSingleton();
 		injectionBinder.Bind<AchievementTracker>();
 		injectionBinder.Bind<RequestsManager>().ToSingleton();
 		injectionBinder.Bind<ICrashTools>().To<CrashTools>().ToSingleton();

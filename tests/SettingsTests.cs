@@ -121,8 +121,9 @@ public class SettingsTests : Play, IDisposable
         Assert.True(view.fbCheckmark.activeSelf);
         Assert.Equal("FacebookImageBackgroundSelected", view.FacebookImage.sprite.name);
 
-        // The map gives the "FbConnect" rewards on entering and then shows the prompt.
-        Run("send SettingsClose Press", "send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.1");
+        // The connect's sync closes the settings and reloads the corridor. The map gives the "FbConnect" rewards on
+        // entering and then shows the prompt.
+        Run("send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 3");
         var coins = Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value;
         EnterClass();
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
@@ -215,7 +216,7 @@ public class SettingsTests : Play, IDisposable
     }
 
     [Fact]
-    public void SignInAuthenticatesTheLocalPlayerAndOpensLeaderboardAndAchievements()
+    public void SignInAuthenticatesTheLocalPlayerSyncsAndOpensLeaderboardAndAchievements()
     {
         ToCorridor();
         var view = OpenSettings();
@@ -226,6 +227,7 @@ public class SettingsTests : Play, IDisposable
         Run("send SettingsLeaderboard Press", "send SettingsAchievements Press");
         Assert.True(Logged("Social: leaderboard"));
         Assert.True(Logged("Social: achievements"));
+        Assert.True(Logged("SocialSync: connected to PlayServices"));
     }
 
     [Fact]

@@ -221,7 +221,7 @@ public class ShopTests : Play
     }
 
     [Fact]
-    public void TabsRefreshAfterARestoreAndAfterAModelSync()
+    public void TabsRefreshAfterARestoreAndAfterAFacebookConnectsSyncWhichReloadsTheMap()
     {
         Boot();
         Run("wait 1");
@@ -240,8 +240,25 @@ public class ShopTests : Play
         Run("wait 0.5");
         Assert.Equal("Level 1", TextOf(tile, "Level"));
         Get<InventoryStateModel>().IncreaseQuantity("Invisibility_2", 1);
-        Get<ModelSyncCompletedSignal>().Dispatch();
-        Assert.Equal("Level 2", TextOf(tile, "Level"));
+        var won = new LevelStateData { id = "1", status = MatchStatus.Won };
+        won.progress.Add(new GameElementData(GameElementType.State, "LEVEL_STARS", 2));
+        Get<LevelStateModel>().SetLevel(won);
+        var map = Active("MapUI");
+        try
+        {
+            Get<ISocialNetworkService>().Login();
+            Run("wait 0.1");
+            Assert.True(Logged("SocialSync: connected to Facebook"));
+            Assert.Equal("Level 2", TextOf(tile, "Level"));
+            Run("wait 3");
+            Assert.NotSame(map, Active("MapUI"));
+            Assert.NotNull(Active("MapUI"));
+            Assert.Equal("Map", Application.loadedLevelName);
+        }
+        finally
+        {
+            Facebook.Unity.FB.LogOut();
+        }
     }
 
     [Fact]

@@ -1,8 +1,9 @@
 // Stand-in for the publisher framework's social layer and server sync: the platform social service
 // signs in a local player (leaderboards and achievements answer locally, in the log), the social
 // network interface the game's Facebook service implements, the social sync (a network connection
-// is stored in SocialStateModel and starts a model sync), and ModelSyncService, whose "server" is a
-// local folder: uploads are written there as JSON, a sync completes on the next frame.
+// is stored in SocialStateModel and starts a model sync; a Facebook login or a sign-in connects), and
+// ModelSyncService, whose "server" is a local folder: uploads are written there as JSON, a sync
+// completes on the next frame.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -145,6 +146,24 @@ namespace TabTale.Services
         public SocialStateModel socialStateModel { get; set; }
         [Inject]
         public ModelSyncService modelSyncService { get; set; }
+        [Inject]
+        public SocialNetworkLoginCompletedSignal loginCompletedSignal { get; set; }
+        [Inject]
+        public ISocialService socialService { get; set; }
+
+        /// <summary>A connect syncs: a Facebook login, or a sign-in to the platform's games service.</summary>
+        [PostConstruct]
+        public void Init()
+        {
+            loginCompletedSignal.AddListener((loggedIn, userId) =>
+            {
+                if (loggedIn) ConnectToNetwork(new SocialConnectData { network = SocialNetwork.Facebook, userId = userId });
+            });
+            socialService.onAuthenticateEvent += signedIn =>
+            {
+                if (signedIn) ConnectToNetwork(new SocialConnectData { network = SocialNetwork.PlayServices, userId = "local" });
+            };
+        }
 
         /// <summary>Stores a Facebook account's id in SocialStateModel and syncs the player's models.</summary>
         public void ConnectToNetwork(SocialConnectData data)
