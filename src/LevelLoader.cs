@@ -149,6 +149,7 @@ public class LevelLoader : TabTale.GameView {
 
     protected override void Start() {
         base.Start();
+        RunSocialService();
         _videoAllowed = true;
         fillAmountRectTransform = loadingAmountImage.gameObject.GetComponent<RectTransform>();
     }

@@ -216,7 +216,7 @@ public class SettingsTests : Play, IDisposable
     }
 
     [Fact]
-    public void SignInAuthenticatesTheLocalPlayerSyncsAndOpensLeaderboardAndAchievements()
+    public void SignInAuthenticatesTheLocalPlayerSyncsOpensLeaderboardAndAchievementsAndIsRemembered()
     {
         ToCorridor();
         var view = OpenSettings();
@@ -228,6 +228,11 @@ public class SettingsTests : Play, IDisposable
         Assert.True(Logged("Social: leaderboard"));
         Assert.True(Logged("Social: achievements"));
         Assert.True(Logged("SocialSync: connected to PlayServices"));
+
+        // Still signed in after a restart.
+        ToCorridor();
+        Assert.True(Get<ISocialService>().IsAuthenticated);
+        Assert.True(OpenSettings().GooglePlayCheck.activeSelf);
     }
 
     [Fact]
