@@ -309,20 +309,29 @@ public class MapTests : Play
     }
 
     [Fact]
-    public void BackInFocusWithFullEnergyTheMapSaysSoAndACompleteChargePulsesTheHud()
+    public void BackInFocusWithFullEnergyTheMapSaysSoAndARechargePulsesTheHud()
     {
         Played(3);
         var energy = Get<EnergySystemService>();
         Run("send MapUI OnApplicationFocus False", "send MapUI OnApplicationFocus True", "wait 0.5");
         Assert.Null(Find("NotificationMaxEnergyPopup(Clone)"));
-        energy.ConsumeEnergy(1);
-        Run("send MapUI OnApplicationFocus False");
-        energy.ChargeEnergy(1);
-        Run("send MapUI OnApplicationFocus True", "wait 0.5");
-        Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
-        Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
-        Run("wait 1");
-        Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        Run("send SpendHeartButton Press", "send MapUI OnApplicationFocus False");
+        var origin = ServerTime.Origin;
+        try
+        {
+            // Away for a recharge: the clock gives the heart back.
+            ServerTime.Origin = origin.AddSeconds(energy.RechargeSeconds);
+            Run("wait 0.5", "send MapUI OnApplicationFocus True");
+            Assert.True(energy.IsEnergyFull);
+            Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
+            Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+            Run("wait 1");
+            Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        }
+        finally
+        {
+            ServerTime.Origin = origin;
+        }
         Assert.Empty(Engine.Errors);
     }
 

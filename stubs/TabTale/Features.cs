@@ -1,9 +1,10 @@
 // Stand-in for the publisher framework's game features: the energy system (energy kept in
-// PlayerPrefs, spent and charged, one unit recharged every RechargeSeconds of ServerTime), the daily
-// reward manager (one reward a day from the second day played, its popup opened on the map), the
-// live events service (events are the rows of event_config), the requests manager and the
-// event-mode flag.
+// PlayerPrefs, spent and charged, one unit recharged every RechargeSeconds of ServerTime, each
+// recharge sending EnergyChargeCompleteSignal), the daily reward manager (one reward a day from the
+// second day played, its popup opened on the map), the live events service (events are the rows of
+// event_config), the requests manager and the event-mode flag.
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -13,6 +14,7 @@ namespace TabTale
     public class EnergySystemService
     {
         const string EnergyKey = "energy/amount", TimeKey = "energy/rechargeStart";
+        bool recharging;
 
         [Inject]
         public EnergyChargeCompleteSignal energyChargeCompleteSignal { get; set; }
@@ -36,6 +38,7 @@ namespace TabTale
                 {
                     energy = Math.Min(MaxEnergy, energy + units);
                     Store(energy, start.AddSeconds(units * RechargeSeconds));
+                    energyChargeCompleteSignal.Dispatch();
                 }
                 return energy;
             }
@@ -62,7 +65,29 @@ namespace TabTale
                 return false;
             }
             Store(energy - amount, energy >= MaxEnergy || !PlayerPrefs.HasKey(TimeKey) ? ServerTime.Now : RechargeStart);
+            Recharge();
             return true;
+        }
+
+        /// <summary>Watches the clock on the frame loop while energy is short, so each completed recharge is
+        /// counted (and EnergyChargeCompleteSignal sent) when it completes.</summary>
+        [PostConstruct]
+        public void Recharge()
+        {
+            if (!recharging && !IsEnergyFull)
+            {
+                recharging = true;
+                GameApplication.Instance.CoroutineFactory.StartCoroutine(WhileShort());
+            }
+        }
+
+        IEnumerator WhileShort()
+        {
+            while (!IsEnergyFull)
+            {
+                yield return null;
+            }
+            recharging = false;
         }
 
         static DateTime RechargeStart
