@@ -240,4 +240,33 @@ public class CorridorTests : Play
             Scenes.CorridorView = null;
         }
     }
+
+    [Fact]
+    public void WinningADoorsLastLevelReturnsToTheRoomsMovingOnToTheNextDoor()
+    {
+        Scenes.CorridorView = "rooms";
+        try
+        {
+            StartLevel("20");
+            Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+            for (int i = 1; i <= 19; i++)
+            {
+                var won = new LevelStateData { id = i.ToString(), status = MatchStatus.Won };
+                won.progress.Add(new GameElementData(GameElementType.State, "LEVEL_STARS", 2));
+                Get<LevelStateModel>().SetLevel(won);
+            }
+            Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
+            Game.game.Win();
+            Run("wait 2.5", "send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 5");
+            Assert.Equal("Corridor,CorridorUI", string.Join(",", Engine.LoadedScenes.Select(s => s.name)));
+            Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().MatchStatus);
+            Assert.Equal(7f, CameraX, 3);
+            Assert.False(LevelLoader.MoveToNextDoor);
+            Assert.Empty(Engine.Errors);
+        }
+        finally
+        {
+            Scenes.CorridorView = null;
+        }
+    }
 }

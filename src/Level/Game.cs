@@ -532,7 +532,8 @@ public class Game : GameView
         showEndScreen.Dispatch(endCause);
     }
 
-    /// <summary>The end screen's continue: ends the match won or lost; its end opens the map.</summary>
+    /// <summary>The end screen's continue: ends the match won or lost; its end opens the map, or, after a
+    /// door's last level is won, the corridor moving on to the next door.</summary>
     public void OnClickEndScreenContinue()
     {
         if (state != State.ENDED)
@@ -540,6 +541,7 @@ public class Game : GameView
             return;
         }
         GameController controller = FindObjectOfType<GameController>();
+        LevelLoader.levelName = level.id;
         if (endCause == LevelEndCause.WIN)
         {
             controller.Win();
@@ -548,7 +550,23 @@ public class Game : GameView
         {
             controller.Lose();
         }
-        LevelLoader.LoadMap();
+        if (endCause == LevelEndCause.WIN && LevelLoader.Loader.LoadCorridorAfterWinOnLevel())
+        {
+            LevelLoader.MoveToNextDoor = true;
+            LevelLoader.Loader.StartCoroutine(LoadCorridorAfterMatchEnd());
+        }
+        else
+        {
+            LevelLoader.LoadMap();
+        }
+    }
+
+    /// <summary>The match's end loads the map on the next frame (MatchEndedCommand); the corridor's loading
+    /// starts after it.</summary>
+    static IEnumerator LoadCorridorAfterMatchEnd()
+    {
+        yield return null;
+        LevelLoader.LoadCorridor();
     }
 
     public void AddAnimationGroupOptimizer(AnimationGroupOptimizer optimizer)
