@@ -1657,8 +1657,8 @@ public class MapUI : GameView
 
     public void ShowPreLevelPopup(LevelStation levelStation)
     {
-        // Nothing opens until the door for this map is unlocked.
-        if (!_mapUnlocked)
+        // Nothing opens until the door for this map is unlocked, nor for a level a locked gate keeps off.
+        if (!_mapUnlocked || !levelStation.button.interactable)
         {
             return;
         }

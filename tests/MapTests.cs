@@ -125,7 +125,7 @@ public class MapTests : Play
     }
 
     [Fact]
-    public void AGiftBoxOpensTheUnlockPopupAndAGateBoughtWithCoinsLetsThePlayerOn()
+    public void AGiftBoxOpensTheUnlockPopupAndALockedGateStopsThePlayerUntilBoughtWithCoins()
     {
         Played(2);
         Engine.LoadScene("Map", false); // the map entered again: the box is a fresh copy of its prefab
@@ -135,7 +135,14 @@ public class MapTests : Play
         Run("send UnlockPopup(Clone) AnimEventUnlockPopupAnimationOutFinished", "wait 0.5");
         Assert.Null(Find("UnlockPopup(Clone)"));
 
-        Played(10);
+        // Back from winning level 10 with the gate locked: the pin's walk opens no level popup, level 11 stays shut.
+        Played(10, 2, 9);
+        int opened = -1;
+        Get<PreLevelPopupModalStarted>().AddListener(i => opened = i);
+        Run("wait 1", "send PromptClose Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 2", "send Level11Button Press", "wait 0.5");
+        Assert.Equal(Any("Level11").transform.position.x, Any("MapPin").transform.position.x, 3);
+        Assert.Equal(-1, opened);
+        Assert.Null(Find("PreLevelPopup(Clone)"));
         Assert.False(Station(11).interactable);
         var coins = Get<CurrencyStateModel>();
         coins.IncreaseCurrency(Currency.SOFT, 500);
