@@ -128,7 +128,7 @@ public class MapTests : Play
     }
 
     [Fact]
-    public void AGiftBoxOpensTheUnlockPopupAndAGateBoughtWithCoinsLetsThePlayerOn()
+    public void AGiftBoxOpensTheUnlockPopupAndALockedGateStopsThePlayerUntilBoughtWithCoins()
     {
         Played(2);
         Engine.LoadScene("Map", false); // the map entered again: the box is a fresh copy of its prefab
@@ -138,7 +138,14 @@ public class MapTests : Play
         Run("send UnlockPopup(Clone) AnimEventUnlockPopupAnimationOutFinished", "wait 0.5");
         Assert.Null(Find("UnlockPopup(Clone)"));
 
-        Played(10);
+        // Back from winning level 10 with the gate locked: the pin's walk opens no level popup, level 11 stays shut.
+        Played(10, 2, 9);
+        int opened = -1;
+        Get<PreLevelPopupModalStarted>().AddListener(i => opened = i);
+        Run("wait 1", "send PromptClose Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 2", "send Level11Button Press", "wait 0.5");
+        Assert.Equal(Any("Level11").transform.position.x, Any("MapPin").transform.position.x, 3);
+        Assert.Equal(-1, opened);
+        Assert.Null(Find("PreLevelPopup(Clone)"));
         Assert.False(Station(11).interactable);
         var coins = Get<CurrencyStateModel>();
         coins.IncreaseCurrency(Currency.SOFT, 500);
@@ -290,6 +297,26 @@ public class MapTests : Play
     }
 
     [Fact]
+    public void TheFirstUpgradeBoughtInTheShopEndsTheMapsUpgradeHint()
+    {
+        Played(4);
+        Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 500);
+        int sent = 0;
+        Get<PowerupUpgradedFirstTimeInShop>().AddListener(() => sent++);
+        Assert.Equal("Don’t forget to UPGRADE your powerups!", Find("BaloonText").GetComponent<Text>().text);
+        Run("send ShopButton Press", "wait 0.5", "send UI_Item_Upgrade(Clone) OnPurchaseButtonClicked", "wait 0.5");
+        Assert.Equal(1, sent);
+        Assert.True(Get<InventoryStateModel>().HasItem("Invisibility_1"));
+        Assert.True(Object.FindObjectOfType<TutorialMapUI>().TutorialMapAnimator.GetBool("TriggerTutorialMapPopupOut"));
+        Assert.Null(Find("TutorialCloseButton"));
+        // Later upgrades are not the first.
+        Run("send Shop(Clone) OnClickHandlerClose", "wait 0.5", "send ShopButton Press", "wait 0.5", "send UI_Item_Upgrade(Clone) OnPurchaseButtonClicked", "wait 0.5");
+        Assert.Equal(1, sent);
+        Assert.True(Get<InventoryStateModel>().HasItem("Invisibility_2"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void AHundredStarsOnTheMapCompleteSoShinyReportedOnceAndSavedAtMatchEnd()
     {
         // Twenty stations of five stars: the map adds its stations' stars.
@@ -329,20 +356,29 @@ public class MapTests : Play
     }
 
     [Fact]
-    public void BackInFocusWithFullEnergyTheMapSaysSoAndACompleteChargePulsesTheHud()
+    public void BackInFocusWithFullEnergyTheMapSaysSoAndARechargePulsesTheHud()
     {
         Played(3);
         var energy = Get<EnergySystemService>();
         Run("send MapUI OnApplicationFocus False", "send MapUI OnApplicationFocus True", "wait 0.5");
         Assert.Null(Find("NotificationMaxEnergyPopup(Clone)"));
-        energy.ConsumeEnergy(1);
-        Run("send MapUI OnApplicationFocus False");
-        energy.ChargeEnergy(1);
-        Run("send MapUI OnApplicationFocus True", "wait 0.5");
-        Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
-        Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
-        Run("wait 1");
-        Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        Run("send SpendHeartButton Press", "send MapUI OnApplicationFocus False");
+        var origin = ServerTime.Origin;
+        try
+        {
+            // Away for a recharge: the clock gives the heart back.
+            ServerTime.Origin = origin.AddSeconds(energy.RechargeSeconds);
+            Run("wait 0.5", "send MapUI OnApplicationFocus True");
+            Assert.True(energy.IsEnergyFull);
+            Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
+            Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+            Run("wait 1");
+            Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        }
+        finally
+        {
+            ServerTime.Origin = origin;
+        }
         Assert.Empty(Engine.Errors);
     }
 

@@ -122,8 +122,9 @@ public class SettingsTests : Play, IDisposable
         Assert.True(view.fbCheckmark.activeSelf);
         Assert.Equal("FacebookImageBackgroundSelected", view.FacebookImage.sprite.name);
 
-        // The map gives the "FbConnect" rewards on entering and then shows the prompt.
-        Run("send SettingsClose Press", "send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.1");
+        // The connect's sync closes the settings and reloads the corridor. The map gives the "FbConnect" rewards on
+        // entering and then shows the prompt.
+        Run("send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 3");
         var coins = Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value;
         EnterClass();
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
@@ -216,7 +217,7 @@ public class SettingsTests : Play, IDisposable
     }
 
     [Fact]
-    public void SignInAuthenticatesTheLocalPlayerAndOpensLeaderboardAndAchievements()
+    public void SignInAuthenticatesTheLocalPlayerSyncsOpensLeaderboardAndAchievementsAndIsRemembered()
     {
         ToCorridor();
         var view = OpenSettings();
@@ -227,6 +228,12 @@ public class SettingsTests : Play, IDisposable
         Run("send SettingsLeaderboard Press", "send SettingsAchievements Press");
         Assert.True(Logged("Social: leaderboard"));
         Assert.True(Logged("Social: achievements"));
+        Assert.True(Logged("SocialSync: connected to PlayServices"));
+
+        // Still signed in after a restart.
+        ToCorridor();
+        Assert.True(Get<ISocialService>().IsAuthenticated);
+        Assert.True(OpenSettings().GooglePlayCheck.activeSelf);
     }
 
     [Fact]
