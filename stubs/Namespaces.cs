@@ -18,9 +18,7 @@ namespace Mono.Data.Sqlite { }
 namespace Prime31 { }
 namespace SIS { }
 namespace Stores { }
-namespace TabTale.Publishing { }
 namespace TabTale.UI.Styles.tab_buttons { }
-namespace TabTale.Services { }
 namespace TabTale.Plugins.ServiceProxy { }
 namespace TabTale.Plugins.Ilrd { }
 namespace TabTale.Plugins.GameSparks { }

@@ -1,16 +1,10 @@
 // Stand-in for the RSG promise library: callbacks run when the promise settles (at once if it
-// already has); a rejection skips Then steps to the next Catch; Done reports unhandled rejections.
+// already has); a rejection skips Then steps to the next Catch; Done ends a chain.
 using System;
 using System.Collections.Generic;
 
 namespace RSG
 {
-    public class ExceptionEventArgs : EventArgs
-    {
-        public ExceptionEventArgs(Exception exception) { Exception = exception; }
-        public Exception Exception { get; private set; }
-    }
-
     public interface IPromise
     {
         IPromise Then(Func<IPromise> onResolved);
@@ -32,14 +26,6 @@ namespace RSG
 
     public class Promise : IPromise
     {
-        public static event EventHandler<ExceptionEventArgs> UnhandledException;
-
-        internal static void ReportUnhandled(Exception e)
-        {
-            var handler = UnhandledException;
-            if (handler != null) handler(null, new ExceptionEventArgs(e));
-        }
-
         public static IPromise Resolved() { var p = new Promise(); p.Resolve(); return p; }
         public static IPromise Rejected(Exception ex) { var p = new Promise(); p.Reject(ex); return p; }
 
@@ -109,7 +95,7 @@ namespace RSG
         }
 
         public void Done(Action onResolved) { Then(onResolved).Done(); }
-        public void Done() { On(() => { }, ReportUnhandled); }
+        public void Done() { }
     }
 
     public class Promise<T> : IPromise<T>
@@ -168,6 +154,6 @@ namespace RSG
         }
 
         public void Done(Action<T> onResolved) { Then(onResolved).Done(); }
-        public void Done() { On(v => { }, Promise.ReportUnhandled); }
+        public void Done() { }
     }
 }

@@ -14,23 +14,20 @@ namespace TabTale
     public interface IModalHandle
     {
         string Path { get; }
-        IModalMaskType MaskType { get; }
         AppModalView AppModalView { get; }
         event Action OpenHandlerEvent;
         event Action CloseHandlerEvent;
     }
 
-    /// <summary>A popup to open: its prefab path under Resources and its mask.</summary>
+    /// <summary>A popup to open: its prefab path under Resources.</summary>
     public class AppModalHandle : IModalHandle
     {
         public AppModalHandle(string path, IModalMaskType maskType = IModalMaskType.Masked)
         {
             Path = path;
-            MaskType = maskType;
         }
 
         public string Path { get; private set; }
-        public IModalMaskType MaskType { get; private set; }
         /// <summary>The open popup's view; set before OpenHandlerEvent fires.</summary>
         public AppModalView AppModalView { get; internal set; }
         public event Action OpenHandlerEvent;

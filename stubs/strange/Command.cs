@@ -11,11 +11,7 @@ namespace strange.extensions.command.api
 {
     public interface ICommand
     {
-        bool retain { get; }
         void Execute();
-        void Retain();
-        void Release();
-        void Fail();
     }
 }
 
@@ -26,19 +22,12 @@ namespace strange.extensions.command.impl
         [Inject]
         public IInjectionBinder injectionBinder { get; set; }
 
-        public bool retain { get; private set; }
-        public bool failed { get; private set; }
-
         public virtual void Execute() { }
-        public virtual void Retain() { retain = true; }
-        public virtual void Release() { retain = false; }
-        public virtual void Fail() { failed = true; Release(); }
     }
 
     public interface ICommandBinding
     {
         ICommandBinding To<T>() where T : ICommand;
-        ICommandBinding Once();
     }
 
     public interface ICommandBinder
@@ -49,9 +38,7 @@ namespace strange.extensions.command.impl
     public class SignalCommandBinding : ICommandBinding
     {
         internal readonly List<Type> commands = new List<Type>();
-        internal bool once;
         public ICommandBinding To<T>() where T : ICommand { commands.Add(typeof(T)); return this; }
-        public ICommandBinding Once() { once = true; return this; }
     }
 
     public class SignalCommandBinder : ICommandBinder
@@ -68,10 +55,8 @@ namespace strange.extensions.command.impl
             if (bindings.TryGetValue(typeof(T), out b)) return b;
             if (injectionBinder.GetBinding<T>() == null) injectionBinder.Bind<T>().ToSingleton();
             b = bindings[typeof(T)] = new SignalCommandBinding();
-            Action<BaseSignal, object[]> run = null;
-            run = (signal, args) =>
+            Action<BaseSignal, object[]> run = (signal, args) =>
             {
-                if (b.once) { signal.RemoveListener(run); bindings.Remove(typeof(T)); }
                 var types = signal.GetTypes();
                 var values = new Dictionary<Type, object>();
                 for (int i = 0; i < types.Length; i++) values.TryAdd(types[i], args[i]);

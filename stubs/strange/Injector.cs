@@ -26,7 +26,6 @@ namespace strange.extensions.injector.api
         IInjectionBinding Bind(Type type);
         T GetInstance<T>(object name = null);
         object GetInstance(Type type, object name = null);
-        void Unbind<T>(object name = null);
         IInjectionBinding GetBinding<T>(object name = null);
         IInjectionBinding GetBinding(Type type, object name = null);
     }
@@ -38,7 +37,6 @@ namespace strange.extensions.injector.api
         IInjectionBinding ToValue(object value);
         IInjectionBinding ToSingleton();
         IInjectionBinding ToName(object name);
-        IInjectionBinding CrossContext();
     }
 
     public interface IInjector
@@ -68,7 +66,6 @@ namespace strange.extensions.injector.impl
         public IInjectionBinding ToValue(object value) { this.value = value; isValue = true; return this; }
         public IInjectionBinding ToSingleton() { singleton = true; return this; }
         public IInjectionBinding ToName(object name) { this.name = name; return this; }
-        public IInjectionBinding CrossContext() { return this; }
     }
 
     public class InjectionBinder : IInjectionBinder
@@ -97,8 +94,6 @@ namespace strange.extensions.injector.impl
         {
             return bindings.LastOrDefault(b => b.key == type && Equals(b.name, name));
         }
-
-        public void Unbind<T>(object name = null) { bindings.RemoveAll(b => b.key == typeof(T) && Equals(b.name, name)); }
 
         public T GetInstance<T>(object name = null) { return (T)GetInstance(typeof(T), name); }
         public object GetInstance(Type type, object name = null)
