@@ -60,7 +60,7 @@ namespace TabTale
         public Pair(TFirst first, TSecond second) { First = first; Second = second; }
     }
 
-    /// <summary>Base of the plain rows: an id, not a blob, cloned member by member.</summary>
+    /// <summary>Base of the plain rows: an id, cloned member by member.</summary>
     public abstract class ConfigRow : IConfigData
     {
         public string id;
@@ -68,7 +68,6 @@ namespace TabTale
         public abstract string GetTableName();
         public string GetId() { return id; }
         public IConfigData Clone() { return (IConfigData)MemberwiseClone(); }
-        public bool IsBlob() { return false; }
         public string ToLogString() { return GetType().Name + ": id:" + id; }
     }
 

@@ -16,8 +16,6 @@ namespace TabTale
         string GetTableName();
         string GetId();
         IConfigData Clone();
-        bool IsBlob();
-        string ToLogString();
     }
 
     public interface IGameDB
@@ -134,9 +132,6 @@ namespace TabTale
         public IEnumerable<T> GetAllConfigs() { return _configs; }
 
         public T GetConfig(string id) { return _configs.FirstOrDefault(c => c.GetId() == id); }
-
-        /// <summary>Drops the rows read so far; the next use reads the table again.</summary>
-        public void Reload() { _rows = null; }
     }
 
     /// <summary>Saves and loads state data as &lt;name&gt;.json in the save folder.</summary>
@@ -168,9 +163,6 @@ namespace TabTale
         public T GetState() { return State; }
 
         public void Save() { StateStore.Save(StateName, State); }
-
-        /// <summary>Drops the state in memory; the next use loads it from the save folder again.</summary>
-        public void Reload() { _state = null; }
     }
 }
 

@@ -70,7 +70,6 @@ namespace TabTale
     {
         public string id;
         public int quantity;
-        public bool inUse;
     }
 
     public class InventoryStateData
@@ -115,15 +114,8 @@ namespace TabTale
             }
         }
 
-        public void SetItemInUse(string id)
-        {
-            var item = State.items.Find(i => i.id == id);
-            if (item != null)
-            {
-                item.inUse = true;
-                Save();
-            }
-        }
+        /// <summary>Nothing reads an item's in-use mark, so none is kept.</summary>
+        public void SetItemInUse(string id) { }
     }
 
     /// <summary>One level's result: status and progress entries (stars, score) keyed by name.</summary>
