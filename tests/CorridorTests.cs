@@ -263,7 +263,7 @@ public class CorridorTests : Play
             Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
             Game.game.Win();
             Run("wait 2.5", "send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 5");
-            Assert.Equal("Corridor,CorridorUI", string.Join(",", Engine.LoadedScenes.Select(s => s.name)));
+            Assert.True(Application.loadedLevelName == "Corridor" && Find("CorridorUI") != null);
             Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().MatchStatus);
             Assert.Equal(7f, CameraX, 3);
             Assert.False(LevelLoader.MoveToNextDoor);

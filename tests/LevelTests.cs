@@ -168,7 +168,7 @@ public class LevelTests : Play
         Assert.Equal("starOn", Sprite(Find("Star3").GetComponent<Image>()));
         Run("send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
         Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().GetState().status);
-        Assert.Equal("Map,MapUI", string.Join(",", Engine.LoadedScenes.Select(s => s.name)));
+        Assert.True(Application.loadedLevelName == "Map" && Find("MapModel") != null);
         Assert.Equal(20, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
         Assert.Null(G);
         Assert.Equal("starOn", Sprite(Find("Level2").GetComponent<LevelStation>().star3));

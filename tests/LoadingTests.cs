@@ -5,7 +5,12 @@ using Xunit;
 
 public class LoadingTests : Play
 {
-    static string Scenes() { return string.Join(",", Engine.LoadedScenes.Select(s => s.name)); }
+    /// <summary>The scene loaded alone, then the UI scene whose root object (CorridorUI, MapModel, LevelUI) is up.</summary>
+    static string Scenes()
+    {
+        var ui = new[] { "CorridorUI:CorridorUI", "MapUI:MapModel", "GameUI:LevelUI" }.Select(p => p.Split(':')).Where(p => Find(p[1]) != null);
+        return Application.loadedLevelName + string.Concat(ui.Select(p => "," + p[0]));
+    }
 
     static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name); }
 

@@ -28,7 +28,7 @@ public class Job
         if (running) return;
         if (runner == null)
         {
-            var go = new GameObject("Job Manager") { hideFlags = HideFlags.HideAndDontSave };
+            var go = new GameObject("Job Manager");
             UnityEngine.Object.DontDestroyOnLoad(go);
             runner = go.AddComponent<Runner>();
         }

@@ -50,7 +50,7 @@ namespace TabTale
             {
                 if (instance == null || !Engine.Live().Contains(instance.gameObject))
                 {
-                    var go = new GameObject("GameApplication") { hideFlags = HideFlags.HideInHierarchy };
+                    var go = new GameObject("GameApplication");
                     DontDestroyOnLoad(go);
                     instance = go.AddComponent<GameApplication>();
                     instance.ApplicationEvents = new ApplicationEvents();

@@ -16,7 +16,6 @@ namespace UnityEngine
     {
         public static string version { get; set; } = "1.0";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isPlaying { get { return true; } }
         public static string persistentDataPath
         {
             get
@@ -30,10 +29,8 @@ namespace UnityEngine
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); QuitRequested = true; }
-        public static bool QuitRequested { get; set; }
 
-        public static string loadedLevelName { get { return Engine.ActiveScene?.name; } }
+        public static string loadedLevelName { get { return Engine.ActiveScene; } }
         public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
         public static void LoadLevel(int index) { SceneManager.LoadScene(index); }
         public static AsyncOperation LoadLevelAsync(string name) { return SceneManager.LoadSceneAsync(name); }
@@ -78,7 +75,7 @@ namespace UnityEngine
                     foreach (var key in data.Keys)
                     {
                         var v = data[key];
-                        values[key] = v.IsInt ? (object)(int)v : v.IsDouble ? (object)(float)(double)v : (string)v;
+                        values[key] = v.IsInt ? (object)(int)v : (string)v;
                     }
                 }
                 return values;
@@ -90,10 +87,8 @@ namespace UnityEngine
 
         static void Set(string key, object value) { Values[key] = value; Save(); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out var v) ? v is float f ? f : v is int i ? i : defaultValue : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void Save()
@@ -101,7 +96,7 @@ namespace UnityEngine
             var data = new JsonData();
             data.SetJsonType(JsonType.Object);
             foreach (var pair in Values)
-                data[pair.Key] = pair.Value is int i ? new JsonData(i) : pair.Value is float f ? new JsonData((double)f) : new JsonData((string)pair.Value);
+                data[pair.Key] = pair.Value is int i ? new JsonData(i) : new JsonData((string)pair.Value);
             System.IO.File.WriteAllText(File, data.ToJson());
         }
     }
@@ -111,17 +106,8 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
-    {
-        internal Engine.SceneSlot slot;
-        public string name { get { return slot?.name; } }
-        public int buildIndex { get { return slot?.buildIndex ?? -1; } }
-    }
-
     public static class SceneManager
     {
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        static SceneManager() { Engine.SceneLoaded += s => sceneLoaded?.Invoke(new Scene { slot = s }, LoadSceneMode.Single); }
         public static void LoadScene(string name) { LoadScene(name, LoadSceneMode.Single); }
         public static void LoadScene(int index) { LoadScene(Engine.Scenes[index].Key, LoadSceneMode.Single); }
         public static void LoadScene(string name, LoadSceneMode mode)

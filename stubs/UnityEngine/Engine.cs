@@ -13,7 +13,6 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public class SceneSlot { public string name; public int buildIndex; public bool loaded = true; }
         internal class Invocation { public string method; public float at; public float repeat; }
 
         /// <summary>The scenes of the build, in build order: name to the code that lays out its root objects.</summary>
@@ -26,7 +25,6 @@ namespace UnityEngine
         public static readonly List<Exception> Errors = new List<Exception>();
         public static TextWriter Output = Console.Out;
         public static event Action Frame;
-        public static event Action<SceneSlot> SceneLoaded;
 
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
@@ -36,16 +34,14 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         static List<GameObject> building;
         internal static bool BuildingTemplate;
-        internal static SceneSlot CurrentScene;
-        public static SceneSlot ActiveScene { get; private set; }
-        public static readonly List<SceneSlot> LoadedScenes = new List<SceneSlot>();
+        public static string ActiveScene { get; private set; }
 
         /// <summary>Forgets every object, scene, prefab, log line and clock reading: a fresh start of the player.</summary>
         public static void Reset()
         {
             foreach (var o in objects) { o.destroyed = true; foreach (var c in o.components) c.destroyed = true; }
             objects.Clear(); doomed.Clear(); operations.Clear(); nextFrame.Clear(); templates.Clear(); Log.Clear(); Errors.Clear();
-            LoadedScenes.Clear(); ActiveScene = CurrentScene = null; building = null; Frame = null; SceneLoaded = null;
+            ActiveScene = null; building = null; Frame = null;
             Time.Reset();
             Random.InitState(1);
             Input.Reset();
@@ -77,28 +73,21 @@ namespace UnityEngine
             if (!InBuild(name)) return;
             var index = SceneIndex(name);
             var first = ActiveScene == null;
-            if (!additive)
-            {
-                foreach (var root in Roots().Where(r => !r.keep)) DestroyNow(root);
-                LoadedScenes.Clear();
-            }
-            var slot = new SceneSlot { name = name, buildIndex = index };
-            LoadedScenes.Add(slot);
-            if (!additive || ActiveScene == null) ActiveScene = slot;
-            Build(slot, Scenes[index].Value);
+            if (!additive) foreach (var root in Roots().Where(r => !r.keep)) DestroyNow(root);
+            if (!additive || ActiveScene == null) ActiveScene = name;
+            Build(Scenes[index].Value);
             // The engine sends OnLevelWasLoaded after a single load, not for the first scene nor an additive one.
             if (!additive && !first) foreach (var b in Behaviours().ToList()) Call(b, "OnLevelWasLoaded", new object[] { index });
-            SceneLoaded?.Invoke(slot);
         }
 
         /// <summary>Runs a layout: objects made inside it get their blank references, then Awake and OnEnable.</summary>
-        public static void Build(SceneSlot slot, Action layout)
+        static void Build(Action layout)
         {
-            var outer = building; var outerScene = CurrentScene;
-            building = new List<GameObject>(); CurrentScene = slot;
+            var outer = building;
+            building = new List<GameObject>();
             List<GameObject> made;
             try { layout(); }
-            finally { made = building; building = outer; CurrentScene = outerScene; }
+            finally { made = building; building = outer; }
             foreach (var go in made.ToList()) foreach (var c in go.components.ToList()) FillReferences(c);
             Wake(made);
         }
@@ -442,7 +431,6 @@ namespace UnityEngine
         readonly Action load;
         public float progress { get; private set; }
         public bool isDone { get; private set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
 
         internal AsyncOperation(Action load) { this.load = load; Engine.Queue(this); }
@@ -451,7 +439,6 @@ namespace UnityEngine
         internal bool Tick()
         {
             if (progress < 0.9f) { progress = Math.Min(0.9f, progress + 0.3f); return false; }
-            if (!allowSceneActivation) return false;
             load();
             progress = 1f;
             isDone = true;
@@ -494,15 +481,10 @@ namespace UnityEngine
             Engine.Output?.WriteLine(line);
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void Assert(bool condition) { if (!condition) Write("Assert: ", "failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("Assert: ", message); }
     }
 }

@@ -9,11 +9,9 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -42,7 +40,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index)
         {
             var phase = pressedThisFrame ? TouchPhase.Began : releasedThisFrame ? TouchPhase.Ended : point != lastPoint ? TouchPhase.Moved : TouchPhase.Stationary;
-            return new Touch { fingerId = 0, position = point, deltaPosition = point - lastPoint, phase = phase, tapCount = 1 };
+            return new Touch { position = point, deltaPosition = point - lastPoint, phase = phase };
         }
         public static Touch[] touches
         {

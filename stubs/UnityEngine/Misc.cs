@@ -1,4 +1,4 @@
-// Stand-in for the engine's audio (AudioSource, AudioClip: state only, nothing sounds), immediate
+// Stand-in for the engine's audio (AudioSource: state only, nothing sounds), immediate
 // GUI (GUI.Button/GUI.Box answering the host's touch and recording what was drawn this frame),
 // Handheld's full-screen movie (logged, not played) and WWW (local files read; no network).
 using System.Collections.Generic;
@@ -6,16 +6,8 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public class AudioClip : Object
-    {
-        public float length { get; set; } = 1f;
-    }
-
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public bool mute { get; set; }
-        public bool loop { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }

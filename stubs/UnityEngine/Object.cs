@@ -15,7 +15,6 @@ namespace UnityEngine
         readonly int id = ++lastId;
         internal bool destroyed;
         public string name { get; set; }
-        public HideFlags hideFlags { get; set; }
 
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
@@ -40,7 +39,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Clone(original, parent); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             var clone = (T)Engine.Clone(original, null);
@@ -48,17 +46,9 @@ namespace UnityEngine
             if (t != null) { t.position = position; t.rotation = rotation; }
             return clone;
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var clone = Instantiate(original, position, rotation);
-            var t = clone as GameObject != null ? (clone as GameObject).transform : (clone as Component)?.transform;
-            t?.SetParent(parent, true);
-            return clone;
-        }
         public static Object Instantiate(Object original) { return Engine.Clone(original, null); }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
         public static Object[] FindObjectsOfType(Type type)
         {
@@ -68,14 +58,12 @@ namespace UnityEngine
         }
     }
 
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true, awoken, keep, isTemplate;
-        internal Engine.SceneSlot scene;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
 
@@ -84,7 +72,6 @@ namespace UnityEngine
         {
             this.name = name;
             isTemplate = Engine.BuildingTemplate;
-            scene = Engine.CurrentScene;
             this.components.Add(NewComponent(typeof(Transform)));
             Engine.Register(this);
             foreach (var c in components) AddComponent(c);
@@ -127,11 +114,9 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
         public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
@@ -145,22 +130,11 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
             return default(T);
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
         public bool CompareTag(string t) { return tag == t; }
 
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (var c in components.OfType<MonoBehaviour>().ToList()) Engine.Call(c, method, value == null ? new object[0] : new[] { value });
-        }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(method, value, options);
-            foreach (Transform child in transform) child.gameObject.BroadcastMessage(method, value, options);
         }
 
         public static GameObject Find(string name)
@@ -184,15 +158,12 @@ namespace UnityEngine
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return gameObject.GetComponentsInParent<T>(includeInactive); }
         public bool CompareTag(string t) { return gameObject.CompareTag(t); }
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(method, value, options); }
-        public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.BroadcastMessage(method, value, options); }
     }
 
     public class Behaviour : Component
@@ -230,14 +201,10 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Call(this, methodName, new object[0])); }
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.routine == routine).ToList()) StopCoroutine(c); }
-        public void StopCoroutine(string methodName) { foreach (var c in coroutines.Where(c => c.method == methodName).ToList()) StopCoroutine(c); }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToList()) StopCoroutine(c); }
 
         public void Invoke(string methodName, float time) { invocations.Add(new Engine.Invocation { method = methodName, at = Time.time + time, repeat = -1 }); }
         public void CancelInvoke() { invocations.Clear(); }
-        public void CancelInvoke(string methodName) { invocations.RemoveAll(i => i.method == methodName); }
-        public bool IsInvoking(string methodName) { return invocations.Any(i => i.method == methodName); }
-        public bool IsInvoking() { return invocations.Count > 0; }
     }
 
     public class ScriptableObject : Object
@@ -264,7 +231,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal readonly string method;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waiting;
         internal bool done;
@@ -273,7 +239,6 @@ namespace UnityEngine
         {
             this.owner = owner;
             this.routine = routine;
-            method = routine?.GetType().Name.Split('>')[0].TrimStart('<');
             if (routine != null) stack.Push(routine);
             else done = true;
         }
@@ -284,7 +249,6 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds w: return Time.time >= w.until;
-                case WaitForSecondsRealtime w: return Time.realtimeSinceStartup >= w.until;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine co: return co.done;
@@ -303,7 +267,6 @@ namespace UnityEngine
                 var current = top.Current;
                 if (current is IEnumerator nested) { stack.Push(nested); continue; }
                 if (current is WaitForSeconds w && float.IsNaN(w.until)) w.until = Time.time + w.seconds;
-                if (current is WaitForSecondsRealtime r && float.IsNaN(r.until)) r.until = Time.realtimeSinceStartup + r.seconds;
                 waiting = current;
                 if (current is WaitForEndOfFrame) waiting = null;
                 return;
@@ -320,13 +283,6 @@ namespace UnityEngine
         internal float until = float.NaN;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        internal readonly float seconds;
-        internal float until = float.NaN;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < until; } }
-    }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -334,18 +290,6 @@ namespace UnityEngine
         public object Current { get { return null; } }
         public bool MoveNext() { return keepWaiting; }
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting { get { return predicate(); } }
     }
 
     // Inspector attributes: they only mark fields for the stand-in's reference filling.

@@ -31,7 +31,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset { get; set; }
         internal virtual Vector2 Size { get { return Vector2.zero; } }
         /// <summary>The world box: the local box moved to the object's position and scaled by its scale; empty when off.</summary>
         public Bounds bounds
@@ -40,8 +39,7 @@ namespace UnityEngine
             {
                 if (!isActiveAndEnabled) return new Bounds();
                 var s = transform.lossyScale;
-                var center = transform.position + new Vector3(offset.x * s.x, offset.y * s.y);
-                return new Bounds(center, new Vector3(Math.Abs(Size.x * s.x), Math.Abs(Size.y * s.y)));
+                return new Bounds(transform.position, new Vector3(Math.Abs(Size.x * s.x), Math.Abs(Size.y * s.y)));
             }
         }
         internal bool OverlapPoint(Vector2 p) { var b = bounds; return isActiveAndEnabled && p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
@@ -86,10 +84,6 @@ namespace UnityEngine
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
-        }
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            return Colliders(layerMask).Where(c => c.OverlapPoint(point)).OrderBy(c => c.transform.position.z).FirstOrDefault();
         }
 
         /// <summary>Distance along the ray to the box, or -1 when it misses.</summary>
