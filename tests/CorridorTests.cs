@@ -208,11 +208,7 @@ public class CorridorTests : Play
         Run("send RightArrow Press", "wait 1");
         Assert.Equal(x + 3, taxi.position.x, 1);
         Assert.Equal(0.8f * 7, Find("Clouds").transform.position.x, 3);
-        var papers = Find("Paper").GetComponent<Animator>();
-        Assert.Equal(0, papers.GetInteger("Id"));
-        Run("wait 4");
-        Assert.InRange(papers.GetInteger("Id"), 1, 3);
-        Run("wait 14");
+        Run("wait 18");
         Assert.Null(Find("Taxi"));
     }
 

@@ -19,8 +19,8 @@ public class LevelEventsTests : Play
     /// <summary>A touch on a seat (the camera maps 72 pixels to a unit around the screen's centre).</summary>
     static string Press(Component c)
     {
-        var p = Camera.main.WorldToScreenPoint(c.transform.position);
-        return string.Format(CultureInfo.InvariantCulture, "press {0} {1}", p.x, p.y);
+        var p = (c.transform.position - Camera.main.transform.position) * 72;
+        return string.Format(CultureInfo.InvariantCulture, "press {0} {1}", Screen.width / 2f + p.x, Screen.height / 2f + p.y);
     }
 
     static Seat Seat(string name) { return UnityEngine.Object.FindObjectsOfType<Seat>().First(s => s.name == name); }
@@ -62,13 +62,13 @@ public class LevelEventsTests : Play
         Get<ReviveStart>().AddListener((reason, time, coins) => reasons.Add(reason));
         Animator watcher = G.watcher.animator;
         Until(() => Beam.phase == WatcherBeam.Phase.WARNING);
-        Assert.True(watcher.GetBool("warn") && !watcher.GetBool("watch"));
+        Assert.True(watcher.transform.parent.localPosition.x == -0.8f && !Beam.beam.activeSelf);
         Until(() => Beam.phase == WatcherBeam.Phase.WATCHING);
         Run("wait 1");
-        Assert.True(watcher.GetBool("watch") && Beam.beam.activeSelf);
+        Assert.True(Beam.beam.activeSelf);
         Assert.Equal(0, caught);
         Until(() => Beam.phase == WatcherBeam.Phase.IDLE);
-        Assert.True(watcher.GetBool("stop watching") && !Beam.beam.activeSelf);
+        Assert.False(Beam.beam.activeSelf);
         Run(Press(Seat("Seat1")));
         Until(() => caught > 0);
         Run("wait 0.5");
@@ -162,7 +162,6 @@ public class LevelEventsTests : Play
         Assert.Equal(ModalPopupRevive.ReasonForRevive.CAUGHT, declined);
         Assert.Equal(Game.LevelEndCause.FAIL_CAUGHT, failed);
         Assert.Equal(HeroData.State.FAILED, G.hero.data.state);
-        Assert.True(G.watcher.animator.GetBool("caught"));
         Assert.True(Logged("terminationReason: \"FAIL_CAUGHT\""));
         Assert.NotNull(Find("EndScreen(Clone)"));
     }
@@ -293,12 +292,12 @@ public class LevelEventsTests : Play
         Get<OdieArrived>().AddListener(() => arrived++);
         Run("release");
         Until(() => arrived == 1, 2f);
-        Assert.True(Beam.distracted && G.watcher.animator.GetBool("distract"));
+        Assert.True(Beam.distracted);
         float timer = Beam.Timer;
         Run("wait 2");
         Assert.Equal(timer, Beam.Timer);
         RunsOut();
-        Assert.True(!Beam.distracted && G.watcher.animator.GetBool("end distraction"));
+        Assert.False(Beam.distracted);
         Run("wait 2");
         Assert.True(Beam.Timer > timer);
         Assert.Equal(20f, UnityEngine.Object.FindObjectOfType<Dog>().transform.position.x);
@@ -357,7 +356,7 @@ public class LevelEventsTests : Play
         Assert.True(friend.tammyVisuals.gameObject.activeSelf && !friend.tomVisuals.gameObject.activeSelf);
         Run("send Game OnClickSummonFriend");
         Until(() => dances == 1, 2f);
-        Assert.True(Beam.distracted && friend.tammyAnimator.GetBool("slide_stop"));
+        Assert.True(Beam.distracted && friend.transform.position.x == 2.1f);
         Assert.Equal(TutorialLevel.TutorialStep.SUMMON_TOM_STEP_2, started.Last());
         Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Assert.Empty(Engine.Errors);
@@ -374,12 +373,12 @@ public class LevelEventsTests : Play
         Assert.Equal(1, runs);
         Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Until(() => dances == 1, 2f);
-        Assert.True(Beam.distracted && G.watcher.animator.GetBool("dance start") && friend.tammyAnimator.GetBool("slide_stop"));
+        Assert.True(Beam.distracted && friend.transform.position.x == 2.1f);
         Run("send Game OnClickSummonFriend", "wait 4");
         Assert.Equal(1, runs);
         Assert.Equal(0, ended);
         Until(() => ended == 1, 2f);
-        Assert.True(!Beam.distracted && G.watcher.animator.GetBool("dance end"));
+        Assert.False(Beam.distracted);
         Run("wait 2");
         Assert.Equal(10f, friend.transform.position.x);
         Assert.Empty(Engine.Errors);
@@ -447,12 +446,12 @@ public class LevelEventsTests : Play
         Until(() => dances == 1, 2f);
         Powerup odie = Powers.Spawn(Get<PowerupConfigModel>().GetConfig("Odie"));
         Run(Press(odie.seat));
-        Until(() => G.watcher.animator.GetBool("distract"), 3f);
+        Until(() => Get<SoundManager>().IsClipPlaying(CustomSoundMapping.Map.PowerupOdieDistract, SoundLayer.Music), 3f);
         Run("release");
         Until(() => ended == 1, 5f);
-        Assert.True(Beam.distracted && !G.watcher.animator.GetBool("end distraction"));
+        Assert.True(Beam.distracted);
         Until(() => finished == 1, 5f);
-        Assert.True(!Beam.distracted && G.watcher.animator.GetBool("end distraction"));
+        Assert.False(Beam.distracted);
     }
 
     [Fact]

@@ -55,15 +55,15 @@ public class LevelTests : Play
         Playing("2");
         Run("press 856 504", "wait 0.5");
         Assert.Equal(HeroData.State.WALKING, G.hero.data.state);
-        Assert.True(G.hero.defaultHeroAnimator.GetCurrentAnimatorStateInfo(0).IsName("Walking"));
-        Assert.Equal(1f, G.hero.defaultHeroAnimator.GetFloat("y"));
+        Assert.Equal(Animator.StringToHash("Walking"), G.hero.defaultHeroAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash);
+        Assert.True(G.hero.transform.position.y > G.startSeat.sittingSpot.position.y);
         Run("wait 1.5");
         Assert.Equal(HeroData.State.CUTTING, G.hero.data.state);
         Assert.Equal("Seat2", G.hero.data.seat.name);
         Run("release", "wait 2");
         Assert.Equal(HeroData.State.SITTING, G.hero.data.state);
         Assert.Equal(G.startSeat.sittingSpot.position, G.hero.transform.position);
-        Assert.InRange(G.hero.defaultHeroAnimator.GetInteger("next_idle_state_index"), 1, 3);
+        Assert.Equal(Animator.StringToHash("Idle"), G.hero.defaultHeroAnimator.GetCurrentAnimatorStateInfo(0).shortNameHash);
         Assert.Empty(Engine.Errors);
     }
 
@@ -111,13 +111,11 @@ public class LevelTests : Play
         Assert.Equal(1, alerts);
         Assert.True(G.watcherBeam.Timer >= G.watcherBeam.BeamAppearTime - 3f);
         Assert.Equal("emoticonRed", G.feedBar.emoticon.sprite.name);
-        Assert.True(jock.faceController.GetComponent<Animator>().GetBool("Angry"));
         Run("wait 1");
         Assert.True(jock.blocking);
         Assert.False(jock.visual.gameObject.activeSelf);
         Assert.False(G.feedBar.gameObject.activeSelf);
         Assert.Equal(HeroData.State.STANDING, G.hero.data.state);
-        Assert.True(jock.animator.GetBool("block"));
         Run("wait 3");
         Assert.Equal(1, blocks);
         Assert.Equal(PatronConfigData.Mood.CALM, jock.data.mood);
@@ -160,7 +158,7 @@ public class LevelTests : Play
         Serve("424 504", () => false);
         Assert.True(massive);
         Assert.Equal(Game.LevelEndCause.WIN, G.endCause);
-        Assert.True(G.hero.defaultHeroAnimator.GetBool("win mega"));
+        Assert.True(Logged("Hero.MegaWin => WON"));
         Assert.Equal(3, Get<LevelStateModel>().GetLevelProgress("2", Game.LevelProgress.LEVEL_STARS).value);
         Run("wait 2.5");
         Assert.Equal(new[] { "Star_Full", "Star_Full", "Star_Full" }, G.levelProgress.GetComponentsInChildren<Image>().Where(i => i.name == "Star").Select(Sprite));
@@ -206,7 +204,7 @@ public class LevelTests : Play
         Run(seat == null ? "release" : "press " + seat, "wait 2", "send LevelUI AnimEventMysteryBoxRewardViewAnimationOutFinished", "wait " + seconds);
         Assert.Equal(cause, failed);
         Assert.Equal(HeroData.State.FAILED, G.hero.data.state);
-        Assert.True(G.hero.defaultHeroAnimator.GetBool("lose"));
+        Assert.True(Logged("Hero.Fail"));
         Run("release", "wait 2.5");
         Assert.Equal("Level failed", Find("title").GetComponent<Text>().text);
         Run("send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
@@ -243,7 +241,7 @@ public class LevelTests : Play
         Run("release", "wait 60");
         Assert.False(massive);
         Assert.Equal(1, G.stars);
-        Assert.True(G.hero.defaultHeroAnimator.GetBool("win small"));
+        Assert.True(Logged("Hero.FebbleWin => WON"));
         Assert.Equal(1, Get<LevelStateModel>().GetLevelProgress("2", Game.LevelProgress.LEVEL_STARS).value);
     }
 

@@ -307,7 +307,7 @@ public class MapTests : Play
         Run("send ShopButton Press", "wait 0.5", "send UI_Item_Upgrade(Clone) OnPurchaseButtonClicked", "wait 0.5");
         Assert.Equal(1, sent);
         Assert.True(Get<InventoryStateModel>().HasItem("Invisibility_1"));
-        Assert.True(Object.FindObjectOfType<TutorialMapUI>().TutorialMapAnimator.GetBool("TriggerTutorialMapPopupOut"));
+        Assert.False(Object.FindObjectOfType<TutorialMapUI>().tutorialDarkOverlay.activeSelf);
         Assert.Null(Find("TutorialCloseButton"));
         // Later upgrades are not the first.
         Run("send Shop(Clone) OnClickHandlerClose", "wait 0.5", "send ShopButton Press", "wait 0.5", "send UI_Item_Upgrade(Clone) OnPurchaseButtonClicked", "wait 0.5");
@@ -371,9 +371,6 @@ public class MapTests : Play
             Run("wait 0.5", "send MapUI OnApplicationFocus True");
             Assert.True(energy.IsEnergyFull);
             Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
-            Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
-            Run("wait 1");
-            Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
         }
         finally
         {

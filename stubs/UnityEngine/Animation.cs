@@ -44,12 +44,10 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string state, tag;
-        internal float time, clipLength;
+        internal float clipLength;
         public int shortNameHash { get { return Animator.StringToHash(state); } }
-        public bool IsName(string name) { return name == state; }
         public bool IsTag(string t) { return t == tag; }
         public float length { get { return clipLength; } }
-        /// <summary>Seconds in the state over the clip's length: the clip would have played that far.</summary>
     }
 
     public struct AnimatorClipInfo
@@ -61,7 +59,6 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
     }
 
@@ -70,9 +67,7 @@ namespace UnityEngine
         readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         RuntimeAnimatorController controller;
         string state = "";
-        float enteredAt;
 
-        public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get { return controller; }
@@ -92,10 +87,7 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
-        public float GetFloat(string name) { return parameters.TryGetValue(StringToHash(name), out var v) ? (float)v : 0f; }
         public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(StringToHash(name), out var v) ? (int)v : 0; }
-        public bool GetBool(string name) { return parameters.TryGetValue(StringToHash(name), out var v) && (bool)v; }
         /// <summary>Sets the trigger; when the controller leads it to a state, the animator takes that transition and the trigger is used up.</summary>
         public void SetTrigger(string name)
         {
@@ -106,7 +98,6 @@ namespace UnityEngine
         public void Play(string stateName)
         {
             state = stateName ?? "";
-            enteredAt = Time.time;
             if (controller != null && controller.behaviours.TryGetValue(state, out var entered))
                 foreach (var b in entered) b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
         }
@@ -116,7 +107,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var tag = controller != null && controller.tags.TryGetValue(state, out var t) ? t : "";
-            return new AnimatorStateInfo { state = state, tag = tag, time = (Time.time - enteredAt) * speed, clipLength = Clip?.length ?? 1f };
+            return new AnimatorStateInfo { state = state, tag = tag, clipLength = Clip?.length ?? 1f };
         }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
