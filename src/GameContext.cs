@@ -36,7 +36,6 @@ public class GameContext : MonoBehaviour
 		commandBinder = new SignalCommandBinder(injectionBinder);
 		MapBindings();
 		GameView.Binder = injectionBinder;
-		var start = GameApplication.Instance;
 		injectionBinder.GetInstance<IRewardedAds>();
 		injectionBinder.Bind<ISocialSync>().ToValue(injectionBinder.GetInstance<SocialSync>());
 		injectionBinder.GetInstance<ISocialNetworkService>().Init();

@@ -11,7 +11,6 @@ public class LevelConfigData : IConfigData
     public string id;
     public GameDefinitions.GameModes gameMode;
     public TutorialLevel.TutorialLevelType tutorialType;
-    public string layout = string.Empty;
     public string visualStyle = string.Empty;
     public float time;
     public int oneStarScore;

@@ -6,7 +6,6 @@ using TabTale;
 public class OutfitConfigData : IConfigData
 {
     public string id;
-    public string character = string.Empty;
 
     public string GetTableName()
     {

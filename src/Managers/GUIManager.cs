@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,8 +53,7 @@ public class GUIManager : IGUIManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>The window's object, made from its prefab (hidden) at first use; null, with an
-	/// error logged, when there is no prefab.</summary>
+	/// <summary>The window's object, made from its prefab (hidden) at first use.</summary>
 	GameObject Open(string id)
 	{
 		GameObject window;
@@ -64,11 +62,6 @@ public class GUIManager : IGUIManager
 			return window;
 		}
 		var prefab = Resources.Load<GameObject>(WindowPath + id);
-		if (prefab == null)
-		{
-			Debug.LogError("GUIManager: no window prefab at Resources/" + WindowPath + id);
-			return null;
-		}
 		if (_canvas == null)
 		{
 			Initialize();
@@ -86,15 +79,9 @@ public class GUIManager : IGUIManager
 		return _windows[id] = window;
 	}
 
-	static IPromise Missing(string id)
-	{
-		return Promise.Rejected(new Exception("No window prefab " + WindowPath + id));
-	}
-
 	public BaseWindow GetWindowController(string id)
 	{
-		var window = Open(id);
-		return window != null ? window.GetComponent<BaseWindow>() : null;
+		return Open(id).GetComponent<BaseWindow>();
 	}
 
 	/// <summary>Shows the window on top: the previous top loses the focus, then the window gets
@@ -102,10 +89,6 @@ public class GUIManager : IGUIManager
 	public IPromise ShowWindow(string id)
 	{
 		var window = GetWindowController(id);
-		if (window == null)
-		{
-			return Missing(id);
-		}
 		var top = _shown.LastOrDefault();
 		if (top != null && top != window)
 		{
@@ -159,10 +142,6 @@ public class GUIManager : IGUIManager
 	IPromise ShowLayer(string id, string text)
 	{
 		var layer = Open(id);
-		if (layer == null)
-		{
-			return Missing(id);
-		}
 		layer.transform.SetAsLastSibling();
 		layer.SetActive(true);
 		var overlay = layer.GetComponentInChildren<WindowOverlayController>(true);

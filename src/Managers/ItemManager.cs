@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using RSG;
@@ -44,10 +43,6 @@ public class ItemManager : IItemManager
 	public IPromise Initialize()
 	{
 		_config = Resources.Load<ItemManagerConfig>(ConfigPath);
-		if (_config == null)
-		{
-			return Promise.Rejected(new Exception("No item manager config at Resources/" + ConfigPath));
-		}
 		_config.UnlockedByDefault.ForEach(MapStateModel.AddToUnlocked);
 		return Promise.Resolved();
 	}
