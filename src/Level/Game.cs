@@ -1,5 +1,3 @@
-// The level core: loads the started match's level, sets up its seats, patrons, hero and watcher,
-// runs the briefing, the clock and the score, and ends the level won or failed by its game mode.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,6 +6,10 @@ using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The level core: loads the started match's level, sets up its seats, patrons, hero and watcher,
+/// runs the briefing, the clock and the score, and ends the level won or failed by its game mode.
+/// </summary>
 public class Game : GameView
 {
     public enum State { LOADING, BRIEFING, PLAYING, PAUSED, REVIVING, ENDED }
@@ -106,7 +108,7 @@ public class Game : GameView
         game = this;
         base.Awake();
         var match = matchStateModel.GetState();
-        string id = match.levelConfigId ?? mapConfigModel.GetMapConfigById("Default").levelNames[match.levelIndex];
+        string id = match.levelConfigId != null ? match.levelConfigId : mapConfigModel.GetMapConfigById("Default").levelNames[match.levelIndex];
         level = levelConfigModel.GetLevelConfigById(id);
         levelData = new LevelData { config = level, currentStarIndex = levelStateModel.GetLevelProgress(level.id, LevelProgress.LEVEL_STARS).value };
         levelTotalTime = levelTimeLeft = level.time;
@@ -184,8 +186,10 @@ public class Game : GameView
         StartCoroutine(Setup());
     }
 
-    /// <summary>Waits a frame so the hero and patrons have started, then initializes the level and
-    /// shows its objective; the briefing's end starts play.</summary>
+    /// <summary>
+    /// Waits a frame so the hero and patrons have started, then initializes the level and
+    /// shows its objective; the briefing's end starts play.
+    /// </summary>
     IEnumerator Setup()
     {
         yield return null;
@@ -200,7 +204,7 @@ public class Game : GameView
         analytics.MissionStartedEvent(tutorial.IsTutorial(), level.gameMode.ToString(), level.oneStarScore, level.twoStarsScore, level.threeStarsScore, level.id, level.id, levelData.currentStarIndex);
         string objective;
         GameDefinitions.objectives.TryGetValue(level.gameMode, out objective);
-        objectiveText.text = string.Format(objective ?? string.Empty, level.gameMode == GameDefinitions.GameModes.ANGER_X_CLIENTS ? level.minAngeredClients
+        objectiveText.text = string.Format(objective != null ? objective : string.Empty, level.gameMode == GameDefinitions.GameModes.ANGER_X_CLIENTS ? level.minAngeredClients
             : level.gameMode == GameDefinitions.GameModes.COMPLETE_X_HAIRCUTS ? level.minFinishedHaircuts : level.oneStarScore);
         objectiveAnimator.gameObject.SetActive(true);
         objectiveAnimator.SetTrigger("AnimationIn");
@@ -247,6 +251,11 @@ public class Game : GameView
         tutorial.Begin();
     }
 
+    /// <summary>
+    /// While playing, runs the clock: the time's end times out, a belly-rumble (rush) level fails when
+    /// the hero stops cutting for longer than BellyRumbleIdleTime, and a met objective with three
+    /// stars, or the haircuts of a haircut level with one star, wins at once.
+    /// </summary>
     void Update()
     {
         if (state != State.PLAYING)
@@ -286,9 +295,10 @@ public class Game : GameView
         return score >= level.threeStarsScore ? 3 : score >= level.twoStarsScore ? 2 : score >= level.oneStarScore ? 1 : 0;
     }
 
-    /// <summary>Whether the mode's own objective (beside the score) is met; a met objective with three
-    /// stars, or the haircuts of a haircut level with one star, wins at once. A belly-rumble (rush) level fails when the
-    /// hero stops cutting for longer than BellyRumbleIdleTime.</summary>
+    /// <summary>
+    /// Whether the mode's own objective (beside the score) is met: the clients to anger on an
+    /// anger-clients level, the haircuts on a haircut level; the other modes have none.
+    /// </summary>
     public bool ObjectiveMet()
     {
         switch (level.gameMode)
@@ -368,8 +378,10 @@ public class Game : GameView
         }
     }
 
-    /// <summary>A finished meal counts toward the patron's blocking (one that just finished its haircut is
-    /// already waiting to respawn).</summary>
+    /// <summary>
+    /// A finished meal counts toward the patron's blocking (one that just finished its haircut is
+    /// already waiting to respawn).
+    /// </summary>
     void OnFeedingEnded(Patron patron, bool finished)
     {
         feedBar.gameObject.SetActive(false);
@@ -384,7 +396,9 @@ public class Game : GameView
         blockedPatrons.Add(patron);
     }
 
-    /// <summary>A blocking patron calms down after its blocking time (its own CalmDownFromBlocking, by message).</summary>
+    /// <summary>
+    /// A blocking patron calms down after its blocking time (its own CalmDownFromBlocking, by message).
+    /// </summary>
     void UpdateBlocking()
     {
         foreach (Patron patron in blockedPatrons.ToList())
@@ -459,7 +473,9 @@ public class Game : GameView
         }
     }
 
-    /// <summary>The pause button: pauses play and opens the pause panel.</summary>
+    /// <summary>
+    /// The pause button: pauses play and opens the pause panel.
+    /// </summary>
     public void OnClickPause()
     {
         if (state == State.PLAYING)
@@ -469,7 +485,9 @@ public class Game : GameView
         }
     }
 
-    /// <summary>The in-level distraction token: the friend runs in if the player owns one.</summary>
+    /// <summary>
+    /// The in-level distraction token: the friend runs in if the player owns one.
+    /// </summary>
     public void OnClickSummonFriend()
     {
         if (state == State.PLAYING && inventoryStateModel.GetQuantity("SummonTom") > 0 && !watcherBeam.distracted)
@@ -540,8 +558,10 @@ public class Game : GameView
         showEndScreen.Dispatch(endCause);
     }
 
-    /// <summary>The end screen's continue: ends the match won or lost; its end opens the map, or, after a
-    /// door's last level is won, the corridor moving on to the next door.</summary>
+    /// <summary>
+    /// The end screen's continue: ends the match won or lost; its end opens the map, or, after a
+    /// door's last level is won, the corridor moving on to the next door.
+    /// </summary>
     public void OnClickEndScreenContinue()
     {
         if (state != State.ENDED)
@@ -569,8 +589,10 @@ public class Game : GameView
         }
     }
 
-    /// <summary>The match's end loads the map on the next frame (MatchEndedCommand); the corridor's loading
-    /// starts after it.</summary>
+    /// <summary>
+    /// The match's end loads the map on the next frame (MatchEndedCommand); the corridor's loading
+    /// starts after it.
+    /// </summary>
     static IEnumerator LoadCorridorAfterMatchEnd()
     {
         yield return null;
@@ -582,7 +604,9 @@ public class Game : GameView
         animationGroupOptimizers.Add(optimizer);
     }
 
-    /// <summary>One random variation index (1..count) shared by every animator asking in the same frame.</summary>
+    /// <summary>
+    /// One random variation index (1..count) shared by every animator asking in the same frame.
+    /// </summary>
     public int randomForThisFrame(int count)
     {
         if (randomFrame != Time.frameCount || randomCount != count)
@@ -594,7 +618,9 @@ public class Game : GameView
         return randomValue;
     }
 
-    /// <summary>The hero's idle animation for the level's visual style; 0 lets the animator pick one.</summary>
+    /// <summary>
+    /// The hero's idle animation for the level's visual style; 0 lets the animator pick one.
+    /// </summary>
     public int GetIdleAnimationIndexForHero()
     {
         int index;

@@ -1,11 +1,11 @@
-// The level's popups the level core opens: the revive offer after being caught or running out of
-// time, the pause panel and the end screen. Each closes when its out-animation ends (LevelUIAnimEvents).
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Offers a revive for coins (the store buys the "Revive" item at its cost) or a rewarded video
-/// until its countdown (in real time: play is frozen meanwhile) runs out.</summary>
+/// <summary>
+/// Offers a revive for coins (the store buys the "Revive" item at its cost) or a rewarded video
+/// until its countdown (in real time: play is frozen meanwhile) runs out.
+/// </summary>
 public class ModalPopupRevive : BaseModalView
 {
     public enum ReasonForRevive { CAUGHT, TIME_OUT }
@@ -39,6 +39,7 @@ public class ModalPopupRevive : BaseModalView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         reviveStart.RemoveListener(OnReviveStart);
         rewardedAdResultSignal.RemoveListener(OnRewardedAdResult);
         reviveAnimationOutFinished.RemoveListener(OnAnimationOutFinished);
@@ -131,7 +132,9 @@ public class ModalPopupRevive : BaseModalView
     }
 }
 
-/// <summary>The pause panel: resume, or quit the level (abandoned, lost).</summary>
+/// <summary>
+/// The pause panel: resume, or quit the level (abandoned, lost).
+/// </summary>
 public class ModalPopupPausePanel : BaseModalView
 {
     [Inject] public LevelTogglePause levelTogglePause { get; set; }
@@ -146,6 +149,7 @@ public class ModalPopupPausePanel : BaseModalView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         pausePanelAnimationOutFinished.RemoveListener(OnAnimationOutFinished);
     }
 
@@ -171,8 +175,10 @@ public class ModalPopupPausePanel : BaseModalView
     }
 }
 
-/// <summary>The level's end screen: the result, score and stars; continue ends the match and opens the map
-/// once the screen has slid out.</summary>
+/// <summary>
+/// The level's end screen: the result, score and stars; continue ends the match and opens the map
+/// once the screen has slid out.
+/// </summary>
 public class ModalPopupEndScreen : BaseModalView
 {
     [Inject] public ShowEndScreen showEndScreen { get; set; }
@@ -193,6 +199,7 @@ public class ModalPopupEndScreen : BaseModalView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         showEndScreen.RemoveListener(OnShowEndScreen);
         endScreenAnimationOutFinished.RemoveListener(OnAnimationOutFinished);
     }
