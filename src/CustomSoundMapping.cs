@@ -1,4 +1,6 @@
-// The game's sound names: each is the name its sound is played under by the SoundManager.
+/// <summary>
+/// The game's sound names: each is the name its sound is played under by the SoundManager.
+/// </summary>
 public static class CustomSoundMapping
 {
     public static class Map

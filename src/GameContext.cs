@@ -70,8 +70,12 @@ public class GameContext : MonoBehaviour
 
 		// Signals, config models and state models: one of each for the whole game.
 		foreach (var type in typeof(GameContext).Assembly.GetTypes().Concat(typeof(GameView).Assembly.GetTypes()))
+		{
 			if (!type.IsAbstract && !type.IsGenericTypeDefinition && (typeof(BaseSignal).IsAssignableFrom(type) || Derives(type, typeof(ConfigModel<>)) || Derives(type, typeof(StateModel<>))))
+			{
 				injectionBinder.Bind(type).ToSingleton();
+			}
+		}
 
 		injectionBinder.Bind<IGameDB>().To<GameDB>().ToSingleton();
 		injectionBinder.Bind<IModalityManager>().To<ModalityManager>().ToSingleton();
@@ -102,11 +106,18 @@ public class GameContext : MonoBehaviour
 	static bool Derives(Type type, Type generic)
 	{
 		for (var t = type.BaseType; t != null; t = t.BaseType)
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == generic) return true;
+		{
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == generic)
+			{
+				return true;
+			}
+		}
 		return false;
 	}
 
-	/// <summary>Forgets the running context, as a restart of the player does.</summary>
+	/// <summary>
+	/// Forgets the running context, as a restart of the player does.
+	/// </summary>
 	public static void Forget()
 	{
 		Context = null;

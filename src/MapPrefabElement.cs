@@ -20,7 +20,11 @@ public class MapPrefabElement : MonoBehaviour {
 
         for (int i = 0; i < levels.Count; ++i)
         {
-            if (levels[i].isGate) { allGates.Add(levels[i].gameObject); continue; }
+            if (levels[i].isGate)
+            {
+                allGates.Add(levels[i].gameObject);
+                continue;
+            }
             // Numbering comes from allLevels.Count, which grows by one per station. This makes the
             // numbers continue across sections and depends on the Add at the end of each pass.
             curLevelGlobalIndex = startIndex + allLevels.Count;

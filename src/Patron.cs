@@ -731,7 +731,10 @@ public class Patron : TabTale.GameView {
 				{
 					leaveTimer = leavingAnnouncementDuration;	//	delay
 				}
-				else if(leaveTimer > leavingAnnouncementDuration) return;
+				else if(leaveTimer > leavingAnnouncementDuration)
+				{
+					return;
+				}
 
 				if(Game.game.level.gameMode == GameDefinitions.GameModes.FIRST_TO_FINISH &&
 					Game.game.level.tutorialType == TutorialLevel.TutorialLevelType.STOP_LEAVING &&

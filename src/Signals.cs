@@ -1,4 +1,3 @@
-// The game's own signals: each carries the values its senders dispatch and its listeners take.
 using strange.extensions.signal.impl;
 using TabTale;
 

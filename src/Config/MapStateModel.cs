@@ -37,7 +37,10 @@ namespace TabTale
             }
         }
 
-        public bool IntroVideoIsDisplayed() { return State.introVideoShown; }
+        public bool IntroVideoIsDisplayed()
+        {
+            return State.introVideoShown;
+        }
 
         public void SetIntroVideoIsShowed(bool shown)
         {
@@ -45,46 +48,97 @@ namespace TabTale
             Save();
         }
 
-        public bool DoorIsUnlocked(string doorId) { return State.unlockedDoors.Contains(doorId); }
+        public bool DoorIsUnlocked(string doorId)
+        {
+            return State.unlockedDoors.Contains(doorId);
+        }
 
-        public void AddToUnlockedDoors(string doorId) { Add(State.unlockedDoors, doorId); }
+        public void AddToUnlockedDoors(string doorId)
+        {
+            Add(State.unlockedDoors, doorId);
+        }
 
-        public int NumOfUnlockedDoors() { return State.unlockedDoors.Count; }
+        public int NumOfUnlockedDoors()
+        {
+            return State.unlockedDoors.Count;
+        }
 
-        public bool HudButtonIsUnlocked(string button) { return State.unlockedHudButtons.Contains(button); }
+        public bool HudButtonIsUnlocked(string button)
+        {
+            return State.unlockedHudButtons.Contains(button);
+        }
 
-        public void AddToUnlockedHudButtons(string button) { Add(State.unlockedHudButtons, button); }
+        public void AddToUnlockedHudButtons(string button)
+        {
+            Add(State.unlockedHudButtons, button);
+        }
 
-        public bool ItemIsUnlocked(string itemGroupId) { return State.unlockedItems.Contains(itemGroupId); }
+        public bool ItemIsUnlocked(string itemGroupId)
+        {
+            return State.unlockedItems.Contains(itemGroupId);
+        }
 
-        public void AddToUnlocked(string itemGroupId) { Add(State.unlockedItems, itemGroupId); }
+        public void AddToUnlocked(string itemGroupId)
+        {
+            Add(State.unlockedItems, itemGroupId);
+        }
 
-        public bool IsFinishedPinAnimation(int levelIndex) { return State.finishedPinLevels.Contains(levelIndex); }
+        public bool IsFinishedPinAnimation(int levelIndex)
+        {
+            return State.finishedPinLevels.Contains(levelIndex);
+        }
 
-        public void AddLevelWithFinishedPinAnimation(int levelIndex) { Add(State.finishedPinLevels, levelIndex); }
+        public void AddLevelWithFinishedPinAnimation(int levelIndex)
+        {
+            Add(State.finishedPinLevels, levelIndex);
+        }
 
         /// <summary>
         /// The furthest level the pin has reached, which is the number of levels finished (0 before
         /// any).
         /// </summary>
-        public int IndexOfLastLevelFinish() { return State.finishedPinLevels.Count > 0 ? State.finishedPinLevels.Max() : 0; }
+        public int IndexOfLastLevelFinish()
+        {
+            return State.finishedPinLevels.Count > 0 ? State.finishedPinLevels.Max() : 0;
+        }
 
-        public bool IsGateUnlockedWithCurrency(int gateIndex) { return State.gatesUnlockedWithCurrency.Contains(gateIndex); }
+        public bool IsGateUnlockedWithCurrency(int gateIndex)
+        {
+            return State.gatesUnlockedWithCurrency.Contains(gateIndex);
+        }
 
-        public void UnlockGateWithCurrency(int gateIndex) { Add(State.gatesUnlockedWithCurrency, gateIndex); }
+        public void UnlockGateWithCurrency(int gateIndex)
+        {
+            Add(State.gatesUnlockedWithCurrency, gateIndex);
+        }
 
-        public bool FBShowedAtLevel(int levelIndex) { return State.fbShownAtLevels.Contains(levelIndex); }
+        public bool FBShowedAtLevel(int levelIndex)
+        {
+            return State.fbShownAtLevels.Contains(levelIndex);
+        }
 
-        public void SetFBShowedAtLevel(int levelIndex) { Add(State.fbShownAtLevels, levelIndex); }
+        public void SetFBShowedAtLevel(int levelIndex)
+        {
+            Add(State.fbShownAtLevels, levelIndex);
+        }
 
-        public bool RateUsShowedAtLevel(int levelIndex) { return State.rateUsShownAtLevels.Contains(levelIndex); }
+        public bool RateUsShowedAtLevel(int levelIndex)
+        {
+            return State.rateUsShownAtLevels.Contains(levelIndex);
+        }
 
-        public void SetRateUsShowedAtLevel(int levelIndex) { Add(State.rateUsShownAtLevels, levelIndex); }
+        public void SetRateUsShowedAtLevel(int levelIndex)
+        {
+            Add(State.rateUsShownAtLevels, levelIndex);
+        }
 
         /// <summary>
         /// The daily reward video counts by day of the year: one video a day.
         /// </summary>
-        public bool isEdgarVideoUsedToday(int dayOfYear) { return State.edgarVideoDay == dayOfYear; }
+        public bool isEdgarVideoUsedToday(int dayOfYear)
+        {
+            return State.edgarVideoDay == dayOfYear;
+        }
 
         public void setDayEdgarVideoWatched(int dayOfYear)
         {
@@ -92,38 +146,89 @@ namespace TabTale
             Save();
         }
 
-        private bool Shown(string tutorial) { return State.tutorials.Contains(tutorial); }
+        private bool Shown(string tutorial)
+        {
+            return State.tutorials.Contains(tutorial);
+        }
 
-        private void SetShown(string tutorial) { Add(State.tutorials, tutorial); }
+        private void SetShown(string tutorial)
+        {
+            Add(State.tutorials, tutorial);
+        }
 
-        public bool IsTutorialGoToCorridorShown() { return Shown("GoToCorridor"); }
+        public bool IsTutorialGoToCorridorShown()
+        {
+            return Shown("GoToCorridor");
+        }
 
-        public void SetTutorialGoToCorridorShown() { SetShown("GoToCorridor"); }
+        public void SetTutorialGoToCorridorShown()
+        {
+            SetShown("GoToCorridor");
+        }
 
-        public bool IsTutorialCheckNextDoorInCorridorShown() { return Shown("CheckNextDoorInCorridor"); }
+        public bool IsTutorialCheckNextDoorInCorridorShown()
+        {
+            return Shown("CheckNextDoorInCorridor");
+        }
 
-        public void SetTutorialCheckNextDoorInCorridorShown() { SetShown("CheckNextDoorInCorridor"); }
+        public void SetTutorialCheckNextDoorInCorridorShown()
+        {
+            SetShown("CheckNextDoorInCorridor");
+        }
 
-        public bool IsTutorialClickOnFirstDoorInCorridorShown() { return Shown("ClickOnFirstDoorInCorridor"); }
+        public bool IsTutorialClickOnFirstDoorInCorridorShown()
+        {
+            return Shown("ClickOnFirstDoorInCorridor");
+        }
 
-        public void SetTutorialClickOnFirstDoorInCorridorShown() { SetShown("ClickOnFirstDoorInCorridor"); }
+        public void SetTutorialClickOnFirstDoorInCorridorShown()
+        {
+            SetShown("ClickOnFirstDoorInCorridor");
+        }
 
-        public bool IsTutorialFirstPowerupUpgradeShown() { return Shown("FirstPowerupUpgrade"); }
+        public bool IsTutorialFirstPowerupUpgradeShown()
+        {
+            return Shown("FirstPowerupUpgrade");
+        }
 
-        public void SetTutorialFirstPowerupUpgradeShown() { SetShown("FirstPowerupUpgrade"); }
+        public void SetTutorialFirstPowerupUpgradeShown()
+        {
+            SetShown("FirstPowerupUpgrade");
+        }
 
-        public bool IsTutorialFirstOpenCharacterSelectionShown() { return Shown("FirstOpenCharacterSelection"); }
+        public bool IsTutorialFirstOpenCharacterSelectionShown()
+        {
+            return Shown("FirstOpenCharacterSelection");
+        }
 
-        public void SetTutorialFirstOpenCharacterSelectionShown() { SetShown("FirstOpenCharacterSelection"); }
+        public void SetTutorialFirstOpenCharacterSelectionShown()
+        {
+            SetShown("FirstOpenCharacterSelection");
+        }
 
-        public bool IsTutorialFirstEventShown() { return Shown("FirstEvent"); }
+        public bool IsTutorialFirstEventShown()
+        {
+            return Shown("FirstEvent");
+        }
 
-        public void SetTutorialFirstEventShown() { SetShown("FirstEvent"); }
+        public void SetTutorialFirstEventShown()
+        {
+            SetShown("FirstEvent");
+        }
 
-        public bool IsSelectHeroPopupShown() { return Shown("SelectHeroPopup"); }
+        public bool IsSelectHeroPopupShown()
+        {
+            return Shown("SelectHeroPopup");
+        }
 
-        public void SetSelectHeroPopupShown() { SetShown("SelectHeroPopup"); }
+        public void SetSelectHeroPopupShown()
+        {
+            SetShown("SelectHeroPopup");
+        }
 
-        public void SetLifesOnMapTutorial() { SetShown("LifesOnMap"); }
+        public void SetLifesOnMapTutorial()
+        {
+            SetShown("LifesOnMap");
+        }
     }
 }

@@ -1,4 +1,6 @@
-// What the level core asks of the difficulty balancer (TabTale.InterventionManager).
+/// <summary>
+/// What the level core asks of the difficulty balancer (TabTale.InterventionManager).
+/// </summary>
 public interface IInterventionManager
 {
     void Init();

@@ -1,16 +1,19 @@
-// The level's small parts: its data, seats, pickups, the feed bar, the patrons' state HUD and kinds.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The started level: its config and the stars the player had on it before.</summary>
+/// <summary>
+/// The started level: its config and the stars the player had on it before.
+/// </summary>
 public class LevelData
 {
     public LevelConfigData config;
     public int currentStarIndex;
 }
 
-/// <summary>A patron's changing values.</summary>
+/// <summary>
+/// A patron's changing values.
+/// </summary>
 public class PatronData
 {
     public PatronConfigData.Mood mood;
@@ -20,19 +23,25 @@ public class PatronData
     public float blockingCooldown;
 }
 
-/// <summary>What a seat's objective UI stands for: the level's game modes.</summary>
+/// <summary>
+/// What a seat's objective UI stands for: the level's game modes.
+/// </summary>
 public enum ObjectiveType
 {
     BASIC, ANGER_MANAGEMENT, FIRST_TO_FINISH, NOWHERE_TO_RUN, BELLY_RUMBLE, ANGER_X_CLIENTS, EVENT_MODE, COMPLETE_X_HAIRCUTS
 }
 
-/// <summary>A place the hero walks to: a patron's chair, or the hero's own start seat.</summary>
+/// <summary>
+/// A place the hero walks to: a patron's chair, or the hero's own start seat.
+/// </summary>
 public class Seat : MonoBehaviour
 {
     public Transform sittingSpot;
     public Transform standupSpot;
     public List<Transform> hotSpots = new List<Transform>();
-    /// <summary>The seat's marks its patron shows: served, left, and the red glow while it is leaving.</summary>
+    /// <summary>
+    /// The seat's marks its patron shows: served, left, and the red glow while it is leaving.
+    /// </summary>
     public Transform checkMark;
     public Transform xMark;
     public Transform redGlowWhenLeaving;
@@ -45,7 +54,9 @@ public class Seat : MonoBehaviour
     }
 }
 
-/// <summary>A mystery box or currency lying on a seat until the hero arrives there.</summary>
+/// <summary>
+/// A mystery box or currency lying on a seat until the hero arrives there.
+/// </summary>
 public class Pickup : MonoBehaviour
 {
     public string pickupType;
@@ -57,12 +68,16 @@ public class Pickup : MonoBehaviour
     }
 }
 
-/// <summary>A piece of food the hero's animation throws; a template only.</summary>
+/// <summary>
+/// A piece of food the hero's animation throws; a template only.
+/// </summary>
 public class Food : MonoBehaviour
 {
 }
 
-/// <summary>The served patron's feeding progress and mood colour.</summary>
+/// <summary>
+/// The served patron's feeding progress and mood colour.
+/// </summary>
 public class FeedBar : MonoBehaviour
 {
     public Sprite emoticonGreen;
@@ -87,12 +102,16 @@ public class FeedBar : MonoBehaviour
     }
 }
 
-/// <summary>A patron's state HUD kind; the level keeps the HUD in PatronEmoticonState.</summary>
+/// <summary>
+/// A patron's state HUD kind; the level keeps the HUD in PatronEmoticonState.
+/// </summary>
 public class PatronStateUI : MonoBehaviour
 {
 }
 
-/// <summary>The HUD over a patron's seat: mood icon, haircut counter, coins effect.</summary>
+/// <summary>
+/// The HUD over a patron's seat: mood icon, haircut counter, coins effect.
+/// </summary>
 public class PatronEmoticonState : MonoBehaviour
 {
     public Image EmoticonIcon;

@@ -1,10 +1,10 @@
-// Power-ups: spawned on free seats at the level's interval, picked up by the hero, lasting their
-// config's time for the level owned, blinking near their end and finishing.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>A power-up lying on a seat, then the active one after the hero picks it up.</summary>
+/// <summary>
+/// A power-up lying on a seat, then the active one after the hero picks it up.
+/// </summary>
 public class Powerup : MonoBehaviour
 {
     public PowerupConfigData config;
@@ -14,6 +14,10 @@ public class Powerup : MonoBehaviour
     public bool blinked;
 }
 
+/// <summary>
+/// Power-ups: spawned on free seats at the level's interval, picked up by the hero, lasting their
+/// config's time for the level owned, blinking near their end and finishing.
+/// </summary>
 public class PowerupManager : TabTale.GameView
 {
     [Inject] public PowerUpStarted powerUpStarted { get; set; }
@@ -97,7 +101,9 @@ public class PowerupManager : TabTale.GameView
         }
     }
 
-    /// <summary>Puts a power-up on a random seat that holds no power-up, pickup or the hero.</summary>
+    /// <summary>
+    /// Puts a power-up on a random seat that holds no power-up, pickup or the hero.
+    /// </summary>
     public Powerup Spawn(PowerupConfigData config)
     {
         spawnTimer = 0f;
@@ -171,7 +177,9 @@ public class PowerupManager : TabTale.GameView
         Destroy(power.gameObject);
     }
 
-    /// <summary>At the level's end the active power-up finishes and the lying ones go.</summary>
+    /// <summary>
+    /// At the level's end the active power-up finishes and the lying ones go.
+    /// </summary>
     public void EndAll()
     {
         if (activePower)

@@ -1,11 +1,13 @@
-// The level's tutorial: a level whose config names a tutorial type runs its steps, each starting on
-// a game event, showing its text from GameDefinitions.tutorialLevelSteps, and ending on another
-// event or, for a step that waits for the player, on a tap while play holds.
 using System.Collections.Generic;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The level's tutorial: a level whose config names a tutorial type runs its steps, each starting on
+/// a game event, showing its text from GameDefinitions.tutorialLevelSteps, and ending on another
+/// event or, for a step that waits for the player, on a tap while play holds.
+/// </summary>
 public class TutorialLevel : GameView
 {
     public enum TutorialLevelType
@@ -24,14 +26,21 @@ public class TutorialLevel : GameView
         REMINDER_TIME_BELOW_TUT_LIMIT, REMINDER_LEVEL_FAILED_DUE_TIME_OUT
     }
 
-    /// <summary>The game events that start or end a step; TAP is the player's tap on the message.</summary>
+    /// <summary>
+    /// The game events that start or end a step; TAP is the player's tap on the message.
+    /// </summary>
     public enum Trigger { START, FEED, CUT, HAIRCUT, WARNING, WATCHING, ANGRY, ALERT, SPAWN, BLINK, TOMRUN, TOMDANCE, BLOCK, LEAVING, LEFT, TAP }
 
     class Step
     {
         public TutorialStep step;
         public Trigger start, end;
-        public Step(TutorialStep step, Trigger start, Trigger end) { this.step = step; this.start = start; this.end = end; }
+        public Step(TutorialStep step, Trigger start, Trigger end)
+        {
+            this.step = step;
+            this.start = start;
+            this.end = end;
+        }
     }
 
     static readonly Dictionary<TutorialLevelType, Step[]> steps = new Dictionary<TutorialLevelType, Step[]>
@@ -72,7 +81,9 @@ public class TutorialLevel : GameView
     public GameObject panel;
     public Text stepText;
 
-    /// <summary>True while a step holds play (time stands still) until the player taps.</summary>
+    /// <summary>
+    /// True while a step holds play (time stands still) until the player taps.
+    /// </summary>
     [HideInInspector] public bool isWaiting;
 
     Step[] sequence = new Step[0];
@@ -117,17 +128,24 @@ public class TutorialLevel : GameView
         return Game.game.level.tutorialType != TutorialLevelType.NONE;
     }
 
-    /// <summary>Play has started: the level's tutorial steps begin.</summary>
+    /// <summary>
+    /// Play has started: the level's tutorial steps begin.
+    /// </summary>
     public void Begin()
     {
         steps.TryGetValue(Game.game.level.tutorialType, out sequence);
-        sequence = sequence ?? new Step[0];
+        if (sequence == null)
+        {
+            sequence = new Step[0];
+        }
         next = 0;
         On(Trigger.START);
     }
 
-    /// <summary>A game event: it ends the current step if it is that step's end, then starts the next
-    /// step if it is the next one's start.</summary>
+    /// <summary>
+    /// A game event: it ends the current step if it is that step's end, then starts the next
+    /// step if it is the next one's start.
+    /// </summary>
     public void On(Trigger trigger)
     {
         if (current != null && current.end == trigger)
@@ -149,7 +167,9 @@ public class TutorialLevel : GameView
         }
     }
 
-    /// <summary>The player's tap on the tutorial message.</summary>
+    /// <summary>
+    /// The player's tap on the tutorial message.
+    /// </summary>
     public void OnClickContinue()
     {
         On(Trigger.TAP);
@@ -169,7 +189,9 @@ public class TutorialLevel : GameView
         analytics.TutorialStepCompleteEvent(done.step.ToString());
     }
 
-    /// <summary>The message has slid out: it hides unless the next step already shows.</summary>
+    /// <summary>
+    /// The message has slid out: it hides unless the next step already shows.
+    /// </summary>
     void OnAnimOutFinished()
     {
         if (current == null)
@@ -178,16 +200,64 @@ public class TutorialLevel : GameView
         }
     }
 
-    void OnFeedingStarted(Patron patron) { On(Trigger.FEED); }
-    void OnFeedingEnded(Patron patron, bool finished) { if (finished) On(Trigger.CUT); }
-    void OnHaircutCompleted(int count) { On(Trigger.HAIRCUT); }
-    void OnPatronSwitchMood(PatronConfigData.Mood mood, Patron patron) { if (mood == PatronConfigData.Mood.ANGRY) On(Trigger.ANGRY); }
-    void OnPowerUpBlink(Powerup power) { On(Trigger.BLINK); }
-    void OnTomRun() { On(Trigger.TOMRUN); }
-    void OnTomDance() { On(Trigger.TOMDANCE); }
+    void OnFeedingStarted(Patron patron)
+    {
+        On(Trigger.FEED);
+    }
 
-    void OnAlert(Patron patron) { On(Trigger.ALERT); }
-    void OnBlock(Patron patron) { On(Trigger.BLOCK); }
-    void OnLeaving(Patron patron) { On(Trigger.LEAVING); }
-    void OnLeft(Patron patron) { On(Trigger.LEFT); }
+    void OnFeedingEnded(Patron patron, bool finished)
+    {
+        if (finished)
+        {
+            On(Trigger.CUT);
+        }
+    }
+
+    void OnHaircutCompleted(int count)
+    {
+        On(Trigger.HAIRCUT);
+    }
+
+    void OnPatronSwitchMood(PatronConfigData.Mood mood, Patron patron)
+    {
+        if (mood == PatronConfigData.Mood.ANGRY)
+        {
+            On(Trigger.ANGRY);
+        }
+    }
+
+    void OnPowerUpBlink(Powerup power)
+    {
+        On(Trigger.BLINK);
+    }
+
+    void OnTomRun()
+    {
+        On(Trigger.TOMRUN);
+    }
+
+    void OnTomDance()
+    {
+        On(Trigger.TOMDANCE);
+    }
+
+    void OnAlert(Patron patron)
+    {
+        On(Trigger.ALERT);
+    }
+
+    void OnBlock(Patron patron)
+    {
+        On(Trigger.BLOCK);
+    }
+
+    void OnLeaving(Patron patron)
+    {
+        On(Trigger.LEAVING);
+    }
+
+    void OnLeft(Patron patron)
+    {
+        On(Trigger.LEFT);
+    }
 }

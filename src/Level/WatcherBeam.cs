@@ -1,10 +1,12 @@
-// The watcher's beam: on the level's clock it warns, then watches for the beam's time, and any
-// hero caught cutting outside safety is reported through Hero.ReactToBeamHit (a nowhere-to-run
-// level has no safety).
 using System.Linq;
 using TabTale;
 using UnityEngine;
 
+/// <summary>
+/// The watcher's beam: on the level's clock it warns, then watches for the beam's time, and any
+/// hero caught cutting outside safety is reported through Hero.ReactToBeamHit (a nowhere-to-run
+/// level has no safety).
+/// </summary>
 public class WatcherBeam : GameView
 {
     public enum Phase { IDLE, WARNING, WATCHING }
@@ -45,7 +47,9 @@ public class WatcherBeam : GameView
         Next();
     }
 
-    /// <summary>Picks the next beam by the level's weights and starts waiting for it.</summary>
+    /// <summary>
+    /// Picks the next beam by the level's weights and starts waiting for it.
+    /// </summary>
     void Next()
     {
         phase = Phase.IDLE;
@@ -58,7 +62,11 @@ public class WatcherBeam : GameView
         }
         float pick = Random.Range(0f, level.beams.Sum(b => b.weight));
         WatcherBeamDescription chosen = level.beams.First(b => (pick -= b.weight) <= 0f || b == level.beams.Last());
-        config = watcherBeamConfigModel.GetConfig(chosen.config.id) ?? chosen.config;
+        config = watcherBeamConfigModel.GetConfig(chosen.config.id);
+        if (config == null)
+        {
+            config = chosen.config;
+        }
         isPrincipal = config.isPrincipal;
         BeamAppearTime = config.appearTime;
     }
@@ -121,7 +129,9 @@ public class WatcherBeam : GameView
         }
     }
 
-    /// <summary>An angry patron draws the watcher: the waiting beam comes at its alerted time.</summary>
+    /// <summary>
+    /// An angry patron draws the watcher: the waiting beam comes at its alerted time.
+    /// </summary>
     void OnAlertWatcher(Patron patron)
     {
         lastTargetedPatron = patron;
@@ -131,7 +141,9 @@ public class WatcherBeam : GameView
         }
     }
 
-    /// <summary>Ends any warning or watching and waits for the next beam.</summary>
+    /// <summary>
+    /// Ends any warning or watching and waits for the next beam.
+    /// </summary>
     public void Stop()
     {
         if (phase != Phase.IDLE)
@@ -144,8 +156,10 @@ public class WatcherBeam : GameView
         }
     }
 
-    /// <summary>A distraction (Odie, the friend's dance) stops the beam, which waits anew once every
-    /// distraction has ended.</summary>
+    /// <summary>
+    /// A distraction (Odie, the friend's dance) stops the beam, which waits anew once every
+    /// distraction has ended.
+    /// </summary>
     public void Distract(bool on)
     {
         if (on && distractions == 0)

@@ -45,7 +45,9 @@ public class GUIManager : IGUIManager
 
 	public GuiTimer Timer { get; } = new GuiTimer();
 
-	/// <summary>Makes the canvas the windows live under, kept across scene loads.</summary>
+	/// <summary>
+	/// Makes the canvas the windows live under, kept across scene loads.
+	/// </summary>
 	public IPromise Initialize()
 	{
 		_canvas = new GameObject("GUI");
@@ -53,7 +55,9 @@ public class GUIManager : IGUIManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>The window's object, made from its prefab (hidden) at first use.</summary>
+	/// <summary>
+	/// The window's object, made from its prefab (hidden) at first use.
+	/// </summary>
 	GameObject Open(string id)
 	{
 		GameObject window;
@@ -84,8 +88,10 @@ public class GUIManager : IGUIManager
 		return Open(id).GetComponent<BaseWindow>();
 	}
 
-	/// <summary>Shows the window on top: the previous top loses the focus, then the window gets
-	/// OnInit and OnFocused.</summary>
+	/// <summary>
+	/// Shows the window on top: the previous top loses the focus, then the window gets
+	/// OnInit and OnFocused.
+	/// </summary>
 	public IPromise ShowWindow(string id)
 	{
 		var window = GetWindowController(id);
@@ -103,8 +109,10 @@ public class GUIManager : IGUIManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>Hides the window (or notification, overlay); the window below a hidden top one gets
-	/// the focus back.</summary>
+	/// <summary>
+	/// Hides the window (or notification, overlay); the window below a hidden top one gets
+	/// the focus back.
+	/// </summary>
 	public IPromise HideWindow(string id)
 	{
 		GameObject go;
@@ -127,7 +135,9 @@ public class GUIManager : IGUIManager
 		return HideWindow(id);
 	}
 
-	/// <summary>Switches the shop window's tab.</summary>
+	/// <summary>
+	/// Switches the shop window's tab.
+	/// </summary>
 	public void ChangeTab(string tabId)
 	{
 		var shop = GetWindowController(WindowID.WINDOW_SHOP) as ShopWindow;
@@ -137,8 +147,10 @@ public class GUIManager : IGUIManager
 		}
 	}
 
-	/// <summary>Puts a message layer on top of everything: its WindowOverlayController shows the
-	/// text, else its first Text does.</summary>
+	/// <summary>
+	/// Puts a message layer on top of everything: its WindowOverlayController shows the
+	/// text, else its first Text does.
+	/// </summary>
 	IPromise ShowLayer(string id, string text)
 	{
 		var layer = Open(id);
@@ -182,7 +194,9 @@ public class GUIManager : IGUIManager
 	}
 }
 
-/// <summary>Promises that resolve after some seconds of game time.</summary>
+/// <summary>
+/// Promises that resolve after some seconds of game time.
+/// </summary>
 public class GuiTimer
 {
 	public IPromise WaitFor(float seconds)

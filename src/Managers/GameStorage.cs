@@ -18,7 +18,9 @@ public class GameStorage
 		return Promise.Resolved();
 	}
 
-	/// <summary>The prefab of that name; null when there is none.</summary>
+	/// <summary>
+	/// The prefab of that name; null when there is none.
+	/// </summary>
 	public GameObject Get(string name)
 	{
 		GameObject prefab;

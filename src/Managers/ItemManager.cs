@@ -47,18 +47,31 @@ public class ItemManager : IItemManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>The groups of a shop tab ("Upgrades", "Coins", "Special") or of "Costumes", in the
-	/// config's order.</summary>
+	/// <summary>
+	/// The groups of a shop tab ("Upgrades", "Coins", "Special") or of "Costumes", in the
+	/// config's order.
+	/// </summary>
 	public List<ItemGroupConfigData> GetItemGroupConfigForTab(string tabId)
 	{
-		var ids = tabId switch
+		List<string> ids;
+		switch (tabId)
 		{
-			"Upgrades" => _config.Upgrades,
-			"Coins" => _config.Coins,
-			"Special" => _config.Specials,
-			"Costumes" => _config.Costumes,
-			_ => new List<string>()
-		};
+			case "Upgrades":
+				ids = _config.Upgrades;
+				break;
+			case "Coins":
+				ids = _config.Coins;
+				break;
+			case "Special":
+				ids = _config.Specials;
+				break;
+			case "Costumes":
+				ids = _config.Costumes;
+				break;
+			default:
+				ids = new List<string>();
+				break;
+		}
 		return ids.Select(ItemGroupConfigModel.GetConfig).Where(g => g != null).ToList();
 	}
 
@@ -67,15 +80,20 @@ public class ItemManager : IItemManager
 		return itemGroup.items.Select(ItemConfigModel.GetItem).Where(i => i != null).ToList();
 	}
 
-	/// <summary>The group's item on sale: its first item not owned (an upgrade's next level), else
-	/// its last.</summary>
+	/// <summary>
+	/// The group's item on sale: its first item not owned (an upgrade's next level), else
+	/// its last.
+	/// </summary>
 	public ItemConfigData GetItemConfigData(ItemGroupConfigData itemGroup)
 	{
 		var items = GetItemsFromGroup(itemGroup);
-		return items.FirstOrDefault(i => !InventoryStateModel.HasItem(i.id)) ?? items.LastOrDefault();
+		var item = items.FirstOrDefault(i => !InventoryStateModel.HasItem(i.id));
+		return item != null ? item : items.LastOrDefault();
 	}
 
-	/// <summary>A pack is a group bought as a whole, through its pack-cost item.</summary>
+	/// <summary>
+	/// A pack is a group bought as a whole, through its pack-cost item.
+	/// </summary>
 	public bool IsGroupAPack(ItemGroupConfigData itemGroup)
 	{
 		return itemGroup.type == ItemType.GROUP;
@@ -86,21 +104,27 @@ public class ItemManager : IItemManager
 		return GetItemsFromGroup(itemGroup).FirstOrDefault(i => i.itemType == ItemType.PackCost);
 	}
 
-	/// <summary>Bought once its pack-cost item is in the inventory.</summary>
+	/// <summary>
+	/// Bought once its pack-cost item is in the inventory.
+	/// </summary>
 	public bool IsPackBought(ItemGroupConfigData itemGroup)
 	{
 		var cost = GetPackCostItemForPack(itemGroup);
 		return cost != null && InventoryStateModel.HasItem(cost.id);
 	}
 
-	/// <summary>Its items carry thumbnails ("packImage").</summary>
+	/// <summary>
+	/// Its items carry thumbnails ("packImage").
+	/// </summary>
 	public bool IsPackWithThumbnails(ItemGroupConfigData itemGroup)
 	{
 		return GetItemsFromGroup(itemGroup).Any(i => i.properties.Any(p => p.id == "packImage"));
 	}
 
-	/// <summary>A full pack has a description and no thumbnails (a semi pack has both, a simple
-	/// pack neither).</summary>
+	/// <summary>
+	/// A full pack has a description and no thumbnails (a semi pack has both, a simple
+	/// pack neither).
+	/// </summary>
 	public bool IsGroupAFullPack(ItemGroupConfigData itemGroup)
 	{
 		return IsGroupAPack(itemGroup) && itemGroup.properties.Any(p => p.id == "description") && !IsPackWithThumbnails(itemGroup);

@@ -55,7 +55,9 @@ public class ShopManager : IShopManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>The chain, made at the first purchase: one handler a ShopHandlerID, in its order.</summary>
+	/// <summary>
+	/// The chain, made at the first purchase: one handler a ShopHandlerID, in its order.
+	/// </summary>
 	IPurchaseHandler Chain
 	{
 		get
@@ -87,20 +89,26 @@ public class ShopManager : IShopManager
 		Chain.HandleRequest(itemGroupConfigData);
 	}
 
-	/// <summary>Buys the group's item on sale.</summary>
+	/// <summary>
+	/// Buys the group's item on sale.
+	/// </summary>
 	public void BuyItem(ItemGroupConfigData itemGroupConfigData)
 	{
 		Buy(itemGroupConfigData, ItemManager.GetItemConfigData(itemGroupConfigData));
 	}
 
-	/// <summary>Buys the pack through its pack-cost item.</summary>
+	/// <summary>
+	/// Buys the pack through its pack-cost item.
+	/// </summary>
 	public void BuyPack(ItemGroupConfigData itemGroupConfigData)
 	{
 		Buy(itemGroupConfigData, ItemManager.GetPackCostItemForPack(itemGroupConfigData));
 	}
 
-	/// <summary>A purchase refreshes the shop's tab and is reported; a failure shows its notice for
-	/// 2 seconds.</summary>
+	/// <summary>
+	/// A purchase refreshes the shop's tab and is reported; a failure shows its notice for
+	/// 2 seconds.
+	/// </summary>
 	void Buy(ItemGroupConfigData group, ItemConfigData item)
 	{
 		StoreManager.BuyItem(item.id).Done(result =>
@@ -125,22 +133,32 @@ public class ShopManager : IShopManager
 
 	public string GetPurchaseResultInfoMessage(BuyItemResultCode resultCode)
 	{
-		return resultCode switch
+		switch (resultCode)
 		{
-			BuyItemResultCode.Success => "Purchase successful!",
-			BuyItemResultCode.InsufficientCurrency => "Not enough coins!",
-			BuyItemResultCode.InAppPurchaseFailed => "Purchase failed",
-			BuyItemResultCode.RestrictionsNotMet => "Already at the top level!",
-			_ => "Something went wrong, please try again"
-		};
+			case BuyItemResultCode.Success:
+				return "Purchase successful!";
+			case BuyItemResultCode.InsufficientCurrency:
+				return "Not enough coins!";
+			case BuyItemResultCode.InAppPurchaseFailed:
+				return "Purchase failed";
+			case BuyItemResultCode.RestrictionsNotMet:
+				return "Already at the top level!";
+			default:
+				return "Something went wrong, please try again";
+		}
 	}
 
-	/// <summary>Reports the transaction of the group's item bought last (the last one owned, else the
-	/// one on sale) with its costs.</summary>
+	/// <summary>
+	/// Reports the transaction of the group's item bought last (the last one owned, else the
+	/// one on sale) with its costs.
+	/// </summary>
 	public void AnalyticsTransactionReport(ItemGroupConfigData itemGroupConfigData, string itemName)
 	{
-		var item = ItemManager.GetItemsFromGroup(itemGroupConfigData).LastOrDefault(i => InventoryStateModel.HasItem(i.id))
-			?? ItemManager.GetItemConfigData(itemGroupConfigData);
+		var item = ItemManager.GetItemsFromGroup(itemGroupConfigData).LastOrDefault(i => InventoryStateModel.HasItem(i.id));
+		if (item == null)
+		{
+			item = ItemManager.GetItemConfigData(itemGroupConfigData);
+		}
 		var costs = item.costs.Where(c => c.type != ItemCostType.Item)
 			.Select(c => new GameElementData(GameElementType.Currency, c.type.ToString(), c.value)).ToList();
 		Analytics.TransactionEvent(item.id, Math.Max(1, item.quantity), itemName, item.category, "GRIND",

@@ -22,19 +22,25 @@ public class ItemServices
 
 	public MapImagesHolder mapImagesHolder { get; private set; }
 
-	/// <summary>Finds the map's images holder in the loaded scenes.</summary>
+	/// <summary>
+	/// Finds the map's images holder in the loaded scenes.
+	/// </summary>
 	public void Init()
 	{
 		mapImagesHolder = Object.FindObjectOfType<MapImagesHolder>();
 	}
 
-	/// <summary>The group's items by their index.</summary>
+	/// <summary>
+	/// The group's items by their index.
+	/// </summary>
 	public List<ItemConfigData> GetSortedListItem(ItemGroupConfigData itemGroup, SortOrder order)
 	{
 		return ItemManager.GetItemsFromGroup(itemGroup).OrderBy(i => i.index).ToList();
 	}
 
-	/// <summary>How many of the group's items (an upgrade's levels) are owned.</summary>
+	/// <summary>
+	/// How many of the group's items (an upgrade's levels) are owned.
+	/// </summary>
 	public int GetLevelOfItem(ItemGroupConfigData itemGroup)
 	{
 		return itemGroup.items.Count(InventoryStateModel.HasItem);
@@ -45,7 +51,9 @@ public class ItemServices
 		return ItemManager.GetItemConfigData(itemGroup);
 	}
 
-	/// <summary>A group of levels, bought one after the other.</summary>
+	/// <summary>
+	/// A group of levels, bought one after the other.
+	/// </summary>
 	public bool isUpgradebale(ItemGroupConfigData itemGroup)
 	{
 		return itemGroup.items.Count > 1;
@@ -56,8 +64,10 @@ public class ItemServices
 		return item.properties.Where(p => p.id == id).Select(p => p.value).FirstOrDefault();
 	}
 
-	/// <summary>Whether the balance of the currency pays for an upgrade's next level (SHOP) or for
-	/// a costume not owned (CHARACTER_SELECTION).</summary>
+	/// <summary>
+	/// Whether the balance of the currency pays for an upgrade's next level (SHOP) or for
+	/// a costume not owned (CHARACTER_SELECTION).
+	/// </summary>
 	public bool AnyItemAvailableToBuy(CheckAvailabilityIn where, Currency currency = Currency.SOFT)
 	{
 		bool shop = where == CheckAvailabilityIn.SHOP;
@@ -67,7 +77,9 @@ public class ItemServices
 			.Any(i => i.costs.Any(c => c.type.ToString() == currency.ToString() && c.value <= balance)));
 	}
 
-	/// <summary>Moves the map's shop image of that name into the holder (until it is returned).</summary>
+	/// <summary>
+	/// Moves the map's shop image of that name into the holder (until it is returned).
+	/// </summary>
 	public void SetImageOnItemHolder(GameObject holder, string imageName)
 	{
 		var image = mapImagesHolder.FindShopImageByName(imageName);
@@ -78,7 +90,9 @@ public class ItemServices
 		}
 	}
 
-	/// <summary>Puts a copy of the source, at the scale, into the holder.</summary>
+	/// <summary>
+	/// Puts a copy of the source, at the scale, into the holder.
+	/// </summary>
 	public void SetImageDuplicateOnItemHolder(GameObject holder, GameObject source, float scale)
 	{
 		var copy = Object.Instantiate(source, holder.transform);

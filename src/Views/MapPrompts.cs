@@ -1,11 +1,12 @@
-// The map's Facebook-reward prompt and rate-us prompt. MapUI asks for them on each visit of a level
-// it has not shown them at (ShowPromptPanel, ShowRateUsPanel); they open at their spawn levels, the
-// general parameters "FBPanelSpawnPoint_1..5" and "RateUsSpawnPoint_1..5", and the map's pin waits
-// for their out-animation's end.
 using TabTale;
 using UnityEngine;
 
-/// <summary>On the map: opens the prompts at their spawn levels.</summary>
+/// <summary>
+/// On the map: opens the Facebook-reward prompt and the rate-us prompt at their spawn levels, the
+/// general parameters "FBPanelSpawnPoint_1..5" and "RateUsSpawnPoint_1..5". MapUI asks for them on
+/// each visit of a level it has not shown them at (ShowPromptPanel, ShowRateUsPanel), and the map's
+/// pin waits for their out-animation's end.
+/// </summary>
 public class MapPrompts : GameView
 {
     [Inject] public ShowPromptPanel showPromptPanel { get; set; }
@@ -34,31 +35,46 @@ public class MapPrompts : GameView
     {
         for (int i = 1; i <= 5; i++)
         {
-            if (generalParameterConfigModel.GetInt(key + i, -1) == levelIndex) return true;
+            if (generalParameterConfigModel.GetInt(key + i, -1) == levelIndex)
+            {
+                return true;
+            }
         }
         return false;
     }
 
-    /// <summary>The Facebook-reward prompt, for a player not logged in to Facebook.</summary>
+    /// <summary>
+    /// The Facebook-reward prompt, for a player not logged in to Facebook.
+    /// </summary>
     void OnShowPromptPanel(int levelIndex)
     {
-        if (!IsSpawnPoint("FBPanelSpawnPoint_", levelIndex) || generalServices.FacebookIsLogged()) return;
+        if (!IsSpawnPoint("FBPanelSpawnPoint_", levelIndex) || generalServices.FacebookIsLogged())
+        {
+            return;
+        }
         mapStateModel.SetFBShowedAtLevel(levelIndex);
         modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/PromptPopup", IModalMaskType.NonMasked), true, true);
         promptModalStarted.Dispatch(true, false);
     }
 
-    /// <summary>The rate-us prompt, until the player has rated.</summary>
+    /// <summary>
+    /// The rate-us prompt, until the player has rated.
+    /// </summary>
     void OnShowRateUsPanel(int levelIndex)
     {
-        if (!IsSpawnPoint("RateUsSpawnPoint_", levelIndex) || LevelLoader.Loader.neverShowRateUs == 1) return;
+        if (!IsSpawnPoint("RateUsSpawnPoint_", levelIndex) || LevelLoader.Loader.neverShowRateUs == 1)
+        {
+            return;
+        }
         mapStateModel.SetRateUsShowedAtLevel(levelIndex);
         modalityManager.Add(new AppModalHandle("Prefabs/Popup/Map/RateUsPopUp", IModalMaskType.Masked), true, false);
     }
 }
 
-/// <summary>The rate-us prompt ("Prefabs/Popup/Map/RateUsPopUp"): rating stops it for good; its out-animation's
-/// end (RateUsAnimationOutFinished) closes it.</summary>
+/// <summary>
+/// The rate-us prompt ("Prefabs/Popup/Map/RateUsPopUp"): rating stops it for good; its out-animation's
+/// end (RateUsAnimationOutFinished) closes it.
+/// </summary>
 public class ModalPopupRateUs : BaseModalView
 {
     [Inject] public SoundManager soundManager { get; set; }

@@ -1,9 +1,11 @@
-// The gate popup ("Prefabs/Popup/Map/GatesListView"): a gate opens with enough stars, or, once its
-// level is reached, for coins.
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The gate popup ("Prefabs/Popup/Map/GatesListView"): a gate opens with enough stars, or, once its
+/// level is reached, for coins.
+/// </summary>
 public class ModalPopupGate : BaseModalView
 {
     [Inject] public GatePanelModalStarted gatePanelModalStarted { get; set; }
@@ -21,7 +23,13 @@ public class ModalPopupGate : BaseModalView
 
     LevelStation gate;
 
-    int Cost { get { return generalParameterConfigModel.GetInt("GateUnlockCost", 100); } }
+    int Cost
+    {
+        get
+        {
+            return generalParameterConfigModel.GetInt("GateUnlockCost", 100);
+        }
+    }
 
     protected override void Awake()
     {
@@ -60,7 +68,9 @@ public class ModalPopupGate : BaseModalView
         gateUnlockWithCurrencySignal.Dispatch(gate);
     }
 
-    /// <summary>Plays the out-animation; its end (GatePanelAnimationOutFinished) closes the popup.</summary>
+    /// <summary>
+    /// Plays the out-animation; its end (GatePanelAnimationOutFinished) closes the popup.
+    /// </summary>
     public void OnClickClose()
     {
         soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, SoundLayer.Main, false);

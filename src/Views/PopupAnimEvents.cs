@@ -1,9 +1,11 @@
-// The map and corridor popups' animation events: the clips' events (the host's `send`) call these
-// methods by name; each dispatches its signal, and an out-animation's end then closes the popup it
-// is on unless its own view closed it already.
 using strange.extensions.signal.impl;
 using TabTale;
 
+/// <summary>
+/// The map and corridor popups' animation events: the clips' events (the host's `send`) call these
+/// methods by name; each dispatches its signal, and an out-animation's end then closes the popup it
+/// is on unless its own view closed it already.
+/// </summary>
 public class PopupAnimEvents : GameView
 {
     [Inject] public PreLevelPopupAnimationInFinished preLevelPopupAnimationInFinished { get; set; }
@@ -21,21 +23,78 @@ public class PopupAnimEvents : GameView
     [Inject] public TutorialMapAnimInFinised tutorialMapAnimInFinised { get; set; }
     [Inject] public TutorialMapAnimOutFinised tutorialMapAnimOutFinised { get; set; }
 
-    public void AnimEventPreLevelPopupAnimationInFinished() { preLevelPopupAnimationInFinished.Dispatch(); }
-    public void AnimEventPreLevelPopupAnimationOutFinished() { Out(preLevelPopupAnimationOutFinished); }
-    public void AnimEventSettingsPopupAnimationInFinished() { settingsPopupAnimationInFinished.Dispatch(); }
-    public void AnimEventSettingsPopupAnimationOutFinished() { Out(settingsPopupAnimationOutFinished); }
-    public void AnimEventModalYearBookOutFinished() { Out(modalYearBookOutFinished); }
-    public void AnimEventUnlockPopupAnimationOutFinished() { Out(unlockPopupAnimationOutFinished); }
-    public void AnimEventGatePanelAnimationOutFinished() { Out(gatePanelAnimationOutFinished); }
-    public void AnimEventUnlockDoorModalPopupAnimOutFinished() { Out(unlockDoorModalPopupAnimOutFinished); }
-    public void AnimEventModalSelectHeroPopupAnimationOutFinished() { Out(modalSelectHeroPopupAnimationOutFinished); }
-    public void AnimEventPromptAnimationOutFinished() { Out(promptAnimationOutFinished); }
-    public void AnimEventRateUsAnimationOutFinished() { Out(rateUsAnimationOutFinished); }
-    public void AnimEventDailyRewardAnimationOutFinished() { Out(dailyRewardAnimationOutFinished); }
-    /// <summary>The misspelled "Finised" is the signals' own spelling.</summary>
-    public void AnimEventTutorialMapAnimInFinised() { tutorialMapAnimInFinised.Dispatch(); }
-    public void AnimEventTutorialMapAnimOutFinised() { tutorialMapAnimOutFinised.Dispatch(); }
+    public void AnimEventPreLevelPopupAnimationInFinished()
+    {
+        preLevelPopupAnimationInFinished.Dispatch();
+    }
+
+    public void AnimEventPreLevelPopupAnimationOutFinished()
+    {
+        Out(preLevelPopupAnimationOutFinished);
+    }
+
+    public void AnimEventSettingsPopupAnimationInFinished()
+    {
+        settingsPopupAnimationInFinished.Dispatch();
+    }
+
+    public void AnimEventSettingsPopupAnimationOutFinished()
+    {
+        Out(settingsPopupAnimationOutFinished);
+    }
+
+    public void AnimEventModalYearBookOutFinished()
+    {
+        Out(modalYearBookOutFinished);
+    }
+
+    public void AnimEventUnlockPopupAnimationOutFinished()
+    {
+        Out(unlockPopupAnimationOutFinished);
+    }
+
+    public void AnimEventGatePanelAnimationOutFinished()
+    {
+        Out(gatePanelAnimationOutFinished);
+    }
+
+    public void AnimEventUnlockDoorModalPopupAnimOutFinished()
+    {
+        Out(unlockDoorModalPopupAnimOutFinished);
+    }
+
+    public void AnimEventModalSelectHeroPopupAnimationOutFinished()
+    {
+        Out(modalSelectHeroPopupAnimationOutFinished);
+    }
+
+    public void AnimEventPromptAnimationOutFinished()
+    {
+        Out(promptAnimationOutFinished);
+    }
+
+    public void AnimEventRateUsAnimationOutFinished()
+    {
+        Out(rateUsAnimationOutFinished);
+    }
+
+    public void AnimEventDailyRewardAnimationOutFinished()
+    {
+        Out(dailyRewardAnimationOutFinished);
+    }
+
+    /// <summary>
+    /// The misspelled "Finised" is the signals' own spelling.
+    /// </summary>
+    public void AnimEventTutorialMapAnimInFinised()
+    {
+        tutorialMapAnimInFinised.Dispatch();
+    }
+
+    public void AnimEventTutorialMapAnimOutFinised()
+    {
+        tutorialMapAnimOutFinised.Dispatch();
+    }
 
     void Out(Signal finished)
     {

@@ -1,12 +1,11 @@
-// Parts of the map popups that the popups' own code fills: a yearbook tile, the map tutorial's
-// speech balloon, the pre-level popup's friends leaderboard and its not-connected part, the Facebook
-// prompt and the restoring-purchases notice's closer.
 using System.Linq;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>A yearbook tile ("Prefabs/Popup/Map/YearbookItem"); ModalAllCharactersPopUp sets its texts and images.</summary>
+/// <summary>
+/// A yearbook tile ("Prefabs/Popup/Map/YearbookItem"); ModalAllCharactersPopUp sets its texts and images.
+/// </summary>
 public class AllCharactersProperty : MonoBehaviour
 {
     public string unlockDesription;
@@ -20,7 +19,9 @@ public class AllCharactersProperty : MonoBehaviour
     public Image UnlockImgHolder;
 }
 
-/// <summary>The map tutorial's balloon: its height follows the number of lines of its text.</summary>
+/// <summary>
+/// The map tutorial's balloon: its height follows the number of lines of its text.
+/// </summary>
 public class TutorialBaloon : MonoBehaviour
 {
     public Text text;
@@ -36,7 +37,9 @@ public class TutorialBaloon : MonoBehaviour
     }
 }
 
-/// <summary>What connecting to Facebook gives (GeneralServices.SetFbRewardsOnNotconnectedPart fills it).</summary>
+/// <summary>
+/// What connecting to Facebook gives (GeneralServices.SetFbRewardsOnNotconnectedPart fills it).
+/// </summary>
 public class NotConnectedPart : MonoBehaviour
 {
     public Text rewardSoftCurrencyNumberText;
@@ -47,8 +50,10 @@ public class NotConnectedPart : MonoBehaviour
     public Text rewardUnlockItemText;
 }
 
-/// <summary>The level's leaderboard when logged in to the social network (the local player's score),
-/// else the not-connected part.</summary>
+/// <summary>
+/// The level's leaderboard when logged in to the social network (the local player's score),
+/// else the not-connected part.
+/// </summary>
 public class LevelFriendsLeaderboardView : GameView
 {
     [Inject] public ISocialNetworkService socialNetworkService { get; set; }
@@ -74,8 +79,10 @@ public class LevelFriendsLeaderboardView : GameView
     }
 }
 
-/// <summary>The Facebook prompt ("Prefabs/Popup/Map/PromptPopup"): connect logs in; connect and close play
-/// the out-animation, whose end (PopupAnimEvents) closes it.</summary>
+/// <summary>
+/// The Facebook prompt ("Prefabs/Popup/Map/PromptPopup"): connect logs in; connect and close play
+/// the out-animation, whose end (PopupAnimEvents) closes it.
+/// </summary>
 public class ModalPromptPopup : GameView
 {
     [Inject] public ISocialNetworkService socialNetworkService { get; set; }
@@ -86,11 +93,16 @@ public class ModalPromptPopup : GameView
         OnClickClose();
     }
 
-    public void OnClickClose() { GetComponent<Animator>().SetTrigger("AnimationOut"); }
+    public void OnClickClose()
+    {
+        GetComponent<Animator>().SetTrigger("AnimationOut");
+    }
 }
 
-/// <summary>On the empty modal the HUDs add while the shop window is open: the shop's close
-/// (OnEmptyModalClose) closes it and reports it closed (FakeEmptyModalClosedSignal).</summary>
+/// <summary>
+/// On the empty modal the HUDs add while the shop window is open: the shop's close
+/// (OnEmptyModalClose) closes it and reports it closed (FakeEmptyModalClosedSignal).
+/// </summary>
 public class EmptyModalCloser : GameView
 {
     [Inject] public OnEmptyModalClose onEmptyModalClose { get; set; }
@@ -115,7 +127,9 @@ public class EmptyModalCloser : GameView
     }
 }
 
-/// <summary>On the restoring-purchases notice: the restore's answer (RestoringPurchasesCloseModal) closes it.</summary>
+/// <summary>
+/// On the restoring-purchases notice: the restore's answer (RestoringPurchasesCloseModal) closes it.
+/// </summary>
 public class RestoringPurchasesCloser : GameView
 {
     [Inject] public RestoringPurchasesCloseModal restoringPurchasesCloseModal { get; set; }
@@ -132,5 +146,8 @@ public class RestoringPurchasesCloser : GameView
         restoringPurchasesCloseModal.RemoveListener(Close);
     }
 
-    void Close() { GetComponent<AppModalView>().Close(); }
+    void Close()
+    {
+        GetComponent<AppModalView>().Close();
+    }
 }

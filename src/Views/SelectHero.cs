@@ -1,11 +1,10 @@
-// The hero choice: the select-hero popup the map opens once at its level
-// ("Prefabs/Popup/Map/SelectHeroPopup") and the character selection the HUD opens
-// ("Prefabs/Popup/Map/CharacterSelectionPopup"). The choice is GameDefinitions.selectedCheater,
-// kept in PlayerPrefs.
 using TabTale;
 using UnityEngine;
 
-/// <summary>Tom and Tammy buttons; the popups below say when it opens and what a choice does.</summary>
+/// <summary>
+/// Tom and Tammy buttons; the popups below say when it opens and what a choice does. The choice is
+/// GameDefinitions.selectedCheater, kept in PlayerPrefs.
+/// </summary>
 public abstract class HeroChoiceView : BaseModalView
 {
     const string Key = "selectedCheater";
@@ -16,7 +15,9 @@ public abstract class HeroChoiceView : BaseModalView
     public GameObject tomSelected;
     public GameObject tammySelected;
 
-    /// <summary>Puts back the kept choice; call once at start.</summary>
+    /// <summary>
+    /// Puts back the kept choice; call once at start.
+    /// </summary>
     public static void LoadChoice()
     {
         GameDefinitions.selectedCheater = (GameDefinitions.Cheaters)PlayerPrefs.GetInt(Key, (int)GameDefinitions.Cheaters.NONE);
@@ -34,9 +35,15 @@ public abstract class HeroChoiceView : BaseModalView
         tammySelected.SetActive(GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TAMMY);
     }
 
-    public void OnClickTom() { Choose(GameDefinitions.Cheaters.TOM); }
+    public void OnClickTom()
+    {
+        Choose(GameDefinitions.Cheaters.TOM);
+    }
 
-    public void OnClickTammy() { Choose(GameDefinitions.Cheaters.TAMMY); }
+    public void OnClickTammy()
+    {
+        Choose(GameDefinitions.Cheaters.TAMMY);
+    }
 
     void Choose(GameDefinitions.Cheaters cheater)
     {
@@ -50,6 +57,9 @@ public abstract class HeroChoiceView : BaseModalView
     protected abstract void Chosen();
 }
 
+/// <summary>
+/// The select-hero popup ("Prefabs/Popup/Map/SelectHeroPopup") the map opens once at its level.
+/// </summary>
 public class ModalPopupSelectHero : HeroChoiceView
 {
     [Inject] public ModalSelectHeroPopupStarted modalSelectHeroPopupStarted { get; set; }
@@ -65,14 +75,19 @@ public class ModalPopupSelectHero : HeroChoiceView
         modalSelectHeroPopupStarted.RemoveListener(Show);
     }
 
-    /// <summary>Plays the out-animation; its end (ModalSelectHeroPopupAnimationOutFinished) closes it.</summary>
+    /// <summary>
+    /// Plays the out-animation; its end (ModalSelectHeroPopupAnimationOutFinished) closes it.
+    /// </summary>
     protected override void Chosen()
     {
         GetComponent<Animator>().SetTrigger("AnimationOut");
     }
 }
 
-/// <summary>The HUD's character selection: the map and corridor hide while it is open.</summary>
+/// <summary>
+/// The HUD's character selection ("Prefabs/Popup/Map/CharacterSelectionPopup"): the map and
+/// corridor hide while it is open.
+/// </summary>
 public class ModalPopupCharacterSelection : HeroChoiceView
 {
     [Inject] public CharacterSelectionModalStarted characterSelectionModalStarted { get; set; }

@@ -1,11 +1,11 @@
-// A corridor door's lock, and the unlock-door popup ("Prefabs/Popup/UnlockDoor") that the corridor
-// and the map open for a locked door.
 using System.Linq;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>On a corridor door: its lock shows until the door is unlocked.</summary>
+/// <summary>
+/// On a corridor door: its lock shows until the door is unlocked.
+/// </summary>
 public class UnlockDoorController : MonoBehaviour
 {
     public GameObject lockedVisual;
@@ -17,7 +17,8 @@ public class UnlockDoorController : MonoBehaviour
 }
 
 /// <summary>
-/// Shows the door's graduation-cap cost and its price. Caps unlock it when the player has enough
+/// The unlock-door popup ("Prefabs/Popup/UnlockDoor") that the corridor and the map open for a
+/// locked door. Shows the door's graduation-cap cost and its price. Caps unlock it when the player has enough
 /// (the corridor takes them and enters the class); the price buys it through the shop chain.
 /// </summary>
 public class ModalPopupUnlockDoor : BaseModalView
@@ -113,7 +114,9 @@ public class ModalPopupUnlockDoor : BaseModalView
         }
     }
 
-    /// <summary>Plays the out-animation; its end (UnlockDoorModalPopupAnimOutFinished) closes the popup.</summary>
+    /// <summary>
+    /// Plays the out-animation; its end (UnlockDoorModalPopupAnimOutFinished) closes the popup.
+    /// </summary>
     public void OnClickClose()
     {
         soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, SoundLayer.Main, false);

@@ -1,9 +1,11 @@
-// The gift-box popup ("Prefabs/Popup/Map/UnlockPopup") that a map gift box opens: it unlocks the
-// box's item group, gives its item and takes the box off the map.
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
 
+/// <summary>
+/// The gift-box popup ("Prefabs/Popup/Map/UnlockPopup") that a map gift box opens: it unlocks the
+/// box's item group, gives its item and takes the box off the map.
+/// </summary>
 public class ModalPopupUnlockGift : BaseModalView
 {
     [Inject] public UnlockPopupModalStarted unlockPopupModalStarted { get; set; }
@@ -28,12 +30,15 @@ public class ModalPopupUnlockGift : BaseModalView
         unlockPopupModalStarted.RemoveListener(OnUnlockPopupModalStarted);
     }
 
-    /// <summary>The map goes on to the pre-level popup itself (openPreLevel) once the out-animation ends.</summary>
+    /// <summary>
+    /// The map goes on to the pre-level popup itself (openPreLevel) once the out-animation ends.
+    /// </summary>
     void OnUnlockPopupModalStarted(bool openPreLevel, string groupId, LevelStation station, string itemId)
     {
         ItemGroupConfigData group = itemGroupConfigModel.GetConfig(groupId);
         ItemConfigData item = itemId != string.Empty ? itemConfigModel.GetConfig(itemId) : itemServices.GetItemForRefreshOrUnlock(group);
-        itemName.text = group.properties.Find(p => p.id == "title")?.value ?? groupId;
+        var title = group.properties.Find(p => p.id == "title");
+        itemName.text = title != null && title.value != null ? title.value : groupId;
         mapStateModel.AddToUnlocked(groupId);
         // An upgrade is unlocked for the shop; a single item is given.
         if (!itemServices.isUpgradebale(group))
@@ -46,7 +51,9 @@ public class ModalPopupUnlockGift : BaseModalView
         GetComponent<Animator>().SetTrigger("AnimationIn");
     }
 
-    /// <summary>Plays the out-animation; its end (UnlockPopupAnimationOutFinished) closes the popup.</summary>
+    /// <summary>
+    /// Plays the out-animation; its end (UnlockPopupAnimationOutFinished) closes the popup.
+    /// </summary>
     public void OnClickClose()
     {
         soundManager.PlaySound(CustomSoundMapping.Map.MenuClose, SoundLayer.Main, false);
