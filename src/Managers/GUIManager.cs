@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +45,9 @@ public class GUIManager : IGUIManager
 
 	public GuiTimer Timer { get; } = new GuiTimer();
 
-	/// <summary>Makes the canvas the windows live under, kept across scene loads.</summary>
+	/// <summary>
+	/// Makes the canvas the windows live under, kept across scene loads.
+	/// </summary>
 	public IPromise Initialize()
 	{
 		_canvas = new GameObject("GUI");
@@ -54,8 +55,9 @@ public class GUIManager : IGUIManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>The window's object, made from its prefab (hidden) at first use; null, with an
-	/// error logged, when there is no prefab.</summary>
+	/// <summary>
+	/// The window's object, made from its prefab (hidden) at first use.
+	/// </summary>
 	GameObject Open(string id)
 	{
 		GameObject window;
@@ -64,11 +66,6 @@ public class GUIManager : IGUIManager
 			return window;
 		}
 		var prefab = Resources.Load<GameObject>(WindowPath + id);
-		if (prefab == null)
-		{
-			Debug.LogError("GUIManager: no window prefab at Resources/" + WindowPath + id);
-			return null;
-		}
 		if (_canvas == null)
 		{
 			Initialize();
@@ -86,26 +83,18 @@ public class GUIManager : IGUIManager
 		return _windows[id] = window;
 	}
 
-	static IPromise Missing(string id)
-	{
-		return Promise.Rejected(new Exception("No window prefab " + WindowPath + id));
-	}
-
 	public BaseWindow GetWindowController(string id)
 	{
-		var window = Open(id);
-		return window != null ? window.GetComponent<BaseWindow>() : null;
+		return Open(id).GetComponent<BaseWindow>();
 	}
 
-	/// <summary>Shows the window on top: the previous top loses the focus, then the window gets
-	/// OnInit and OnFocused.</summary>
+	/// <summary>
+	/// Shows the window on top: the previous top loses the focus, then the window gets
+	/// OnInit and OnFocused.
+	/// </summary>
 	public IPromise ShowWindow(string id)
 	{
 		var window = GetWindowController(id);
-		if (window == null)
-		{
-			return Missing(id);
-		}
 		var top = _shown.LastOrDefault();
 		if (top != null && top != window)
 		{
@@ -120,8 +109,10 @@ public class GUIManager : IGUIManager
 		return Promise.Resolved();
 	}
 
-	/// <summary>Hides the window (or notification, overlay); the window below a hidden top one gets
-	/// the focus back.</summary>
+	/// <summary>
+	/// Hides the window (or notification, overlay); the window below a hidden top one gets
+	/// the focus back.
+	/// </summary>
 	public IPromise HideWindow(string id)
 	{
 		GameObject go;
@@ -144,7 +135,9 @@ public class GUIManager : IGUIManager
 		return HideWindow(id);
 	}
 
-	/// <summary>Switches the shop window's tab.</summary>
+	/// <summary>
+	/// Switches the shop window's tab.
+	/// </summary>
 	public void ChangeTab(string tabId)
 	{
 		var shop = GetWindowController(WindowID.WINDOW_SHOP) as ShopWindow;
@@ -154,15 +147,13 @@ public class GUIManager : IGUIManager
 		}
 	}
 
-	/// <summary>Puts a message layer on top of everything: its WindowOverlayController shows the
-	/// text, else its first Text does.</summary>
+	/// <summary>
+	/// Puts a message layer on top of everything: its WindowOverlayController shows the
+	/// text, else its first Text does.
+	/// </summary>
 	IPromise ShowLayer(string id, string text)
 	{
 		var layer = Open(id);
-		if (layer == null)
-		{
-			return Missing(id);
-		}
 		layer.transform.SetAsLastSibling();
 		layer.SetActive(true);
 		var overlay = layer.GetComponentInChildren<WindowOverlayController>(true);
@@ -203,7 +194,9 @@ public class GUIManager : IGUIManager
 	}
 }
 
-/// <summary>Promises that resolve after some seconds of game time.</summary>
+/// <summary>
+/// Promises that resolve after some seconds of game time.
+/// </summary>
 public class GuiTimer
 {
 	public IPromise WaitFor(float seconds)
