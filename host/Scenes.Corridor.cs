@@ -31,8 +31,7 @@ public static partial class Scenes
         var taxiView = taxi.AddComponent<TaxiController>();
         taxiView.EndX = 40;
         taxiView.TaxiAudioSource = taxi.AddComponent<AudioSource>();
-        var wheel = new GameObject("Wheel");
-        wheel.transform.SetParent(taxi.transform, false);
+        var wheel = Child(taxi, "Wheel", false);
         wheel.transform.localPosition = new Vector3(0, -0.5f, 0);
         wheel.AddComponent<BoxCollider>();
         // The papers on the floor: a tap (rooms view) or the taxi's wheel driving through blows them.
@@ -91,26 +90,26 @@ public static partial class Scenes
         root.AddComponent<RectTransform>();
         var ui = root.AddComponent<UIMap>();
         var tutorial = root.AddComponent<TutorialMapUI>();
-        var hud = ui.UIRoot = CorridorChild(root, "UIRoot");
+        var hud = ui.UIRoot = Child(root, "UIRoot");
 
-        ui.LeftCorridorArrowButton = CorridorButton(hud, "LeftArrow", ui, "OnClickHandlerLeftCorridorArrow");
-        ui.RightCorridorArrowButton = CorridorButton(hud, "RightArrow", ui, "OnClickHandlerRightCorridorArrow");
-        var shopHolder = CorridorChild(hud, "ShopHolder");
-        var shop = CorridorButton(shopHolder, "ShopButton", ui, "OnClickHandlerShop");
-        CorridorChild(shopHolder, "CallToActionMark").AddComponent<CallToActionMarkerController>();
-        var meHolder = CorridorChild(hud, "MeHolder");
-        var me = CorridorButton(meHolder, "MeButton", ui, "OnClickHandlerGarfield");
-        CorridorChild(meHolder, "CallToActionMark");
+        ui.LeftCorridorArrowButton = UIButton(hud, "LeftArrow", ui, "OnClickHandlerLeftCorridorArrow");
+        ui.RightCorridorArrowButton = UIButton(hud, "RightArrow", ui, "OnClickHandlerRightCorridorArrow");
+        var shopHolder = Child(hud, "ShopHolder");
+        var shop = UIButton(shopHolder, "ShopButton", ui, "OnClickHandlerShop");
+        Child(shopHolder, "CallToActionMark").AddComponent<CallToActionMarkerController>();
+        var meHolder = Child(hud, "MeHolder");
+        var me = UIButton(meHolder, "MeButton", ui, "OnClickHandlerGarfield");
+        Child(meHolder, "CallToActionMark");
         ui.meButtonIcone = me.image;
-        ui.tom = CorridorArt("tom");
-        ui.tammy = CorridorArt("tammy");
-        var yearbook = CorridorButton(hud, "YearbookButton", ui, "OnClickHandlerYearBook");
-        var messages = CorridorButton(hud, "MessageButton", ui, "OnClickHandlerMessage");
-        var events = CorridorButton(hud, "EventsButton", ui, "OnClickHandlerEvents");
-        CorridorButton(hud, "SettingsButton", ui, "OnClickHandlerSettings");
-        CorridorButton(hud, "RestoreButton", ui, "RestorePurchase");
-        CorridorButton(hud, "MaxHeartsButton", ui, "OnClickHandlerDebugMaxHearts");
-        CorridorButton(hud, "SpendHeartButton", ui, "OnClickHandlerDebugSpendHeart");
+        ui.tom = Art("tom");
+        ui.tammy = Art("tammy");
+        var yearbook = UIButton(hud, "YearbookButton", ui, "OnClickHandlerYearBook");
+        var messages = UIButton(hud, "MessageButton", ui, "OnClickHandlerMessage");
+        var events = UIButton(hud, "EventsButton", ui, "OnClickHandlerEvents");
+        UIButton(hud, "SettingsButton", ui, "OnClickHandlerSettings");
+        UIButton(hud, "RestoreButton", ui, "RestorePurchase");
+        UIButton(hud, "MaxHeartsButton", ui, "OnClickHandlerDebugMaxHearts");
+        UIButton(hud, "SpendHeartButton", ui, "OnClickHandlerDebugSpendHeart");
         ui.hudButtons = new List<UIMap.UIMapButtonPair>
         {
             new UIMap.UIMapButtonPair { enumValue = UIMap.UIMapButtons.SHOP, button = shop, hasParent = true },
@@ -121,15 +120,15 @@ public static partial class Scenes
         };
 
         // The corridor tutorial: its hand points at the first door, then at the next one.
-        var tutorialGo = CorridorChild(hud, "TutorialMap");
-        tutorial.tutorialHand = CorridorChild(tutorialGo, "TutorialHand");
+        var tutorialGo = Child(hud, "TutorialMap");
+        tutorial.tutorialHand = Child(tutorialGo, "TutorialHand");
         tutorial.allTutorialosArrows.Add(tutorial.tutorialHand.AddComponent<Pulsar>());
         tutorial.tutorialHand.SetActive(false); // its pulse shows it
-        tutorial.tutorialDarkOverlay = CorridorChild(tutorialGo, "TutorialDarkOverlay");
+        tutorial.tutorialDarkOverlay = Child(tutorialGo, "TutorialDarkOverlay");
         tutorial.tutorialDarkOverlay.SetActive(false); // shown with a tutorial message
-        var first = CorridorChild(tutorialGo, "CorridorFirstTutorialPosHolder");
+        var first = Child(tutorialGo, "CorridorFirstTutorialPosHolder");
         first.transform.position = new Vector3(-200, 0, 0);
-        var next = CorridorChild(tutorialGo, "CorridorNextDoorPosHolder");
+        var next = Child(tutorialGo, "CorridorNextDoorPosHolder");
         next.transform.position = new Vector3(200, 0, 0);
         tutorial.tutorialPostionHolders = new List<Transform> { first.transform, next.transform };
     }
@@ -148,60 +147,20 @@ public static partial class Scenes
         }
         Prefab("Prefabs/Popup/UnlockDoor", () =>
         {
-            var go = CorridorPopup("UnlockDoor");
+            var go = PopupRoot("UnlockDoor");
             go.AddComponent<TabTale.AppModalView>();
             var view = go.AddComponent<ModalPopupUnlockDoor>();
-            view.doorName = CorridorChild(go, "DoorName").AddComponent<Text>();
-            view.capsCost = CorridorChild(go, "CapsCost").AddComponent<Text>();
-            view.capsOwned = CorridorChild(go, "CapsOwned").AddComponent<Text>();
-            view.price = CorridorChild(go, "Price").AddComponent<Text>();
-            view.capsButton = CorridorButton(go, "UnlockWithCapsButton", view, "OnClickUnlockWithCaps");
-            view.buyButton = CorridorButton(go, "BuyDoorButton", view, "OnClickBuy");
-            CorridorButton(go, "UnlockDoorClose", view, "OnClickClose");
-            view.notEnoughCaps = CorridorChild(go, "NotEnoughCaps");
-            CorridorChild(view.notEnoughCaps, "NotEnoughCapsText").AddComponent<Text>().text = "Not enough caps";
+            view.doorName = Child(go, "DoorName").AddComponent<Text>();
+            view.capsCost = Child(go, "CapsCost").AddComponent<Text>();
+            view.capsOwned = Child(go, "CapsOwned").AddComponent<Text>();
+            view.price = Child(go, "Price").AddComponent<Text>();
+            view.capsButton = UIButton(go, "UnlockWithCapsButton", view, "OnClickUnlockWithCaps");
+            view.buyButton = UIButton(go, "BuyDoorButton", view, "OnClickBuy");
+            UIButton(go, "UnlockDoorClose", view, "OnClickClose");
+            view.notEnoughCaps = Child(go, "NotEnoughCaps");
+            Child(view.notEnoughCaps, "NotEnoughCapsText").AddComponent<Text>().text = "Not enough caps";
             view.notEnoughCaps.SetActive(false);
             return go;
         });
-    }
-
-    static GameObject CorridorChild(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    /// <summary>A button whose click calls the method by name on the view, as its inspector entry does.</summary>
-    static Button CorridorButton(GameObject parent, string name, MonoBehaviour target, string method)
-    {
-        var go = CorridorChild(parent, name);
-        go.AddComponent<Image>();
-        var b = go.AddComponent<Button>();
-        var click = go.AddComponent<CorridorClick>();
-        click.target = target;
-        click.method = method;
-        return b;
-    }
-
-    /// <summary>A button's persistent onClick entry: a method by name on a component.</summary>
-    public class CorridorClick : MonoBehaviour
-    {
-        public MonoBehaviour target;
-        public string method;
-
-        void Awake() { GetComponent<Button>().onClick.AddListener(() => Engine.Call(target, method, new object[0])); }
-    }
-
-    static Sprite CorridorArt(string name) { return new Sprite { name = name }; }
-
-    static GameObject CorridorPopup(string name)
-    {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.AddComponent<Animator>();
-        go.AddComponent<PopupAnimEvents>();
-        return go;
     }
 }

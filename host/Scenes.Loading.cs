@@ -11,12 +11,7 @@ public static partial class Scenes
 {
     static partial void StartScene()
     {
-        var screen = new GameObject("StartScreen");
-        var tap = new GameObject("TapToPlay");
-        tap.transform.SetParent(screen.transform, false);
-        tap.AddComponent<Button>();
-        tap.AddComponent<GameRestart>();
-        OnClick(tap.transform, tap.GetComponent<GameRestart>(), "OnClickHandlerLoadLevel", "Corridor");
+        TapToCorridor("StartScreen", "TapToPlay");
 
         var go = new GameObject("LevelLoader");
         var loader = go.AddComponent<LevelLoader>();
@@ -25,22 +20,15 @@ public static partial class Scenes
         loader.CorridorScenes = new List<string> { "Corridor", "CorridorUI" };
         loader.MapScenes = new List<string> { "Map", "MapUI" };
         loader.LevelScenes = new List<string> { "Game", "GameUI" };
-        var panel = new GameObject("LevelLoadingPanel");
-        panel.transform.SetParent(go.transform, false);
+        var panel = Child(go, "LevelLoadingPanel", false);
         loader.LevelLoadingPanel = panel.transform;
         loader.LevelLoadingTipsText = Child<Text>(panel, "LevelLoadingTipsText");
         loader.ScissorsLeft = Child<Transform>(panel, "ScissorsLeft");
         loader.ScissorsRight = Child<Transform>(panel, "ScissorsRight");
-        var bar = new GameObject("LoadingBar");
-        bar.transform.SetParent(panel.transform, false);
-        loader.loadingBar = bar;
-        var fill = new GameObject("LoadingAmount");
-        fill.transform.SetParent(bar.transform, false);
-        fill.AddComponent<RectTransform>();
-        loader.loadingAmountImage = fill.AddComponent<Image>();
-        var tips = new GameObject("TipPanel");
-        tips.transform.SetParent(go.transform, false);
-        loader.tipPanel = tips.AddComponent<RectTransform>();
+        var bar = loader.loadingBar = Child(panel, "LoadingBar", false);
+        loader.loadingAmountImage = Child(bar, "LoadingAmount").AddComponent<Image>();
+        var tips = Child(go, "TipPanel");
+        loader.tipPanel = (RectTransform)tips.transform;
         loader.tip = Child<Text>(tips, "Tip");
         panel.SetActive(false);
         tips.SetActive(false);
@@ -51,11 +39,11 @@ public static partial class Scenes
         Child<UIChangeScene>(go, "ChangeScene");
     }
 
-    static T Child<T>(GameObject parent, string name) where T : Component
+    /// <summary>A screen whose one button loads the corridor, as GameRestart's onClick entry does.</summary>
+    static void TapToCorridor(string screen, string tap)
     {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return typeof(T) == typeof(Transform) ? (T)(Component)go.transform : go.AddComponent<T>();
+        var button = Child<Button>(new GameObject(screen), tap);
+        OnClick(button, button.gameObject.AddComponent<GameRestart>(), "OnClickHandlerLoadLevel", "Corridor");
     }
 
     static partial void LoadScene()
@@ -65,11 +53,6 @@ public static partial class Scenes
 
     static partial void RestartScene()
     {
-        var screen = new GameObject("RestartScreen");
-        var tap = new GameObject("TapToRestart");
-        tap.transform.SetParent(screen.transform, false);
-        tap.AddComponent<Button>();
-        tap.AddComponent<GameRestart>();
-        OnClick(tap.transform, tap.GetComponent<GameRestart>(), "OnClickHandlerLoadLevel", "Corridor");
+        TapToCorridor("RestartScreen", "TapToRestart");
     }
 }

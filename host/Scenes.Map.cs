@@ -9,41 +9,6 @@ using UnityEngine.UI;
 /// </summary>
 public static partial class Scenes
 {
-    /// <summary>A button's persistent onClick entry, as the inspector holds it: a method by name on a component.</summary>
-    public class MapClick : MonoBehaviour
-    {
-        public MonoBehaviour target;
-        public string method;
-
-        void Awake()
-        {
-            var b = GetComponent<Button>();
-            b.onClick = new Button.ButtonClickedEvent();
-            b.onClick.AddListener(() => Engine.Call(target, method, new object[0]));
-        }
-    }
-
-    static GameObject Child(GameObject parent, string name, bool rect = true)
-    {
-        var go = new GameObject(name);
-        if (rect) go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    static Button UIButton(GameObject parent, string name, MonoBehaviour target, string method)
-    {
-        var go = Child(parent, name);
-        go.AddComponent<Image>();
-        var b = go.AddComponent<Button>();
-        var call = go.AddComponent<MapClick>();
-        call.target = target;
-        call.method = method;
-        return b;
-    }
-
-    static Sprite MapArt(string name) { return new Sprite { name = name }; }
-
     /// <summary>The whole map (MatchEndedCommand reloads "Map" alone): camera, MapUI with its scroll, pin, HUD and tutorial.</summary>
     static partial void MapScene()
     {
@@ -79,7 +44,7 @@ public static partial class Scenes
         images.shopImages = new List<Image>();
         images.returnPoint = Child(images.gameObject, "ReturnPoint");
         foreach (var name in new[] { "icon_summon_tom" }) // named as the items' images that ItemServices.SetImageOnItemHolder looks up
-            Child(images.gameObject, name).AddComponent<Image>().sprite = MapArt(name);
+            Child(images.gameObject, name).AddComponent<Image>().sprite = Art(name);
 
         // The HUD: the buttons MapUI shows as they unlock, its debug buttons and the daily video.
         var hud = map.hud = Child(root, "Hud");
@@ -192,16 +157,6 @@ public static partial class Scenes
         return station;
     }
 
-    /// <summary>A popup's root: a RectTransform, its Animator and its animation events.</summary>
-    static GameObject PopupRoot(string name)
-    {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.AddComponent<Animator>();
-        go.AddComponent<PopupAnimEvents>();
-        return go;
-    }
-
     static partial void MapPrefabs()
     {
         for (int i = 1; i <= 10; i++)
@@ -218,7 +173,7 @@ public static partial class Scenes
         Prefab("Prefabs/UnlockGiftBox", () =>
         {
             var go = new GameObject("UnlockGiftBox");
-            go.AddComponent<Image>().sprite = MapArt("GiftBox");
+            go.AddComponent<Image>().sprite = Art("GiftBox");
             go.AddComponent<Button>();
             Child(go, "Glow");
             return go;
@@ -226,7 +181,7 @@ public static partial class Scenes
         Prefab("Prefabs/GraduatingCapBox", () =>
         {
             var go = new GameObject("GraduatingCapBox");
-            go.AddComponent<Image>().sprite = MapArt("GraduationCap");
+            go.AddComponent<Image>().sprite = Art("GraduationCap");
             return go;
         });
 

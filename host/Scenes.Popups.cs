@@ -13,42 +13,42 @@ public static partial class Scenes
     {
         Prefab("Prefabs/Popup/Map/SettingsPopup", () =>
         {
-            var go = HudPopup("SettingsPopup");
+            var go = PopupRoot("SettingsPopup");
             var view = go.AddComponent<ModalPopupSettings>();
-            view.soundButtonBg = PopupButton(go, "SettingsSound", view, "OnSoundToggleButton").image;
-            view.musicButtonBg = PopupButton(go, "SettingsMusic", view, "OnMusicToggleButton").image;
-            view.soundButtonIcon = PopupChild(view.soundButtonBg.gameObject, "Icon").AddComponent<Image>();
-            view.musicButtonIcon = PopupChild(view.musicButtonBg.gameObject, "Icon").AddComponent<Image>();
-            view.fbButton = PopupButton(go, "SettingsFacebook", view, "OnClickHandlerFb");
+            view.soundButtonBg = UIButton(go, "SettingsSound", view, "OnSoundToggleButton").image;
+            view.musicButtonBg = UIButton(go, "SettingsMusic", view, "OnMusicToggleButton").image;
+            view.soundButtonIcon = Child(view.soundButtonBg.gameObject, "Icon").AddComponent<Image>();
+            view.musicButtonIcon = Child(view.musicButtonBg.gameObject, "Icon").AddComponent<Image>();
+            view.fbButton = UIButton(go, "SettingsFacebook", view, "OnClickHandlerFb");
             view.FacebookImage = view.fbButton.image;
-            view.fbCheckmark = PopupChild(view.fbButton.gameObject, "FacebookCheck");
+            view.fbCheckmark = Child(view.fbButton.gameObject, "FacebookCheck");
             view.fbCheckmark.SetActive(false);
-            var play = PopupButton(go, "SettingsSignIn", view, "OnClickHandlerGooglePlay");
+            var play = UIButton(go, "SettingsSignIn", view, "OnClickHandlerGooglePlay");
             view.GooglePlayButton = play.gameObject;
             view.GameCenterBackgroundImage = play.image;
-            view.gameCentarIcon = PopupChild(play.gameObject, "Icon").AddComponent<Image>();
-            view.GooglePlayCheck = PopupChild(play.gameObject, "SignInCheck");
+            view.gameCentarIcon = Child(play.gameObject, "Icon").AddComponent<Image>();
+            view.GooglePlayCheck = Child(play.gameObject, "SignInCheck");
             view.GooglePlayCheck.SetActive(false);
-            view.googlePlayPanel = PopupChild(go, "GooglePlayPanel");
-            PopupButton(view.googlePlayPanel, "SettingsLeaderboard", view, "OnClickHandlerLeaderboard");
-            PopupButton(view.googlePlayPanel, "SettingsAchievements", view, "OnClickHandlerAchievement");
+            view.googlePlayPanel = Child(go, "GooglePlayPanel");
+            UIButton(view.googlePlayPanel, "SettingsLeaderboard", view, "OnClickHandlerLeaderboard");
+            UIButton(view.googlePlayPanel, "SettingsAchievements", view, "OnClickHandlerAchievement");
             view.googlePlayPanel.SetActive(false);
-            view.RestorePurchasesButton = PopupButton(go, "SettingsRestore", view, "OnClickHandlerRestorePurchase").gameObject;
-            PopupButton(go, "SettingsReplayIntro", view, "OnClickReplayButton");
-            PopupButton(go, "SettingsDailyReward", view, "OnClickHandlerDailyReward");
-            PopupButton(go, "SettingsCredits", view, "OnCreditsButtonCliced");
-            PopupButton(go, "SettingsPolicy", view, "onPolicyButtonClick");
-            PopupButton(go, "SettingsClose", view, "OnClickHandlerClose");
-            view.connectLabel = PopupChild(go, "ConnectLabel").AddComponent<Text>();
-            view.versionLabel = PopupChild(go, "VersionLabel").AddComponent<Text>();
+            view.RestorePurchasesButton = UIButton(go, "SettingsRestore", view, "OnClickHandlerRestorePurchase").gameObject;
+            UIButton(go, "SettingsReplayIntro", view, "OnClickReplayButton");
+            UIButton(go, "SettingsDailyReward", view, "OnClickHandlerDailyReward");
+            UIButton(go, "SettingsCredits", view, "OnCreditsButtonCliced");
+            UIButton(go, "SettingsPolicy", view, "onPolicyButtonClick");
+            UIButton(go, "SettingsClose", view, "OnClickHandlerClose");
+            view.connectLabel = Child(go, "ConnectLabel").AddComponent<Text>();
+            view.versionLabel = Child(go, "VersionLabel").AddComponent<Text>();
             return go;
         });
         Prefab("Prefabs/Popup/Map/PromptPopup", () =>
         {
-            var go = HudPopup("PromptPopup");
+            var go = PopupRoot("PromptPopup");
             var view = go.AddComponent<ModalPromptPopup>();
-            PopupButton(go, "PromptConnect", view, "OnClickConnect");
-            PopupButton(go, "PromptClose", view, "OnClickClose");
+            UIButton(go, "PromptConnect", view, "OnClickConnect");
+            UIButton(go, "PromptClose", view, "OnClickClose");
             return go;
         });
         foreach (var name in new[] { "CreditsPanel", "DailyRewardPopUp" })
@@ -56,28 +56,28 @@ public static partial class Scenes
             string popup = name;
             Prefab("Prefabs/Popup/Map/" + popup, () =>
             {
-                var go = HudPopup(popup);
-                PopupButton(go, popup + "Close", go.AddComponent<AppModalView>(), "Close");
+                var go = PopupRoot(popup);
+                UIButton(go, popup + "Close", go.AddComponent<AppModalView>(), "Close");
                 return go;
             });
         }
 
         Prefab("Prefabs/Popup/Map/AllCharactersPopUp", () =>
         {
-            var go = HudPopup("AllCharactersPopUp");
+            var go = PopupRoot("AllCharactersPopUp");
             var view = go.AddComponent<ModalAllCharactersPopUp>();
-            view.itemContainer = PopupChild(go, "SelectedCharacter");
-            view.titleContainer = PopupChild(go, "CharacterTitle").AddComponent<Text>();
-            view.desriptionContainer = PopupChild(go, "CharacterDescription").AddComponent<Text>();
-            view.patronButton = PopupButton(go, "YearbookClientsTab", view, "OnClickTabStudents");
-            view.watcherButton = PopupButton(go, "YearbookBossesTab", view, "OnClickTabTeachers");
-            view.atributButton = PopupButton(go, "YearbookHairstylesTab", view, "OnClickTabAtributs");
-            view.scrollView = PopupChild(go, "ScrollView");
+            view.itemContainer = Child(go, "SelectedCharacter");
+            view.titleContainer = Child(go, "CharacterTitle").AddComponent<Text>();
+            view.desriptionContainer = Child(go, "CharacterDescription").AddComponent<Text>();
+            view.patronButton = UIButton(go, "YearbookClientsTab", view, "OnClickTabStudents");
+            view.watcherButton = UIButton(go, "YearbookBossesTab", view, "OnClickTabTeachers");
+            view.atributButton = UIButton(go, "YearbookHairstylesTab", view, "OnClickTabAtributs");
+            view.scrollView = Child(go, "ScrollView");
             view.scrollView.AddComponent<ScrollRect>();
             view.scrollGridPanel = view.scrollView;
-            view.listOfItemsObj = PopupChild(view.scrollView, "ListOfItems");
-            view.itemTamplate = PopupChild(view.listOfItemsObj, "item");
-            PopupButton(go, "YearbookClose", view, "OnClickClose");
+            view.listOfItemsObj = Child(view.scrollView, "ListOfItems");
+            view.itemTamplate = Child(view.listOfItemsObj, "item");
+            UIButton(go, "YearbookClose", view, "OnClickClose");
             return go;
         });
         Prefab("Prefabs/Popup/Map/YearbookItem", () =>
@@ -87,59 +87,11 @@ public static partial class Scenes
             go.AddComponent<Image>();
             go.AddComponent<Button>();
             var tile = go.AddComponent<AllCharactersProperty>();
-            tile.selectHighlight = PopupChild(go, "SelectHighlight").AddComponent<Image>();
-            tile.IconImgHolder = PopupChild(go, "Icon").AddComponent<Image>();
-            tile.UnlockImgHolder = PopupChild(go, "LockedIcon").AddComponent<Image>();
+            tile.selectHighlight = Child(go, "SelectHighlight").AddComponent<Image>();
+            tile.IconImgHolder = Child(go, "Icon").AddComponent<Image>();
+            tile.UnlockImgHolder = Child(go, "LockedIcon").AddComponent<Image>();
             // Loaded as its AllCharactersProperty, as Resources.Load(path, type) gives a prefab's component.
             return tile;
         });
-    }
-
-    static GameObject PopupChild(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    /// <summary>A button whose click calls the method by name on the view, as its inspector entry does.</summary>
-    static Button PopupButton(GameObject parent, string name, MonoBehaviour target, string method)
-    {
-        var go = PopupChild(parent, name);
-        go.AddComponent<Image>();
-        var b = go.AddComponent<Button>();
-        var click = go.AddComponent<PopupClick>();
-        click.target = target;
-        click.method = method;
-        return b;
-    }
-
-    public class PopupClick : MonoBehaviour
-    {
-        public MonoBehaviour target;
-        public string method;
-        public string argument;
-
-        void Awake() { GetComponent<Button>().onClick.AddListener(() => Engine.Call(target, method, argument == null ? new object[0] : new object[] { argument })); }
-    }
-
-    /// <summary>Gives a scene's or prefab's button the onClick entry its view expects: a method by name, with its string argument if any.</summary>
-    static void OnClick(Component button, MonoBehaviour target, string method, string argument = null)
-    {
-        var click = button.gameObject.AddComponent<PopupClick>();
-        click.target = target;
-        click.method = method;
-        click.argument = argument;
-    }
-
-    /// <summary>A popup's root: its Animator (triggers kept) and its animation events.</summary>
-    static GameObject HudPopup(string name)
-    {
-        var go = new GameObject(name);
-        go.AddComponent<RectTransform>();
-        go.AddComponent<Animator>();
-        go.AddComponent<PopupAnimEvents>();
-        return go;
     }
 }

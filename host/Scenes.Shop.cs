@@ -1,4 +1,3 @@
-using System;
 using TabTale;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,9 +16,7 @@ public static partial class Scenes
             var go = new GameObject("Shop");
             var shop = go.AddComponent<ShopWindow>();
             go.AddComponent<ModalPopupShop>();
-            var background = new GameObject("Background");
-            background.transform.SetParent(go.transform, false);
-            background.AddComponent<Image>();
+            var background = Child<Image>(go, "Background").gameObject;
             background.AddComponent<WindowBackgroundController>().ColorWhenVisible = new Color(0, 0, 0, 0.6f);
             shop.CurrentBalance = Child<Text>(go, "Balance");
             shop.CloseButton = Child<Button>(go, "CloseButton");
@@ -45,8 +42,7 @@ public static partial class Scenes
         {
             var go = new GameObject("Overlay");
             var overlay = go.AddComponent<WindowOverlayController>();
-            overlay.Panel = new GameObject("Panel");
-            overlay.Panel.transform.SetParent(go.transform, false);
+            overlay.Panel = Child(go, "Panel", false);
             overlay.OverlayMessage = Child<Text>(overlay.Panel, "OverlayMessage");
             return go;
         });
@@ -103,9 +99,7 @@ public static partial class Scenes
     /// <summary>A tab button: its TabButton (with the highlight) and Button, named IdButton.</summary>
     static void TabButton(GameObject shop, string id)
     {
-        var go = new GameObject(id + "Button");
-        go.transform.SetParent(shop.transform, false);
-        go.AddComponent<Button>();
+        var go = Child<Button>(shop, id + "Button").gameObject;
         var button = go.AddComponent<TabButton>();
         button.Id = id;
         button.Active = Child<Transform>(go, "Active").gameObject;
@@ -115,11 +109,10 @@ public static partial class Scenes
     /// <summary>A tab: its controller, a scroll view and the layout group its tiles go under.</summary>
     static void Tab<T>(GameObject shop, string id) where T : TabController
     {
-        var go = new GameObject(id);
-        go.transform.SetParent(shop.transform, false);
-        go.AddComponent<T>().Id = id;
-        var scroll = go.AddComponent<ScrollRect>();
-        var content = Child<VerticalLayoutGroup>(go, "Content");
+        var tab = Child<T>(shop, id);
+        tab.Id = id;
+        var scroll = tab.gameObject.AddComponent<ScrollRect>();
+        var content = Child<VerticalLayoutGroup>(tab.gameObject, "Content");
         scroll.content = content.gameObject.AddComponent<RectTransform>();
     }
 
@@ -128,8 +121,7 @@ public static partial class Scenes
     {
         var go = new GameObject(name);
         var tile = go.AddComponent<T>();
-        Child<Button>(go, "BuyButton");
-        OnClick(go.transform.Find("BuyButton"), tile, "OnPurchaseButtonClicked");
+        OnClick(Child<Button>(go, "BuyButton"), tile, "OnPurchaseButtonClicked");
         return tile;
     }
 }
