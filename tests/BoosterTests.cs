@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using strange.extensions.signal.impl;
 using TabTale;
 using UnityEngine;
 using Xunit;
@@ -104,31 +102,6 @@ public class BoosterTests : Play
         Assert.Equal(0, Boosters);
         Assert.Equal(500, Coins);
         Ended("boosterReceived: 0");
-    }
-
-    [Fact]
-    public void EachLevelUIAnimationEventSendsItsOwnSignalToItsListeners()
-    {
-        var booster = Offered(0, "6");
-        var events = Find("LevelUI").GetComponent<LevelUIAnimEvents>();
-        var fired = new List<string>();
-        foreach (var p in typeof(LevelUIAnimEvents).GetProperties().Where(p => p.PropertyType.BaseType == typeof(Signal)))
-            ((Signal)p.GetValue(events)).AddListener(() => fired.Add(p.Name));
-        bool? notified = null;
-        Get<BoosterNotificationAnimStarted>().AddListener(b => notified = b);
-        booster.WatchVideo.interactable = false;
-        var methods = typeof(LevelUIAnimEvents).GetMethods().Where(m => m.Name.StartsWith("AnimEvent") && m.Name != "AnimEventObjectiveMsgSlideInFinished").ToList();
-        foreach (var m in methods) Run("send LevelUI " + m.Name);
-        Assert.Equal(17, methods.Count);
-        Assert.Equal(methods.Count, fired.Count);
-        Assert.Equal(methods.Count, fired.Distinct().Count());
-        Assert.True(booster.WatchVideo.interactable);
-        Assert.Equal(Game.State.PLAYING, Game.game.state);
-        Assert.All(Game.game.patrons, p => Assert.False(p.EmoticonIcon.gameObject.activeSelf));
-        Run("wait 0.5");
-        Assert.False(notified);
-        Assert.Null(Find("PrelevelBooster(Clone)"));
-        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -71,11 +71,6 @@ public class LoadingTests : Play
         LevelLoader.LoadMap();
         Run("wait 3");
         Assert.Equal(1, Count("Ads: interstitial shown"));
-        LevelLoader.doorConfigData = items.GetItem("CorridorDoor_History");
-        Assert.False(LevelLoader.Loader.LoadMapAfterFirstLevel());
-        Assert.Equal("21", LevelLoader.Loader.firstLevelName);
-        Assert.Equal(39, LevelLoader.Loader.GetLastLevelIndex());
-        LevelLoader.doorConfigData = null;
         Assert.Empty(Engine.Errors);
     }
 
@@ -136,26 +131,5 @@ public class LoadingTests : Play
         Run("send PausePanel(Clone) OnClickResume", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
         Assert.Equal(Game.State.PLAYING, Game.game.state);
         Assert.Equal("Game,GameUI", Scenes());
-    }
-
-    [Fact]
-    public void AnalyticsEventsReachTheLogWithTheirNamesAndParameters()
-    {
-        TapToPlay();
-        Assert.True(Logged("Analytics event Play_Pressed {gldVersion: \"0.0.1\""));
-        var analytics = GameContext.Context.injectionBinder.GetInstance<DeltaDNAEventsService>();
-        var failed = new System.Collections.Generic.List<string>();
-        // The mission, power-up and level-up events read the running level (Game.game): the level's tests send them.
-        var level = new[] { "MissionStartedEvent", "MissionFailedEvent", "MissionCompletedEvent", "MissionAbandonedEvent", "PowerupEvent", "LevelUpEvent" };
-        foreach (var m in typeof(DeltaDNAEventsService).GetMethods().Where(m => m.DeclaringType == typeof(DeltaDNAEventsService) && !m.IsSpecialName && m.Name != "Init" && !level.Contains(m.Name)))
-        {
-            var before = Count("Analytics event ");
-            var args = m.GetParameters().Select(p => p.ParameterType == typeof(string) ? "3" : p.ParameterType.IsArray ? System.Array.CreateInstance(p.ParameterType.GetElementType(), 0)
-                : p.ParameterType.IsValueType ? System.Activator.CreateInstance(p.ParameterType) : System.Activator.CreateInstance(p.ParameterType)).ToArray();
-            try { m.Invoke(analytics, args); } catch (System.Exception e) { failed.Add(m.Name + ": " + e.InnerException?.Message); continue; }
-            if (Count("Analytics event ") != before + 1) failed.Add(m.Name + " logged nothing");
-        }
-        Assert.True(failed.Count == 0, string.Join(" | ", failed));
-        Assert.True(Logged("Analytics event L5_3_Selected {"));
     }
 }

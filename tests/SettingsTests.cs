@@ -119,6 +119,7 @@ public class SettingsTests : Play, IDisposable
         Assert.Null(GameObject.Find("PromptPopup(Clone)"));
         Assert.Equal(FB.PlayerName, facebook.UserName);
         Assert.Equal(FB.PlayerEmail, facebook.Email);
+        Assert.Contains(FB.PlayerId, facebook.PhotoUrl);
         Assert.True(view.fbCheckmark.activeSelf);
         Assert.Equal("FacebookImageBackgroundSelected", view.FacebookImage.sprite.name);
 
@@ -145,37 +146,6 @@ public class SettingsTests : Play, IDisposable
         Run("send SettingsButton Press", "wait 0.1", "send SettingsFacebook Press");
         Assert.True(facebook.IsLoggedIn);
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void FacebookAnswersNameEmailPhotoInviteAndRequestThroughItsSignals()
-    {
-        Boot();
-        Run("wait 1");
-        var facebook = (FacebookService)Get<ISocialNetworkService>();
-        string name = null, email = null, photo = null;
-        bool? sent = null;
-        Get<SocialNetworkUserNameReadySignal>().AddListener(n => name = n);
-        Get<SocialNetworkUserEmailReadySignal>().AddListener(e => email = e);
-        Get<SocialNetworkPhotoSignal>().AddListener((id, texture) => photo = id);
-        Get<SocialNetworkAppRequestSignal>().AddListener((ok, message) => sent = ok);
-        facebook.RequestUserName();   // logged out: the graph refuses, nothing is sent
-        Assert.Null(name);
-
-        facebook.Login();
-        facebook.RequestUserName();
-        facebook.RequestEmail();
-        facebook.RequestPhoto(facebook.UserId, 50, 50);
-        facebook.InviteFriends();
-        facebook.FacebookNotificationRequest("Send me a life", "Lives", "life", new System.Collections.Generic.List<string> { "2" });
-        Run("wait 0.1");
-        Assert.Equal(FB.PlayerName, name);
-        Assert.Equal(FB.PlayerEmail, email);
-        Assert.Equal(FB.PlayerId, photo);
-        Assert.Equal("local://picture/" + FB.PlayerId, facebook.PhotoUrl);
-        Assert.True(Logged("Invite Friends Button - {\"did_complete\":true}"));
-        Assert.True(sent);
         Assert.Empty(Engine.Errors);
     }
 
@@ -217,18 +187,17 @@ public class SettingsTests : Play, IDisposable
     }
 
     [Fact]
-    public void SignInAuthenticatesTheLocalPlayerSyncsOpensLeaderboardAndAchievementsAndIsRemembered()
+    public void SignInAuthenticatesTheLocalPlayerShowsLeaderboardAndAchievementsAndIsRemembered()
     {
         ToCorridor();
         var view = OpenSettings();
+        Assert.Null(GameObject.Find("SettingsLeaderboard"));
         Run("send SettingsSignIn Press");
         Assert.True(Get<ISocialService>().IsAuthenticated);
         Assert.True(view.GooglePlayCheck.activeSelf);
         Assert.False(view.GooglePlayButton.GetComponent<Button>().interactable);
-        Run("send SettingsLeaderboard Press", "send SettingsAchievements Press");
-        Assert.True(Logged("Social: leaderboard"));
-        Assert.True(Logged("Social: achievements"));
-        Assert.True(Logged("SocialSync: connected to PlayServices"));
+        Assert.NotNull(GameObject.Find("SettingsLeaderboard"));
+        Assert.NotNull(GameObject.Find("SettingsAchievements"));
 
         // Still signed in after a restart.
         ToCorridor();

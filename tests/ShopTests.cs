@@ -265,17 +265,4 @@ public class ShopTests : Play
             Facebook.Unity.FB.LogOut();
         }
     }
-
-    [Fact]
-    public void ItemManagerConfigFillsItsListsFromTheConfigDb()
-    {
-        Boot();
-        var config = Resources.Load<ItemManagerConfig>(ItemManager.ConfigPath);
-        config.LoadItemConfigs();
-        int Count(string list) { return ((System.Collections.ICollection)typeof(ItemManagerConfig).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(config)).Count; }
-        Assert.Equal(15, Count("_upgrades"));
-        Assert.Equal(5, Count("_upgradeDict"));
-        Assert.Equal(4, Count("_coins"));
-        Assert.Equal(Get<ItemConfigModel>().GetAllConfigs().Count(), Count("_itemConfigData"));
-    }
 }

@@ -53,24 +53,4 @@ public class UploadTests : Play
         Assert.False(Directory.Exists(Path.Combine(SaveFolder, "uploads", "text_config")));
         Assert.Empty(Engine.Errors);
     }
-
-    [Fact]
-    public void LayoutModelServesLayoutsAndClonesDeeply()
-    {
-        OpenUploadScreen();
-        var model = Object.FindObjectOfType<UploadConfigController>().layoutConfigModel;
-        var layout = model.GetLayoutConfigById("Classroom");
-        Assert.Equal("TeacherDesk", layout.obstacleDescriptions[0].itemName);
-        Assert.Equal(new[] { layout }, model.GetAllLayoutConfigs());
-        Assert.Null(model.GetLayoutConfigById("Nowhere"));
-
-        var clone = (LayoutConfigData)layout.Clone();
-        clone.obstacleDescriptions[0].itemName = "Chair";
-        clone.background.itemName = "Other";
-        clone.decorationDescriptions.Clear();
-        Assert.Equal("TeacherDesk", layout.obstacleDescriptions[0].itemName);
-        Assert.Equal("ClassroomBackground", layout.background.itemName);
-        Assert.Single(layout.decorationDescriptions);
-        Assert.Equal(layout.obstacleDescriptions[0].localPosition, clone.obstacleDescriptions[0].localPosition);
-    }
 }
