@@ -1,16 +1,10 @@
-using System.IO;
-using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the pre-level booster at a level's start and the level UI's animation events.</summary>
+/// <summary>Issue 6: the pre-level booster at a level's start, opened and closed by the level UI's animation events.</summary>
 public class BoosterTests : Play
 {
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
-
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-
     static int Coins { get { return Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT); } }
 
     static int Boosters { get { return Get<InventoryStateModel>().GetQuantity("SummonTom"); } }
@@ -19,11 +13,9 @@ public class BoosterTests : Play
 
     /// <summary>A player who chose Tom (kept in the save) with these coins starts the level; when the
     /// objective's slide-in ends the booster is offered.</summary>
-    ModalPopupPrelevelBooster Offered(int coins, string level = "5")
+    ModalPopupPrelevelBooster Offered(int coins)
     {
-        Directory.CreateDirectory(SaveFolder);
-        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":1}");
-        StartLevel(level);
+        StartLevelAsTom("5");
         Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, coins);
         Get<BriefingFinished>().AddListener(() => briefings++);
         Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5");
@@ -37,7 +29,7 @@ public class BoosterTests : Play
         Assert.True(Logged("Analytics event boosterScreen") && Logged(received));
         Run("send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished");
         Assert.Null(Find("PrelevelBooster(Clone)"));
-        Assert.Equal(Game.State.PLAYING, Game.game.state);
+        Assert.Equal(Game.State.PLAYING, G.state);
         Assert.Empty(Engine.Errors);
     }
 
@@ -109,8 +101,7 @@ public class BoosterTests : Play
     {
         var booster = Offered(100);
         BillingService.TestPurchasesSucceed = true;
-        try { Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins"); }
-        finally { BillingService.TestPurchasesSucceed = false; }
+        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
         Assert.Equal(450, Coins);
         Assert.Equal("450", booster.coinBoxAmount.text);
         Assert.Equal(1, Boosters);
@@ -122,8 +113,8 @@ public class BoosterTests : Play
     {
         var booster = Offered(500);
         Application.internetReachability = NetworkReachability.NotReachable;
-        try { Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 1.2"); }
-        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 1.2");
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal(2, Count("No internet connection"));
         Assert.Equal("4", booster.Counter.text);
         Run("send PrelevelBooster(Clone) OnClickClose");

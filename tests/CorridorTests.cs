@@ -1,4 +1,3 @@
-using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
@@ -6,20 +5,8 @@ using Xunit;
 /// <summary>Issue 4: the corridor's doors, classes, unlocks, tutorials and HUD, through the host.</summary>
 public class CorridorTests : Play
 {
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
     static float CameraX { get { return Camera.main.transform.position.x; } }
     static GameObject Lock(string room) { return Find(room).GetComponent<UnlockDoorController>().lockedVisual; }
-
-    /// <summary>Into the corridor from the start screen, the first-door tutorial already done unless asked.</summary>
-    void ToCorridor(bool firstDoorTutorialDone = true, System.Action before = null)
-    {
-        Boot();
-        Run("wait 1");
-        if (firstDoorTutorialDone) Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
-        before?.Invoke();
-        Run("send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
-    }
 
     [Fact]
     public void ArrowsAndDragsMoveTheCorridorOneDoorAtATime()
@@ -97,8 +84,7 @@ public class CorridorTests : Play
         Assert.Equal(new Vector3(-200, 0, 0), Find("TutorialHand").transform.position);
         Assert.Null(Find("RightArrow"));
         Run("press 640 360", "release", "wait 3");
-        Boot();
-        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
+        ToCorridor(false);
         Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
         Assert.NotNull(Find("RightArrow"));
     }
@@ -118,8 +104,7 @@ public class CorridorTests : Play
         Assert.Null(Find("RestoreButton"));
         Run("press 640 360", "release", "wait 0.5", "send UnlockDoor(Clone) OnClickUnlockWithCaps", "wait 3");
         Assert.Equal("Map", Application.loadedLevelName);
-        Boot();
-        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
+        ToCorridor(false);
         Assert.True(Get<MapStateModel>().IsTutorialCheckNextDoorInCorridorShown());
         Assert.Equal(0f, CameraX);
         Assert.NotNull(Find("RestoreButton"));
@@ -220,58 +205,38 @@ public class CorridorTests : Play
     public void TheRoomsViewSweepsToTheFirstDoorForItsTutorialThenBrowsesAndEnters()
     {
         Scenes.CorridorView = "rooms";
-        try
-        {
-            ToCorridor(false);
-            Run("wait 5");
-            Assert.Equal(0f, CameraX);
-            Assert.Equal(new Vector3(-200, 0, 0), Find("TutorialHand").transform.position);
-            Run("press 640 360", "release", "wait 3");
-            Assert.Equal("Game", Application.loadedLevelName);
-            Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
+        ToCorridor(false);
+        Run("wait 5");
+        Assert.Equal(0f, CameraX);
+        Assert.Equal(new Vector3(-200, 0, 0), Find("TutorialHand").transform.position);
+        Run("press 640 360", "release", "wait 3");
+        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
 
-            Boot();
-            Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3", "send RightArrow Press", "wait 1");
-            Assert.Equal(7f, CameraX);
-            Assert.Equal(0.2f * 7, Find("ThirdLayer").transform.position.x, 3);
-            Assert.False(Lock("Room_Biology").activeSelf);
-            Assert.True(Lock("Room_History").activeSelf);
-            Run("press 640 360", "release", "wait 3");
-            Assert.Equal("Map", Application.loadedLevelName);
-            Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
-        }
-        finally
-        {
-            Scenes.CorridorView = null;
-        }
+        ToCorridor(false);
+        Run("send RightArrow Press", "wait 1");
+        Assert.Equal(7f, CameraX);
+        Assert.Equal(0.2f * 7, Find("ThirdLayer").transform.position.x, 3);
+        Assert.False(Lock("Room_Biology").activeSelf);
+        Assert.True(Lock("Room_History").activeSelf);
+        Run("press 640 360", "release", "wait 3");
+        Assert.Equal("Map", Application.loadedLevelName);
+        Assert.Equal("CorridorDoor_History", LevelLoader.doorConfigData.id);
     }
 
     [Fact]
     public void WinningADoorsLastLevelReturnsToTheRoomsMovingOnToTheNextDoor()
     {
         Scenes.CorridorView = "rooms";
-        try
-        {
-            StartLevel("20");
-            Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
-            for (int i = 1; i <= 19; i++)
-            {
-                var won = new LevelStateData { id = i.ToString(), status = MatchStatus.Won };
-                won.progress.Add(new GameElementData(GameElementType.State, "LEVEL_STARS", 2));
-                Get<LevelStateModel>().SetLevel(won);
-            }
-            Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
-            Game.game.Win();
-            Run("wait 2.5", "send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 5");
-            Assert.Equal("Corridor,CorridorUI", string.Join(",", Engine.LoadedScenes.Select(s => s.name)));
-            Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().MatchStatus);
-            Assert.Equal(7f, CameraX, 3);
-            Assert.False(LevelLoader.MoveToNextDoor);
-            Assert.Empty(Engine.Errors);
-        }
-        finally
-        {
-            Scenes.CorridorView = null;
-        }
+        Playing("20");
+        Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
+        Won(19, 2);
+        G.Win();
+        Run("wait 2.5", "send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 5");
+        Assert.Equal("Corridor,CorridorUI", LoadedScenes());
+        Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().MatchStatus);
+        Assert.Equal(7f, CameraX, 3);
+        Assert.False(LevelLoader.MoveToNextDoor);
+        Assert.Empty(Engine.Errors);
     }
 }

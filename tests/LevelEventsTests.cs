@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using TabTale;
 using UnityEngine;
@@ -11,8 +10,6 @@ using Xunit;
 /// intervention and the tutorial level, played through the real Game and GameUI scenes.</summary>
 public class LevelEventsTests : Play
 {
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-    static Game G { get { return Game.game; } }
     static WatcherBeam Beam { get { return G.watcherBeam; } }
     static PowerupManager Powers { get { return G.powerupManager; } }
 
@@ -24,14 +21,6 @@ public class LevelEventsTests : Play
     }
 
     static Seat Seat(string name) { return UnityEngine.Object.FindObjectsOfType<Seat>().First(s => s.name == name); }
-
-    /// <summary>Starts the level (with a fixed random sequence) and plays its briefing's clip events.</summary>
-    void Playing(string id)
-    {
-        UnityEngine.Random.InitState(8);
-        StartLevel(id);
-        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
-    }
 
     /// <summary>Plays on in tenths of a second until the condition holds (or fails after the time).</summary>
     void Until(Func<bool> done, float seconds = 20f)
@@ -109,8 +98,6 @@ public class LevelEventsTests : Play
         Assert.InRange(Time.time - alertedAt, Beam.config.alertedAppearTime - 0.2f, Beam.config.alertedAppearTime + 0.2f);
         Assert.True(Time.time - start < Beam.BeamAppearTime - 1f);
     }
-
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
 
     [Fact]
     public void ARevivePaidWithCoinsPutsTheHeroBackOnHisSeatAndPlayGoesOn()
@@ -333,12 +320,16 @@ public class LevelEventsTests : Play
     /// watches a video for it and plays.</summary>
     void PlayingWithTheBooster()
     {
-        Directory.CreateDirectory(SaveFolder);
-        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":1}");
-        StartLevel("5");
+        StartLevelAsTom("5");
         Get<TomRunStarted>().AddListener(() => runs++);
         Get<TomDanceStarted>().AddListener(() => dances++);
         Get<TomDanceEnded>().AddListener(() => ended++);
+        WatchForTheBooster();
+    }
+
+    /// <summary>The briefing offers the booster; a video is watched for it and play begins.</summary>
+    void WatchForTheBooster()
+    {
         Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.5",
             "send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1");
     }
@@ -350,8 +341,7 @@ public class LevelEventsTests : Play
         StartLevel("3");
         Get<TutorialStepStarted>().AddListener(s => started.Add(s));
         Get<TomDanceStarted>().AddListener(() => dances++);
-        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.5",
-            "send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1");
+        WatchForTheBooster();
         Assert.Equal(new[] { TutorialLevel.TutorialStep.SUMMON_TOM_STEP_1 }, started);
         var friend = UnityEngine.Object.FindObjectOfType<DistractingFriend>();
         Assert.True(friend.tammyVisuals.gameObject.activeSelf && !friend.tomVisuals.gameObject.activeSelf);
@@ -413,17 +403,26 @@ public class LevelEventsTests : Play
         Assert.Equal(4, Count("Analytics event tutorialStepCompleted"));
     }
 
-    [Fact]
-    public void AnInterventionPointHelpsAPlayerBehindTimeAndReachesTheAnalytics()
+    float beamTimer, spawnInterval;
+
+    /// <summary>Plays level 4 to its first intervention point (cutting at Seat2 while the beam is far, if asked),
+    /// keeping the beam's timer and the power-up spawn interval of the frame before.</summary>
+    void ToTheInterventionPoint(bool cutting)
     {
         Playing("4");
-        float beamTimer = 0f, spawnInterval = 0f;
         while (G.interventionOne == "NONE" && G.levelTimeLeft > 25f)
         {
             beamTimer = Beam.Timer;
             spawnInterval = Powers.PowerupSpawnInterval;
+            if (cutting) Run(Beam.phase == WatcherBeam.Phase.IDLE && Beam.Timer < Beam.BeamAppearTime - 2f ? Press(Seat("Seat2")) : "release");
             Run("wait 0.1");
         }
+    }
+
+    [Fact]
+    public void AnInterventionPointHelpsAPlayerBehindTimeAndReachesTheAnalytics()
+    {
+        ToTheInterventionPoint(false);
         Assert.Equal(30f, G.levelTotalTime - G.levelTimeLeft, 0);
         if (G.interventionOne == "HELP_WATCHER_WARNING_TIMER")
         {
@@ -458,15 +457,7 @@ public class LevelEventsTests : Play
     [Fact]
     public void ADisruptingInterventionHurriesTheBeamOrDelaysPowerUpsForAPlayerAheadOfTime()
     {
-        Playing("4");
-        float beamTimer = 0f, spawnInterval = 0f;
-        while (G.interventionOne == "NONE" && G.levelTimeLeft > 25f)
-        {
-            beamTimer = Beam.Timer;
-            spawnInterval = Powers.PowerupSpawnInterval;
-            bool quiet = Beam.phase == WatcherBeam.Phase.IDLE && Beam.Timer < Beam.BeamAppearTime - 2f;
-            Run(quiet ? Press(Seat("Seat2")) : "release", "wait 0.1");
-        }
+        ToTheInterventionPoint(true);
         Assert.True(G.mealsEaten > 0);
         if (G.interventionOne == "DISRUPT_WATCHER_WARNING_TIMER")
         {

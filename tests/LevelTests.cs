@@ -9,17 +9,7 @@ using Xunit;
 /// Seat2 (856, 504), Seat3 (640, 576).</summary>
 public class LevelTests : Play
 {
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-    static Game G { get { return Game.game; } }
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
     static string Sprite(Image image) { return image.sprite.name; }
-
-    /// <summary>Starts the level and plays its briefing's clip events.</summary>
-    void Playing(string id)
-    {
-        StartLevel(id);
-        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 2.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 0.1");
-    }
 
     /// <summary>Plays as a player would: holds the seat while the watcher is far, goes home before its beam.</summary>
     void Serve(string seat, Func<bool> done)
@@ -150,9 +140,7 @@ public class LevelTests : Play
     public void HaircutsUpToThreeStarsWinTheLevelSaveItsStarsAndTheMapShowsThemAndWalksThePin()
     {
         Playing("2");
-        var first = new LevelStateData { id = "1", status = MatchStatus.Won };
-        first.progress.Add(new GameElementData(GameElementType.State, "LEVEL_STARS", 2));
-        Get<LevelStateModel>().SetLevel(first);
+        Won(1, 2);
         Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
         Get<MapStateModel>().AddToUnlockedDoors("CorridorDoor_Biology");
         bool? massive = null;
@@ -168,7 +156,7 @@ public class LevelTests : Play
         Assert.Equal("starOn", Sprite(Find("Star3").GetComponent<Image>()));
         Run("send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
         Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().GetState().status);
-        Assert.Equal("Map,MapUI", string.Join(",", Engine.LoadedScenes.Select(s => s.name)));
+        Assert.Equal("Map,MapUI", LoadedScenes());
         Assert.Equal(20, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
         Assert.Null(G);
         Assert.Equal("starOn", Sprite(Find("Level2").GetComponent<LevelStation>().star3));

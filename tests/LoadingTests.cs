@@ -1,37 +1,26 @@
-using System.Linq;
 using TabTale;
 using UnityEngine;
 using Xunit;
 
 public class LoadingTests : Play
 {
-    static string Scenes() { return string.Join(",", Engine.LoadedScenes.Select(s => s.name)); }
-
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name); }
-
-    void TapToPlay()
-    {
-        Boot();
-        Run("wait 1", "send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
-    }
-
     [Fact]
     public void TapToPlayLoadsTheCorridorThroughTheLoader()
     {
         int started = 0, last = 0;
         Boot();
-        GameContext.Context.injectionBinder.GetInstance<StartScenesSequenceLoading>().AddListener(() => started++);
-        GameContext.Context.injectionBinder.GetInstance<LastAdditiveSceneLoaded>().AddListener(() => last++);
+        Get<StartScenesSequenceLoading>().AddListener(() => started++);
+        Get<LastAdditiveSceneLoaded>().AddListener(() => last++);
         Run("wait 1", "send TapToPlay Press", "wait 0.1");
-        Assert.True(Find("LevelLoadingPanel").activeSelf);
-        Assert.True(Find("TipPanel").activeSelf);
+        Assert.True(Any("LevelLoadingPanel").activeSelf);
+        Assert.True(Any("TipPanel").activeSelf);
         Run("wait 3");
         Assert.True(Logged("Analytics event Play_Pressed"));
         Assert.Equal("Corridor", Application.loadedLevelName);
-        Assert.Equal("Corridor,CorridorUI", Scenes());
+        Assert.Equal("Corridor,CorridorUI", LoadedScenes());
         Assert.Equal(1, started);
         Assert.Equal(1, last);
-        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        Assert.False(Any("LevelLoadingPanel").activeSelf);
         Assert.Equal(672f, LevelLoader.Loader.loadingAmountImage.GetComponent<RectTransform>().sizeDelta.x);
         Assert.Empty(Engine.Errors);
     }
@@ -41,33 +30,32 @@ public class LoadingTests : Play
     {
         Boot();
         Run("wait 1", "send TapToPlay OnClickHandlerPlayVideo", "wait 4");
-        Assert.True(GameContext.Context.injectionBinder.GetInstance<MapStateModel>().IntroVideoIsDisplayed());
+        Assert.True(Get<MapStateModel>().IntroVideoIsDisplayed());
         Assert.False(LevelLoader.Loader.IntroVideoIsPlayed());
         Assert.True(Logged("PlayFullScreenMovie: IntroVideo/CT4_intro_video.mp4"));
         Assert.True(Logged("Analytics event introStart {"));
         Assert.True(Logged("Analytics event introComplete {gldVersion: \"0.0.1\", appVersion: \"1.0\", boosterBalance: 0, coinBalance: 0, skipIntro: False"));
-        Assert.Equal("Corridor,CorridorUI", Scenes());
-        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        Assert.Equal("Corridor,CorridorUI", LoadedScenes());
+        Assert.False(Any("LevelLoadingPanel").activeSelf);
     }
 
     [Fact]
     public void MapLoadsShowAnInterstitialAfterEnoughLevelLoads()
     {
-        TapToPlay();
-        var items = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>();
-        LevelLoader.doorConfigData = items.GetItem("CorridorDoor_Biology");
-        GameContext.Context.injectionBinder.GetInstance<MatchStateModel>().StartMatchInLevel("1");
+        ToCorridor(false);
+        LevelLoader.doorConfigData = Get<ItemConfigModel>().GetItem("CorridorDoor_Biology");
+        Get<MatchStateModel>().StartMatchInLevel("1");
         for (var i = 0; i < 3; i++)
         {
             LevelLoader.LoadLevel();
             Run("wait 3");
-            Assert.Equal("Game,GameUI", Scenes());
+            Assert.Equal("Game,GameUI", LoadedScenes());
         }
         LevelLoader.LoadMap();
         Run("wait 3");
         Assert.Equal(1, Count("Ads: interstitial shown"));
-        Assert.Equal("Map,MapUI", Scenes());
-        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        Assert.Equal("Map,MapUI", LoadedScenes());
+        Assert.False(Any("LevelLoadingPanel").activeSelf);
         LevelLoader.LoadMap();
         Run("wait 3");
         Assert.Equal(1, Count("Ads: interstitial shown"));
@@ -77,18 +65,18 @@ public class LoadingTests : Play
     [Fact]
     public void AMatchLoadsTheGameAndItsEndTheMap()
     {
-        TapToPlay();
-        LevelLoader.doorConfigData = GameContext.Context.injectionBinder.GetInstance<ItemConfigModel>().GetItem("CorridorDoor_Biology");
-        var match = GameContext.Context.injectionBinder.GetInstance<MatchStateModel>();
-        var tests = GameContext.Context.injectionBinder.GetInstance<CurrencyStateModel>();
+        ToCorridor(false);
+        LevelLoader.doorConfigData = Get<ItemConfigModel>().GetItem("CorridorDoor_Biology");
+        var match = Get<MatchStateModel>();
+        var tests = Get<CurrencyStateModel>();
         var before = tests.GetCurrencyAmount(Currency.Tests);
         Run("send StartMatch StartMatch 1", "wait 0.1");
         Assert.Equal(MatchStatus.Playing, match.MatchStatus);
         Assert.Equal("Game", Application.loadedLevelName);
         LevelLoader.LoadLevel();
         Run("wait 3");
-        Assert.Equal("Game,GameUI", Scenes());
-        Assert.False(Find("LevelLoadingPanel").activeSelf);
+        Assert.Equal("Game,GameUI", LoadedScenes());
+        Assert.False(Any("LevelLoadingPanel").activeSelf);
         Run("send GameController Win", "wait 0.1");
         Assert.Equal(MatchStatus.Won, match.MatchStatus);
         Assert.Equal(before + 1, tests.GetCurrencyAmount(Currency.Tests));
@@ -115,10 +103,10 @@ public class LoadingTests : Play
     public void ResumingAfterAnHourEndsTheMatchAndRestarts()
     {
         AwayFromAPausedLevel(3700);
-        Assert.Equal(MatchStatus.Ready, GameContext.Context.injectionBinder.GetInstance<MatchStateModel>().MatchStatus);
+        Assert.Equal(MatchStatus.Ready, Get<MatchStateModel>().MatchStatus);
         Assert.Equal("Restart", Application.loadedLevelName);
         Run("send TapToRestart Press", "wait 3");
-        Assert.Equal("Corridor,CorridorUI", Scenes());
+        Assert.Equal("Corridor,CorridorUI", LoadedScenes());
         Assert.Empty(Engine.Errors);
     }
 
@@ -127,9 +115,9 @@ public class LoadingTests : Play
     {
         AwayFromAPausedLevel(3595);
         Assert.True(Logged("focus lost") && Logged("OnGameResume Time: 3595") && Logged("focus gained"));
-        Assert.Equal(Game.State.PAUSED, Game.game.state);
+        Assert.Equal(Game.State.PAUSED, G.state);
         Run("send PausePanel(Clone) OnClickResume", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
-        Assert.Equal(Game.State.PLAYING, Game.game.state);
-        Assert.Equal("Game,GameUI", Scenes());
+        Assert.Equal(Game.State.PLAYING, G.state);
+        Assert.Equal("Game,GameUI", LoadedScenes());
     }
 }

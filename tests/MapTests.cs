@@ -7,10 +7,6 @@ using Xunit;
 /// <summary>Issue 5 (the map) and issue 6's pre-level popup, through the real Map/MapUI scenes.</summary>
 public class MapTests : Play
 {
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
-
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-
     /// <summary>Boots, picks the first door and loads the map's scenes.</summary>
     void EnterMap(int door = 1)
     {
@@ -28,16 +24,6 @@ public class MapTests : Play
         Run("wait " + seconds);
     }
 
-    static void Stars(int upTo, int stars)
-    {
-        for (int i = 1; i <= upTo; i++)
-        {
-            var level = new LevelStateData { id = i.ToString(), score = 100, status = MatchStatus.Won };
-            level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), stars));
-            Get<LevelStateModel>().SetLevel(level);
-        }
-    }
-
     /// <summary>A player who passed the first levels with the door open and the pin on the current level (or, back
     /// from a win, still on pinAt).</summary>
     void Played(int upTo, int stars = 2, int pinAt = -1)
@@ -45,7 +31,7 @@ public class MapTests : Play
         Boot();
         Run("wait 1");
         Get<MapStateModel>().AddToUnlockedDoors("CorridorDoor_Biology");
-        Stars(upTo, stars);
+        Won(upTo, stars);
         Get<MapStateModel>().AddLevelWithFinishedPinAnimation(pinAt < 0 ? upTo : pinAt);
         LevelLoader.doorConfigData = Get<ItemConfigModel>().GetAllConfigs().First(i => i.category == "CorridorDoors" && i.index == 1);
         Reload(3);
@@ -53,10 +39,6 @@ public class MapTests : Play
 
     /// <summary>A station's button, shown or not (hills off screen are turned off).</summary>
     static Button Station(int level) { return Any("Level" + level + "Button").GetComponent<Button>(); }
-
-    static GameObject Any(string name) { return Engine.Live().First(g => g.name == name); }
-
-    static string Sprite(string name) { return Find(name).GetComponent<Image>().sprite.name; }
 
     [Fact]
     public void TheMapShowsStarsLocksTheCurrentLevelGatesGiftBoxesAndCaps()
@@ -363,22 +345,14 @@ public class MapTests : Play
         Run("send MapUI OnApplicationFocus False", "send MapUI OnApplicationFocus True", "wait 0.5");
         Assert.Null(Find("NotificationMaxEnergyPopup(Clone)"));
         Run("send SpendHeartButton Press", "send MapUI OnApplicationFocus False");
-        var origin = ServerTime.Origin;
-        try
-        {
-            // Away for a recharge: the clock gives the heart back.
-            ServerTime.Origin = origin.AddSeconds(energy.RechargeSeconds);
-            Run("wait 0.5", "send MapUI OnApplicationFocus True");
-            Assert.True(energy.IsEnergyFull);
-            Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
-            Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
-            Run("wait 1");
-            Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
-        }
-        finally
-        {
-            ServerTime.Origin = origin;
-        }
+        // Away for a recharge: the clock gives the heart back.
+        ServerTime.Origin = ServerTime.Origin.AddSeconds(energy.RechargeSeconds);
+        Run("wait 0.5", "send MapUI OnApplicationFocus True");
+        Assert.True(energy.IsEnergyFull);
+        Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
+        Assert.False(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
+        Run("wait 1");
+        Assert.True(Find("MapUI").GetComponent<MapUI>().energyHudAnimator.GetBool("Pulse"));
         Assert.Empty(Engine.Errors);
     }
 

@@ -7,36 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>Issue 10: the settings popup, Facebook and sign-in, the Facebook reward, restore, the yearbook.</summary>
-public class SettingsTests : Play, IDisposable
+public class SettingsTests : Play
 {
-    public SettingsTests() { FB.LogOut(); }
-
-    void IDisposable.Dispose()
-    {
-        // The SDK's session and the device's state are process-wide: leave them as found.
-        FB.LogOut();
-        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        Environment.SetEnvironmentVariable("SOCIAL_NETWORK_ALLOWED", null);
-        Dispose();
-    }
-
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-
-    /// <summary>From the start screen into the corridor (its first-door tutorial done).</summary>
-    void ToCorridor()
-    {
-        Boot();
-        Run("wait 1");
-        Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
-        Run("send TapToPlay OnClickHandlerLoadLevel Corridor", "wait 3");
-        // The corridor's ambient sounds, which the sound toggle starts and stops (not yet in its scene).
-        if (UnityEngine.Object.FindObjectOfType<CarsController>() == null)
-        {
-            new GameObject("Cars").AddComponent<CarsController>().audioSource = new GameObject("CarsSound").AddComponent<AudioSource>();
-            new GameObject("Birds").AddComponent<BirdsController>().audioSource = new GameObject("BirdsSound").AddComponent<AudioSource>();
-        }
-    }
-
     /// <summary>Opens the popup with the corridor HUD's settings button.</summary>
     ModalPopupSettings OpenSettings()
     {
@@ -47,9 +19,7 @@ public class SettingsTests : Play, IDisposable
     /// <summary>Into the first door's class, its first level won: the map and its HUD.</summary>
     void EnterClass()
     {
-        var level = new LevelStateData { id = "1", score = 100, status = MatchStatus.Won };
-        level.progress.Add(new GameElementData(GameElementType.State, Game.LevelProgress.LEVEL_STARS.ToString(), 2));
-        Get<LevelStateModel>().SetLevel(level);
+        Won(1, 2);
         Get<MapStateModel>().AddLevelWithFinishedPinAnimation(1);
         Run("press 640 360", "release", "wait 3");
         Assert.Equal("Map", Application.loadedLevelName);
@@ -116,7 +86,7 @@ public class SettingsTests : Play, IDisposable
         Assert.False(facebook.IsLoggedIn);
         Run("send PromptConnect Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 0.1");
         Assert.True(answer);
-        Assert.Null(GameObject.Find("PromptPopup(Clone)"));
+        Assert.Null(Find("PromptPopup(Clone)"));
         Assert.Equal(FB.PlayerName, facebook.UserName);
         Assert.Equal(FB.PlayerEmail, facebook.Email);
         Assert.Contains(FB.PlayerId, facebook.PhotoUrl);
@@ -130,9 +100,9 @@ public class SettingsTests : Play, IDisposable
         EnterClass();
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
         Assert.Equal(2, Get<InventoryStateModel>().GetItem("SummonTom").quantity);
-        Assert.NotNull(GameObject.Find("PromptPopup(Clone)"));
+        Assert.NotNull(Find("PromptPopup(Clone)"));
         Run("send PromptClose Press", "send PromptPopup(Clone) AnimEventPromptAnimationOutFinished", "wait 0.1");
-        Assert.Null(GameObject.Find("PromptPopup(Clone)"));
+        Assert.Null(Find("PromptPopup(Clone)"));
 
         // Not again after a restart, still logged in.
         ToCorridor();
@@ -191,13 +161,13 @@ public class SettingsTests : Play, IDisposable
     {
         ToCorridor();
         var view = OpenSettings();
-        Assert.Null(GameObject.Find("SettingsLeaderboard"));
+        Assert.Null(Find("SettingsLeaderboard"));
         Run("send SettingsSignIn Press");
         Assert.True(Get<ISocialService>().IsAuthenticated);
         Assert.True(view.GooglePlayCheck.activeSelf);
         Assert.False(view.GooglePlayButton.GetComponent<Button>().interactable);
-        Assert.NotNull(GameObject.Find("SettingsLeaderboard"));
-        Assert.NotNull(GameObject.Find("SettingsAchievements"));
+        Assert.NotNull(Find("SettingsLeaderboard"));
+        Assert.NotNull(Find("SettingsAchievements"));
 
         // Still signed in after a restart.
         ToCorridor();
@@ -214,7 +184,7 @@ public class SettingsTests : Play, IDisposable
         Assert.True(Logged("PlayFullScreenMovie: IntroVideo/"));
         Assert.True(Logged("OpenURL: https://"));
         Run("send CreditsPanelClose Press", "send SettingsDailyReward Press");
-        Assert.NotNull(GameObject.Find("DailyRewardPopUp(Clone)"));
+        Assert.NotNull(Find("DailyRewardPopUp(Clone)"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -225,12 +195,11 @@ public class SettingsTests : Play, IDisposable
         OpenSettings();
         Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1);   // bought before
         Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
-        ModalPopupShop.refreshAfterPurchasesRestored = false;
         Run("send SettingsRestore Press");
-        Assert.NotNull(GameObject.Find("RestoringPurchasesPopup(Clone)"));
+        Assert.NotNull(Find("RestoringPurchasesPopup(Clone)"));
         Run("wait 0.1");
         Assert.True(Logged("nothing to restore"));
-        Assert.Null(GameObject.Find("RestoringPurchasesPopup(Clone)"));
+        Assert.Null(Find("RestoringPurchasesPopup(Clone)"));
         Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
         Assert.True(ModalPopupShop.refreshAfterPurchasesRestored);
         Assert.Equal(1, PlayerPrefs.GetInt("PurchasesRestored"));

@@ -8,8 +8,6 @@ using Xunit;
 /// <summary>Issue 9: the shop window, its tabs and tiles, and the purchases made from them.</summary>
 public class ShopTests : Play
 {
-    static T Get<T>() { return (T)GameContext.Context.injectionBinder.GetInstance<T>(); }
-
     ShopWindow Open(int coins = 0, bool tutorialDone = true)
     {
         Boot();
@@ -39,11 +37,6 @@ public class ShopTests : Play
         return tile.GetComponentsInChildren<Text>(true).First(t => t.name == name).text;
     }
 
-    static GameObject Find(string name)
-    {
-        return Engine.Live().First(g => g.name == name);
-    }
-
     [Fact]
     public void ShopOpensWithFilledTabsBalanceAndClosesWithSignals()
     {
@@ -54,10 +47,10 @@ public class ShopTests : Play
         Assert.Equal(7, shop.GetComponentInChildren<SpecialTabController>(true).GetComponentsInChildren<ItemController>(true).Length);
         Assert.Equal("Level 0", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Level"));
         Assert.Equal("100", TextOf(Tile<UpgradeItemController>("Ghost Cloak"), "Price"));
-        Assert.True(Find("Background").activeSelf);
+        Assert.True(Any("Background").activeSelf);
         Run("send CoinsButton Press");
         Assert.Equal("Coins", shop.CurrentTab.Id);
-        Assert.False(Find("Upgrades").activeSelf);
+        Assert.False(Any("Upgrades").activeSelf);
         Assert.True(Logged("COINS"));
         bool closed = false, refreshed = false;
         Get<ShopClosedSignal>().AddListener(() => closed = true);
@@ -67,14 +60,9 @@ public class ShopTests : Play
         Assert.False(shop.gameObject.activeSelf);
     }
 
-    static GameObject Active(string name)
-    {
-        return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-    }
-
     static string Notice()
     {
-        var go = Active("Notification(Clone)");
+        var go = Find("Notification(Clone)");
         return go != null ? go.GetComponentInChildren<Text>(true).text : null;
     }
 
@@ -117,19 +105,12 @@ public class ShopTests : Play
     {
         Open(0);
         BillingService.TestPurchasesSucceed = true;
-        try
-        {
-            Tile<CoinItemController>("Stack of Coins").OnPurchaseButtonClicked();
-            Run("wait 0.5");
-            Assert.Equal(500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
-            Run("send SpecialButton OnClick");
-            Tile<SpecialItemSemiPack>("Starter Pack").OnPurchaseButtonClicked();
-            Run("wait 0.5");
-        }
-        finally
-        {
-            BillingService.TestPurchasesSucceed = false;
-        }
+        Tile<CoinItemController>("Stack of Coins").OnPurchaseButtonClicked();
+        Run("wait 0.5");
+        Assert.Equal(500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
+        Run("send SpecialButton OnClick");
+        Tile<SpecialItemSemiPack>("Starter Pack").OnPurchaseButtonClicked();
+        Run("wait 0.5");
         // The pack's items and coins reach the inventory and the balance with their quantities.
         Assert.Equal(1, Get<InventoryStateModel>().GetQuantity("SummonTom"));
         Assert.True(Get<InventoryStateModel>().HasItem("TomGhost"));
@@ -184,8 +165,8 @@ public class ShopTests : Play
     public void FirstUpgradeTutorialLeadsToAnUpgradeThenClose()
     {
         var shop = Open(100, false);
-        Assert.False(Find("CoinsButton").GetComponent<Button>().interactable);
-        Assert.True(Find("UpgradesButton").GetComponent<Button>().interactable);
+        Assert.False(Any("CoinsButton").GetComponent<Button>().interactable);
+        Assert.True(Any("UpgradesButton").GetComponent<Button>().interactable);
         Assert.False(shop.CloseButton.interactable);
         Assert.True(shop.TutorialHand.gameObject.activeSelf);
         Run("send CloseButton Press");
@@ -200,7 +181,7 @@ public class ShopTests : Play
         Run("send CloseButton Press");
         Assert.False(shop.gameObject.activeSelf);
         Assert.True(Get<MapStateModel>().IsTutorialFirstPowerupUpgradeShown());
-        Assert.True(Find("CoinsButton").GetComponent<Button>().interactable);
+        Assert.True(Any("CoinsButton").GetComponent<Button>().interactable);
     }
 
     [Fact]
@@ -245,24 +226,15 @@ public class ShopTests : Play
         Run("wait 0.5");
         Assert.Equal("Level 1", TextOf(tile, "Level"));
         Get<InventoryStateModel>().IncreaseQuantity("Invisibility_2", 1);
-        var won = new LevelStateData { id = "1", status = MatchStatus.Won };
-        won.progress.Add(new GameElementData(GameElementType.State, "LEVEL_STARS", 2));
-        Get<LevelStateModel>().SetLevel(won);
-        var map = Active("MapUI");
-        try
-        {
-            Get<ISocialNetworkService>().Login();
-            Run("wait 0.1");
-            Assert.True(Logged("SocialSync: connected to Facebook"));
-            Assert.Equal("Level 2", TextOf(tile, "Level"));
-            Run("wait 3");
-            Assert.NotSame(map, Active("MapUI"));
-            Assert.NotNull(Active("MapUI"));
-            Assert.Equal("Map", Application.loadedLevelName);
-        }
-        finally
-        {
-            Facebook.Unity.FB.LogOut();
-        }
+        Won(1, 2);
+        var map = Find("MapUI");
+        Get<ISocialNetworkService>().Login();
+        Run("wait 0.1");
+        Assert.True(Logged("SocialSync: connected to Facebook"));
+        Assert.Equal("Level 2", TextOf(tile, "Level"));
+        Run("wait 3");
+        Assert.NotSame(map, Find("MapUI"));
+        Assert.NotNull(Find("MapUI"));
+        Assert.Equal("Map", Application.loadedLevelName);
     }
 }

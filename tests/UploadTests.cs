@@ -26,15 +26,8 @@ public class UploadTests : Play
         foreach (var f in Directory.GetFiles(shipped)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
         File.WriteAllText(Path.Combine(data, "connection.json"), "{\"server\": \"live\", \"syncType\": \"OnDemand\"}");
         GameDB.Folder = data;
-        try
-        {
-            OpenUploadScreen();
-            Assert.Equal(new[] { "box: Please switch server in connection file on dev \n AND syncType on OnDemand!\n It's not allowed upload on live server!!!" }, GUI.Drawn);
-        }
-        finally
-        {
-            GameDB.Folder = shipped;
-        }
+        OpenUploadScreen();
+        Assert.Equal(new[] { "box: Please switch server in connection file on dev \n AND syncType on OnDemand!\n It's not allowed upload on live server!!!" }, GUI.Drawn);
     }
 
     [Fact]
