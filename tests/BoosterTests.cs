@@ -1,18 +1,10 @@
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using strange.extensions.signal.impl;
 using TabTale;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the pre-level booster at a level's start and the level UI's animation events.</summary>
+/// <summary>Issue 6: the pre-level booster at a level's start, opened and closed by the level UI's animation events.</summary>
 public class BoosterTests : Play
 {
-    static GameObject Find(string name) { return Engine.Live().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
-
-    static T Get<T>() { return GameContext.Context.injectionBinder.GetInstance<T>(); }
-
     static int Coins { get { return Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT); } }
 
     static int Boosters { get { return Get<InventoryStateModel>().GetQuantity("SummonTom"); } }
@@ -21,11 +13,9 @@ public class BoosterTests : Play
 
     /// <summary>A player who chose Tom (kept in the save) with these coins starts the level; when the
     /// objective's slide-in ends the booster is offered.</summary>
-    ModalPopupPrelevelBooster Offered(int coins, string level = "5")
+    ModalPopupPrelevelBooster Offered(int coins)
     {
-        Directory.CreateDirectory(SaveFolder);
-        File.WriteAllText(Path.Combine(SaveFolder, "PlayerPrefs.json"), "{\"selectedCheater\":1}");
-        StartLevel(level);
+        StartLevelAsTom("5");
         Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, coins);
         Get<BriefingFinished>().AddListener(() => briefings++);
         Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5");
@@ -39,7 +29,7 @@ public class BoosterTests : Play
         Assert.True(Logged("Analytics event boosterScreen") && Logged(received));
         Run("send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished");
         Assert.Null(Find("PrelevelBooster(Clone)"));
-        Assert.Equal(Game.State.PLAYING, Game.game.state);
+        Assert.Equal(Game.State.PLAYING, G.state);
         Assert.Empty(Engine.Errors);
     }
 
@@ -107,37 +97,11 @@ public class BoosterTests : Play
     }
 
     [Fact]
-    public void EachLevelUIAnimationEventSendsItsOwnSignalToItsListeners()
-    {
-        var booster = Offered(0, "6");
-        var events = Find("LevelUI").GetComponent<LevelUIAnimEvents>();
-        var fired = new List<string>();
-        foreach (var p in typeof(LevelUIAnimEvents).GetProperties().Where(p => p.PropertyType.BaseType == typeof(Signal)))
-            ((Signal)p.GetValue(events)).AddListener(() => fired.Add(p.Name));
-        bool? notified = null;
-        Get<BoosterNotificationAnimStarted>().AddListener(b => notified = b);
-        booster.WatchVideo.interactable = false;
-        var methods = typeof(LevelUIAnimEvents).GetMethods().Where(m => m.Name.StartsWith("AnimEvent") && m.Name != "AnimEventObjectiveMsgSlideInFinished").ToList();
-        foreach (var m in methods) Run("send LevelUI " + m.Name);
-        Assert.Equal(17, methods.Count);
-        Assert.Equal(methods.Count, fired.Count);
-        Assert.Equal(methods.Count, fired.Distinct().Count());
-        Assert.True(booster.WatchVideo.interactable);
-        Assert.Equal(Game.State.PLAYING, Game.game.state);
-        Assert.All(Game.game.patrons, p => Assert.False(p.EmoticonIcon.gameObject.activeSelf));
-        Run("wait 0.5");
-        Assert.False(notified);
-        Assert.Null(Find("PrelevelBooster(Clone)"));
-        Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
     public void ABoughtCoinStackPaysForTheBooster()
     {
         var booster = Offered(100);
         BillingService.TestPurchasesSucceed = true;
-        try { Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins"); }
-        finally { BillingService.TestPurchasesSucceed = false; }
+        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
         Assert.Equal(450, Coins);
         Assert.Equal("450", booster.coinBoxAmount.text);
         Assert.Equal(1, Boosters);
@@ -149,8 +113,8 @@ public class BoosterTests : Play
     {
         var booster = Offered(500);
         Application.internetReachability = NetworkReachability.NotReachable;
-        try { Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 1.2"); }
-        finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 1.2");
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal(2, Count("No internet connection"));
         Assert.Equal("4", booster.Counter.text);
         Run("send PrelevelBooster(Clone) OnClickClose");

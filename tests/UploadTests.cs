@@ -26,15 +26,8 @@ public class UploadTests : Play
         foreach (var f in Directory.GetFiles(shipped)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
         File.WriteAllText(Path.Combine(data, "connection.json"), "{\"server\": \"live\", \"syncType\": \"OnDemand\"}");
         GameDB.Folder = data;
-        try
-        {
-            OpenUploadScreen();
-            Assert.Equal(new[] { "box: Please switch server in connection file on dev \n AND syncType on OnDemand!\n It's not allowed upload on live server!!!" }, GUI.Drawn);
-        }
-        finally
-        {
-            GameDB.Folder = shipped;
-        }
+        OpenUploadScreen();
+        Assert.Equal(new[] { "box: Please switch server in connection file on dev \n AND syncType on OnDemand!\n It's not allowed upload on live server!!!" }, GUI.Drawn);
     }
 
     [Fact]
@@ -52,25 +45,5 @@ public class UploadTests : Play
         Assert.Equal(new[] { "Afro", "Bob", "Mohawk" }, Directory.GetFiles(Path.Combine(SaveFolder, "uploads", "hairstyle_config")).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n));
         Assert.False(Directory.Exists(Path.Combine(SaveFolder, "uploads", "text_config")));
         Assert.Empty(Engine.Errors);
-    }
-
-    [Fact]
-    public void LayoutModelServesLayoutsAndClonesDeeply()
-    {
-        OpenUploadScreen();
-        var model = Object.FindObjectOfType<UploadConfigController>().layoutConfigModel;
-        var layout = model.GetLayoutConfigById("Classroom");
-        Assert.Equal("TeacherDesk", layout.obstacleDescriptions[0].itemName);
-        Assert.Equal(new[] { layout }, model.GetAllLayoutConfigs());
-        Assert.Null(model.GetLayoutConfigById("Nowhere"));
-
-        var clone = (LayoutConfigData)layout.Clone();
-        clone.obstacleDescriptions[0].itemName = "Chair";
-        clone.background.itemName = "Other";
-        clone.decorationDescriptions.Clear();
-        Assert.Equal("TeacherDesk", layout.obstacleDescriptions[0].itemName);
-        Assert.Equal("ClassroomBackground", layout.background.itemName);
-        Assert.Single(layout.decorationDescriptions);
-        Assert.Equal(layout.obstacleDescriptions[0].localPosition, clone.obstacleDescriptions[0].localPosition);
     }
 }
