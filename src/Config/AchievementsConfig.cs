@@ -27,16 +27,6 @@ public class AchievementsConfigData : IConfigData
     {
         return (IConfigData)MemberwiseClone();
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "AchievementsConfigData: id:" + id;
-    }
 }
 
 public class AchievementsConfigModel : ConfigModel<AchievementsConfigData>

@@ -52,16 +52,6 @@ public class LevelConfigData : IConfigData
         clone.interventionPoints = new List<Pair<Pair<float, float>, float>>(interventionPoints);
         return clone;
     }
-
-    public bool IsBlob()
-    {
-        return true;
-    }
-
-    public string ToLogString()
-    {
-        return "LevelConfigData: id:" + id + " mode:" + gameMode;
-    }
 }
 
 public class LevelConfigModel : ConfigModel<LevelConfigData>

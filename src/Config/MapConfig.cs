@@ -32,16 +32,6 @@ public class MapConfigData : IConfigData
         clone.unlockDoorPoints = new Dictionary<string, string>(unlockDoorPoints);
         return clone;
     }
-
-    public bool IsBlob()
-    {
-        return true;
-    }
-
-    public string ToLogString()
-    {
-        return "MapConfigData: id:" + id + " levels:" + levelNames.Count;
-    }
 }
 
 public class MapConfigModel : ConfigModel<MapConfigData>

@@ -21,16 +21,6 @@ public class OutfitConfigData : IConfigData
     {
         return (IConfigData)MemberwiseClone();
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "OutfitConfigData: id:" + id;
-    }
 }
 
 public class OutfitConfigModel : ConfigModel<OutfitConfigData>

@@ -58,16 +58,6 @@ public class PatronConfigData : IConfigData
         clone.properties = new List<GenericPropertyData>(properties);
         return clone;
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "PatronConfigData: id:" + id + " type:" + type;
-    }
 }
 
 public class PatronConfigModel : ConfigModel<PatronConfigData>

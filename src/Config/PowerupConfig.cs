@@ -32,16 +32,6 @@ public class PowerupConfigData : IConfigData
     {
         return (IConfigData)MemberwiseClone();
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "PowerupConfigData: id:" + id + " type:" + type;
-    }
 }
 
 public class PowerupConfigModel : ConfigModel<PowerupConfigData>

@@ -26,16 +26,6 @@ public class RewardItemConfigData : IConfigData
         clone.rewards = new List<GameElementData>(rewards);
         return clone;
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "RewardItemConfigData: id:" + id;
-    }
 }
 
 public class RewardItemConfigModel : ConfigModel<RewardItemConfigData>

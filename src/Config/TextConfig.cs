@@ -24,16 +24,6 @@ public class TextConfigData : IConfigData
     {
         return (IConfigData)MemberwiseClone();
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "TextConfigData: id:" + id;
-    }
 }
 
 public class TextConfigModel : ConfigModel<TextConfigData>

@@ -28,16 +28,6 @@ public class VisualStyleConfigData : IConfigData
         }
         return clone;
     }
-
-    public bool IsBlob()
-    {
-        return true;
-    }
-
-    public string ToLogString()
-    {
-        return "VisualStyleConfigData: id:" + id;
-    }
 }
 
 public class VisualStyleConfigModel : ConfigModel<VisualStyleConfigData>

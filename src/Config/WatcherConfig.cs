@@ -27,16 +27,6 @@ public class WatcherConfigData : IConfigData
         clone.properties = new List<GenericPropertyData>(properties);
         return clone;
     }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "WatcherConfigData: id:" + id;
-    }
 }
 
 public class WatcherConfigModel : ConfigModel<WatcherConfigData>
@@ -74,16 +64,6 @@ public class WatcherBeamConfigData : IConfigData
     public IConfigData Clone()
     {
         return (IConfigData)MemberwiseClone();
-    }
-
-    public bool IsBlob()
-    {
-        return false;
-    }
-
-    public string ToLogString()
-    {
-        return "WatcherBeamConfigData: id:" + id;
     }
 }
 
