@@ -344,12 +344,13 @@ public class MapTests : Play
         var energy = Get<EnergySystemService>();
         Run("send MapUI OnApplicationFocus False", "send MapUI OnApplicationFocus True", "wait 0.5");
         Assert.Null(Find("NotificationMaxEnergyPopup(Clone)"));
-        Run("send SpendHeartButton Press", "send MapUI OnApplicationFocus False");
-        // Away for a recharge: the clock gives the heart back.
-        ServerTime.Origin = ServerTime.Origin.AddSeconds(energy.RechargeSeconds);
-        Run("wait 0.5", "send MapUI OnApplicationFocus True");
+        int charged = 0;
+        Get<EnergyChargeCompleteSignal>().AddListener(() => charged++);
+        // Away for a recharge: the clock gives the heart back, and the map hears of it to pulse its energy.
+        Run("send SpendHeartButton Press", "away " + energy.RechargeSeconds, "wait 0.5");
         Assert.True(energy.IsEnergyFull);
         Assert.NotNull(Find("NotificationMaxEnergyPopup(Clone)"));
+        Assert.Equal(1, charged);
         Assert.Empty(Engine.Errors);
     }
 
