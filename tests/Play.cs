@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Facebook.Unity;
 using TabTale;
 using UnityEngine;
 using Xunit;
@@ -11,7 +10,7 @@ using Xunit;
 /// <summary>
 /// Starts the game as the host does, with its save in a fresh temporary folder, and drives it with
 /// the host's commands. Each test starts from the same state: what a boot keeps (the environment, the
-/// device's network, the Facebook session, the clock, the data folder, the store and the game's statics)
+/// device's network, the clock, the data folder, the store and the game's statics)
 /// is set back before it.
 /// </summary>
 public abstract class Play : IDisposable
@@ -26,7 +25,6 @@ public abstract class Play : IDisposable
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
         Environment.SetEnvironmentVariable("SOCIAL_NETWORK_ALLOWED", null);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        FB.LogOut();
         ServerTime.Origin = Origin;
         GameDB.Folder = Data;
         BillingService.TestPurchasesSucceed = false;

@@ -108,6 +108,9 @@ public class SettingsTests : Play
         ToCorridor();
         EnterClass();
         Assert.Equal(coins + 50, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
+        Run("send SettingsButton Press", "wait 0.1");
+        Assert.True(UnityEngine.Object.FindObjectOfType<ModalPopupSettings>().fbCheckmark.activeSelf);
+        Run("send SettingsClose Press", "send SettingsPopup(Clone) AnimEventSettingsPopupAnimationOutFinished", "wait 0.1");
 
         // Logged out, the map's settings now log in at once (the reward item is held).
         facebook = Get<ISocialNetworkService>();

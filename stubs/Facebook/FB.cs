@@ -1,10 +1,11 @@
 // Stand-in for the Facebook SDK (Facebook.Unity): no network; a local player signs in at once
-// with the permissions asked for, the Graph API answers that player's fields, and requests and
-// invites answer sent with an id.
+// with the permissions asked for, kept in the save between launches as the SDK keeps its access
+// token; the Graph API answers that player's fields, and requests and invites answer sent with an id.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
+using UnityEngine;
 
 namespace Facebook.Unity
 {
@@ -52,6 +53,8 @@ namespace Facebook.Unity
     {
         /// <summary>The local player who signs in.</summary>
         public static string PlayerId = "100000000000001", PlayerName = "Local Player", PlayerEmail = "player@localhost";
+        /// <summary>The login kept between launches: its granted permissions, in PlayerPrefs.</summary>
+        const string LoginKey = "facebook/permissions";
         static int lastRequest;
 
         public static string AppId { get { return "local-app"; } }
@@ -61,6 +64,7 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
+            AccessToken.CurrentAccessToken = PlayerPrefs.HasKey(LoginKey) ? Token(PlayerPrefs.GetString(LoginKey).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)) : null;
             onInitComplete?.Invoke();
         }
 
@@ -69,11 +73,21 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             var granted = (AccessToken.CurrentAccessToken?.Permissions ?? new string[0]).Union(permissions ?? new string[0]).ToList();
-            AccessToken.CurrentAccessToken = new AccessToken { TokenString = "local-token-" + PlayerId, UserId = PlayerId, Permissions = granted };
+            AccessToken.CurrentAccessToken = Token(granted);
+            PlayerPrefs.SetString(LoginKey, string.Join(",", granted));
             callback?.Invoke(new Result(new Dictionary<string, object> { { "user_id", PlayerId }, { "access_token", AccessToken.CurrentAccessToken.TokenString }, { "granted_permissions", string.Join(",", granted) } }));
         }
 
-        public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+        static AccessToken Token(IEnumerable<string> permissions)
+        {
+            return new AccessToken { TokenString = "local-token-" + PlayerId, UserId = PlayerId, Permissions = permissions };
+        }
+
+        public static void LogOut()
+        {
+            AccessToken.CurrentAccessToken = null;
+            PlayerPrefs.DeleteKey(LoginKey);
+        }
 
         /// <summary>Answers /me (or the player's id) with the asked fields, /me/permissions, and /ID/picture.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
