@@ -135,13 +135,39 @@ public static partial class Scenes
         foreach (var p in new[] { "DefaultHairStudent", "DefaultHairNerd", "DefaultHairJock", "DefaultHairSleeper", "DefaultHairBaby", "FinalMohawk", "FinalAfro", "FinalBob", "SleepModeDryer",
             "PowerupInvisibility", "PowerupOdie", "PowerupPookie", "PowerupTimefreeze", "PowerupLasagna" })
             Prefab("Prefabs/" + p, () => new GameObject(p));
-        Prefab("Prefabs/Popup/Level/ReviveScreen", () => new GameObject("ReviveScreen", typeof(Animator), typeof(AppModalView), typeof(ModalPopupRevive)));
-        Prefab("Prefabs/Popup/Level/PausePanel", () => new GameObject("PausePanel", typeof(Animator), typeof(AppModalView), typeof(ModalPopupPausePanel)));
-        Prefab("Prefabs/Popup/Level/PrelevelBooster", () => new GameObject("PrelevelBooster", typeof(Animator), typeof(AppModalView), typeof(ModalPopupPrelevelBooster)));
+        Prefab("Prefabs/Popup/Level/ReviveScreen", () =>
+        {
+            var go = new GameObject("ReviveScreen", typeof(Animator), typeof(AppModalView));
+            var view = go.AddComponent<ModalPopupRevive>();
+            view.coinButton = UIButton(go, "ReviveForCoinsButton", view, "OnClickReviveForCoins");
+            UIButton(go, "ReviveForVideoButton", view, "OnClickReviveForVideo");
+            UIButton(go, "DeclineButton", view, "OnClickDecline");
+            return go;
+        });
+        Prefab("Prefabs/Popup/Level/PausePanel", () =>
+        {
+            var go = new GameObject("PausePanel", typeof(Animator), typeof(AppModalView));
+            var view = go.AddComponent<ModalPopupPausePanel>();
+            UIButton(go, "ResumeButton", view, "OnClickResume");
+            UIButton(go, "QuitButton", view, "OnClickQuit");
+            return go;
+        });
+        Prefab("Prefabs/Popup/Level/PrelevelBooster", () =>
+        {
+            var go = new GameObject("PrelevelBooster", typeof(Animator), typeof(AppModalView));
+            var view = go.AddComponent<ModalPopupPrelevelBooster>();
+            UIButton(go, "BoosterBackground", view, "OnClickBackground");
+            view.WatchVideo = UIButton(go, "BoosterWatchButton", view, "OnClickHandlerWatch");
+            UIButton(go, "BoosterBuyButton", view, "OnClickHandlerBuyForCoins");
+            UIButton(go, "BoosterCloseButton", view, "OnClickClose");
+            return go;
+        });
         Prefab("Prefabs/Popup/Level/EndScreen", () =>
         {
             var go = new GameObject("EndScreen", typeof(Animator), typeof(AppModalView));
-            go.AddComponent<ModalPopupEndScreen>().stars = new[] { Child<Image>(go, "Star1"), Child<Image>(go, "Star2"), Child<Image>(go, "Star3") };
+            var view = go.AddComponent<ModalPopupEndScreen>();
+            view.stars = new[] { Child<Image>(go, "Star1"), Child<Image>(go, "Star2"), Child<Image>(go, "Star3") };
+            UIButton(go, "ContinueButton", view, "OnClickContinue");
             return go;
         });
     }

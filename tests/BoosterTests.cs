@@ -40,7 +40,7 @@ public class BoosterTests : Play
         Assert.Equal("500", booster.coinBoxAmount.text);
         Assert.Equal("150", booster.coinButtonPriceAmount.text);
         Assert.Equal("6", booster.Counter.text);
-        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
+        Run("send BoosterBuyButton Press");
         Assert.Equal(350, Coins);
         Assert.Equal(1, Boosters);
         Ended("boosterReceivedCoin: 1");
@@ -50,7 +50,7 @@ public class BoosterTests : Play
     public void WithoutEnoughCoinsTheStoreIsAskedForCoinsAndTheCountdownGoesOn()
     {
         var booster = Offered(100);
-        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
+        Run("send BoosterBuyButton Press");
         Assert.True(Logged("Billing: purchase of coins.stack answered Failed"));
         Assert.Equal(100, Coins);
         Assert.Equal(0, Boosters);
@@ -64,7 +64,7 @@ public class BoosterTests : Play
     public void AWatchedVideoAddsTheBooster()
     {
         Offered(0);
-        Run("send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.2");
+        Run("send BoosterWatchButton Press", "wait 0.2");
         Assert.Equal(1, Boosters);
         Assert.True(Logged("Analytics event rvWatched"));
         Ended("boosterReceivedRV: 1");
@@ -87,7 +87,7 @@ public class BoosterTests : Play
     public void TheCountdownEndsTheScreenWithoutTheBoosterAndABackgroundTapShortensIt()
     {
         var booster = Offered(500);
-        Run("send PrelevelBooster(Clone) OnClickBackground", "wait 4");
+        Run("send BoosterBackground Press", "wait 4");
         Assert.Equal(0, briefings);
         Assert.Equal("1", booster.Counter.text);
         Run("wait 1");
@@ -101,7 +101,7 @@ public class BoosterTests : Play
     {
         var booster = Offered(100);
         BillingService.TestPurchasesSucceed = true;
-        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins");
+        Run("send BoosterBuyButton Press");
         Assert.Equal(450, Coins);
         Assert.Equal("450", booster.coinBoxAmount.text);
         Assert.Equal(1, Boosters);
@@ -113,11 +113,11 @@ public class BoosterTests : Play
     {
         var booster = Offered(500);
         Application.internetReachability = NetworkReachability.NotReachable;
-        Run("send PrelevelBooster(Clone) OnClickHandlerBuyForCoins", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 1.2");
+        Run("send BoosterBuyButton Press", "send BoosterWatchButton Press", "wait 1.2");
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Assert.Equal(2, Count("No internet connection"));
         Assert.Equal("4", booster.Counter.text);
-        Run("send PrelevelBooster(Clone) OnClickClose");
+        Run("send BoosterCloseButton Press");
         Assert.Equal(500, Coins);
         Assert.Equal(0, Boosters);
         Ended("boosterReceived: 0");

@@ -228,7 +228,7 @@ public class CorridorTests : Play
         Get<MapStateModel>().SetTutorialClickOnFirstDoorInCorridorShown();
         Won(19, 2);
         G.Win();
-        Run("wait 2.5", "send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 5");
+        Run("wait 2.5", "send ContinueButton Press", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 5");
         Assert.Equal("Corridor,CorridorUI", LoadedScenes());
         Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().MatchStatus);
         Assert.Equal(7f, CameraX, 3);

@@ -107,7 +107,7 @@ public class LevelEventsTests : Play
         Get<ReviveSuccess>().AddListener(t => revived++);
         Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 150);
         Assert.Equal("100", Find("ReviveScreen(Clone)").GetComponent<ModalPopupRevive>().price.text);
-        Run("send ReviveScreen(Clone) OnClickReviveForCoins", "send LevelUI AnimEventReviveAnimationOutFinished", "wait 0.5");
+        Run("send ReviveForCoinsButton Press", "send LevelUI AnimEventReviveAnimationOutFinished", "wait 0.5");
         Assert.Equal(1, revived);
         Assert.Equal(0, Get<InventoryStateModel>().GetQuantity("Revive"));
         Assert.Equal(50, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
@@ -127,7 +127,7 @@ public class LevelEventsTests : Play
         CaughtCutting();
         Game.LevelEndCause? failed = null;
         Get<LevelFailed>().AddListener(c => failed = c);
-        Run("send ReviveScreen(Clone) OnClickReviveForVideo", "wait 0.2", "send LevelUI AnimEventReviveAnimationOutFinished");
+        Run("send ReviveForVideoButton Press", "wait 0.2", "send LevelUI AnimEventReviveAnimationOutFinished");
         Assert.True(Logged("Ads: rewarded video watched"));
         Assert.True(G.RVWatchedForRevive && G.hero.isSafe());
         Run(Press(Seat("Seat1")));
@@ -145,12 +145,31 @@ public class LevelEventsTests : Play
         Game.LevelEndCause? failed = null;
         Get<ReviveFailed>().AddListener(r => declined = r);
         Get<LevelFailed>().AddListener(c => failed = c);
-        Run("send ReviveScreen(Clone) OnClickDecline", "wait 2.5");
+        Run("send DeclineButton Press", "wait 2.5");
         Assert.Equal(ModalPopupRevive.ReasonForRevive.CAUGHT, declined);
         Assert.Equal(Game.LevelEndCause.FAIL_CAUGHT, failed);
         Assert.Equal(HeroData.State.FAILED, G.hero.data.state);
         Assert.True(Logged("terminationReason: \"FAIL_CAUGHT\""));
         Assert.NotNull(Find("EndScreen(Clone)"));
+    }
+
+    [Fact]
+    public void TheBackKeyLeavesTheLevelsPopupsOpenForTheirButtonsToLeadOn()
+    {
+        Playing("2");
+        Run("send PauseButton Press", "key Escape", "wait 1");
+        Assert.NotNull(Find("PausePanel(Clone)"));
+        Run("send ResumeButton Press", "send LevelUI AnimEventPausePanelAnimationOutFinished", Press(Seat("Seat1")));
+        Until(() => G.state == Game.State.REVIVING);
+        Run("release", "key Escape", "wait 1");
+        Assert.NotNull(Find("ReviveScreen(Clone)"));
+        // A second tap before the screen has slid out fails the level no second time.
+        Run("send DeclineButton Press", "send DeclineButton Press", "send LevelUI AnimEventReviveAnimationOutFinished", "wait 2.5", "key Escape", "wait 1");
+        Assert.Equal(1, Count("Analytics event missionFailed"));
+        Assert.NotNull(Find("EndScreen(Clone)"));
+        Run("send ContinueButton Press", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
+        Assert.Equal("Map,MapUI", LoadedScenes());
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
@@ -160,7 +179,7 @@ public class LevelEventsTests : Play
         Game.LevelEndCause? failed = null;
         Get<LevelFailed>().AddListener(c => failed = c);
         Get<CurrencyStateModel>().IncreaseCurrency(Currency.SOFT, 99);
-        Run("send ReviveScreen(Clone) OnClickReviveForCoins", "wait 4");
+        Run("send ReviveForCoinsButton Press", "wait 4");
         Assert.Equal(99, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
         Assert.Equal("1", Find("ReviveScreen(Clone)").GetComponent<ModalPopupRevive>().counter.text);
         Assert.Null(failed);
@@ -267,7 +286,7 @@ public class LevelEventsTests : Play
         Assert.InRange(Time.time - start, 6.9f, 7.1f);
         Run(Press(Seat("Seat1")));
         Until(() => G.state == Game.State.REVIVING);
-        Run("release", "send ReviveScreen(Clone) OnClickDecline", "wait 0.5");
+        Run("release", "send DeclineButton Press", "wait 0.5");
         Assert.True(Logged("lasagnaLevel: 1, lasagnaSpawn: 1, lasagnaUsed: 1") && Logged("invisibilityLevel: 0,"));
     }
 
@@ -329,7 +348,7 @@ public class LevelEventsTests : Play
     /// <summary>The briefing offers the booster; a video is watched for it and play begins.</summary>
     void WatchForTheBooster()
     {
-        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send PrelevelBooster(Clone) OnClickHandlerWatch", "wait 0.5",
+        Run("send LevelUI AnimEventObjectiveMsgSlideInFinished", "wait 0.5", "send BoosterWatchButton Press", "wait 0.5",
             "send LevelUI AnimEventPreLevelBoosterAnimOutFinised", "wait 0.5", "send LevelUI AnimEventObjectiveMsgSlideOutFinished", "wait 1");
     }
 
@@ -392,7 +411,7 @@ public class LevelEventsTests : Play
         Assert.Equal(GameDefinitions.tutorialLevelSteps[TutorialLevel.TutorialStep.MAIN_STEP_4], tutorial.stepText.text);
         Assert.True(tutorial.isWaiting && tutorial.panel.activeSelf);
         float left = G.levelTimeLeft, timer = Beam.Timer;
-        Run("release", "wait 2", "send Game OnClickPause", "wait 0.5", "send PausePanel(Clone) OnClickResume", "wait 1");
+        Run("release", "wait 2", "send PauseButton Press", "wait 0.5", "send ResumeButton Press", "wait 1");
         Assert.Equal(left, G.levelTimeLeft);
         Assert.Equal(timer, Beam.Timer);
         Run("send Tutorial OnClickContinue", "send LevelUI AnimEventTutorialLevelAnimOutFinised", "wait 1");
@@ -432,7 +451,7 @@ public class LevelEventsTests : Play
             Assert.Equal("HELP_SPAWN_POWERUP_TIMER", G.interventionOne);
             Assert.Equal(spawnInterval - 0.5f * Powers.LastPowerupSpawnInterval, Powers.PowerupSpawnInterval, 1);
         }
-        Run("send Game OnClickPause", "send PausePanel(Clone) OnClickQuit");
+        Run("send PauseButton Press", "send QuitButton Press");
         Assert.True(Logged("interventionOne: \"" + G.interventionOne + "\""));
     }
 
@@ -477,7 +496,7 @@ public class LevelEventsTests : Play
         Get<ReviveStart>().AddListener((r, t, coins) => reason = r);
         Until(() => G.state == Game.State.REVIVING, 75f);
         Assert.Equal(ModalPopupRevive.ReasonForRevive.TIME_OUT, reason);
-        Run("send ReviveScreen(Clone) OnClickReviveForVideo", "wait 0.2");
+        Run("send ReviveForVideoButton Press", "wait 0.2");
         Assert.Equal(Game.State.PLAYING, G.state);
         Assert.InRange(G.levelTimeLeft, 9.5f, 10f);
     }

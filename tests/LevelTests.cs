@@ -152,7 +152,7 @@ public class LevelTests : Play
         Assert.Equal(new[] { "Star_Full", "Star_Full", "Star_Full" }, G.levelProgress.GetComponentsInChildren<Image>().Where(i => i.name == "Star").Select(Sprite));
         Assert.Equal("Level complete!", Find("title").GetComponent<Text>().text);
         Assert.Equal("starOn", Sprite(Find("Star3").GetComponent<Image>()));
-        Run("send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
+        Run("send ContinueButton Press", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
         Assert.Equal(MatchStatus.Won, Get<MatchStateModel>().GetState().status);
         Assert.Equal("Map,MapUI", LoadedScenes());
         Assert.Equal(20, Get<CurrencyStateModel>().GetCurrency(Currency.SOFT).value);
@@ -195,7 +195,7 @@ public class LevelTests : Play
         Assert.True(Logged("Hero.Fail"));
         Run("release", "wait 2.5");
         Assert.Equal("Level failed", Find("title").GetComponent<Text>().text);
-        Run("send EndScreen(Clone) OnClickContinue", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
+        Run("send ContinueButton Press", "send LevelUI AnimEventEndScreenAnimationOutFinished", "wait 3");
         Assert.Equal(MatchStatus.Lost, Get<MatchStateModel>().GetState().status);
         Assert.Null(Get<LevelStateModel>().GetLevel(level));
         Assert.Empty(Engine.Errors);
@@ -210,10 +210,10 @@ public class LevelTests : Play
         float left = G.levelTimeLeft;
         Run("wait 1");
         Assert.Equal(left, G.levelTimeLeft);
-        Run("send PausePanel(Clone) OnClickResume", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
+        Run("send ResumeButton Press", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
         Assert.Equal(Game.State.PLAYING, G.state);
         Assert.True(G.levelTimeLeft < left);
-        Run("send Game OnClickPause", "send PausePanel(Clone) OnClickQuit", "wait 3");
+        Run("send PauseButton Press", "send QuitButton Press", "wait 3");
         Assert.Equal(MatchStatus.Lost, Get<MatchStateModel>().GetState().status);
         Assert.Null(G);
         Assert.Empty(Engine.Errors);

@@ -116,7 +116,7 @@ public class LoadingTests : Play
         AwayFromAPausedLevel(3595);
         Assert.True(Logged("focus lost") && Logged("OnGameResume Time: 3595") && Logged("focus gained"));
         Assert.Equal(Game.State.PAUSED, G.state);
-        Run("send PausePanel(Clone) OnClickResume", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
+        Run("send ResumeButton Press", "send LevelUI AnimEventPausePanelAnimationOutFinished", "wait 1");
         Assert.Equal(Game.State.PLAYING, G.state);
         Assert.Equal("Game,GameUI", LoadedScenes());
     }

@@ -441,7 +441,7 @@ public class Game : GameView
         state = State.REVIVING;
         Time.timeScale = 0f;
         watcherBeam.Stop();
-        modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[1], IModalMaskType.Masked));
+        modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[1], IModalMaskType.Masked), false);
         reviveStart.Dispatch(reason, generalParameterConfigModel.GetFloat("ReviveTime", 5f), true);
     }
 
@@ -480,7 +480,7 @@ public class Game : GameView
     {
         if (state == State.PLAYING)
         {
-            modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[0], IModalMaskType.Masked));
+            modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[0], IModalMaskType.Masked), false);
             levelTogglePause.Dispatch(true);
         }
     }
@@ -554,7 +554,7 @@ public class Game : GameView
         analytics.PowerupEvent(level.gameMode.ToString(), level.id, level.id, level.oneStarScore, level.twoStarsScore, level.threeStarsScore, levelData.currentStarIndex, endCause.ToString(),
             powerupManager.GetLevel("Invisibility"), powerupManager.GetLevel("Lasagna"), powerupManager.GetLevel("Odie"), powerupManager.GetLevel("Pookie"), powerupManager.GetLevel("Timefreeze"));
         yield return new WaitForSeconds(2f);
-        modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[2], IModalMaskType.Masked));
+        modalityManager.Add(new AppModalHandle(GameDefinitions.modalityPopupsForPoolLevel[2], IModalMaskType.Masked), false);
         showEndScreen.Dispatch(endCause);
     }
 

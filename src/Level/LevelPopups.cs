@@ -110,8 +110,11 @@ public class ModalPopupRevive : BaseModalView
 
     public void OnClickDecline()
     {
-        Close();
-        reviveFailed.Dispatch(reason);
+        if (running)
+        {
+            Close();
+            reviveFailed.Dispatch(reason);
+        }
     }
 
     void Succeed()
