@@ -137,7 +137,7 @@ public class GeneralServices
                 {
                     itemServices.SetImageOnItemHolder(rewardTokenImgHolder, itemServices.GetPropertyFromItemDataById(rewardItem, singleUseImg));
                     rewardTokenNumberText.text = "x" + reward.value.ToString();
-                } else if (rewardItem.category == "Costumes")//costume
+                } else if (rewardItem.category == "TaffyCostumes" || rewardItem.category == "TomCostumes")//costume
                 {
                     itemServices.SetImageOnItemHolder(rewardUnlockItemImageHolder, itemServices.GetPropertyFromItemDataById(rewardItem, costumeImageName));
                     rewardUnlockItemText.text = itemServices.GetPropertyFromItemDataById(rewardItem, "title");

@@ -107,6 +107,12 @@ public class MapTests : Play
             "send StartButton Press", "send PreLevelPopup(Clone) AnimEventPreLevelPopupAnimationOutFinished", "wait 4");
         Assert.True(Logged("PLAY_LEVEL"));
         Assert.Equal("Game", Application.loadedLevelName);
+
+        // A costume in the Facebook connect reward shows its title on the not-connected part.
+        Get<RewardItemConfigModel>().GetItemById("FbConnect").rewards.Add(new GameElementData(GameElementType.Item, "TomGhost", 1));
+        Reload(3);
+        Run("send Level2Button Press", "wait 0.5");
+        Assert.Equal("Ghost Tom", Find("PreLevelPopup(Clone)").GetComponent<ModalPopupPreLevel>().notConnectedPart.rewardUnlockItemText.text);
     }
 
     [Fact]
