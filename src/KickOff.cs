@@ -40,8 +40,9 @@ public class KickOff : GameView {
 				.Then(() => ShopManager.Initialize())
                 .Then(() => ItemManager.Initialize())
                 .Then(() => TutorialLevelStorage.Initialize())
+                .Then(() => { Debug.Log("Managers Initialized"); })
                 .Catch(ex => { Debug.Log("[KickOff] Not properly Initialized! " +  ex.Message + " "); })
-                .Done(() => { Debug.Log("Managers Initialized"); });
+                .Done();
         }
 	}
 }
