@@ -22,7 +22,7 @@ public class DevDebug : MonoBehaviour {
     public static void LogErrorMardevmil(string logString) {
 
         #if DEBUG
-            print(logString);
+            Debug.LogError(logString);
 
         #endif
     }
