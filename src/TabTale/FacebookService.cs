@@ -308,11 +308,13 @@ namespace TabTale
 
 		private IEnumerator LoadPictureEnumerator(string id, string url)
 		{
-			var www = new WWW(url);
-			yield return www;
-			// Sends the requested id back with the texture so listeners can tell which user's
-			// photo arrived.
-			socialNetworkPhotoSignal.Dispatch(id, www.texture);
+			using (var www = new WWW(url))
+			{
+				yield return www;
+				// Sends the requested id back with the texture so listeners can tell which user's
+				// photo arrived.
+				socialNetworkPhotoSignal.Dispatch(id, www.texture);
+			}
 		}
         
 		public void RequestPhoto(string id, int width, int height )

@@ -43,7 +43,7 @@ namespace UnityEngine
     }
 
     /// <summary>A download: file:// URLs and local paths are read at once; anything else finishes with the error "no network".</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, System.IDisposable
     {
         public string url { get; private set; }
         public string error { get; private set; }
@@ -61,5 +61,7 @@ namespace UnityEngine
             else if (!File.Exists(path)) error = "file not found: " + path;
             else bytes = File.ReadAllBytes(path);
         }
+
+        public void Dispose() { }
     }
 }
