@@ -47,13 +47,13 @@ public class MapImagesHolder : MonoBehaviour
 
     /// <summary>
     /// Matches on the sprite's asset name rather than the GameObject name. Returns the first match,
-    /// or null.
+    /// or null. Destroyed entries and images without a sprite are skipped.
     /// </summary>
     public Image FindShopImageBySpriteName(string name)
     {
         foreach (Image image in shopImages)
         {
-            if (image.sprite.name == name)
+            if (image != null && image.sprite != null && image.sprite.name == name)
             {
                 return image;
             }

@@ -39,6 +39,7 @@ public class MapPrefabElement : MonoBehaviour {
             Rect lRect = rect.rect;
             lRect.width = 145;
             lRect.height = 145;
+            rect.sizeDelta = new Vector2(lRect.width, lRect.height);
 
             allLevels.Add(levels[i].gameObject);
         }

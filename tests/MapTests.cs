@@ -50,6 +50,7 @@ public class MapTests : Play
         Assert.True(Station(3).interactable);
         Assert.False(Station(4).interactable);
         Assert.Equal("11", Any("Level11").GetComponent<LevelStation>().buttonText.text);
+        Assert.Equal(145, Any("Level11").transform.FindChild("LevelButton").GetComponent<RectTransform>().rect.width);
         Assert.Equal("6/25", Any("Gate1").GetComponent<LevelStation>().buttonText.text);
         Assert.True(Find("UnlockGiftBox(Clone)").GetComponent<Button>().interactable);
         Assert.NotNull(Any("GraduatingCapBox(Clone)"));
