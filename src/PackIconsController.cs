@@ -18,9 +18,8 @@ public class PackIconsController : GameView
     public void SetThumb(string image)
     {
         Debug.Log("Pack Icons Controller " + image);
-        // A duplicate image is skipped. More distinct images than Thumbs entries throw
-        // IndexOutOfRangeException.
-        if (_hash.Contains(image) == false || _hash.Count == 0)
+        // A duplicate image is skipped, and so is any image once every Thumbs entry is filled.
+        if ((_hash.Contains(image) == false || _hash.Count == 0) && _images.Count < Thumbs.Length)
         {
             _hash.Add(image);
             _images.Add(image);

@@ -60,8 +60,9 @@ public class SpecialItemSingle : ItemController
     }
 
     /// <summary>
-    /// Besides setting the price, this has side effects: it can turn on the no-ads setting and adds
-    /// achievement progress. They run again on every Initialize and refresh.
+    /// Besides setting the price, this has side effects: it can turn on the no-ads setting and, once
+    /// the costumes pack is owned, sets its achievement progress. They run again on every Initialize
+    /// and refresh.
     /// </summary>
     private void SetItemPrice(ItemGroupConfigData itemGroupConfigData, ItemConfigData itemConfigData)
     {    
@@ -76,13 +77,13 @@ public class SpecialItemSingle : ItemController
                 SettingsStateModel.SetNoAds(true);
             }
         }
-        if (ItemGroup.id == "AllCostumesUnlock")
+        if (ItemGroup.id == "AllCostumesUnlock" && InventoryStateModel.HasItem(ItemGroup.id))
         {
-            // Progress is added on every call, so the counts rise each time the tile is set up or
-            // refreshed.
-            achievementManager.IncreaseProgress("New_Look", 1);
-            achievementManager.IncreaseProgress("Lookin_Good", 3);
-            achievementManager.IncreaseProgress("High_Class_Cheater", 7);
+            // Progress is set, not added, so the counts stay the same each time the owned tile is
+            // set up or refreshed.
+            achievementManager.SetProgress("New_Look", 1);
+            achievementManager.SetProgress("Lookin_Good", 3);
+            achievementManager.SetProgress("High_Class_Cheater", 7);
         }
 
         // Ownership here is checked by group id, not by item id as in the coin tile.

@@ -117,6 +117,10 @@ public class ShopTests : Play
         Assert.Equal(1500, Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT));
         Assert.True(Get<InventoryStateModel>().HasItem("StarterPackCost"));
         Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSemiPack>("Starter Pack"), "Price"));
+        // The costumes pack bought (the tab's sixth tile) gives its achievement progress once, however often the tab refreshes.
+        Run("send BuyButton#6 Press", "wait 0.5", "send CoinsButton Press", "send SpecialButton Press");
+        Assert.Equal("ACTIVE", TextOf(Tile<SpecialItemSingle>("All Costumes"), "Price"));
+        Assert.Equal(3, Get<AchievementStateModel>().GetAchievementTrackerData("Lookin_Good").progress);
     }
 
     [Fact]
@@ -136,9 +140,9 @@ public class ShopTests : Play
         Assert.Equal("$3.99", TextOf(simple, "Price"));
         Assert.Equal("All Classes", TextOf(simple, "Title"));
         Assert.Equal("icon_all_classes", simple.MainIcon.sprite.name);
-        // The costumes tile reports its achievements' progress as it is set.
+        // The costumes tile gives no achievement progress while the pack is not owned.
         Assert.Equal("$4.99", TextOf(Tile<SpecialItemSingle>("All Costumes"), "Price"));
-        Assert.True(Logged("Social: achievement ach_new_look progress 100"));
+        Assert.Equal(0, Get<AchievementStateModel>().GetAchievementTrackerData("Lookin_Good").progress);
         foreach (var owned in new[] { "RemoveAds", "SummonTomPackCost", "AllClassesUnlockCost" })
         {
             Get<InventoryStateModel>().IncreaseQuantity(owned, 1);
