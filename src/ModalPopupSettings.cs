@@ -179,8 +179,10 @@ public class ModalPopupSettings : BaseModalView, IBackButtonListener
                 }
                 else
                 {
+                    GooglePlayCheck.SetActive(false);
                     GooglePlayButton.GetComponent<Button>().interactable = true;
                     GameCenterBackgroundImage.sprite = gameCentarBackground;
+                    ShowGooglePanel();
                 }
             }
             else
@@ -194,8 +196,8 @@ public class ModalPopupSettings : BaseModalView, IBackButtonListener
 
     protected override void OnDestroy()
     {
-        // Every AddListener in Awake and Start has a matching RemoveListener below, so a destroyed
-        // popup gets no callbacks.
+        // Every AddListener in Awake and Start, and the authenticate handler a sign-in tap adds, has
+        // a matching removal below, so a destroyed popup gets no callbacks.
         base.OnDestroy();
 
         settingsPopupAnimationInFinished.RemoveListener(OnSettingsPopupAnimationInFinished);
@@ -210,6 +212,7 @@ public class ModalPopupSettings : BaseModalView, IBackButtonListener
         startModelSyncSignal.RemoveListener(OnStartModelSyncSignal);
 
         billingService.purchasesRestoredSignal.RemoveListener(OnPurchasesRestoredSignal);
+        socialService.onAuthenticateEvent -= OnSocialLoginCompleted;
     }
 
     public void onPolicyButtonClick()
@@ -282,9 +285,6 @@ public class ModalPopupSettings : BaseModalView, IBackButtonListener
                 GameCenterBackgroundImage.sprite = gameCentarBackgroundSelected;
                 ShowGooglePanel();
                 GooglePlayButton.GetComponent<Button>().interactable = false;
-                // Resets the background straight after it was set to the selected sprite, so the
-                // unselected background is what stays shown.
-                GameCenterBackgroundImage.sprite = gameCentarBackground;
             }
             else
             {
