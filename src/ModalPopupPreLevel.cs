@@ -263,9 +263,9 @@ public class ModalPopupPreLevel : GameView
 			analitics.UIInteractionEvent("PLAY_LEVEL", levelName);
 			matchStateModel.StartMatchInLevel(levelName);
 			LevelLoader.LoadLevel();
-            // Clears the panel marker set when the popup opened, now that the popup has gone.
-            LevelLoader.Loader.onScreenPanelName = string.Empty;
 		}
+		// Clears the panel marker set when the popup opened, now that the popup has gone.
+		LevelLoader.Loader.onScreenPanelName = string.Empty;
 	}
 	
 	/// <summary>

@@ -297,8 +297,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 		Fill.fillAmount = 0f;
 		buySuccessful = false;
 		updater -= TickingReviveTimer;		
-		// The counters are never reset in the shown code, so totals build up across openings of
-		// this view.
+		// The counters are reset each time the popup opens, so these are this level's totals.
 		Game.game.numberBoughtBoosters = numberBoostersForCoins + numberBoostersForRV;
 		analytics.BoosterScreenEvent (Game.game.numberBoughtBoosters, numberBoostersForCoins, numberBoostersForRV, Game.game.level.id, Game.game.levelData.config.id, GameDefinitions.objectives[Game.game.levelData.config.gameMode], Game.game.level.oneStarScore, Game.game.level.twoStarsScore, Game.game.level.threeStarsScore, Game.game.levelData.currentStarIndex);
 		animator.SetTrigger ("AnimationOut");		
@@ -341,13 +340,16 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 	private void OnPreBoosterStarted()
 	{			
 		ReloadCoins();
-		// Resets the 6-second countdown each time the popup opens, because this view is reused.
+		// Resets the 6-second countdown and the bought counts each time the popup opens, because
+		// this view is reused.
 		currentEndTime = 6f;
 		buyTime = 6f;
 		currentIntTime = 6;
 		Counter.text = currentIntTime.ToString ();
 		Fill.fillAmount = 1f;
 		showNotification = false;
+		numberBoostersForCoins = 0;
+		numberBoostersForRV = 0;
 		updater -= TickingReviveTimer;		//prevent stack updater
 		updater += TickingReviveTimer;
 		AvailableVideoToWatchOnce();
