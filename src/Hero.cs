@@ -1452,6 +1452,8 @@ public class Hero : GameView
     void OnLevelWon(bool massive)
     {
         DevDebug.Log("Hero RECEIVED OnLevelWon");
+        // Read before the win switches the state to WON.
+        bool wasCutting = data.state == HeroData.State.CUTTING;
 
         if (massive)
         {
@@ -1464,7 +1466,7 @@ public class Hero : GameView
 
         visual.localScale = new Vector3(visual.localScale.x, 1f, visual.localScale.z);
 
-        if (data.state == HeroData.State.CUTTING)
+        if (wasCutting)
         {
             StopFeeding(false);
         }
@@ -1484,6 +1486,8 @@ public class Hero : GameView
 
     void OnLevelFailed(Game.LevelEndCause cause)
     {
+        // Read before the fail handlers switch the state to FAILED.
+        bool wasCutting = data.state == HeroData.State.CUTTING;
         switch (cause)
         {
             case Game.LevelEndCause.FAIL_CAUGHT:
@@ -1505,7 +1509,7 @@ public class Hero : GameView
 
         visual.localScale = new Vector3(visual.localScale.x, 1f, visual.localScale.z);
 
-        if (data.state == HeroData.State.CUTTING)
+        if (wasCutting)
         {
             StopFeeding(false);
         }

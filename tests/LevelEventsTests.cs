@@ -127,12 +127,17 @@ public class LevelEventsTests : Play
         CaughtCutting();
         Game.LevelEndCause? failed = null;
         Get<LevelFailed>().AddListener(c => failed = c);
+        bool feeding = false;
+        Get<FeedingStarted>().AddListener(p => feeding = true);
+        Get<FeedingEnded>().AddListener((p, done) => feeding = false);
         Run("send ReviveForVideoButton Press", "wait 0.2", "send LevelUI AnimEventReviveAnimationOutFinished");
         Assert.True(Logged("Ads: rewarded video watched"));
         Assert.True(G.RVWatchedForRevive && G.hero.isSafe());
         Run(Press(Seat("Seat1")));
         Until(() => failed != null);
         Assert.Equal(Game.LevelEndCause.FAIL_CAUGHT, failed);
+        // The hero was cutting when caught: the level's end ends his feeding.
+        Assert.False(feeding);
         Assert.Null(Find("ReviveScreen(Clone)"));
         Assert.True(Logged("rvRevive: \"True\", revive: 1"));
     }
