@@ -197,7 +197,7 @@ public class LevelLoader : TabTale.GameView {
             mapData = mapConfigModel.GetMapConfigById("Default");
 
         _startingLevelIndex = 0;
-        _lastLevelIndex = 20;
+        _lastLevelIndex = 19;
         if (doorConfigData != null) {
             // Door indices start at 1. Door 3 with 20 levels per map gives levels 40 to 59. With
             // no door config, the range falls back to 0 to 19.
@@ -419,7 +419,7 @@ public class LevelLoader : TabTale.GameView {
     }
 
     void LoadAdditiveScene() {
-        offset += _additiveScenes.Count * _divider;
+        offset += _divider;
         toLoad = _additiveScenes[0];
         asyncOperation = Application.LoadLevelAdditiveAsync(toLoad);
         updater -= CheckAsyncOperationProgress;
