@@ -54,13 +54,13 @@ public class LevelProgressController : MonoBehaviour
 		// _total overfill past the background arc.
 		float fillAmount = (float) completed / (float)_total  * ProgresFactor;
 
-		// Stars are judged only after the fill tween ends, and at most one star changes per call
-		// because of the else-if chain.
+		// Stars are judged only after the fill tween ends; each star reached and still empty fills,
+		// so a jump past a threshold fills the star it skipped too.
 		Go.to(LevelProgressImage, 0.3f, new GoTweenConfig().floatProp("fillAmount", fillAmount, false)).setOnCompleteHandler(delegate(AbstractGoTween t)
 		{
 			// The sprite check keeps a star that is already full from animating again on later
 			// calls.
-			if (_star1 <= completed && completed < _star2 && _firstStar.sprite != Star_Full)
+			if (_star1 <= completed && _firstStar.sprite != Star_Full)
 			{
 				_firstStar.sprite = Star_Full;
 				// Starting at 0.1 scale lets the punch tween pop the star back up to full size.
@@ -76,14 +76,14 @@ public class LevelProgressController : MonoBehaviour
 					LevelProgressText.gameObject.GetComponent<Outline>().enabled = true;
 				});
 			} 
-			else if (_star2 <= completed && completed < _star3 && _secondStar.sprite != Star_Full)
+			if (_star2 <= completed && _secondStar.sprite != Star_Full)
 			{
 				_secondStar.sprite = Star_Full;
 				_secondStar.rectTransform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
 				Go.to(_secondStar.rectTransform, 0.5f, _starEffectConfig);
 
 			} 
-			else if (_star3 <= completed && _thirdStar.sprite != Star_Full)
+			if (_star3 <= completed && _thirdStar.sprite != Star_Full)
 			{
 				_thirdStar.sprite = Star_Full;
 				_thirdStar.rectTransform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
