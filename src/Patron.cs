@@ -270,13 +270,12 @@ public class Patron : TabTale.GameView {
 
 		animator = visual.GetChild(0).GetComponent<Animator>();
 
-		// Only multi-point meals get the random bonus. rnd runs 1..100 and the check is strict, so
-		// a chance of 30 hits for 29 of 100 values. percentChangePoints 100 gives factor 1
-		// (double), -50 gives -0.5 (half).
+		// Only multi-point meals get the random bonus. rnd runs 1..100, so a chance of 30 hits for
+		// 30 of 100 values. percentChangePoints 100 gives factor 1 (double), -50 gives -0.5 (half).
 		if (config.scorePerMeal > 1 && config.chanceToChangeFullPoints > 0) 
 		{
 			int rnd = UnityEngine.Random.Range(1, 101);
-			if(rnd < config.chanceToChangeFullPoints)
+			if(rnd <= config.chanceToChangeFullPoints)
 			{
 				fullScoreChangeFactor = config.percentChangePoints/100.0f;
 			}
@@ -884,16 +883,16 @@ public class Patron : TabTale.GameView {
 		{
 			case PatronConfigData.Mood.CALM:
 				// While Pookie is active, mood does not change and succesiveFeedsCount is not
-				// reset, so the count can pass the threshold and the equality never matches
-				// afterwards.
+				// reset, so the count can pass the threshold; the first feed after Pookie then
+				// moves the mood up.
 				if(Game.game.powerupManager.isPookieActive())
 				{
 					return;
 				}
 				
-				// Moods only move up on an exact count, so a numMealsCalmToAnnoyed of 0 (logged in
-				// Initialize) never triggers and the patron stays calm.
-				if(data.succesiveFeedsCount == config.numMealsCalmToAnnoyed) 
+				// Moods move up once the count reaches the threshold (a numMealsCalmToAnnoyed of 0
+				// is logged in Initialize).
+				if(data.succesiveFeedsCount >= config.numMealsCalmToAnnoyed) 
 				{
 					data.succesiveFeedsCount = 0;
 					data.angerCooldown = config.angerCooldown;
@@ -907,7 +906,7 @@ public class Patron : TabTale.GameView {
 					return;
 				}
 				
-				if(data.succesiveFeedsCount == config.numMealsAnnoyedToAngry)
+				if(data.succesiveFeedsCount >= config.numMealsAnnoyedToAngry)
 				{
 					data.succesiveFeedsCount = 0;
 					bool firstAngerEmoji = true;
