@@ -890,8 +890,8 @@ public class Patron : TabTale.GameView {
 					return;
 				}
 				
-				// Moods move up once the count reaches the threshold (a numMealsCalmToAnnoyed of 0
-				// is logged in Initialize).
+				// Moods move up once the count reaches the threshold, so a numMealsCalmToAnnoyed of 0
+				// (logged in Initialize) annoys on the first feed.
 				if(data.succesiveFeedsCount >= config.numMealsCalmToAnnoyed) 
 				{
 					data.succesiveFeedsCount = 0;
