@@ -79,9 +79,10 @@ public class Dog : GameView {
     {
         if (power.powerType == PowerupConfigData.Type.ODIE)
         {
-            // PACK can begin from any state, including mid-intro. Unpack and Pack keep counting
-            // from the current counter value, which is not reset here.
+            // PACK can begin from any state, including mid-intro. The counter is reset so the
+            // pack runs its full 0.53 seconds.
             state = State.PACK;
+            counter = 0.0f;
         }
     }
 

@@ -894,8 +894,8 @@ public class Hero : GameView
             LeavePatron();
         }
         // Picks the nearest hotspot that is free of obstacles and inside the play area; if none
-        // qualifies the hero stays as he is, but a sitting hero has already stood up and any
-        // feeding has already ended.
+        // qualifies the hero stays as he is (a hero not walking stops the walking loop), but a
+        // sitting hero has already stood up and any feeding has already ended.
         float firstDistance = 1E+13f;
         int destIndex = -1;
         reachableDestinations.Clear();
@@ -921,6 +921,10 @@ public class Hero : GameView
         if (destIndex == -1)
         {
             DevDebug.Log("DIDN'T FIND ANY PATHS");
+            if (!isWalking())
+            {
+                soundManager.StopSound(CustomSoundMapping.Map.GarfieldWalkingLoop, SoundLayer.Main);
+            }
             return;
         }
         Vector2 vector3 = seat.hotSpots[destIndex].position;

@@ -309,7 +309,8 @@ public class LevelEventsTests : Play
         Assert.Equal(timer, Beam.Timer);
         RunsOut();
         Assert.False(Beam.distracted);
-        Run("wait 2");
+        // The dog packs up for 0.53 s, then runs the 18 units out.
+        Run("wait 2.5");
         Assert.True(Beam.Timer > timer);
         Assert.Equal(20f, UnityEngine.Object.FindObjectOfType<Dog>().transform.position.x);
     }

@@ -150,6 +150,11 @@ namespace TabTale
                     // END TEST
                     return true;
                 }
+
+                // Progress between the thresholds needs no intervention: the point is done and
+                // the next one is loaded.
+                _finishedInterventionPoints.Add(currentTimePoint);
+                PopulateNextInterventionPointData(m_levelConfigData);
             }
             
             // Every path that does not intervene clears the direction, so the Make* methods never
