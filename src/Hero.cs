@@ -894,8 +894,8 @@ public class Hero : GameView
             LeavePatron();
         }
         // Picks the nearest hotspot that is free of obstacles and inside the play area; if none
-        // qualifies the hero stays as he is, but a sitting hero has already stood up and any
-        // feeding has already ended.
+        // qualifies the hero stays as he is (a hero not walking stops the walking loop), but a
+        // sitting hero has already stood up and any feeding has already ended.
         float firstDistance = 1E+13f;
         int destIndex = -1;
         reachableDestinations.Clear();
@@ -921,6 +921,10 @@ public class Hero : GameView
         if (destIndex == -1)
         {
             DevDebug.Log("DIDN'T FIND ANY PATHS");
+            if (!isWalking())
+            {
+                soundManager.StopSound(CustomSoundMapping.Map.GarfieldWalkingLoop, SoundLayer.Main);
+            }
             return;
         }
         Vector2 vector3 = seat.hotSpots[destIndex].position;
@@ -1452,6 +1456,8 @@ public class Hero : GameView
     void OnLevelWon(bool massive)
     {
         DevDebug.Log("Hero RECEIVED OnLevelWon");
+        // Read before the win switches the state to WON.
+        bool wasCutting = data.state == HeroData.State.CUTTING;
 
         if (massive)
         {
@@ -1464,7 +1470,7 @@ public class Hero : GameView
 
         visual.localScale = new Vector3(visual.localScale.x, 1f, visual.localScale.z);
 
-        if (data.state == HeroData.State.CUTTING)
+        if (wasCutting)
         {
             StopFeeding(false);
         }
@@ -1484,6 +1490,8 @@ public class Hero : GameView
 
     void OnLevelFailed(Game.LevelEndCause cause)
     {
+        // Read before the fail handlers switch the state to FAILED.
+        bool wasCutting = data.state == HeroData.State.CUTTING;
         switch (cause)
         {
             case Game.LevelEndCause.FAIL_CAUGHT:
@@ -1505,7 +1513,7 @@ public class Hero : GameView
 
         visual.localScale = new Vector3(visual.localScale.x, 1f, visual.localScale.z);
 
-        if (data.state == HeroData.State.CUTTING)
+        if (wasCutting)
         {
             StopFeeding(false);
         }
