@@ -426,12 +426,21 @@ public class CorridorController : GameView
             _newPosition.y = Camera.transform.position.y;
             _newPosition.z = Camera.transform.position.z;
 
+            // A fling that reaches or passes an end room stops on that room.
             if (_newPosition.x <= _leftLimit)
             {
+                _newPosition.x = _leftLimit;
+                Camera.transform.position = _newPosition;
+                _updateCamPosition = false;
+                UpdateLayers();
                 return;
             }
             if (_newPosition.x >= _rightLimit)
             {
+                _newPosition.x = _rightLimit;
+                Camera.transform.position = _newPosition;
+                _updateCamPosition = false;
+                UpdateLayers();
                 return;
             }
 

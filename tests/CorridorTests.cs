@@ -210,6 +210,9 @@ public class CorridorTests : Play
         Assert.True(Get<MapStateModel>().IsTutorialClickOnFirstDoorInCorridorShown());
 
         ToCorridor(false);
+        Run("send RightArrow Press", "wait 1", "press 600 360", "press 650 360", "press 700 360", "release", "wait 2");
+        Assert.Equal(0f, CameraX, 3);
+        Assert.Equal(0f, Find("ThirdLayer").transform.position.x, 3);
         Run("send RightArrow Press", "wait 1");
         Assert.Equal(7f, CameraX);
         Assert.Equal(0.2f * 7, Find("ThirdLayer").transform.position.x, 3);
