@@ -262,8 +262,8 @@ public class DoorsController : GameView
     }
     
     /// <summary>
-    /// Adds only Item-type entries. The first door always counts as unlocked and is written to the
-    /// model if missing, and later doors are added only once each.
+    /// Adds only Item-type entries, each door only once. The first door always counts as unlocked
+    /// and is written to the model if missing.
     /// </summary>
     void FillUnlockedDoorsList()
     {
@@ -280,7 +280,10 @@ public class DoorsController : GameView
                 }
                 else
                 {
-                    _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    if (!_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
+                    {
+                        _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    }
                     if (!mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id))
                     {
                         mapStateModel.AddToUnlockedDoors(_doorsConfigData[i].id);
