@@ -698,11 +698,10 @@ public class CorridorController : GameView
         {
             if (_doorsConfigData[i].itemType.Equals(ItemType.Item))
             {
-                // Non-first doors are added when unlocked or when not yet listed, and only
-                // unlocked ones play the unlock visual.
+                // Non-first doors are added once each, when unlocked, and play the unlock visual.
                 if (i > 0)
                 {
-                    if (mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id) || !_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
+                    if (mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id) && !_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
                     {
                         _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
 
@@ -722,8 +721,11 @@ public class CorridorController : GameView
                 }
                 else
                 {
-                    // The first door is always unlocked and recorded as such.
-                    _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    // The first door is always unlocked and recorded as such, and listed once.
+                    if (!_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
+                    {
+                        _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    }
                     var currentConfig = _doors.FirstOrDefault(x => x.Value == _doorsConfigData[i]);
                     var currentTransform = currentConfig.Key;
 
