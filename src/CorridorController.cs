@@ -258,7 +258,7 @@ public class CorridorController : GameView
             _doors.Add(RoomPositions[i], _doorsConfigData[i]);
         }
 
-        if (mapStateModel.IsTutorialGoToCorridorShown() && !mapStateModel.IsTutorialCheckNextDoorInCorridorShown())
+        if (mapStateModel.IsTutorialGoToCorridorShown() && !mapStateModel.IsTutorialCheckNextDoorInCorridorShown() && !inventoryStateModel.HasItem("AllClassesUnlockCost"))
         {
             _swipeEnabled = false;
 
