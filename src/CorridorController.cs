@@ -770,8 +770,9 @@ public class CorridorController : GameView
         }
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         LeftCorridorArrowButtonClick.RemoveListener(OnLeftCorridorArrowButtonClick);
         RightCorridorArrowButtonClick.RemoveListener(OnRightCorridorArrowButtonClick);
 
