@@ -67,7 +67,6 @@ public static partial class Scenes
         }
 
         var doors = camera.AddComponent<DoorsController>();
-        doors.MaxSpeed = 2.5f; // an arrow moves a door in MaxSpeed - Speed = 0.5 s, as a swipe does
         doors.DoorsParent = new GameObject("Doors").transform;
         doors.Background = background.transform;
         Layer<ParallaxController>("Clouds", 0.8f, cam);

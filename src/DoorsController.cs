@@ -346,8 +346,8 @@ public class DoorsController : GameView
         RightCorridorArrowButtonChanged.Dispatch(gameObject.transform.position.x < _maxRightOffset, false);
         _moveVector = gameObject.transform.position;
         _moveVector.x += offset;
-        // A zero duration falls back to MaxSpeed - Speed, which is -1 with the default values.
-        _duration = duration != 0 ? duration : (MaxSpeed - Speed);
+        // A zero duration falls back to MaxSpeed / Speed, which is 0.5 with the default values.
+        _duration = duration != 0 ? duration : (MaxSpeed / Speed);
         _tweenConfig.clearProperties();
         _tweenConfig.position(_moveVector, false).setEaseType(GoEaseType.QuartInOut).onComplete(OnComplete);
         Go.to(gameObject.transform, _duration, _tweenConfig);
