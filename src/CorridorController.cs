@@ -258,7 +258,7 @@ public class CorridorController : GameView
             _doors.Add(RoomPositions[i], _doorsConfigData[i]);
         }
 
-        if (mapStateModel.IsTutorialGoToCorridorShown() && !mapStateModel.IsTutorialCheckNextDoorInCorridorShown())
+        if (mapStateModel.IsTutorialGoToCorridorShown() && !mapStateModel.IsTutorialCheckNextDoorInCorridorShown() && !inventoryStateModel.HasItem("AllClassesUnlockCost"))
         {
             _swipeEnabled = false;
 
@@ -426,12 +426,21 @@ public class CorridorController : GameView
             _newPosition.y = Camera.transform.position.y;
             _newPosition.z = Camera.transform.position.z;
 
+            // A fling that reaches or passes an end room stops on that room.
             if (_newPosition.x <= _leftLimit)
             {
+                _newPosition.x = _leftLimit;
+                Camera.transform.position = _newPosition;
+                _updateCamPosition = false;
+                UpdateLayers();
                 return;
             }
             if (_newPosition.x >= _rightLimit)
             {
+                _newPosition.x = _rightLimit;
+                Camera.transform.position = _newPosition;
+                _updateCamPosition = false;
+                UpdateLayers();
                 return;
             }
 
@@ -689,11 +698,10 @@ public class CorridorController : GameView
         {
             if (_doorsConfigData[i].itemType.Equals(ItemType.Item))
             {
-                // Non-first doors are added when unlocked or when not yet listed, and only
-                // unlocked ones play the unlock visual.
+                // Non-first doors are added once each, when unlocked, and play the unlock visual.
                 if (i > 0)
                 {
-                    if (mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id) || !_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
+                    if (mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id) && !_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
                     {
                         _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
 
@@ -713,8 +721,11 @@ public class CorridorController : GameView
                 }
                 else
                 {
-                    // The first door is always unlocked and recorded as such.
-                    _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    // The first door is always unlocked and recorded as such, and listed once.
+                    if (!_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
+                    {
+                        _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    }
                     var currentConfig = _doors.FirstOrDefault(x => x.Value == _doorsConfigData[i]);
                     var currentTransform = currentConfig.Key;
 
@@ -759,8 +770,9 @@ public class CorridorController : GameView
         }
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
+        base.OnDestroy();
         LeftCorridorArrowButtonClick.RemoveListener(OnLeftCorridorArrowButtonClick);
         RightCorridorArrowButtonClick.RemoveListener(OnRightCorridorArrowButtonClick);
 

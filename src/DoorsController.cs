@@ -262,8 +262,8 @@ public class DoorsController : GameView
     }
     
     /// <summary>
-    /// Adds only Item-type entries. The first door always counts as unlocked and is written to the
-    /// model if missing, and later doors are added only once each.
+    /// Adds only Item-type entries, each door only once. The first door always counts as unlocked
+    /// and is written to the model if missing.
     /// </summary>
     void FillUnlockedDoorsList()
     {
@@ -280,7 +280,10 @@ public class DoorsController : GameView
                 }
                 else
                 {
-                    _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    if (!_unlockedDoorsConfigDatas.Contains(_doorsConfigData[i]))
+                    {
+                        _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
+                    }
                     if (!mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id))
                     {
                         mapStateModel.AddToUnlockedDoors(_doorsConfigData[i].id);
@@ -343,8 +346,8 @@ public class DoorsController : GameView
         RightCorridorArrowButtonChanged.Dispatch(gameObject.transform.position.x < _maxRightOffset, false);
         _moveVector = gameObject.transform.position;
         _moveVector.x += offset;
-        // A zero duration falls back to MaxSpeed - Speed, which is -1 with the default values.
-        _duration = duration != 0 ? duration : (MaxSpeed - Speed);
+        // A zero duration falls back to MaxSpeed / Speed, which is 0.5 with the default values.
+        _duration = duration != 0 ? duration : (MaxSpeed / Speed);
         _tweenConfig.clearProperties();
         _tweenConfig.position(_moveVector, false).setEaseType(GoEaseType.QuartInOut).onComplete(OnComplete);
         Go.to(gameObject.transform, _duration, _tweenConfig);
