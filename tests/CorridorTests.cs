@@ -175,14 +175,15 @@ public class CorridorTests : Play
         {
             Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Chemistry", 1);
             Get<MapStateModel>().AddToUnlockedHudButtons(UIMap.UIMapButtons.SHOP.ToString());
+            Get<MapStateModel>().SetTutorialFirstPowerupUpgradeShown();
         });
         Assert.True(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Chemistry"));
         ItemConfigData lastUnlocked = null;
         Get<UnlockDoorModalPopupStarted>().AddListener((door, last) => lastUnlocked = last);
-        Run("send ShopButton Press", "wait 0.5", "send Shop(Clone) OnClickHandlerClose", "wait 0.5");
+        Run("send ShopButton Press", "wait 0.5", "send CloseButton Press", "wait 0.5");
         Run("send RightArrow Press", "wait 1", "press 640 360", "release", "wait 0.5");
         Assert.Equal("CorridorDoor_Chemistry", lastUnlocked.id);
-        Run("send UnlockDoor(Clone) OnClickClose", "send UnlockDoor(Clone) AnimEventUnlockDoorModalPopupAnimOutFinished", "send LeftArrow Press", "wait 1");
+        Run("send UnlockDoorClose Press", "send UnlockDoor(Clone) AnimEventUnlockDoorModalPopupAnimOutFinished", "send LeftArrow Press", "wait 1");
         Get<InventoryStateModel>().IncreaseQuantity("CorridorDoor_Art", 1);
         Assert.False(Get<MapStateModel>().DoorIsUnlocked("CorridorDoor_Art"));
         Run("send CorridorUI RestorePurchase", "wait 0.5");
