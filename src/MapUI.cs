@@ -537,9 +537,9 @@ public class MapUI : GameView
                 }
 
                 _unlockPopupAnimOutFinished = false;
-                scrollRect.vertical = true;
-                Debug.Log("PIN ANIMATION vertical to true ");
             }
+            scrollRect.vertical = true;
+            Debug.Log("PIN ANIMATION vertical to true ");
         }
         else
         {

@@ -328,6 +328,11 @@ public class MapTests : Play
         Assert.Equal(3, opened);
         Reload(2);
         Assert.Null(Find("PromptPopup(Clone)"));
+        // A day later the daily reward holds the pin, already on its level; once it closes, the map scrolls again.
+        Run("away 86400", "wait 1");
+        Reload(2);
+        Run("send DailyRewardPopUp(Clone) AnimEventDailyRewardAnimationOutFinished", "wait 2");
+        Assert.True(Object.FindObjectOfType<MapUI>().scrollRect.vertical);
 
         Played(15);
         Assert.NotNull(Find("RateUsPopUp(Clone)"));
