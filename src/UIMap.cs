@@ -389,8 +389,7 @@ public class UIMap : GameView
 
     public void OnLeftCorridorArrowButtonChanged(bool visibility, bool interactable)
     {
-        // Null checks allow a map without corridor arrows. OnLastAdditiveSceneLoaded uses both
-        // arrows without this check.
+        // Null checks allow a map without corridor arrows, as in OnLastAdditiveSceneLoaded.
         if(LeftCorridorArrowButton != null)        
         {
             LeftCorridorArrowButton.gameObject.SetActive(visibility);
@@ -572,8 +571,14 @@ public class UIMap : GameView
         // (first-door tutorial not shown). The arrows are hidden when either holds.
         if (MapStateModel.IsTutorialGoToCorridorShown() && !MapStateModel.IsTutorialCheckNextDoorInCorridorShown() || !MapStateModel.IsTutorialClickOnFirstDoorInCorridorShown())
         {
-            LeftCorridorArrowButton.gameObject.SetActive(false);
-            RightCorridorArrowButton.gameObject.SetActive(false);
+            if (LeftCorridorArrowButton != null)
+            {
+                LeftCorridorArrowButton.gameObject.SetActive(false);
+            }
+            if (RightCorridorArrowButton != null)
+            {
+                RightCorridorArrowButton.gameObject.SetActive(false);
+            }
         }
     }
 
