@@ -1451,14 +1451,14 @@ public class MapUI : GameView
 
     public void ToggleSoundState()
     {
-        // soundWasON records that this class muted the music. Any other state unmutes, so calls
-        // must come in pairs around the ad.
+        // soundWasON records that this class muted the music, and only then is it unmuted, so
+        // calls must come in pairs around the ad and music the player muted stays muted.
         if (soundWasON == false && !soundManager.IsLayerMuted(SoundLayer.Music))
         {
             soundWasON = true;
             soundManager.MuteSoundLayer(SoundLayer.Music);
         }
-        else
+        else if (soundWasON)
         {
             soundWasON = false;
             soundManager.UnMuteSoundLayer(SoundLayer.Music);
