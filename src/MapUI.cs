@@ -833,6 +833,7 @@ public class MapUI : GameView
 			LevelStation gateLevelStation = currentGate.GetComponent<LevelStation>();
 			gateLevelStation.SetMapUI(this);
 			gateLevelStation.levelindex = currentGateIndex;
+			gateLevelStation.gateStars = 0;
 			if(currentGateIndex < gateRequirements.Length)
 			{
 				gateLevelStation.gateRequirements = gateRequirements[currentGateIndex];
