@@ -609,7 +609,7 @@ public class MapUI : GameView
 				Transform callToAction = buttonWithActionMark.transform.parent.Find ("CallToActionMark");
 				if (callToAction != null) {
 					UnityEngine.Debug.Log ("Shop action mark found");
-					callToAction.gameObject.SetActive (GuiManager.IsUpgradeAvailableForPurchase ());
+					callToAction.gameObject.SetActive (mapStateModel.HudButtonIsUnlocked (UIMap.UIMapButtons.SHOP.ToString ()) && GuiManager.IsUpgradeAvailableForPurchase ());
 				} else {
 					UnityEngine.Debug.Log ("Couldn't find shop action mark");
 				}
@@ -1515,7 +1515,7 @@ public class MapUI : GameView
 		CallToActionMarkerController c = ShopButton.GetComponentInChildren<CallToActionMarkerController> (true);
 		if(c != null) 
 		{
-			c.gameObject.SetActive (GuiManager.IsUpgradeAvailableForPurchase());
+			c.gameObject.SetActive (mapStateModel.HudButtonIsUnlocked(UIMap.UIMapButtons.SHOP.ToString()) && GuiManager.IsUpgradeAvailableForPurchase());
 		}
 		else
 		{

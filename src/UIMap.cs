@@ -530,7 +530,7 @@ public class UIMap : GameView
 
 
         // For the shop, this second pass runs after the loop and overwrites the mark. Its final
-        // state follows IsUpgradeAvailableForPurchase, even when the shop button is locked.
+        // state follows IsUpgradeAvailableForPurchase, and a locked shop button shows no mark.
         UIMapButtonPair shopButton = hudButtons.Where(b => b.enumValue == UIMapButtons.SHOP).FirstOrDefault();
         if (shopButton != null)
         {
@@ -539,7 +539,7 @@ public class UIMap : GameView
             if (shopButtonActionMark != null)
             {
                 Debug.Log("Shop action mark found");
-                shopButtonActionMark.gameObject.SetActive(GuiManager.IsUpgradeAvailableForPurchase());
+                shopButtonActionMark.gameObject.SetActive(MapStateModel.HudButtonIsUnlocked(UIMapButtons.SHOP.ToString()) && GuiManager.IsUpgradeAvailableForPurchase());
             }
             else
             {
