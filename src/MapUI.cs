@@ -1232,6 +1232,7 @@ public class MapUI : GameView
         promptAnimationOutFinished.RemoveListener(OnPromptAnimationOutFinished);
         dailyRewardAnimationOutFinished.RemoveListener(OnDailyRewardAnimationOutFinished);
         fakeEmptyModalClosedSignal.RemoveListener(OnFakeEmptyModalClosedSignal);
+        billingService.purchasesRestoredSignal.RemoveListener(RestorePurchaseComplete);
 
 		UpdateCharacterIcon.RemoveListener (UpdateIcons);
 		this.RefreshHudButtons.RemoveListener (CheckHUD);

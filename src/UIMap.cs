@@ -254,6 +254,8 @@ public class UIMap : GameView
     {
         base.OnDestroy();
         RefreshHudButtons.RemoveListener(CheckHUDButtons);
+        LeftCorridorArrowButtonChanged.RemoveListener(OnLeftCorridorArrowButtonChanged);
+        RightCorridorArrowButtonChanged.RemoveListener(OnRightCorridorArrowButtonChanged);
 		UnlockDoorModalPopupStarted.RemoveListener(OnUnlockDoorModalPopupStarted);
 		UnlockDoorModalPopupAnimOutFinished.RemoveListener(OnUnlockDoorModalPopupAnimOutFinished);
         CheckNextDoorTutorialInCorridorStart.RemoveListener(OnCheckNextDoorTutorialInCorridorStart);
@@ -261,6 +263,7 @@ public class UIMap : GameView
 		LastAdditiveSceneLoaded.RemoveListener(OnLastAdditiveSceneLoaded);
 
         restorePurchaseClicked.RemoveListener(RestorePurchase);
+        billingService.purchasesRestoredSignal.RemoveListener(RestorePurchaseComplete);
 
 		quitAppModalOpen.RemoveListener(OnOpenQuitAppPopup);
 		ModalYearBookStarted.RemoveListener(OnModalYearBookStarted);
