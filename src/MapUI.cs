@@ -537,9 +537,9 @@ public class MapUI : GameView
                 }
 
                 _unlockPopupAnimOutFinished = false;
-                scrollRect.vertical = true;
-                Debug.Log("PIN ANIMATION vertical to true ");
             }
+            scrollRect.vertical = true;
+            Debug.Log("PIN ANIMATION vertical to true ");
         }
         else
         {
@@ -609,7 +609,7 @@ public class MapUI : GameView
 				Transform callToAction = buttonWithActionMark.transform.parent.Find ("CallToActionMark");
 				if (callToAction != null) {
 					UnityEngine.Debug.Log ("Shop action mark found");
-					callToAction.gameObject.SetActive (GuiManager.IsUpgradeAvailableForPurchase ());
+					callToAction.gameObject.SetActive (mapStateModel.HudButtonIsUnlocked (UIMap.UIMapButtons.SHOP.ToString ()) && GuiManager.IsUpgradeAvailableForPurchase ());
 				} else {
 					UnityEngine.Debug.Log ("Couldn't find shop action mark");
 				}
@@ -833,6 +833,7 @@ public class MapUI : GameView
 			LevelStation gateLevelStation = currentGate.GetComponent<LevelStation>();
 			gateLevelStation.SetMapUI(this);
 			gateLevelStation.levelindex = currentGateIndex;
+			gateLevelStation.gateStars = 0;
 			if(currentGateIndex < gateRequirements.Length)
 			{
 				gateLevelStation.gateRequirements = gateRequirements[currentGateIndex];
@@ -1231,6 +1232,7 @@ public class MapUI : GameView
         promptAnimationOutFinished.RemoveListener(OnPromptAnimationOutFinished);
         dailyRewardAnimationOutFinished.RemoveListener(OnDailyRewardAnimationOutFinished);
         fakeEmptyModalClosedSignal.RemoveListener(OnFakeEmptyModalClosedSignal);
+        billingService.purchasesRestoredSignal.RemoveListener(RestorePurchaseComplete);
 
 		UpdateCharacterIcon.RemoveListener (UpdateIcons);
 		this.RefreshHudButtons.RemoveListener (CheckHUD);
@@ -1451,14 +1453,14 @@ public class MapUI : GameView
 
     public void ToggleSoundState()
     {
-        // soundWasON records that this class muted the music. Any other state unmutes, so calls
-        // must come in pairs around the ad.
+        // soundWasON records that this class muted the music, and only then is it unmuted, so
+        // calls must come in pairs around the ad and music the player muted stays muted.
         if (soundWasON == false && !soundManager.IsLayerMuted(SoundLayer.Music))
         {
             soundWasON = true;
             soundManager.MuteSoundLayer(SoundLayer.Music);
         }
-        else
+        else if (soundWasON)
         {
             soundWasON = false;
             soundManager.UnMuteSoundLayer(SoundLayer.Music);
@@ -1514,7 +1516,7 @@ public class MapUI : GameView
 		CallToActionMarkerController c = ShopButton.GetComponentInChildren<CallToActionMarkerController> (true);
 		if(c != null) 
 		{
-			c.gameObject.SetActive (GuiManager.IsUpgradeAvailableForPurchase());
+			c.gameObject.SetActive (mapStateModel.HudButtonIsUnlocked(UIMap.UIMapButtons.SHOP.ToString()) && GuiManager.IsUpgradeAvailableForPurchase());
 		}
 		else
 		{

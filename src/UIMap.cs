@@ -254,6 +254,8 @@ public class UIMap : GameView
     {
         base.OnDestroy();
         RefreshHudButtons.RemoveListener(CheckHUDButtons);
+        LeftCorridorArrowButtonChanged.RemoveListener(OnLeftCorridorArrowButtonChanged);
+        RightCorridorArrowButtonChanged.RemoveListener(OnRightCorridorArrowButtonChanged);
 		UnlockDoorModalPopupStarted.RemoveListener(OnUnlockDoorModalPopupStarted);
 		UnlockDoorModalPopupAnimOutFinished.RemoveListener(OnUnlockDoorModalPopupAnimOutFinished);
         CheckNextDoorTutorialInCorridorStart.RemoveListener(OnCheckNextDoorTutorialInCorridorStart);
@@ -261,6 +263,7 @@ public class UIMap : GameView
 		LastAdditiveSceneLoaded.RemoveListener(OnLastAdditiveSceneLoaded);
 
         restorePurchaseClicked.RemoveListener(RestorePurchase);
+        billingService.purchasesRestoredSignal.RemoveListener(RestorePurchaseComplete);
 
 		quitAppModalOpen.RemoveListener(OnOpenQuitAppPopup);
 		ModalYearBookStarted.RemoveListener(OnModalYearBookStarted);
@@ -389,8 +392,7 @@ public class UIMap : GameView
 
     public void OnLeftCorridorArrowButtonChanged(bool visibility, bool interactable)
     {
-        // Null checks allow a map without corridor arrows. OnLastAdditiveSceneLoaded uses both
-        // arrows without this check.
+        // Null checks allow a map without corridor arrows, as in OnLastAdditiveSceneLoaded.
         if(LeftCorridorArrowButton != null)        
         {
             LeftCorridorArrowButton.gameObject.SetActive(visibility);
@@ -531,7 +533,7 @@ public class UIMap : GameView
 
 
         // For the shop, this second pass runs after the loop and overwrites the mark. Its final
-        // state follows IsUpgradeAvailableForPurchase, even when the shop button is locked.
+        // state follows IsUpgradeAvailableForPurchase, and a locked shop button shows no mark.
         UIMapButtonPair shopButton = hudButtons.Where(b => b.enumValue == UIMapButtons.SHOP).FirstOrDefault();
         if (shopButton != null)
         {
@@ -540,7 +542,7 @@ public class UIMap : GameView
             if (shopButtonActionMark != null)
             {
                 Debug.Log("Shop action mark found");
-                shopButtonActionMark.gameObject.SetActive(GuiManager.IsUpgradeAvailableForPurchase());
+                shopButtonActionMark.gameObject.SetActive(MapStateModel.HudButtonIsUnlocked(UIMapButtons.SHOP.ToString()) && GuiManager.IsUpgradeAvailableForPurchase());
             }
             else
             {
@@ -572,8 +574,14 @@ public class UIMap : GameView
         // (first-door tutorial not shown). The arrows are hidden when either holds.
         if (MapStateModel.IsTutorialGoToCorridorShown() && !MapStateModel.IsTutorialCheckNextDoorInCorridorShown() || !MapStateModel.IsTutorialClickOnFirstDoorInCorridorShown())
         {
-            LeftCorridorArrowButton.gameObject.SetActive(false);
-            RightCorridorArrowButton.gameObject.SetActive(false);
+            if (LeftCorridorArrowButton != null)
+            {
+                LeftCorridorArrowButton.gameObject.SetActive(false);
+            }
+            if (RightCorridorArrowButton != null)
+            {
+                RightCorridorArrowButton.gameObject.SetActive(false);
+            }
         }
     }
 
