@@ -434,21 +434,22 @@ public class UIMap : GameView
     private void SubscribeOnModalEvents()
     {
         // Every open path assigns _appModalHandle just before calling this, so it subscribes only
-        // the handle being opened. Calling it twice for the same handle would attach each handler
-        // twice.
+        // the handle being opened, with handlers that know that handle. Calling it twice for the
+        // same handle would attach each handler twice.
         if (_appModalHandle != null)
         {
-            _appModalHandle.OpenHandlerEvent += OnModalOpening;
-            _appModalHandle.CloseHandlerEvent += OnModalCloseComplete;
+            AppModalHandle handle = _appModalHandle;
+            Action onModalOpening = () => OnModalOpening(handle);
+            Action onModalCloseComplete = null;
+            onModalCloseComplete = () => OnModalCloseComplete(handle, onModalOpening, onModalCloseComplete);
+            handle.OpenHandlerEvent += onModalOpening;
+            handle.CloseHandlerEvent += onModalCloseComplete;
         }
     }
 
-    private void OnModalOpening()
+    private void OnModalOpening(AppModalHandle handle)
     {
-        // This reads _appModalHandle, the field, which every open call overwrites. If a second
-        // modal was requested before the first fired its open event, the view recorded here is the
-        // second handle's.
-        _appModalView = _appModalHandle.AppModalView;
+        _appModalView = handle.AppModalView;
         if (_appModalView != null)
         {
             LevelLoader.Loader.LastOpenedModal = _appModalView;
@@ -457,34 +458,28 @@ public class UIMap : GameView
         UIRoot.SetActive(false);
     }
 
-    private void OnModalCloseComplete()
+    private void OnModalCloseComplete(AppModalHandle handle, Action onModalOpening, Action onModalCloseComplete)
     {
-        // UIRoot is shown again on any modal close, even when another tracked modal is still open
-        // on top of the map.
-        UIRoot.SetActive(true);
         if (_allAppModaleHandle.Count > 0)
         {
             if (LevelLoader.Loader.ActiveModals.Count > 0)
             {
-                // Only LastOpenedModal is removed, so with stacked modals the view taken out is
-                // the one opened last, which may not be the modal that just closed.
-                LevelLoader.Loader.ActiveModals.Remove(LevelLoader.Loader.LastOpenedModal);
+                LevelLoader.Loader.ActiveModals.Remove(handle.AppModalView);
             }
             else
             {
                 Debug.LogError("You tried to remove element from empty LevelLoader.Loader.ActiveModals list!");
             }
-            // Handlers are detached from the newest handle in _allAppModaleHandle, not from the
-            // one that closed, and that handle stays in the list. If two modals are open and the
-            // older one closes first, the newer one loses its listeners while the closed one keeps
-            // them.
-            _allAppModaleHandle[_allAppModaleHandle.Count - 1].OpenHandlerEvent -= OnModalOpening;
-            _allAppModaleHandle[_allAppModaleHandle.Count - 1].CloseHandlerEvent -= OnModalCloseComplete;
+            handle.OpenHandlerEvent -= onModalOpening;
+            handle.CloseHandlerEvent -= onModalCloseComplete;
+            _allAppModaleHandle.Remove(handle);
         }
         else
         {
             Debug.LogError("You tried to unsubscribe listener for last element of empty _allAppModaleHandle list!");
         }
+        // UIRoot is shown again once no tracked modal is still open on top of the map.
+        UIRoot.SetActive(LevelLoader.Loader.ActiveModals.Count == 0);
     }
 
     private Transform _callToActionMark;
@@ -703,7 +698,7 @@ public class UIMap : GameView
 
     private void OnCharacterSelectionClosedSignal()
     {
-        UIRoot.SetActive(true);
+        UIRoot.SetActive(LevelLoader.Loader.ActiveModals.Count == 0);
     }
 
     private void OnSettingsPopupModalStarted()

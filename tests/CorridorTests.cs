@@ -121,6 +121,15 @@ public class CorridorTests : Play
         Assert.Null(Find("UIRoot"));
         Run("send MessagePopup(Clone) Close", "wait 0.5");
         Assert.NotNull(Find("UIRoot"));
+        // Two popups stacked: the older one closes first, and the HUD waits for the other.
+        Run("send CorridorUI OnClickHandlerMessage", "send CorridorUI OnClickHandlerYearBook", "wait 0.5");
+        var book = Find("AllCharactersPopUp(Clone)").GetComponent<TabTale.AppModalView>();
+        Run("send MessagePopup(Clone) Close", "wait 0.5");
+        Assert.Null(Find("UIRoot"));
+        Assert.Equal(new[] { book }, LevelLoader.Loader.ActiveModals);
+        Run("send YearbookClose Press", "wait 0.1", "send AllCharactersPopUp(Clone) AnimEventModalYearBookOutFinished", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
+        Assert.Empty(LevelLoader.Loader.ActiveModals);
         Run("send CorridorUI OnClickHandlerDebugMaxHearts");
         Assert.Equal(energy.MaxEnergy, energy.Energy);
         Get<QuitAppModalOpen>().Dispatch();
@@ -148,6 +157,10 @@ public class CorridorTests : Play
         Assert.NotNull(Find("UIRoot"));
         Assert.NotNull(Camera.main);
         Assert.Equal("tammy", UIMap.Map.meButtonIcone.sprite.name);
+        Run("send CorridorUI OnClickHandlerMessage", "send CorridorUI OnClickHandlerGarfield", "send CharacterCloseButton Press", "wait 0.5");
+        Assert.Null(Find("UIRoot"));
+        Run("send MessagePopup(Clone) Close", "wait 0.5");
+        Assert.NotNull(Find("UIRoot"));
 
         Run("send CorridorUI RestorePurchase");
         Assert.NotNull(Find("RestoringPurchasesPopup(Clone)"));
