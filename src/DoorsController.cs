@@ -328,7 +328,7 @@ public class DoorsController : GameView
                 {
                     _moveVector = _loadedAsset.transform.position;
                 }
-                _createdGameObject = Instantiate(_loadedAsset, _moveVector, _loadedAsset.transform.rotation) as GameObject;
+                _createdGameObject = Instantiate(_loadedAsset, _moveVector, _loadedAsset.transform.rotation);
                 _createdGameObject.transform.parent = DoorsParent.transform;
                 _createdGameObject.name = doors[i].name;
                 _doors.Add(_createdGameObject.transform, doors[i]);
