@@ -234,10 +234,10 @@ public class CorridorController : GameView
         _swipeEnabled = true;
         _tapEnabled = true;
 
-        var g = GameObject.Find("SoundManagerPlayer");
-        if (g != null)
+        var soundManagerPlayer = GameObject.Find("SoundManagerPlayer");
+        if (soundManagerPlayer != null)
         {
-            _soundManagerTransform = g.transform;
+            _soundManagerTransform = soundManagerPlayer.transform;
         }
 
         foreach (var room in RoomPositions)
@@ -705,16 +705,15 @@ public class CorridorController : GameView
                     {
                         _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
 
-                        var currentConfig = _doors.FirstOrDefault(x => x.Value == _doorsConfigData[i]);
-                        var currentTransform = currentConfig.Key;
+                        var currentTransform = _doors.FirstOrDefault(x => x.Value == _doorsConfigData[i]).Key;
 
                         if (mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id))
                         {
-                            var c = currentTransform.GetComponent<UnlockDoorController>();
+                            var unlockDoor = currentTransform.GetComponent<UnlockDoorController>();
 
-                            if (c != null)
+                            if (unlockDoor != null)
                             {
-                                c.Unlock();
+                                unlockDoor.Unlock();
                             }
                         }
                     }
@@ -726,14 +725,13 @@ public class CorridorController : GameView
                     {
                         _unlockedDoorsConfigDatas.Add(_doorsConfigData[i]);
                     }
-                    var currentConfig = _doors.FirstOrDefault(x => x.Value == _doorsConfigData[i]);
-                    var currentTransform = currentConfig.Key;
+                    var currentTransform = _doors.FirstOrDefault(x => x.Value == _doorsConfigData[i]).Key;
 
-                    var c = currentTransform.GetComponent<UnlockDoorController>();
+                    var unlockDoor = currentTransform.GetComponent<UnlockDoorController>();
 
-                    if (c != null)
+                    if (unlockDoor != null)
                     {
-                        c.Unlock();
+                        unlockDoor.Unlock();
                     }
 
                     if (!mapStateModel.DoorIsUnlocked(_doorsConfigData[i].id))
@@ -869,16 +867,16 @@ public class CorridorController : GameView
         });
     }
     
-    private void GoToDoor(int id)
+    private void GoToDoor(int index)
     {
-        // Instant jump; id is a 0-based room index and must be in range.
-        Camera.transform.position = new Vector3(_positionsX[id], 0, Camera.transform.position.z);
+        // Instant jump; index is a 0-based room index and must be in range.
+        Camera.transform.position = new Vector3(_positionsX[index], 0, Camera.transform.position.z);
         
     }
 
     private GoTween _moveToNextDoorTween;
 
-    private void TweenToDoor(int id)
+    private void TweenToDoor(int index)
     {
         _swipeEnabled = false;
         _tapEnabled = false;
@@ -887,7 +885,7 @@ public class CorridorController : GameView
         {
             // Input stays locked for one second of delay plus the 1.5 s move.
             _moveToNextDoorTween = Go.to(Camera.transform, 1.5f, new GoTweenConfig()
-                    .vector3Prop("position", new Vector3(_positionsX[id], 0, Camera.transform.position.z), false)
+                    .vector3Prop("position", new Vector3(_positionsX[index], 0, Camera.transform.position.z), false)
                     .setEaseType(GoEaseType.SineInOut));
             _moveToNextDoorTween.setOnCompleteHandler((c) =>
                     {
