@@ -2,7 +2,7 @@ using TabTale;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 4: the corridor's doors, classes, unlocks, tutorials and HUD, through the host.</summary>
+/// <summary>The corridor's doors, classes, unlocks, tutorials and HUD, through the host.</summary>
 public class CorridorTests : Play
 {
     static float CameraX { get { return Camera.main.transform.position.x; } }
