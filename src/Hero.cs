@@ -1522,7 +1522,7 @@ public class Hero : GameView
         DisableGameplayUpdater();
     }
 
-    void OnReviveStart(ModalPopupRevive.ReasonForRevive reason, float something1, bool something2)
+    void OnReviveStart(ModalPopupRevive.ReasonForRevive reason, float reviveTime, bool showCoinButton)
     {
         if (data.state == HeroData.State.CUTTING)
         {
