@@ -22,7 +22,7 @@ public class CharacterMovement : MonoBehaviour {
 	private Vector3 rightFacingScale = new Vector3 (1, 1, 1);
 
 	private static int walkState = Animator.StringToHash("Walking");
-	private static int begState = Animator.StringToHash("Cutting");
+	private static int cuttingState = Animator.StringToHash("Cutting");
 
 	// Use this for initialization
 	void Start () {

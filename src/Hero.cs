@@ -525,7 +525,7 @@ public class Hero : GameView
 	static int entryState = Animator.StringToHash ("Entry");
 	static int idleState = Animator.StringToHash ("Idle");
 	static int walkingState = Animator.StringToHash ("Walking");
-	static int beggingState  = Animator.StringToHash ("Cutting");
+	static int cuttingState  = Animator.StringToHash ("Cutting");
 	static int eatingState = Animator.StringToHash ("Eating");
 	static int afterEatingState = Animator.StringToHash ("DecideAfterEating");
 	static int standingState = Animator.StringToHash ("Standing");
@@ -563,7 +563,7 @@ public class Hero : GameView
                 break;
 
             case HeroData.State.CUTTING:
-			if (stateInfo.shortNameHash == beggingState) {
+			if (stateInfo.shortNameHash == cuttingState) {
 				DevDebug.Log ("ALREADY IN hero.Begging");
                 } else {
                     Trigger("beg");
