@@ -33,18 +33,18 @@ public class CharacterMovement : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-		var v = agent.movingDirection;
+		var movingDirection = agent.movingDirection;
 
 		// Direction only updates while the walking state plays; other states keep the last x and
 		// y.
 		if (animator.GetCurrentAnimatorStateInfo (0).shortNameHash == walkState) {
 
-			var a = Mathf.Atan2(v.y, v.x);
-			var d = a * Mathf.Rad2Deg;
-			if(d < 0)
+			var angle = Mathf.Atan2(movingDirection.y, movingDirection.x);
+			var degrees = angle * Mathf.Rad2Deg;
+			if(degrees < 0)
 			{
 				// Maps atan2's range of -180 to 180 onto 0 to 360, e.g. -90 becomes 270.
-				d = 360 - Mathf.Abs(d);
+				degrees = 360 - Mathf.Abs(degrees);
 			}
 			string directionStr = string.Empty;
 
@@ -53,24 +53,24 @@ public class CharacterMovement : MonoBehaviour {
 
 			// Angle bands: 340 to 20 is the first side, 200 to 340 down, 160 to 200 the other
 			// side, 20 to 160 up.
-			if(d >= 340 || d < 20)
+			if(degrees >= 340 || degrees < 20)
 			{
 				xDir = -1f;
 				// Outfit objects are never flipped; only the parent's scale mirrors the sprite.
 				if(!isOutfit)
 					flippingGOTransf.localScale = rightFacingScale;
 			}
-			else if(d >= 200)
+			else if(degrees >= 200)
 			{
 				yDir = -1f;
 			}
-			else if(d >= 160)
+			else if(degrees >= 160)
 			{
 				xDir = 1f;
 				if(!isOutfit)
 					flippingGOTransf.localScale = leftFacingScale;
 			}
-			else if(d >= 20)
+			else if(degrees >= 20)
 			{
 				yDir = 1f;
 			}

@@ -708,9 +708,9 @@ public class Hero : GameView
 	
 	Powerup getPowerupOnSeat (Seat seat)
 	{
-		foreach (Powerup sp in Game.game.powerupManager.powers) {
-			if (sp.seat == seat) {
-				return sp;
+		foreach (Powerup powerup in Game.game.powerupManager.powers) {
+			if (powerup.seat == seat) {
+				return powerup;
 			}
 		}
 
@@ -732,7 +732,7 @@ public class Hero : GameView
         // Among all hits the one with the smallest z, the nearest to the camera, wins; any
         // TouchBlocker hit cancels the whole pick, whatever its depth.
         float z = 1000000f;
-        int k = -1;
+        int nearest = -1;
         for (int i = 0; i < hits.Length; ++i)
         {
             if (hits[i].collider.gameObject.CompareTag("TouchBlocker"))
@@ -743,10 +743,10 @@ public class Hero : GameView
             if (hits[i].transform.position.z < z)
             {
                 z = hits[i].transform.position.z;
-                k = i;
+                nearest = i;
             }
         }
-        hit = hits[k];
+        hit = hits[nearest];
         return hit.collider.gameObject.GetComponent<Seat>();
     }
 
@@ -907,8 +907,8 @@ public class Hero : GameView
             bool isColliding = colidingWithObstacles(destination.position);
             if (!isColliding && insidePlayArea(destination.position))
             {
-                Vector2 vector2 = destination.position;
-                Vector2 dp = vector2 - agent.position;
+                Vector2 hotSpotPosition = destination.position;
+                Vector2 dp = hotSpotPosition - agent.position;
                 distance = dp.magnitude;
                 
                 if (distance < firstDistance)
@@ -927,7 +927,7 @@ public class Hero : GameView
             }
             return;
         }
-        Vector2 vector3 = seat.hotSpots[destIndex].position;
+        Vector2 destinationPosition = seat.hotSpots[destIndex].position;
         Seat previousSeat = data.seat;
         // The seat is set before SetDestination because ArrivedAtSeat reads data.seat and may run
         // during that call.
@@ -940,9 +940,9 @@ public class Hero : GameView
         // or started feeding.
         settingDestination = true;
         nearDestinationWhileSettingIt = false;
-        if (agent.SetDestination(vector3, ArrivedAtSeat))
+        if (agent.SetDestination(destinationPosition, ArrivedAtSeat))
         {
-            DevDebug.Log("FOUND PATH to (" + vector3.x + "," + vector3.y + ")");
+            DevDebug.Log("FOUND PATH to (" + destinationPosition.x + "," + destinationPosition.y + ")");
             if (!nearDestinationWhileSettingIt)
             {
                 SwitchState(HeroData.State.WALKING);
@@ -1012,12 +1012,12 @@ public class Hero : GameView
                 }
                 else
                 {
-                    Powerup sp = getPowerupOnSeat(data.seat);
+                    Powerup powerup = getPowerupOnSeat(data.seat);
                     
-                    if (sp != null)
+                    if (powerup != null)
 					{
-						DevDebug.LogDralara ("+++ Powerup picked in level! " + sp.powerType);
-                        switch (sp.powerType)
+						DevDebug.LogDralara ("+++ Powerup picked in level! " + powerup.powerType);
+                        switch (powerup.powerType)
                         {
                             case PowerupConfigData.Type.INVISIBILITY:
                                 Game.game.invisibilityUsed++;
@@ -1035,13 +1035,13 @@ public class Hero : GameView
                                 Game.game.lasagnaUsed++;
                                 break;
                             default:
-                                Debug.LogError("Picked powerup doesn't have proper type! powerType: " + sp.powerType);
+                                Debug.LogError("Picked powerup doesn't have proper type! powerType: " + powerup.powerType);
                                 break;
                         }
 
                         // Power-up counters are raised before the start signal; without a patron
                         // at the seat the hero stands.
-                        powerupStarted.Dispatch(sp);
+                        powerupStarted.Dispatch(powerup);
 					    if (!data.patron)
 					    {
 					        Stand();
@@ -1090,7 +1090,7 @@ public class Hero : GameView
 					}
 					// With neither a power-up nor a patron the hero stands; a seat with only a
 					// pickup also ends here.
-					if (!sp && !data.patron) {
+					if (!powerup && !data.patron) {
 						Stand ();
 					}
                 }
@@ -1393,13 +1393,13 @@ public class Hero : GameView
 	
 	private void OnGameObjectReferencesValid()
 	{
-        BoxCollider2D com = Game.game.polyNav.GetComponent<BoxCollider2D>();
+        BoxCollider2D playArea = Game.game.polyNav.GetComponent<BoxCollider2D>();
         // The play-area collider is enabled only long enough to read its bounds, then returned to
         // its earlier state; a disabled collider gives empty bounds.
-        bool enabled = com.enabled;
-        com.enabled = true;
-        playAreaBounds = com.bounds;
-	    com.enabled = enabled;
+        bool wasEnabled = playArea.enabled;
+        playArea.enabled = true;
+        playAreaBounds = playArea.bounds;
+	    playArea.enabled = wasEnabled;
 	}
 
     void OnLevelInitialized(LevelData levelData)

@@ -249,11 +249,11 @@ public class LevelLoader : TabTale.GameView {
         }
     }
 
-    public void SetRateUsInt(int test)
+    public void SetRateUsInt(int value)
     {
         // Keeps the stored preference and the field in step.
-        PlayerPrefs.SetInt("neverShowRateUs", test);
-        neverShowRateUs = test;
+        PlayerPrefs.SetInt("neverShowRateUs", value);
+        neverShowRateUs = value;
     }
 
     void Update() {

@@ -269,14 +269,14 @@ namespace TabTale
             }
         }
 
-        private float _calculatingVar;
+        private float _scaledTimeLeft;
         private float ApplayTreshold(float threshold)
         {
             // This returns the elapsed-time percentage that would apply if the remaining time were
             // scaled by threshold. For example, 60 s left of 120 with threshold 1.15 gives 100 -
             // 57.5 = 42.5.
-            _calculatingVar = _game.levelTimeLeft * threshold;
-            return 100 - (_calculatingVar / _game.levelTotalTime) * 100;
+            _scaledTimeLeft = _game.levelTimeLeft * threshold;
+            return 100 - (_scaledTimeLeft / _game.levelTotalTime) * 100;
         }
 
         private void PopulateNextInterventionPointData(LevelConfigData level)
