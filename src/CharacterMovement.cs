@@ -46,8 +46,6 @@ public class CharacterMovement : MonoBehaviour {
 				// Maps atan2's range of -180 to 180 onto 0 to 360, e.g. -90 becomes 270.
 				degrees = 360 - Mathf.Abs(degrees);
 			}
-			string directionStr = string.Empty;
-
 			float xDir = 0f;
 			float yDir = 0f;
 

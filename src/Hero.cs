@@ -979,8 +979,7 @@ public class Hero : GameView
     public bool insidePlayArea(Vector2 position)
     {
         Bounds bounds = playAreaBounds;
-        bool result = position.x > bounds.min.x && position.x < bounds.max.x && position.y > bounds.min.y && position.y < bounds.max.y;
-        return result;
+        return position.x > bounds.min.x && position.x < bounds.max.x && position.y > bounds.min.y && position.y < bounds.max.y;
     }
 
     public void ArrivedAtSeatWhileProbing(bool hasArrived)
@@ -1053,13 +1052,13 @@ public class Hero : GameView
                         if (data.seat.pickup.pickupType == "mystery")
                         {
                             Game.game.mysteryBoxesCollectedInLevel++;
-                            bool increased = inventoryStateModel.IncreaseQuantity("MysteryBox", 1);
+                            inventoryStateModel.IncreaseQuantity("MysteryBox", 1);
                             singleUseItemQuantuityChanged.Dispatch("MysteryBox", "MysteryBox");
                         }
                         else if (data.seat.pickup.pickupType == "mysteryPremium")
                         {
                             Game.game.mysteryBoxesPremiumCollectedInLevel++;
-                            bool increased = inventoryStateModel.IncreaseQuantity("MysteryBoxPremium", 1);
+                            inventoryStateModel.IncreaseQuantity("MysteryBoxPremium", 1);
                             singleUseItemQuantuityChanged.Dispatch("MysteryBoxPremium", "MysteryBoxPremium");
                         }
                         else if (data.seat.pickup.pickupType == "currency")
@@ -1120,8 +1119,7 @@ public class Hero : GameView
 
         // The facing is stored in flipping and applied in LateUpdate only while standing; during
         // feeding the touched seat sets the facing instead.
-        float result = (data.patron.transform.position - transform.position).x;
-        if (result >= 0f)
+        if ((data.patron.transform.position - transform.position).x >= 0f)
         {
             flipping = new UnityEngine.Vector3(1f, 1f, 1f);
         }

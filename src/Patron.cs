@@ -779,7 +779,6 @@ public class Patron : TabTale.GameView {
 					float timePulsating = timeSinceAnnouncement / leavingAnnouncementDuration;
 					float blinkCount = timePulsating / oneBlinkDurationParam;
 					float blinkCounterFraction = blinkCount - Mathf.Floor(blinkCount);
-					int blinkCounterFloor = Mathf.FloorToInt(blinkCount);
 
 					DevDebug.Log("<color=yellow>   shown: " + (blinkCounterFraction > blinkHiddenToShownTimeRatio) + "</color>");
 					
@@ -871,7 +870,7 @@ public class Patron : TabTale.GameView {
 		{
 			// The factor is applied after doubling. Example: scorePerMeal 4, doublePoints, factor
 			// 1 gives 8 + 8 = 16; factor -0.5 gives 8 - 4 = 4. The cast truncates fractions.
-			scoreIncrease += (int)((float)scoreIncrease * fullScoreChangeFactor);
+			scoreIncrease += (int)(scoreIncrease * fullScoreChangeFactor);
 		}
 		
 		increaseScore.Dispatch(scoreIncrease);
@@ -909,7 +908,6 @@ public class Patron : TabTale.GameView {
 				if(data.succesiveFeedsCount >= config.numMealsAnnoyedToAngry)
 				{
 					data.succesiveFeedsCount = 0;
-					bool firstAngerEmoji = true;
 					data.angerCooldown = config.angerCooldown;
 					SwitchMood(PatronConfigData.Mood.ANGRY);
 					angryAlertTimer = angryAlertDelay;
@@ -1024,8 +1022,6 @@ public class Patron : TabTale.GameView {
 	}
 	
 	private void SwitchMood(PatronConfigData.Mood newMood) {
-		PatronConfigData.Mood prevMood = data.mood;
-		
 		data.mood = newMood;
 
 		SetEmoticonBasedOnMoodAndModifiers();
