@@ -80,7 +80,7 @@ public class ShopWindow : BaseWindow
 	public DeltaDNAEventsService analytics { get; set; }
 
 	[Inject]
-	public ModelSyncCompletedSignal completeModalSyncSignal{ get; set; }
+	public ModelSyncCompletedSignal modelSyncCompletedSignal{ get; set; }
 
 	[Inject]
 	public PowerupUpgradedFirstTimeInShop powerupUpgradedFirstTimeInShop { get; set; }
@@ -105,14 +105,14 @@ public class ShopWindow : BaseWindow
 	{
 		base.Start();
 		
-		completeModalSyncSignal.AddListener(OnSyncComplete);
+		modelSyncCompletedSignal.AddListener(OnSyncComplete);
 	}
 
     protected override void OnDestroy()
     {
         base.OnDestroy();
 
-        completeModalSyncSignal.RemoveListener(OnSyncComplete);
+        modelSyncCompletedSignal.RemoveListener(OnSyncComplete);
     }
 
     /// <summary>
@@ -164,7 +164,7 @@ public class ShopWindow : BaseWindow
 		RewardedAdResultSignal.AddListener(OnRewardedAdResultSignal);
 	}
 
-	void CurrencyIncreased(GameElementData obj)
+	void CurrencyIncreased(GameElementData gameElementData)
 	{
 		NotifyCoinChange();
 	}
@@ -247,11 +247,11 @@ public class ShopWindow : BaseWindow
 	}
 	private void UpdateBalance()
 	{
-		int val = CurrencyStateModel.GetCurrency(Currency.SOFT).value;
+		int balance = CurrencyStateModel.GetCurrency(Currency.SOFT).value;
 
 		// Values of 1000 and above get group separators, for example 12345 becomes "12,345".
 		// Smaller values are printed plain.
-		CurrentBalance.text = val < 1000 ? val.ToString() : string.Format("{0:0,0}", val);
+		CurrentBalance.text = balance < 1000 ? balance.ToString() : string.Format("{0:0,0}", balance);
 	}
 
 	private void UpdateCurrencySignalHandler(CurrencyStateData currencyStateData)
@@ -386,9 +386,9 @@ public class ShopWindow : BaseWindow
 		}
 	}
 
-	private void ReportShopToAnalytics(String shopID,String shopNAME,String shopTYPE)
+	private void ReportShopToAnalytics(String shopID,String shopName,String shopType)
 	{
-		analytics.ShopEnteredEvent(shopID,shopNAME,shopTYPE,"SHOP");
+		analytics.ShopEnteredEvent(shopID,shopName,shopType,"SHOP");
 	}
 	
 	private void ActivateTabButton(string id)
