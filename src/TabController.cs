@@ -40,23 +40,23 @@ public class TabController : GameView
     /// Needs a VerticalLayoutGroup under the tab as the item parent. Calling this twice adds the
     /// items again.
     /// </summary>
-    public virtual void Initialize(List<ItemGroupConfigData> itemGroup, Action<ItemGroupConfigData> onPurchaseAction = null)
+    public virtual void Initialize(List<ItemGroupConfigData> itemGroups, Action<ItemGroupConfigData> onPurchaseAction = null)
     {
         _content = gameObject.GetComponentInChildren<VerticalLayoutGroup>(true).transform;
 
-	    for (int i = 0; i < itemGroup.Count; i++)
+	    for (int i = 0; i < itemGroups.Count; i++)
 	    {
 
 		    string itemPrefab = string.Empty;
-		    ItemConfigData myData = ItemManager.GetItemConfigData(itemGroup[i]);
+		    ItemConfigData itemConfigData = ItemManager.GetItemConfigData(itemGroups[i]);
 			
 		    //Check if it has UI Prefab Name
-		    for(int x = 0; x < myData.assets.Count; x++)
+		    for(int x = 0; x < itemConfigData.assets.Count; x++)
 		    {
-			    if (myData.assets[x].id == "UI_PREFAB")
+			    if (itemConfigData.assets[x].id == "UI_PREFAB")
 			    {
-					Debug.Log("We have a UI_PREFAB -> "+myData.assets[x].value);
-					itemPrefab = myData.assets[x].value;
+					Debug.Log("We have a UI_PREFAB -> "+itemConfigData.assets[x].value);
+					itemPrefab = itemConfigData.assets[x].value;
 			    } 	
 		    }
 			
@@ -68,7 +68,7 @@ public class TabController : GameView
 		    }
 		    else
 		    {
-			    prefab = GetPrefab(itemGroup[i]);
+			    prefab = GetPrefab(itemGroups[i]);
 		    }
 		    
 
@@ -82,7 +82,7 @@ public class TabController : GameView
 			    {
 				    item.transform.SetParent(_content, false);
 				    var controller = item.GetComponent<ItemController>();
-				    controller.Initialize(itemGroup[i], ItemManager.GetItemConfigData(itemGroup[i]), onPurchaseAction);
+				    controller.Initialize(itemGroups[i], ItemManager.GetItemConfigData(itemGroups[i]), onPurchaseAction);
 				    _items.Add(controller);
 			    }
 		    }
@@ -118,11 +118,11 @@ public class TabController : GameView
 	{
 		Debug.Log("ItemGroup: "+itemgroup.id);
 
-		GameObject _rValue = null;
+		GameObject prefab = null;
 		switch (Id)
 		{
 			case "Upgrades":
-				_rValue = Storage.Get("UI_Item_Upgrade");
+				prefab = Storage.Get("UI_Item_Upgrade");
 					break;
 			case "Special":
 				if (ItemManager.IsGroupAPack(itemgroup))
@@ -131,7 +131,7 @@ public class TabController : GameView
 					if (ItemManager.IsGroupAFullPack(itemgroup))
 					{
 						//full pack
-						_rValue = Storage.Get("UI_Item_Special_Full_Pack");
+						prefab = Storage.Get("UI_Item_Special_Full_Pack");
 					}
 					else
 					{
@@ -139,25 +139,25 @@ public class TabController : GameView
 						if (ItemManager.IsPackWithThumbnails(itemgroup))
 						{
 							//semi full pack
-							_rValue = Storage.Get("UI_Item_Special_Semi_Pack");
+							prefab = Storage.Get("UI_Item_Special_Semi_Pack");
 						}
 						else
 						{
 							//simple pack
-							_rValue = Storage.Get("UI_Item_Special_Simple_Pack");
+							prefab = Storage.Get("UI_Item_Special_Simple_Pack");
 						}
 						
 					}
 				}
 				else
 				{
-					_rValue = Storage.Get("UI_Item_Special_Single"); ;
+					prefab = Storage.Get("UI_Item_Special_Single");
 				}
 				break;
 			case "Coins":
-				_rValue = Storage.Get("UI_Item_Coins");
+				prefab = Storage.Get("UI_Item_Coins");
 				break;
 		}
-		return _rValue;
+		return prefab;
 	}
 }
