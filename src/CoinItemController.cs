@@ -78,15 +78,15 @@ public class CoinItemController : ItemController
             if (ItemGroup.category == "Store_Reward_Video")
             {
                 _buttonAllowed = false;
-                Job j = Job.Make(Wait(2f));
-                j.OnJobComplete += (b) =>
+                Job job = Job.Make(Wait(2f));
+                job.OnJobComplete += (b) =>
                 {
                     Debug.Log("_buttonAllowed [1] => " + _buttonAllowed);
                     _buttonAllowed = true;
 
                     Debug.Log("_buttonAllowed [2] => " + _buttonAllowed);
                 };   
-                j.Start();
+                job.Start();
             }
             DevDebug.LogDralara("+++ id: " + ItemGroup.id + " OnPurchaseButtonClicked");
             // The analytics event is sent before the purchase callback runs, so it is recorded

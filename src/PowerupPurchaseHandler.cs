@@ -35,7 +35,7 @@ public class PowerupPurchaseHandler : IPurchaseHandler
         UnityEngine.Debug.Log (GetType ());
         // This is looked up before the category check, so it runs for every request, including
         // those passed on.
-        var Item = ItemManager.GetItemConfigData (itemGroupConfigData);
+        var item = ItemManager.GetItemConfigData (itemGroupConfigData);
 
         if (itemGroupConfigData.category == ItemGroupID.POWERUP) {
 
@@ -59,14 +59,14 @@ public class PowerupPurchaseHandler : IPurchaseHandler
                     }
 
                     int level = itemServices.GetLevelOfItem (itemGroupConfigData);
-                    UnityEngine.Debug.Log ("level: " + level + " " + itemGroupConfigData.id + " " + Item.id);
+                    UnityEngine.Debug.Log ("level: " + level + " " + itemGroupConfigData.id + " " + item.id);
                     analytics.SkillUpgradedEvent (prevPowLevel,
                         level,
                         AnalyticsHelper.GetProperGroupNameForAnalytics (itemGroupConfigData.id),
-                        AnalyticsHelper.GetProperItemNameForAnalytics (Item.id));
+                        AnalyticsHelper.GetProperItemNameForAnalytics (item.id));
 
                     //always report transaction to analytics
-                    ShopManager.AnalyticsTransactionReport (itemGroupConfigData, AnalyticsHelper.GetProperItemNameForAnalytics (Item.id));
+                    ShopManager.AnalyticsTransactionReport (itemGroupConfigData, AnalyticsHelper.GetProperItemNameForAnalytics (item.id));
                 } else if (result.resultCode == BuyItemResultCode.InsufficientCurrency) {
                     // With too little currency the notice shows for 2 seconds, then the Coins tab
                     // is opened.
