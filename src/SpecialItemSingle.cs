@@ -119,8 +119,7 @@ public class SpecialItemSingle : ItemController
             if (prop.id == "title")
             {
                 Debug.Log("id: " + itemConfigData.id + " title: title " + prop.value);
-                var resultTitle = prop.value.Replace("<br>", "\n");
-                Title.text = resultTitle;
+                Title.text = prop.value.Replace("<br>", "\n");
             }
             if (prop.id == "image")
             {
@@ -146,8 +145,7 @@ public class SpecialItemSingle : ItemController
             if (prop.id == "title")
             {
                 Debug.Log("id: " + itemGroupConfigData.id + " title: title " + prop.value);
-                var resultTitle = prop.value.Replace("<br>", "\n");
-                Title.text = resultTitle;
+                Title.text = prop.value.Replace("<br>", "\n");
             }
             if (prop.id == "image")
             {
