@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 9: the shop window, its tabs and tiles, and the purchases made from them.</summary>
+/// <summary>The shop window, its tabs and tiles, and the purchases made from them.</summary>
 public class ShopTests : Play
 {
     ShopWindow Open(int coins = 0, bool tutorialDone = true)
