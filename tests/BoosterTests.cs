@@ -2,7 +2,7 @@ using TabTale;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the pre-level booster at a level's start, opened and closed by the level UI's animation events.</summary>
+/// <summary>The pre-level booster at a level's start, opened and closed by the level UI's animation events.</summary>
 public class BoosterTests : Play
 {
     static int Coins { get { return Get<CurrencyStateModel>().GetCurrencyAmount(Currency.SOFT); } }

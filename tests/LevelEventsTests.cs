@@ -6,7 +6,7 @@ using TabTale;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 8: the watcher's beam and being caught, revive, power-ups, Odie, the friend,
+/// <summary>The watcher's beam and being caught, revive, power-ups, Odie, the friend,
 /// intervention and the tutorial level, played through the real Game and GameUI scenes.</summary>
 public class LevelEventsTests : Play
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 7: playing a level through the real Game and GameUI scenes. Seats on screen: Seat1 (424, 504),
+/// <summary>Playing a level through the real Game and GameUI scenes. Seats on screen: Seat1 (424, 504),
 /// Seat2 (856, 504), Seat3 (640, 576).</summary>
 public class LevelTests : Play
 {

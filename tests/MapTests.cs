@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 5 (the map) and issue 6's pre-level popup, through the real Map/MapUI scenes.</summary>
+/// <summary>The map and the pre-level popup, through the real Map/MapUI scenes.</summary>
 public class MapTests : Play
 {
     /// <summary>Boots, picks the first door and loads the map's scenes.</summary>

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 10: the settings popup, Facebook and sign-in, the Facebook reward, restore, the yearbook.</summary>
+/// <summary>The settings popup, Facebook and sign-in, the Facebook reward, restore, the yearbook.</summary>
 public class SettingsTests : Play
 {
     /// <summary>Opens the popup with the corridor HUD's settings button.</summary>
