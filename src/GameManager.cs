@@ -19,9 +19,9 @@ public class GameManager : IGameManager
 		Debug.Log("GameConfig: "+GameConfig.Test);
 
 		IsInitialized = true;
-		var Promis = new Promise();
-		Promis.Resolve();
-		return Promis;
+		var promise = new Promise();
+		promise.Resolve();
+		return promise;
 	}
 
 }
