@@ -79,9 +79,7 @@ public class LayoutConfigData : IConfigData
 
   public string ToLogString()
   {
-    string summary = "LayoutConfigData: id:" + id;
-
-    return summary;
+    return "LayoutConfigData: id:" + id;
   }
 }
 

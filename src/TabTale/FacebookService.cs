@@ -296,9 +296,7 @@ namespace TabTale
 		/// </summary>
 		public static string DeserializePictureURLObject(JsonData pictureObj)
 		{
-			JsonData data_picture = pictureObj["data"];
-			JsonData data_picture_url = data_picture["url"];
-			return data_picture_url.ToString();
+			return pictureObj["data"]["url"].ToString();
 		}
 
 		public string DeserializePictureURLString(string response)

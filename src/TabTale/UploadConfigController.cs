@@ -138,9 +138,7 @@ namespace TabTale
         /// </summary>
         private void UploadConfigModel<T>(TabTale.ConfigModel<T> model) where T : class, TabTale.IConfigData, new()
         {
-            IEnumerable<T> configs = model.GetAllConfigs();
-
-            foreach(var config in configs)
+            foreach(var config in model.GetAllConfigs())
             {
                 StartCoroutine(modelSyncService.UploadConfig(config));
             }
