@@ -30,7 +30,7 @@ public class AchievementManager
 	{
 		if(_trackers.Count == 0)
 		{
-			var configs = achievementsConfigModel.GetAllConfigs() as List<AchievementsConfigData>;
+			var configs = achievementsConfigModel.GetAllConfigs();
 			var currentAchievementsCommunity = "ios";
 			#if UNITY_ANDROID
 			currentAchievementsCommunity = "google";

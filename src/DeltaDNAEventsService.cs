@@ -806,7 +806,7 @@ public class DeltaDNAEventsService
 		{
 			// Every value in eventParams must be non-null here, because ToString is called on each
 			// one; a null value would throw before the event is sent.
-			logData += string.Format ("\n{0} : {1}",item.Key.ToString(),item.Value.ToString());
+			logData += string.Format ("\n{0} : {1}",item.Key,item.Value.ToString());
 		}
 
 		Debug.Log (logData);
