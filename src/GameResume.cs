@@ -30,8 +30,8 @@ public class GameResume : GameView
     }
 
     /// <summary>
-    /// time is compared with 3600, which suggests seconds away, meaning more than one hour. Shorter
-    /// absences only log the value.
+    /// time is the seconds the app was away: after more than an hour (3600) the game goes back to
+    /// the Restart scene. Shorter absences only log the value.
     /// </summary>
     void OnGameResume(float time)
     {
