@@ -205,7 +205,6 @@ public class MapUI : GameView
         _isPinInAnimation = false;
 
         Instance = this;
-        Instance = this;
         _tweenConfig = new GoTweenConfig();
 
         itemServices.Init();
@@ -693,7 +692,7 @@ public class MapUI : GameView
         {
             if (i >= indexMin && i <= indexMax)
             {
-                GameObject map = Instantiate(mapPrefabs[i], Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject map = Instantiate(mapPrefabs[i], Vector3.zero, Quaternion.identity);
                 instancedHills.Add(map);
 
                 MapPrefabElement mpe = map.transform.GetComponent<MapPrefabElement>();
