@@ -1239,8 +1239,7 @@ public class MapUI : GameView
 
     private void CheckRewardsAfterLogingToFbAndOpenPrompt()
     {
-        // Start already checks this flag, but the method is public-facing through the prompt flow,
-        // so it repeats the check.
+        // Start already checks this flag before calling, so this repeats the check.
         if (PlayerPrefs.GetInt("isSocialNetworkAllowed") == 0)
         {
             return;
@@ -1512,10 +1511,10 @@ public class MapUI : GameView
             }
         }
 
-		CallToActionMarkerController c = ShopButton.GetComponentInChildren<CallToActionMarkerController> (true);
-		if(c != null) 
+		CallToActionMarkerController shopMarker = ShopButton.GetComponentInChildren<CallToActionMarkerController> (true);
+		if(shopMarker != null) 
 		{
-			c.gameObject.SetActive (mapStateModel.HudButtonIsUnlocked(UIMap.UIMapButtons.SHOP.ToString()) && GuiManager.IsUpgradeAvailableForPurchase());
+			shopMarker.gameObject.SetActive (mapStateModel.HudButtonIsUnlocked(UIMap.UIMapButtons.SHOP.ToString()) && GuiManager.IsUpgradeAvailableForPurchase());
 		}
 		else
 		{
