@@ -257,7 +257,7 @@ public class ModalAllCharactersPopUp : BaseModalView
             // entries give the template plus item1 to item4.
             if (i > 0)
             {
-                GameObject thisItem = Instantiate(itemTemp) as GameObject;
+                GameObject thisItem = Instantiate(itemTemp);
                 thisItem.name = "item" + i;
                 thisItem.transform.SetParent(listOfItemsObj.transform);
                 // Reset to one so the clone keeps its intended size after being parented under the
@@ -306,8 +306,7 @@ public class ModalAllCharactersPopUp : BaseModalView
     /// </summary>
     private void FakeElastic()
     {
-        Vector3 getTest = _listOfItemsObjRectTransform.localPosition;
-        if (getTest.y > (magicHairStyleSlideTopLimit))
+        if (_listOfItemsObjRectTransform.localPosition.y > (magicHairStyleSlideTopLimit))
         {
             _locPosTmp = _listOfItemsObjRectTransform.localPosition;
             _locPosTmp.y = magicHairStyleSlideTopLimit;
@@ -677,7 +676,6 @@ public class ModalAllCharactersPopUp : BaseModalView
         {
             if (!itemIaClicked && rootOj == null)
             {
-                if (prefabPath == null) return _allCharactersPropertyTmp;
                 if (prefabPath == null) return _allCharactersPropertyTmp;
                 try
                 {
