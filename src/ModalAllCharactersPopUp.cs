@@ -476,7 +476,7 @@ public class ModalAllCharactersPopUp : BaseModalView
     /// earlier in this frame go away before the new ones are added. Hidden entries produce no
     /// content and no click handler.
     /// </summary>
-    IEnumerator FillItem<T>(GameObject thisItem, T itemID) where T : IConfigData
+    IEnumerator FillItem<T>(GameObject thisItem, T itemConfig) where T : IConfigData
     {
         yield return new WaitForEndOfFrame();
 
@@ -486,30 +486,30 @@ public class ModalAllCharactersPopUp : BaseModalView
         List<AssetData> ad = null;
         List<GenericPropertyData> gpd = null;
 
-        if (itemID.GetType() == typeof(WatcherConfigData))
+        if (itemConfig.GetType() == typeof(WatcherConfigData))
         {
-            WatcherConfigData watcherItem = itemID as WatcherConfigData;
+            WatcherConfigData watcherItem = itemConfig as WatcherConfigData;
             ad = watcherItem.assets;
             gpd = watcherItem.properties;
             charProp = FillContainer(null, thisItem, ad, gpd);
         }
-        if (itemID.GetType() == typeof(PatronConfigData))
+        if (itemConfig.GetType() == typeof(PatronConfigData))
         {
-            PatronConfigData patronItem = itemID as PatronConfigData;
+            PatronConfigData patronItem = itemConfig as PatronConfigData;
             ad = patronItem.assets;
             gpd = patronItem.properties;
             charProp = FillContainer(null, thisItem, ad, gpd);
         }
-        if (itemID.GetType() == typeof(HairstyleConfigData))
+        if (itemConfig.GetType() == typeof(HairstyleConfigData))
         {
-            HairstyleConfigData atributItem = itemID as HairstyleConfigData;
+            HairstyleConfigData atributItem = itemConfig as HairstyleConfigData;
             charProp = FillContainer(null, thisItem, atributItem);
         }
 
         if (charProp != null)
         {
             // The lambda captures this tile and its entry, so a click selects exactly that entry.
-            charProp.gameObject.GetComponent<Button>().onClick.AddListener(() => OnCharacterButtonClick(thisItem, itemID));
+            charProp.gameObject.GetComponent<Button>().onClick.AddListener(() => OnCharacterButtonClick(thisItem, itemConfig));
         }
 
 
@@ -555,32 +555,32 @@ public class ModalAllCharactersPopUp : BaseModalView
     /// Shows the given entry in the detail container. The last argument defaults to true, so
     /// FillContainer takes its selection branch.
     /// </summary>
-    void SetSelectedCharacterContainer<T>(GameObject rootOj, GameObject clicked, T itemID, bool itemIaClicked = true)
+    void SetSelectedCharacterContainer<T>(GameObject rootOj, GameObject clicked, T itemConfig, bool itemIaClicked = true)
     {
         RemoveChildrenFromContainer(clicked);
 
         List<AssetData> ad = null;
         List<GenericPropertyData> gpd = null;
 
-        if (itemID.GetType() == typeof(WatcherConfigData))
+        if (itemConfig.GetType() == typeof(WatcherConfigData))
         {
-            WatcherConfigData watcherItem = itemID as WatcherConfigData;
+            WatcherConfigData watcherItem = itemConfig as WatcherConfigData;
             ad = watcherItem.assets;
             gpd = watcherItem.properties;
 
             FillContainer(rootOj, clicked, ad, gpd, itemIaClicked);
         }
 
-        if (itemID.GetType() == typeof(PatronConfigData))
+        if (itemConfig.GetType() == typeof(PatronConfigData))
         {
-            PatronConfigData patronItem = itemID as PatronConfigData;
+            PatronConfigData patronItem = itemConfig as PatronConfigData;
             ad = patronItem.assets;
             gpd = patronItem.properties;
             FillContainer(rootOj, clicked, ad, gpd, itemIaClicked);
         }
-        if (itemID.GetType() == typeof(HairstyleConfigData))
+        if (itemConfig.GetType() == typeof(HairstyleConfigData))
         {
-            HairstyleConfigData atributItem = itemID as HairstyleConfigData;
+            HairstyleConfigData atributItem = itemConfig as HairstyleConfigData;
             FillContainer(rootOj, clicked, atributItem, itemIaClicked);
         }
 
@@ -922,11 +922,11 @@ public class ModalAllCharactersPopUp : BaseModalView
         StopCoroutine(DileySelectCharacter(listOfItems));
     }
 
-    void OnCharacterButtonClick<T>(GameObject rootOj, T itemID)
+    void OnCharacterButtonClick<T>(GameObject rootOj, T itemConfig)
     {
         // Plays the tap sound first and then shows the clicked entry.
         soundManager.PlaySound(CustomSoundMapping.Map.MenuTap, TabTale.SoundLayer.Main);
-        SetSelectedCharacterContainer(rootOj, itemContainer, itemID);
+        SetSelectedCharacterContainer(rootOj, itemContainer, itemConfig);
     }
 
 
