@@ -16,7 +16,7 @@ public class MapPrefabElement : MonoBehaviour {
         // 21.
         int startIndex = (LevelLoader.doorConfigData.index - 1) * LevelLoader.LevelsPerMap + 1;
         int curLevelGlobalIndex = 0;
-        int curLevelMapIndex = 0;
+        int curLevelIndex = 0;
 
         for (int i = 0; i < levels.Count; ++i)
         {
@@ -29,9 +29,9 @@ public class MapPrefabElement : MonoBehaviour {
             // numbers continue across sections and depends on the Add at the end of each pass.
             curLevelGlobalIndex = startIndex + allLevels.Count;
             // levelindex is zero-based, while the button text shows the one-based number.
-            curLevelMapIndex = curLevelGlobalIndex - 1;
+            curLevelIndex = curLevelGlobalIndex - 1;
 
-            levels[i].levelindex = curLevelMapIndex;
+            levels[i].levelindex = curLevelIndex;
             levels[i].buttonText.text = curLevelGlobalIndex.ToString();
 
             // Because of ratio removsal
