@@ -39,6 +39,7 @@ public class ModalPopupGate : BaseModalView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         gatePanelModalStarted.RemoveListener(OnGatePanelModalStarted);
     }
 

@@ -72,6 +72,7 @@ public class ModalPopupSelectHero : HeroChoiceView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         modalSelectHeroPopupStarted.RemoveListener(Show);
     }
 
@@ -102,6 +103,7 @@ public class ModalPopupCharacterSelection : HeroChoiceView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         characterSelectionModalStarted.RemoveListener(OnStarted);
     }
 

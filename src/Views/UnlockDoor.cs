@@ -55,6 +55,7 @@ public class ModalPopupUnlockDoor : BaseModalView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         unlockDoorModalPopupStarted.RemoveListener(OnUnlockDoorModalPopupStarted);
         purchaseIAPResultSignal.RemoveListener(OnPurchaseAnswered);
     }

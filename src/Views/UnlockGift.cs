@@ -27,6 +27,7 @@ public class ModalPopupUnlockGift : BaseModalView
 
     protected override void OnDestroy()
     {
+        base.OnDestroy();
         unlockPopupModalStarted.RemoveListener(OnUnlockPopupModalStarted);
     }
 
