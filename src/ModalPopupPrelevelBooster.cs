@@ -13,7 +13,7 @@ using strange.extensions.context.api;
 public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 {
 	/// <summary>
-	/// Per-frame hook; it always holds Empty, and TickingReviveTimer is added only while the
+	/// Per-frame hook; it always holds Empty, and TickingBoosterTimer is added only while the
 	/// countdown runs.
 	/// </summary>
 	private delegate void Updater();
@@ -164,7 +164,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 			requestRewardedAdsSignal.Dispatch (reward);
 			// Stops the countdown while the video plays; the result handler either closes the
 			// popup or restarts it.
-			updater -= TickingReviveTimer;
+			updater -= TickingBoosterTimer;
         }
         else
 			{
@@ -191,7 +191,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
             Debug.Log("+++ current soft currency amount: " + currencyStateModel.GetCurrency(Currency.SOFT).value);
 			Game.game.blockAnimOutObjectiveMsgTimer = true;	
         	// Stops the countdown so it cannot expire while the store dialog is open.
-        	updater -= TickingReviveTimer;
+        	updater -= TickingBoosterTimer;
             storeManager.BuyItem("StackOfCoins").Done((BuyItemResult result) => 
             {
             	if (result.resultCode == BuyItemResultCode.Success)
@@ -204,8 +204,8 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
             		{
 					// Removing before adding keeps a single subscription, so the timer never ticks
 					// twice per frame.
-					updater -= TickingReviveTimer;
-					updater += TickingReviveTimer;					
+					updater -= TickingBoosterTimer;
+					updater += TickingBoosterTimer;					
                 	}
 			});
 		}
@@ -242,7 +242,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 	/// Drains currentEndTime by frame time; Fill shows the remaining share of buyTime, e.g. 3s left
 	/// of 6s gives 0.5.
 	/// </summary>
-	private void TickingReviveTimer()
+	private void TickingBoosterTimer()
 	{
 		this.currentEndTime -= Time.deltaTime;            
 		if (currentEndTime >= 0f)
@@ -296,7 +296,7 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 		currentEndTime = 0f;
 		Fill.fillAmount = 0f;
 		buySuccessful = false;
-		updater -= TickingReviveTimer;		
+		updater -= TickingBoosterTimer;		
 		// The counters are reset each time the popup opens, so these are this level's totals.
 		Game.game.numberBoughtBoosters = numberBoostersForCoins + numberBoostersForRV;
 		analytics.BoosterScreenEvent (Game.game.numberBoughtBoosters, numberBoostersForCoins, numberBoostersForRV, Game.game.level.id, Game.game.levelData.config.id, GameDefinitions.objectives[Game.game.levelData.config.gameMode], Game.game.level.oneStarScore, Game.game.level.twoStarsScore, Game.game.level.threeStarsScore, Game.game.levelData.currentStarIndex);
@@ -330,8 +330,8 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
         {
             Debug.Log("+++ ModalPopupPrelevelBooster OnRewardedAdResultSignal watch is null");
 			// The video was not completed, so the countdown resumes from where it paused.
-			updater -= TickingReviveTimer;				
-			updater += TickingReviveTimer;				
+			updater -= TickingBoosterTimer;				
+			updater += TickingBoosterTimer;				
 		}
 	}
 	//*******************
@@ -350,8 +350,8 @@ public class ModalPopupPrelevelBooster : BaseModalView, IBackButtonListener
 		showNotification = false;
 		numberBoostersForCoins = 0;
 		numberBoostersForRV = 0;
-		updater -= TickingReviveTimer;		//prevent stack updater
-		updater += TickingReviveTimer;
+		updater -= TickingBoosterTimer;		//prevent stack updater
+		updater += TickingBoosterTimer;
 		AvailableVideoToWatchOnce();
 		// The icon shows the other character from the one selected.
 		if (GameDefinitions.selectedCheater == GameDefinitions.Cheaters.TAMMY)
